@@ -1,0 +1,12 @@
+public enum AttackingSideTypes
+{
+    TopLeft,
+    Top,
+    TopRight,
+    Right,
+    BottomRight,
+    Bottom,
+    BottomLeft,
+    Left,
+    Any
+}

@@ -1,0 +1,11 @@
+public enum BubbleDirection
+{
+    RightBottom,
+    LeftBottom,
+    RightTop,
+    LeftTop,
+    BottomRight,
+    BottomLeft,
+    TopRight,
+    TopLeft
+}

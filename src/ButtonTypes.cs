@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public enum ButtonTypes
+{
+    Ok,
+    Cancel
+}

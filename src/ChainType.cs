@@ -1,0 +1,5 @@
+public enum ChainType
+{
+    Set,
+    Tuple
+}

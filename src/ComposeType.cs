@@ -1,0 +1,5 @@
+public enum ComposeType
+{
+    Conjunction,
+    Disjunction
+}

@@ -1,0 +1,8 @@
+public enum ConditionTypes
+{
+    MinValue,
+    MaxValue,
+    Equal,
+    Less,
+    Greater
+}

@@ -1,0 +1,6 @@
+public enum CursorTypes
+{
+    Default,
+    Rotate,
+    Drag
+}

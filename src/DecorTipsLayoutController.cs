@@ -1,0 +1,6 @@
+/// <summary>
+/// Uses the base layout behaviour unchanged.
+/// </summary>
+public class DecorTipsLayoutController : TipsLayoutController
+{
+}

@@ -1,0 +1,5 @@
+public enum DialogType
+{
+    Ok_Dialog,
+    Ok_Cancel_Dialog,
+}

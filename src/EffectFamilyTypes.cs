@@ -1,0 +1,7 @@
+public enum EffectFamilyTypes
+{
+    None,
+    ParticleSystem,
+    Animation,
+    Movable
+}

@@ -1,0 +1,25 @@
+public enum EffectTypes
+{
+    None,
+    PlantGrowth,
+    SelectionGlow,
+    TaskComplete,
+    DragonFire,
+    WorkingSmoke,
+    MoneyAdded,
+    FountaingWorking,
+    NeighbourAngry,
+    NeighbourHappy,
+    MoneyChange,
+    Watering,
+    PlantReady,
+    FlyingGrass,
+    SetBoughtObject,
+	LockDestroyed,
+	PrizeOnCarpet,
+	FireworksGreen,
+	FlyingGrassBrown,
+	MoneyMovable,
+	CrystalsMovable,
+	StarsMovable
+}

@@ -1,0 +1,8 @@
+public enum EmotionType
+{
+    NEGATIVE,
+    NEUTRAL,
+    POSSITIVE,
+    HAPPY,
+    MAX
+}

@@ -1,0 +1,5 @@
+public enum ExtraStateTypes
+{
+    None,
+    RipeFruitReadyState
+}

@@ -1,0 +1,11 @@
+public enum FieldItems
+{
+    Empty,
+    Border,
+    Searching,
+    Player,
+    Plant,
+    Factory,
+    Stock,
+    Path
+}

@@ -1,0 +1,16 @@
+public enum GameEventCategories
+{
+    Plant,
+    Produce,
+    Tool,
+    Enemy,
+    Earn,
+    Upgrade,
+    Action,
+    Buy,
+    Trigger,
+    Factory,
+    Unlock,
+    Task,
+    Roof
+}

@@ -1,0 +1,8 @@
+public enum GameEventThrow
+{
+    OnActivate,
+    OnDeactivate,
+    OnComplete,
+    ApplyActionSuccessful,
+    ApplyActionUnsuccessful
+}

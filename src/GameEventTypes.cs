@@ -1,0 +1,21 @@
+public enum GameEventTypes
+{
+    Weed,
+    RepinFruit,
+    RepinFruitReady,
+    Drying,
+    DryingYellow,
+    DryingBrown,
+    ProduceProduct,
+    GrowUpAnimal,
+    Action,
+    Upgrade,
+    Buy,
+    Unlock,
+    AddTask,
+    CompleteRoof,
+    NeedSoil,
+	FullHaulmBox,
+	BasketNotAllowedProduct,
+	FullCan
+}

@@ -1,0 +1,4 @@
+public interface IActionListener
+{
+    bool Notify(BaseAction action);
+}

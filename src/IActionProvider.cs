@@ -1,0 +1,4 @@
+public interface IActionProvider
+{
+    bool ExecuteAction(BaseAction action);
+}

@@ -1,0 +1,4 @@
+public interface IActionTarget
+{
+    bool ApplyAction(BaseAction action);
+}

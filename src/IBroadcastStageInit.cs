@@ -1,0 +1,4 @@
+public interface IBroadcastStageInit
+{
+    void BroadcastStageInit();
+}

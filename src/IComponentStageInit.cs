@@ -1,0 +1,4 @@
+public interface IComponentStageInit
+{
+    void ComponentStageInit();
+}

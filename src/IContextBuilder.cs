@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IContextBuilder
+{
+    bool Build(IContextDescriptor descriptor, Transform parent);
+}

@@ -1,0 +1,4 @@
+public interface IContextDescriptor
+{
+    ContextDescriptorTypes type { get; }
+}

@@ -1,0 +1,4 @@
+public interface IHandlersStageInit
+{
+    void HandlersStageInit();
+}

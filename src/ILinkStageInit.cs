@@ -1,0 +1,4 @@
+public interface ILinkStageInit
+{
+    void LinkStageInit();
+}

@@ -1,0 +1,4 @@
+public interface IManagerStageInit
+{
+    void ManagerStageInit();
+}

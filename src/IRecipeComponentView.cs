@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public interface IRecipeComponentView {
+    void UpdateStatistic(int currentCount, int targetCount);
+}

@@ -1,0 +1,4 @@
+public interface IRendererStageInit
+{
+    void RendererStageInit();
+}

@@ -1,0 +1,4 @@
+public interface IServiceStageInit
+{
+    void ServiceStageInit();
+}

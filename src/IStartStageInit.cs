@@ -1,0 +1,4 @@
+public interface IStartStageInit
+{
+    void StartStageInit();
+}

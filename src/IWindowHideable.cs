@@ -1,0 +1,5 @@
+public interface IWindowHideable
+{
+    void HideAllWindows();
+    void ShowPanel(PanelType type);
+}

@@ -1,0 +1,14 @@
+public enum LocalizationRepositoryTypes
+{
+    None,
+    Comics,
+    Awards,
+    MainMenu,
+    Credits,
+    Tutorial,
+    Game,
+    GameMenu,
+    Diary,
+    Tips,
+    InitRepository
+}

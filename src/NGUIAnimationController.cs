@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Uses the base flag-only behaviour with no changes.
+/// </summary>
+public class NGUIAnimationController : AnimationController {
+}

@@ -1,0 +1,7 @@
+public enum NPCSide
+{
+    Left,
+    Center,
+    Right,
+    None
+}

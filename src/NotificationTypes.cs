@@ -1,0 +1,1 @@
+public enum NotificationTypes { QuestInbox, QuestStarted, QuestCompleted, QuestBroken, QuestTimeout, QuestInboxTimeout, LotAdded, LotRemoved }

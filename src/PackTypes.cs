@@ -1,0 +1,7 @@
+public enum PackTypes
+{
+    None,
+    Small,
+    Large,
+    Any
+}

@@ -1,0 +1,10 @@
+public enum PersonCustomerTypes
+{
+    None,
+    Auntie,
+    Father,
+    GG,
+    Giuzeppe,
+    Huan,
+    Bond_James_Bond
+}

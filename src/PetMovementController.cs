@@ -1,0 +1,10 @@
+using UnityEngine;
+
+using Service;
+
+/// <summary>
+/// Inherits all movement behaviour unchanged.
+/// </summary>
+public class PetMovementController : MovementController
+{
+}

@@ -1,0 +1,11 @@
+using System;
+
+[Serializable]
+public enum PlantStateTypes
+{
+    Grow,
+    NeedWater,
+    GatherFruit,
+    Weed,
+    NeedSoil
+}

@@ -1,0 +1,5 @@
+public enum PotTypes
+{
+    Pot,
+    PotTree
+}

@@ -1,0 +1,4 @@
+public enum PreviousQuestState
+{
+    AfterStart, AfterFinish, BeforeStart, BeforeFinish
+}

@@ -1,0 +1,11 @@
+public enum PrizeTypes
+{
+    Currency,
+    Achievement,
+    Product,
+    AddShopLots,
+    RemoveShopLots,
+    LockShopLots,
+    UnlockShopLots,
+    DnD
+}

@@ -1,0 +1,11 @@
+public enum QuestCustomerTypes
+{
+	None,
+	Base,
+    Neighbor,
+    Additional,
+    Compose,
+    Trigger,
+    Tutorial,
+	Achievement
+}

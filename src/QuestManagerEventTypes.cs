@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public enum QuestManagerEventTypes
+{
+    RegisterQuestCustomer,
+    RegisterQuestRenderer
+}

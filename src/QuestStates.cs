@@ -1,0 +1,14 @@
+using System;
+
+[Serializable]
+public enum QuestStates
+{
+    PrepareToInbox,
+    Inbox,
+    PrepareToStart,
+    Started,
+    PrepareToComplete,
+    Completed,
+    Break,
+    None
+}

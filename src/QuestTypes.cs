@@ -1,0 +1,1 @@
+public enum QuestTypes { GatherFruit, Produce, Sell, Earn, Upgrade, Action, Buy, Compose, CompleteQuest, Sale, Message, Diary, Shop, Trigger, ShopShelf, PlantsCounter, DryingYellow, NoneBreakNeighbor, Multiaction, UIOpen, StartFactory, DnD, FillBasket, UnlockShopLot, Achievement }

@@ -1,0 +1,5 @@
+public enum R2RDirectionTypes
+{
+    Right,
+    Left
+}

@@ -1,0 +1,18 @@
+using System;
+
+[Serializable]
+public class Roof
+{
+	public string name = string.Empty;
+    public RoofTypes roofType;
+    public bool isMainMenu;
+    public bool isMap;
+	public LevelTypes levelType;
+	public string r2rPrefabName = string.Empty;
+	public BriefDescriptor[] briefs;
+	/// <summary>
+	/// Must match a key in GameWorkflowModel.roofs, or the lookup gives null.
+	/// </summary>
+	public string nextRoof = string.Empty;
+    public string previousRoof = string.Empty;
+}

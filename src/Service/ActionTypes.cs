@@ -1,0 +1,29 @@
+namespace Service
+{
+    public enum ActionTypes
+    {
+        TakeTool,
+        UseTool,
+        PutTool,
+        Sell,
+        Reset,
+        GatherFruit,
+        Feed,
+        Caress,
+        ReloadTool,
+        PutFruit,
+        Drop,
+        InstallTool,
+        PutContainer,
+        GatherProduct,
+        UseToolExt,
+        Repair,
+        Clean,
+        Broke,
+		DropHaulm,
+		ReloadSoil,
+		None,
+		Buy,
+		PutFruitIntoFactory
+    }
+}

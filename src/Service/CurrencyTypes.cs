@@ -1,0 +1,9 @@
+namespace Service
+{
+    public enum CurrencyTypes
+    {
+        Money,
+        Stars,
+        Crystals
+    }
+}

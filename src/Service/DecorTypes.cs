@@ -1,0 +1,41 @@
+namespace Service
+{
+    public enum DecorTypes
+    {
+        None,
+        Any,
+        Bench,
+        Flamingo,
+        Dwarf,
+        FountainSmall,
+        FountainBig,
+        LanternSmall,
+        LanternBig,
+        Balloon,
+        AlpineSlide,
+        Fence,
+        FenceRight,
+        FenceLeft,
+        Cactus,
+        Dragon,
+        LanternPaper,
+        Vase,
+        Weathercock,
+        Firework,
+        StickWithBells,
+        ARrack2,
+        ARrack3,
+        CRrack2,
+        CRrack3,
+        IRrack2,
+        IRrack3,
+        MRrack2,
+        MRrack3,
+        Chimney,
+        WindowHor,
+        WindowSquare,
+        SunBattery,
+        WaterBarrel,
+        WaterTower
+    }
+}

@@ -1,0 +1,5 @@
+public enum SexTypes
+{
+    Male,
+    Female
+}

@@ -1,0 +1,11 @@
+using System;
+
+[Serializable]
+public enum ShelfTypes
+{
+    Seeds,
+    Factories,
+    Tools,
+    Stock,
+    Decorations
+}

@@ -1,0 +1,9 @@
+public enum ShopCategory
+{
+    Seeds,
+    Factories,
+    Items,
+    Warehouse,
+    Tools,
+    Decor
+}

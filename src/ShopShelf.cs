@@ -1,0 +1,324 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+using Service;
+
+public class ShopShelf : MonoBehaviour, IRendererStageInit, ILinkStageInit
+{
+	public ShelfTypes shelfType;	
+
+	public GuiManager _guiManager;
+	public UIDraggablePanel uiDraggablePanel;
+	
+	private bool _inited;
+	
+	private UITable _table;
+	
+	private Shelf _shelfModel;
+
+	private NotificationManager _notificationManager;
+
+	private int _cursor;
+	
+	/// <summary>
+	/// Number of items visible at once; the cursor is the index of the first visible item.
+	/// </summary>
+	private int _windowSize = 7;
+	
+	///////////////////////////////////////////////////////////
+	//  INTERFACE
+	///////////////////////////////////////////////////////////
+	public GuiManager guiManager
+	{
+		get
+		{	
+			if (_guiManager == null)
+			{
+				_guiManager = Service.GuiService.instance.guiManager;
+			}			
+			return _guiManager;
+		}
+		set
+		{
+			_guiManager = value;
+		}
+	}
+	
+	public Shelf model 
+	{
+		get
+		{
+			return _shelfModel;
+		}
+		
+		set
+		{
+			_shelfModel = value;
+		}
+	}
+	
+	public int itemsCount
+	{
+		get
+		{						
+			// Counts table children, so hidden lots without an item are not included.
+			return _table.transform.childCount;
+		}
+	}
+	
+	/// <summary>
+	/// Gets or sets the cursor.
+	/// </summary>
+	/// <value>The cursor.</value>
+	public int cursor
+	{
+		get
+		{
+			return _cursor;
+		}
+		set
+		{
+			_cursor = value;
+		}
+	}
+	
+	/// <summary>
+	/// Gets the size of the window.
+	/// </summary>
+	/// <value>The size of the window.</value>
+	public int windowSize
+	{
+		get
+		{
+			return _windowSize;
+		}
+	}
+	
+	public NotificationManager notificationManager 
+	{
+		get
+		{
+			return _notificationManager;
+		}
+	}
+	
+	private void _Init()
+	{
+		if (_inited)
+		{
+			return;
+		}
+		_inited = true;
+		
+		// Registering with the renderer goes through ShopManager.shopRenderer, which also
+		// initialises the renderer on first use.
+		Service.ShopService.instance.shopManager.shopRenderer.AddShelf(this);	
+	}
+	
+	public void Reposition()
+	{
+		if (model == null)
+		{
+			return;
+		}
+
+		// Tips on items are released before the table moves them.
+		foreach (ShopLot sLot in model.lots.Values)
+		{
+			if(sLot.shopItem != null
+			   && sLot.shopItem.sharedData != null
+			   && sLot.shopItem.sharedData.tipsController != null)
+			{
+				sLot.shopItem.sharedData.tipsController._ReleaseTips();
+			}
+		}
+
+		TutorialQuestRenderer tutQRenderer = Service.QuestsService.instance.tutorialQuestRenderer;
+		TutorialController tutCtrler = null;
+		if(tutQRenderer != null && tutQRenderer.isArrowShown)
+		{
+			tutCtrler = tutQRenderer.cachedTutoriaController;
+		}
+		
+		if(tutCtrler != null)
+		{
+			tutCtrler.VisibleArrow(false, tutQRenderer.arrowSettings.arrowAnimation);
+		}
+		
+		_table.Reposition();
+		int childCount = _table.transform.childCount;
+		// Clamps the cursor so a full window stays in range. For example, with 10 items, window 7
+		// and cursor 5, the cursor becomes 3; with 7 or fewer items it becomes 0.
+		if (_windowSize >= childCount)
+		{
+			_cursor = 0;
+		}
+		else if (_cursor + _windowSize > childCount)
+		{
+			_cursor = childCount - _windowSize;
+		}
+	}
+	
+	public void Activate()
+	{
+		if (_inited && Service.GuiService.instance.guiManager.guiShopManager != null)
+		{			
+			Service.GuiService.instance.guiManager.guiShopManager.activeShopShelf = this;
+		}
+	}
+
+	public void ActivateLotColliders(bool activate)
+	{
+			if(model == null)
+			{
+				return;
+			}
+
+			foreach (ShopLot shopLot in model.lots.Values)
+			{
+				if(shopLot.shopItem != null)
+				{
+					shopLot.shopItem.collider.enabled = activate;
+				}
+			}
+	}
+
+	/// <summary>
+	/// Unlike Reposition, this shows the tutorial arrow again after layout and does not clamp the
+	/// cursor.
+	/// </summary>
+	private IEnumerator _Reposition()
+	{
+		foreach (ShopLot sLot in model.lots.Values)
+		{
+			if(sLot.shopItem != null
+			   && sLot.shopItem.sharedData != null
+			   && sLot.shopItem.sharedData.tipsController != null)
+			{
+				sLot.shopItem.sharedData.tipsController._ReleaseTips();
+			}
+		}
+		
+		TutorialQuestRenderer tutQRenderer = Service.QuestsService.instance.tutorialQuestRenderer;
+		TutorialController tutCtrler = null;
+		if(tutQRenderer != null && tutQRenderer.isArrowShown)
+		{
+			tutCtrler = tutQRenderer.cachedTutoriaController;
+		}
+		
+		if(tutCtrler != null)
+		{
+			tutCtrler.VisibleArrow(false, tutQRenderer.arrowSettings.arrowAnimation);
+		}
+
+		_table.Reposition();
+
+		if(tutCtrler != null)
+		{
+			tutCtrler.VisibleArrow(true, tutQRenderer.arrowSettings.arrowAnimation);
+		}
+
+		yield break;
+	}
+	
+	///////////////////////////////////////////////////////////
+	//  PRIVATE METHODS
+	///////////////////////////////////////////////////////////
+	
+	private bool _SubtractPrice(ProductBuyDescriptor descriptor)
+	{
+		GameProgress_ gameProgress = Service.GameService.instance.gameProgress;
+		LevelProgress levelProgress = gameProgress.profile.profileProgress.roofProgress.levelProgress;
+		
+		// Pays flexiblePrice in the descriptor's currency. It returns false without charging when
+		// funds are short; any other currency is not charged but still counts as bought.
+		float money = descriptor.flexiblePrice;
+		switch(descriptor.currency)
+		{
+		case CurrencyTypes.Money:
+			if (levelProgress.progressData.money < money)
+			{
+				return false;
+			}
+			levelProgress.progressData.money -= money;
+			break;
+			
+		case CurrencyTypes.Crystals:
+			if (gameProgress.profile.profileProgress.progressData.crystals < money)
+			{
+				return false;
+			}
+			gameProgress.profile.profileProgress.progressData.crystals -= money;
+			break;
+		}
+		
+		// Multi-price descriptors step to their next price after each purchase.
+		if (descriptor._isMultiPrice)
+		{
+			descriptor.multipriceIndex++;
+		}
+
+		GameEvent evt = new GameEvent(GameEventTypes.Buy, GameEventCategories.Buy);
+		
+		evt.lot				= descriptor.lot;
+		evt.components		= new ProductComponent[1];
+		evt.count			= 1;
+		evt.components[0]	= new ProductComponent();
+		
+		evt.components[0].componentType	= descriptor.lot.fruitType;
+		evt.components[0].count			= 1;
+		
+		Service.GameService.instance.gameProgress.eventDispatcher.FireEvent(evt);
+
+		return true;
+	}
+	
+	///////////////////////////////////////////////////////////
+	//  EVENTS
+	///////////////////////////////////////////////////////////
+	
+	/// <summary>
+	/// Awake this instance.
+	/// </summary>
+	private void Awake()
+	{
+		// Outside dev context the references are set in LinkStageInit instead.
+		if (!Service.ContextService.dev)
+		{
+			return;
+		}
+		_table = GetComponent<UITable>();
+		_notificationManager = GetComponent<NotificationManager>();
+	}
+	
+	private void Start()
+	{
+		if (!Service.ContextService.dev)
+		{
+			return;
+		}
+		_Init();
+	}
+
+	public void InitContext()
+	{
+		_InitContext();
+	}
+
+	protected void _InitContext()
+	{
+		ContextService.instance.AddStage((IRendererStageInit)this);
+		ContextService.instance.AddStage((ILinkStageInit)this);
+	}
+	
+	public void RendererStageInit()
+	{
+		_Init();	
+	}
+
+	public void LinkStageInit()
+	{
+		_table = GetComponent<UITable>();
+		_notificationManager = GetComponent<NotificationManager>();
+	}
+}

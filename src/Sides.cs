@@ -1,0 +1,7 @@
+public enum Sides
+{
+	UP,
+	DOWN,
+	LEFT,
+	RIGHT
+}

@@ -1,0 +1,7 @@
+public enum SlotDataTypes
+{
+    Capacity,
+    Count,
+    Fruit,
+    Product
+}

@@ -1,0 +1,7 @@
+public enum StateTypes
+{
+    None,
+    ConditionState,
+    TimeState,
+    ComposeState
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds nothing to Factory.
+/// </summary>
+public class SugarFactory : Factory {
+}

@@ -1,0 +1,7 @@
+public enum TaskTypes
+{
+    MoveTo,
+    Working,
+    RotateTo,
+    None
+}

@@ -1,0 +1,5 @@
+public enum TicketTypes
+{
+    RepinFruitReady,
+    PotUsed
+}

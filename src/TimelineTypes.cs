@@ -1,0 +1,4 @@
+using System;
+
+[Serializable]
+public enum TimelineTypes { OnDiaryCloseAtStart, OnStatisticCloseAtFinish }

@@ -1,0 +1,11 @@
+public enum TipsSector
+{
+    TopRight,
+    BottomRight,
+    BottomLeft,
+    TopLeft,
+    RightTop,
+    RightBottom,
+    LeftBottom,
+    LeftTop,
+}

@@ -1,0 +1,9 @@
+public enum TutorialArrowTargetTypes
+{
+    None,
+    UI,
+    Lot,
+    ShopItem,
+    Box,
+    ID
+}

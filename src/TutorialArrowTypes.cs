@@ -1,0 +1,7 @@
+public enum TutorialArrowTypes
+{
+    Up,
+    Down,
+	Right,
+	Left
+}

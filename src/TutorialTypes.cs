@@ -1,0 +1,45 @@
+public enum TutorialTypes
+{
+    None,
+    Greating,
+    SeedToPot,
+    UseCan,
+    UseBasket,
+    Sell,
+    ReloadCan,
+    UseHoe,
+    OpenDiary,
+    Neighbor,
+    OpenShop,
+    BuySaladFactory,
+    FactoryBoxIcon,
+    PotTree,
+    NewArea,
+    Likes,
+    OpenToolsTab,
+    Multiaction,
+    UseSoil,
+    DnD,
+    Recipes,
+    FactoryLoading,
+    BaseQuestPanel,
+    KickCrow,
+    RepairPot,
+    BuyCan,
+    BuyHoe,
+    BuyPotStand,
+    BuyFactory,
+    TakeSeed,
+    BuySoil,
+    ReloadSoil,
+    CleanHoe,
+    NeedFullHaulmBox,
+    BuyFishAndShrimp,
+    BasketNotAllowedProduct,
+
+	/// <summary>
+	/// These follow the other tutorials so earlier values keep their numbers.
+	/// </summary>
+	ResumeAfterPause,
+	RightClick
+}
