@@ -2,9 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using Service;
-using Service.GUI;
-using Service.Quest;
-using Service.Tutorial;
 
 /// <summary>
 /// A recipe consumes components from the factory's input slots and yields productCount of product,

@@ -1,9 +1,4 @@
 using UnityEngine;
-using Engine.Utils;
-using Engine.Sources.Services.Gui;
-using Engine.Sources.Services.Gui.UITypes;
-using Engine.Sources.Services.Projects.Quests;
-using Engine.Sources.Services.Sounds;
 
 public class AchievementQuestItem : QuestItem
 {

@@ -124,7 +124,7 @@ public class ActionController : EventDispatcher
 	{
 		// A right click in Initial mode aborts the whole task queue, even when this component is
 		// disabled, because the enabled check comes after it.
-		if ((mBtnIndex == 1) && (Service.GameService.instance.mode == Service.GameModes.Initial) )
+		if ((mBtnIndex == 1) && (Service.GameService.instance.mode == Service.GameModes.Play) )
 		{
 			_taskController.AbortTaskQueue();
 
@@ -168,7 +168,7 @@ public class ActionController : EventDispatcher
 
 		// Outside Initial and BoughtPaused, any press closes the shop before isAllowedUpdate is
 		// checked.
-		if (Service.GameService.instance.mode != Service.GameModes.Initial && Service.GameService.instance.mode != Service.GameModes.BoughtPaused)
+		if (Service.GameService.instance.mode != Service.GameModes.Play && Service.GameService.instance.mode != Service.GameModes.BoughtPaused)
 		{
 			_CloseShop();
 			_IsAllowedGameMode();

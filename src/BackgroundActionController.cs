@@ -26,7 +26,7 @@ public class BackgroundActionController : ActionController
 			return;
 		}
 		var _tutorialQuest = Service.QuestsService.instance.tutorialQuestRenderer;
-		if ((mBtnIndex == 1) && GameService.instance.mode == GameModes.Game) {
+		if ((mBtnIndex == 1) && GameService.instance.mode == GameModes.Play) {
 			if (_tutorialQuest != null) {
 				if (_tutorialQuest.isArrowShown && _tutorialQuest.isLockedAction) {
 					// During a locked tutorial step with an arrow shown, a right click is blocked
@@ -43,7 +43,7 @@ public class BackgroundActionController : ActionController
 		// -1 is treated the same as the left button.
 		if ((mBtnIndex == 0) || (mBtnIndex == -1)) {
 			_AddTasks(cachedTransform.position, this.workingPlaces, this, true);
-		} else if (mBtnIndex == 1 && GameService.instance.mode == GameModes.Game) {
+		} else if (mBtnIndex == 1 && GameService.instance.mode == GameModes.Play) {
 			_taskController.AbortTaskQueue ();
 		}
 	}

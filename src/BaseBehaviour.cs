@@ -111,7 +111,7 @@ public class BaseBehaviour : MonoBehaviour, ILinkStageInit, IHandlersStageInit, 
 		}
 	}
     
-	public virtual float PlayAnimation (string name, string previousName, bool loop, float speed, float duration, int repeat, bool forcePlay = false)
+	public virtual float PlayAnimation (string name, string previousName, bool loop, float speed, float duration, int repeat = 1, bool forcePlay = false)
 	{
 		return _isAnimationAllowed ? _animationController.PlayAnimation (name, previousName, loop, speed, duration, repeat, forcePlay) : -1f;
 	}
@@ -121,12 +121,12 @@ public class BaseBehaviour : MonoBehaviour, ILinkStageInit, IHandlersStageInit, 
 		return _isAnimationAllowed ? _animationController.PlayAnimation (name, previousName, loop, duration, repeat) : -1f;
 	}
     
-	public virtual float PlayAnimation (string name, bool loop, float speed)
+	public virtual float PlayAnimation (string name, bool loop = false, float speed = 1)
 	{
 		return _isAnimationAllowed ? _animationController.PlayAnimation (name, loop, speed) : -1f;
 	}
     
-	public virtual void PlayAnimation (int angle, bool loop, float speed)
+	public virtual void PlayAnimation (int angle, bool loop, float speed = 1)
 	{
 		if (_isAnimationAllowed) {
 			_animationController.PlayAnimation (angle, loop, speed);

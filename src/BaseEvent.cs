@@ -6,7 +6,7 @@ using System.Timers;
 /// </summary>
 public class BaseEvent
 {
-	public EventTypes eventType;
+	public GameEventTypes eventType;
 
 	/// <summary>
 	/// 此动作的发起的源对象；

@@ -1,16 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Engine.Utils;
-using Engine.Quests;
-using Engine.Sources.Services;
-using Engine.Sources.Services.Resources;
-using Engine.Sources.Services.Gui;
-using Engine.Sources.Services.Gui.UITypes;
-using Engine.Sources.Services.Projects;
-using Engine.Sources.Services.Projects.Gifts;
-using Engine.Sources.Services.Projects.Economics;
-using Engine.Sources.Services.Projects.Quests;
-using Engine.Sources.Services.Sounds;
 
 public class BasePanelQuestItem : QuestItem
 {

@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using Service;
-using Errors;
-using Utils;
-using Gui.Animation;
 
 [System.Serializable]
 public class BaseQuest : ISerializable {
@@ -311,7 +308,7 @@ public class BaseQuest : ISerializable {
     /// </summary>
     public string statistic {
         get {
-            return Utils.Utils.SValue2String(_timesToCompleteCounter) + "/" + Utils.Utils.SValue2String(_data.timesToComplete);
+            return Utils.SValue2String(_timesToCompleteCounter) + "/" + Utils.SValue2String(_data.timesToComplete);
         }
     }
 

@@ -1,17 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Engine.Utils;
-using Engine.Sources.Services;
-using Engine.Sources.Services.Resources;
-using Engine.Sources.Services.Shops;
-using Engine.Sources.Services.Sounds;
-using Engine.Sources.Services.Gui;
-using Engine.Sources.Services.Gui.UITypes;
-using Engine.Quests;
-using Engine.Sources.Services.Projects;
-using Engine.Sources.Services.Projects.Placing;
-using Engine.Sources.Services.Projects.Quests;
-using Engine.Sources.Services.Projects.Titles;
+using Service;
 using UnityEngine;
 
 public class BaseQuestItem : QuestItem

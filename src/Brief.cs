@@ -12,6 +12,11 @@ public class Brief
 {
     public BriefDescriptor _bd;
 
+    public bool queueMode { get { return _bd.queueMode; } }
+    public bool playSound { get { return _bd.playSound; } }
+    public SoundTypes briefSoundType { get { return _bd.briefSoundType; } }
+    public LevelTypes openWithLevel { get { return _bd.openWithLevel; } }
+
     public Brief(BriefDescriptor bd)
     {
         _bd = bd;

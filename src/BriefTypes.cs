@@ -16,5 +16,7 @@ public enum BriefTypes
    Start6Roof,
    Complete6Roof,
    Soil,
-   Factory
+   Factory,
+   Map,
+   Custom
 }

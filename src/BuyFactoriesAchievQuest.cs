@@ -1,4 +1,3 @@
-using ObjectStates;
 using Service;
 /// <summary>
 /// Counts factory purchases in the achievement progress; the goal is met once progress reaches

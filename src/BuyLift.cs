@@ -45,7 +45,7 @@ public class BuyLift : BaseBehaviour{
         spriteInbox.renderer.enabled = true;
         if (Service.GameService.instance.fruitSettingsManager != null)
         {
-            Service.FruitSettings _fruitSettings = Service.GameService.instance.fruitSettingsManager.GetSettings(type);
+            FruitSettings _fruitSettings = Service.GameService.instance.fruitSettingsManager.GetSettings(type);
             if (_fruitSettings != null)
                 spriteInbox.SwitchCollectionAndSprite(_fruitSettings.boxSettings.spriteCollection.spriteCollection, _fruitSettings.boxSettings.spriteCollection.spriteCollection.GetSpriteIdByName(_fruitSettings.boxSettings.spriteName));
         }

@@ -216,7 +216,7 @@ public class BuyQuest : BaseQuest
         if (gameEvent.lot.UpgradeLevelEquals(_data.lot) == false) return;
         
         //for branches
-        if (gameEvent.lot.objectType == ShopItemTypes.Branches)
+        if (gameEvent.lot.objectType == ShelfTypes.Seeds)
         {
             // A branch event counts only with exactly one component whose type matches, unless the
             // quest accepts any fruit.

@@ -10,6 +10,21 @@ using UnityEngine;
 
 public partial class CartoonManager : MonoBehaviour 
 {
+	#region Fields
+	[SerializeField]
+	private List<CartoonStep> _steps;
+	private bool _completed;
+	private bool _skip;
+	private GameObject _go;
+
+	/// <summary>
+	/// Set by the exit dialog while it is shown; the running clip stops and resumes where it was.
+	/// </summary>
+	public bool pause;
+	private bool paused;
+	private float timeCounter;
+	#endregion
+
 	#region Properties
 	public List<CartoonStep> steps
 	{
@@ -68,6 +83,38 @@ public partial class CartoonManager : MonoBehaviour
 	#endregion
 
 	#region Coroutines
+
+	private void Start()
+	{
+		StartCoroutine(_PlaySteps());
+	}
+
+	/// <summary>
+	/// Plays the steps one after another; the cartoon removes itself after the last one, so whoever
+	/// loaded it sees it gone.
+	/// </summary>
+	private IEnumerator _PlaySteps()
+	{
+		foreach (CartoonStep step in steps)
+		{
+			yield return StartCoroutine(_DispatchStep(step));
+		}
+		completed = true;
+		Destroy(gameObject);
+	}
+
+	/// <summary>
+	/// The clip plays out and its last frame stays up for the step's waiting time; OnSkip cuts both
+	/// short for this comic only.
+	/// </summary>
+	private IEnumerator _Cartoon(GameObject go, CartoonStep step)
+	{
+		_skip = false;
+		go.transform.parent = transform;
+		go.animation.Play();
+		yield return StartCoroutine(_BreakableWait(go.animation.clip.length + step.waitingTimeInSeconds));
+		Destroy(go);
+	}
 
 	// отдельная корутина для шага
 	private IEnumerator _DispatchStep(CartoonStep step)

@@ -49,4 +49,41 @@ public partial class CloudCustomer : BaseBehaviour
     {
         StartNextCloud();
     }
+
+    /// <summary>
+    /// Starts a free cloud now; with every cloud on its way it does nothing, and the next finished
+    /// cloud starts one instead.
+    /// </summary>
+    private void StartNextCloud()
+    {
+        if (_freeClouds.Count > 0)
+        {
+            StartCloud();
+        }
+    }
+
+    /// <summary>
+    /// The cloud is busy from now until its clip has played at the given speed from startTime and
+    /// a random interval from the model has passed; then it is free again and FinishAnimation runs.
+    /// </summary>
+    private void StartCloudAnimation(GameObject goCloud, bool[] status, int index, float speed, int startTime)
+    {
+        status[index] = true;
+        _freeClouds.Remove(index);
+        StartCoroutine(_CloudAnimation(goCloud, status, index, speed, startTime));
+    }
+
+    private System.Collections.IEnumerator _CloudAnimation(GameObject goCloud, bool[] status, int index, float speed, int startTime)
+    {
+        AnimationState state = goCloud.animation[goCloud.animation.clip.name];
+        state.speed = speed;
+        state.time = startTime;
+        goCloud.animation.Play();
+        yield return new WaitForSeconds((state.length - startTime) / speed);
+        yield return new WaitForSeconds(Random.Range(_model._minCloudIntervalInSeconds, _model._maxCloudIntervalInSeconds));
+
+        status[index] = false;
+        _freeClouds.Add(index);
+        FinishAnimation(index);
+    }
 }

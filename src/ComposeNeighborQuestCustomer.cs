@@ -1,9 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Quests.Customers;
-using Quests.Conditions;
-using Store;
 
 [AddComponentMenu("Quests/Customers/ComposeNeighborQuestCustomer")]
 public class ComposeNeighborQuestCustomer : NeighborQuestCustomer
@@ -230,7 +227,7 @@ public class ComposeNeighborQuestCustomer : NeighborQuestCustomer
 
     protected override void _InitCustomerType()
     {
-        if (_questCustomerType == QuestCustomerTypes.Undefined)
+        if (_questCustomerType == QuestCustomerTypes.None)
             _questCustomerType = QuestCustomerTypes.Compose;
     }
 

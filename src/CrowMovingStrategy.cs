@@ -200,6 +200,58 @@ public partial class CrowMovingStrategy : PetStrategy {
 		this._NextTarget();
 	}
 
+	/// <summary>
+	/// True once Init has given a route; _Start does nothing without one.
+	/// </summary>
+	private bool jg
+	{
+		get { return _wayPoints != null; }
+	}
+
+	private delegate void AnimationCallback();
+
+	/// <summary>
+	/// Takes the crow through its flight: the takeoff clip first when asked for, then one waypoint
+	/// per arrival, then the landing clip when asked for; after that the strategy completes.
+	/// </summary>
+	protected void _NextTarget()
+	{
+		if(_takeoff)
+		{
+			this.animationPrefix = crow.animationData[CrowAnimationType.FLY_START].GetAnimationClip().name;
+			crow.StartCoroutine(_AfterAnimation(crow.PlayAnimation(this.animationPrefix, false, 1f), _TakeoffCallback));
+			return;
+		}
+
+		Vector3 target;
+		if(_TryToGetTarget(out target))
+		{
+			_movementController.FireTargetChanged(target, "CrowMovingStrategy._NextTarget");
+			return;
+		}
+
+		if(_landing)
+		{
+			this.animationPrefix = crow.animationData[CrowAnimationType.FLY_FINISH].GetAnimationClip().name;
+			crow.StartCoroutine(_AfterAnimation(crow.PlayAnimation(this.animationPrefix, false, 1f), _LandingCallback));
+			return;
+		}
+
+		Complete();
+	}
+
+	/// <summary>
+	/// Runs the callback once the clip has played, unless the strategy was stopped meanwhile.
+	/// </summary>
+	private System.Collections.IEnumerator _AfterAnimation(float duration, AnimationCallback callback)
+	{
+		yield return new WaitForSeconds(duration);
+		if(!_stopped)
+		{
+			callback();
+		}
+	}
+
 	#endregion
 	#region implemented abstract members of PetStrategy
 	#endregion

@@ -6,7 +6,7 @@ using Service;
 [System.Serializable]
 public class CrowSettings
 {
-    public CrowDescriptor descriptor;
+    public CrowDescriptorData descriptor;
 
     public float appearTimeInSeconds;
 

@@ -9,7 +9,7 @@ class CurrentQuestCondition : BaseQuestCondition
     {
         switch (cqcType)
         {
-            case CurrentQuestConditionTypes.IsCanFilled:
+            case CurrentQuestConditionTypes.FullCan:
                 var can = UnityEngine.GameObject.FindObjectOfType<Can>();
                 if (can != null)
                     return can.filled == can.capacity;

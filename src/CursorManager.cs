@@ -97,7 +97,7 @@ public class CursorManager : MonoBehaviour
 	// Update is called once per frame
 	private void Update()
     {
-        if (_currentCursorType == CursorTypes.DefaultCursor || !_inited)
+        if (_currentCursorType == CursorTypes.Default || !_inited)
         {
             return;
         }

@@ -83,7 +83,7 @@ public class ProductBuyDescriptor
     public int multipriceIndex;
     public string plantPrefabName = string.Empty;
     public int repeatAnimation = 1;
-    public ResourceTypes resourceType = ResourceTypes.DoesNotExist;
+    public ResourceTypes resourceType = ResourceTypes.None;
     public string prefabName = string.Empty;
     public UIAtlas iconAtlas;
     public string iconName = string.Empty;

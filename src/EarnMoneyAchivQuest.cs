@@ -1,4 +1,3 @@
-using ObjectStates;
 using Service;
 /// <summary>
 /// The goal is met when the money box and the level money together reach achievementCounter; with
@@ -22,9 +21,9 @@ public class EarnMoneyAchivQuest : AchievQuest {
 				return;
 			// Every silver coin change rechecks the balance; nothing is counted, the total is read
 			// again each time.
-			GameService.instance.gameProgress.eventDispatcher[DigitalDataTypes.SilverCoins] += DigitalDataHandler;
+			GameService.instance.gameProgress.eventDispatcher[DigitalDataTypes.Level_Money] += DigitalDataHandler;
 		} else
-			GameService.instance.gameProgress.eventDispatcher[DigitalDataTypes.SilverCoins] -= DigitalDataHandler;
+			GameService.instance.gameProgress.eventDispatcher[DigitalDataTypes.Level_Money] -= DigitalDataHandler;
 	}
 
 	private void DigitalDataHandler(DigitalDataTypes dataType, float oldValue, float newValue) {

@@ -201,11 +201,11 @@ public class Effect
     }
     
     // Leaving game mode pauses; entering it from any other mode unpauses.
-    if (oldMode == GameModes.game) {
+    if (oldMode == GameModes.Play) {
       Pause();
     }
     
-    else if (newMode == GameModes.game) {
+    else if (newMode == GameModes.Play) {
       Unpause();
     }
   }

@@ -1,5 +1,4 @@
 using System;
-using v2;
 
 [Serializable]
 public class EffectDescriptor

@@ -33,7 +33,7 @@ public class EffectManager : MonoBehaviour
   /// Returns the effect's duration, or 0 when nothing plays: zero diff, no descriptor, no
   /// MoneyChangeEffect on the object, or SetValue declining.
   /// </summary>
-  public float PlayMovableChangeEffect( int diff, CurrencyTypes currency, bool compensation, ProfileData targetProfileData, Transform effectParent, bool parentChild)
+  public float PlayMovableChangeEffect( int diff, CurrencyTypes currency, bool compensation, ProfileData targetProfileData, Transform effectParent, bool parentChild = false)
   {
     if ( diff == 0 )
       return 0;
@@ -41,7 +41,7 @@ public class EffectManager : MonoBehaviour
     float duration = 0;
     EffectManager em = GameService.instance.effectManager;
     Effect effect = null;
-    EffectTypes et = currency == CurrencyTypes.money ? EffectTypes.MoneyMovable : EffectTypes.CrystalsMovable;
+    EffectTypes et = currency == CurrencyTypes.Money ? EffectTypes.MoneyMovable : EffectTypes.CrystalsMovable;
 
     if (!em.GetEffect(et, effectParent, parentChild, out effect))
       return duration;
@@ -125,7 +125,7 @@ public class EffectManager : MonoBehaviour
   /// Each firework sits on a 200-unit circle at a random one of count evenly spaced angles, so
   /// several may share an angle; the start of firework i is delayed by step * i.
   /// </summary>
-  public List<Effect> PlayFirewoksEffect( int count, float step, Transform effectParent, bool parentChild )
+  public List<Effect> PlayFirewoksEffect( int count, float step, Transform effectParent = null, bool parentChild = false )
   {
     if ( count == 0 )
       return null;

@@ -1,5 +1,6 @@
 public enum ExtraStateTypes
 {
     None,
-    RipeFruitReadyState
+    RipeFruitReadyState,
+    Invalid
 }

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using RawGField;
+using static RawGField;
 using UnityEngine;
 
 /// <summary>

@@ -10,7 +10,7 @@ public class FillBasketQuest : BaseQuest
         
         if (gameEvent.gameEventThrow != GameEventThrow.ApplyActionSuccessful) return;
         if (gameEvent.action.actionType != Service.ActionTypes.GatherFruit) return;
-        if (gameEvent.action.toolType != Service.ToolTypes.FruitBasket) return;
+        if (gameEvent.action.toolType != Service.ToolTypes.Basket) return;
 
         // Random quests check against their generated components instead of the fixed ones.
         var productComponents = _data.randomQuest ? _data.randomQuestProductComponents : _data.productComponents;
@@ -28,7 +28,7 @@ public class FillBasketQuest : BaseQuest
         
         Tool tool = gameEvent.tool;
         // A basket below data.filledAmount is reported without adding progress.
-        if (tool == null || tool.toolType != Service.ToolTypes.FruitBasket || tool.filled < data.filledAmount)
+        if (tool == null || tool.toolType != Service.ToolTypes.Basket || tool.filled < data.filledAmount)
         {
             base.OnGameEvent(gameEvent);
             return;

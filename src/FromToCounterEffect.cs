@@ -1,5 +1,6 @@
 using System.Collections;
 using UnityEngine;
+using Service;
 
 /// <summary>
 /// Counts a label from one value to another over a duration that grows with the size of the change.

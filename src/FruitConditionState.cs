@@ -20,7 +20,7 @@ public class FruitConditionState : ConditionState {
         // A basket is expected in args[1]. A second argument that is not a Tool throws.
         if (args != null && args.Length == 2){
             Tool loadTool = args[1] as Tool;
-            if (loadTool.toolType == ToolType.Basket){
+            if (loadTool.toolType == ToolTypes.Basket){
                 basket = loadTool as Basket;
             }
         }

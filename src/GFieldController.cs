@@ -433,6 +433,17 @@ public class GFieldController: EventDispatcher, IServiceStageInit {
     }
 
     /// <summary>
+    /// Snaps a world position to the world position of the cell it falls in; a point outside the
+    /// field is left as it is and gives false.
+    /// </summary>
+    public bool NormalizePoint(Vector3 pos, out Vector3 point) {
+        int hi = -1;
+        int wi = -1;
+        point = pos;
+        return WorldPositionToFieldPosition(pos, out hi, out wi) && FieldPositionToWorldPosition(hi, wi, out point);
+    }
+
+    /// <summary>
     /// Shifts a world position so the field's bottom-left corner becomes the origin; for example,
     /// center (0,0) with a 200x100 field maps (-100,-50) to (0,0).
     /// </summary>

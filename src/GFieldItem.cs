@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
-using RawGField;
+using static RawGField;
 using Service;
 
 public class GFieldItem : BaseBehaviour

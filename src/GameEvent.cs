@@ -35,7 +35,7 @@ public class GameEvent
     private Tool _tool;
     public float priceScale = 1f;
 
-    public GameEvent(GameEventTypes gameEventType, GameEventCategories gameEventCategory, GameEventThrow gameEventThrow, AvailableAction action)
+    public GameEvent(GameEventTypes gameEventType, GameEventCategories gameEventCategory, GameEventThrow gameEventThrow, AvailableAction action = null)
     {
         this._gameEventType = gameEventType;
         this._gameEventCategory = gameEventCategory;
@@ -69,7 +69,7 @@ public class GameEvent
         this._gameEventType = GameEventTypes.Action;
         this._gameEventCategory = category;
         this._action = action;
-        this._gameEventThrow = isSuccessful ? GameEventThrow.ActionSuccessful : GameEventThrow.ActionFail;
+        this._gameEventThrow = isSuccessful ? GameEventThrow.ApplyActionSuccessful : GameEventThrow.ApplyActionUnsuccessful;
     }
 
     public GameEventTypes gameEventType { get { return this._gameEventType; } }

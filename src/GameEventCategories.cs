@@ -12,5 +12,6 @@ public enum GameEventCategories
     Factory,
     Unlock,
     Task,
-    Roof
+    Roof,
+    COMPLETE_QUEST
 }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Service;
 
 /************************************************************************/
 /* GUI MENU GAME MENU CONTROLLER                                        */

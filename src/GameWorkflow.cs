@@ -254,9 +254,9 @@ public class GameWorkflow : MonoBehaviour
 		RoofProgressData progressData = profileProgress.roofProgress.progressData;
 		// A level counts as first-time until its started flag is set. The flag is set here, before
 		// loading, so a replay or reload of the same level is never first-time again.
-		Boolean firstTime = !profileProgress.roofProgressByUid[next.roofType].levelProgressByUid[next.levelType].started;
+		Boolean firstTime = !profileProgress[next.roofType, next.levelType].started;
 		if (firstTime)
-			profileProgress.roofProgressByUid[next.roofType].levelProgressByUid[next.levelType].started = true;
+			profileProgress[next.roofType, next.levelType].started = true;
 
 		yield return 0;
 		
@@ -288,7 +288,7 @@ public class GameWorkflow : MonoBehaviour
 					var subType = briefDescriptor.brief._bd != null ? briefDescriptor.brief._bd.type : BriefTypes.Custom;
 					if (subType == BriefTypes.Map)
 					{
-						var progressDataForRoof = profileProgress.GetDataForRoof(briefDescriptor.brief.openWithLevel);
+						var progressDataForRoof = profileProgress[briefDescriptor.brief.openWithLevel].progressData;
 						// Map briefs play only when the stars stored for their openWithLevel are
 						// zero or more.
 						if (progressDataForRoof.stars >= 0)
@@ -300,20 +300,10 @@ public class GameWorkflow : MonoBehaviour
 			}
 		}
 
-		// Saved positions are applied only while canLoadPositions is still false, as _LoadLevel
-		// left it. OnLevelWasLoaded sets it back to true.
-		if (!GameService.instance.canLoadPositions && progressData.positionSaver != null && progressData.positionSaver.positions != null)
-		{
-			var len = progressData.positionSaver.positions.Count;
-			if (len > 0)
-			{
-				for (var i = 0; i < len; ++i)
-				{
-					var posData = progressData.positionSaver.positions[i];
-					PositionSaver.LoadPositionData(posData);
-				}
-			}
-		}
+		// Saved positions are applied once per level by Load, which itself waits for
+		// OnLevelWasLoaded to set canLoadPositions back to true.
+		if (progressData.positionSaver != null)
+			progressData.positionSaver.Load();
 
 		_WaitForBrief();
 		
@@ -788,7 +778,7 @@ public class GameWorkflow : MonoBehaviour
 		
 		if (briefPanel != null)
 		{
-			briefPanel.anchoringCamera = CameraService.instance.guiCamera;
+			briefPanel.anchoringCamera = UICamera.mainCamera;
 
 			UITweener[] items = briefPanel.GetComponentsInChildren<UITweener>();
 			len = items.Length;
@@ -844,7 +834,8 @@ public class GameWorkflow : MonoBehaviour
 			if (anim != null)
 			{
 				Int32 i = 0;
-				AnimationState state = anim.animation.Play(AnimationType.Play.ToString(), PlayMode.StopAll);
+				anim.animation.Play(AnimationType.Play.ToString(), PlayMode.StopAll);
+				AnimationState state = anim.animation[AnimationType.Play.ToString()];
 				// This makes one slot per whole second of the clip. For example, a length of 2.5
 				// gives times {1, 2, 3}.
 				float[] times = new float[Mathf.CeilToInt(state.length)];

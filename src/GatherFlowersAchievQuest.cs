@@ -1,4 +1,3 @@
-using ObjectStates;
 using Service;
 /// <summary>
 /// Counts flower harvests; each ready-to-harvest event of a flower-family fruit adds one to the

@@ -2,7 +2,6 @@ using Service;
 
 using UnityEngine;
 
-using Vexe.Runtime.Extensions;
 
 /// <summary>
 /// The show and hide overrides are empty, so they replace the base behaviour with none, and _Init

@@ -2,7 +2,6 @@ using Service;
 
 using UnityEngine;
 
-using Vexe.Runtime.Extensions;
 
 public class GuiDiaryManager : GuiWindowManagerGOActive {
 

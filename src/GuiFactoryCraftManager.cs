@@ -2,7 +2,6 @@ using Service;
 
 using UnityEngine;
 
-using Vexe.Runtime.Extensions;
 
 public class GuiFactoryCraftManager : GuiWindowManager {
 
@@ -21,18 +20,24 @@ public class GuiFactoryCraftManager : GuiWindowManager {
 
 	public UITable                  tbSlots;
 
+	public void AddRecipe(RecipeViewController recipe)
+	{
+		AddRecipe(recipe, this.tbRecipes);
+	}
+
 	/// <summary>
 	/// Removing the recipe's own UIPanel lets the recipes table's panel draw it, and resetting the
-	/// scale undoes the scale change from reparenting.
+	/// scale undoes the scale change from reparenting. The factory's tips put recipes in their own
+	/// table the same way.
 	/// </summary>
-	public void AddRecipe(RecipeViewController recipe)
+	public static void AddRecipe(RecipeViewController recipe, UITable table)
 	{
 		var panel = recipe.gameObject.GetComponent<UIPanel>();
 		if( panel != null )
 		{
 			Destroy(panel);
 		}
-		recipe.cachedTransform.parent = this.tbRecipes.transform;
+		recipe.cachedTransform.parent = table.transform;
 		recipe.cachedTransform.localScale = Vector3.one;
 	}
 

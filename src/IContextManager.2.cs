@@ -1,7 +1,7 @@
 /// <summary>
 /// The method order names the startup stages, matching the I...StageInit interfaces.
 /// </summary>
-public interface IContextManager
+public partial interface IContextManager
 {
     void InitServices();
     void InitManagers();

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 /// Exposes one registration list per init stage; ContextManager.Init runs the stages in a fixed
 /// order.
 /// </summary>
-public interface IContextManager {
+public partial interface IContextManager {
 	List<IServiceStageInit> services { get; }
 	List<IManagerStageInit> managers { get; }
 	List<IRendererStageInit> renderers { get; }

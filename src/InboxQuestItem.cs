@@ -1,7 +1,4 @@
 using UnityEngine;
-using Engine.Sources.Services;
-using Engine.Sources.Services.Gui;
-using Engine.Sources.Services.Gui.UITypes;
 
 public class InboxQuestItem : QuestItem
 {

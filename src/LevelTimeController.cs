@@ -1,4 +1,5 @@
 using UnityEngine;
+using Service;
 
 /// <summary>
 /// Level countdown. It registers itself with the game service while alive and reports the level to

@@ -12,6 +12,8 @@ public partial class LockController: MonoBehaviour, ILinkStageInit, IHandlersSta
 	
 	#endregion
 	
+	private const string			DIALOG_PREFAB = "gui.dialog.prefab";
+	
 	private ShopLot					_shopLot;
 	
 	#region METHODS
@@ -49,6 +51,79 @@ public partial class LockController: MonoBehaviour, ILinkStageInit, IHandlersSta
 	private void CancelClick()
 	{
 		dialogOpened = false;
+	}
+	
+	/// <summary>
+	/// A left click on the lock opens one dialog at a time for the key's shop lot: while that lot
+	/// is locked it names the quest that unlocks it, otherwise it offers the key at its price.
+	/// </summary>
+	private void ClickHandler(int mBtnIndex)
+	{
+		if (mBtnIndex != 0 || dialogOpened)
+			return;
+		
+		_shopLot = Service.ShopService.instance.shopManager.FindLot(lot.objectType, lot);
+		if (_shopLot == null)
+			return;
+		
+		dialogOpened = true;
+		if (_shopLot.lockedLot)
+		{
+			dialog.SetupCompleteQuestStatement();
+		}
+		else
+		{
+			dialog.price = _shopLot.price;
+			dialog.currencyType = _shopLot.currency;
+			dialog.SetupBuyKeyQuestion();
+		}
+		_ShowDialog();
+	}
+	
+	/// <summary>
+	/// Builds the dialog the definition describes. Ok buys the key when the dialog offers it, and
+	/// either button closes it.
+	/// </summary>
+	private void _ShowDialog()
+	{
+		GameObject go = Service.ResourcesService.instance.resourceManager.LoadFromResources(DIALOG_PREFAB) as GameObject;
+		if (dialog.parent != null)
+		{
+			go.transform.parent = dialog.parent;
+		}
+		go.transform.position = dialog.dialogPosition;
+		
+		Dialog d = go.GetComponent<Dialog>();
+		d.type = dialog.dialogType;
+		d.text.text = dialog.text;
+		d.text.transform.localPosition = dialog.textPosition;
+		d.text.transform.localScale = dialog.textScale;
+		d.dialogBackground.spriteName = dialog.dialogBackgroundSpriteName;
+		d.dialogBackground.transform.localScale = dialog.dialogBackgroundScale;
+		
+		// A button the definition does not list stays hidden.
+		d.okButton.SetActiveRecursively(false);
+		d.cancelButton.SetActiveRecursively(false);
+		foreach (ButtonDefinition button in dialog.buttons)
+		{
+			bool ok = button.type == ButtonTypes.Ok;
+			GameObject goButton = ok ? d.okButton : d.cancelButton;
+			UILabel label = ok ? d.textOk : d.textCancel;
+			goButton.SetActiveRecursively(true);
+			goButton.transform.localPosition = button.position;
+			label.text = button.text;
+			label.transform.localScale = button.textScale;
+		}
+		
+		if (dialog.dialogType == DialogType.Ok_Cancel_Dialog)
+		{
+			d.onDialogOk = delegate { BuyKey(); };
+		}
+		else
+		{
+			d.onDialogOk = delegate { CancelClick(); };
+		}
+		d.onDialogCancel = delegate { CancelClick(); };
 	}
 	
 	#endregion

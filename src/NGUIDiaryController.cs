@@ -1,4 +1,5 @@
 using UnityEngine;
+using Service;
 using System.Collections.Generic;
 
 [System.Serializable]

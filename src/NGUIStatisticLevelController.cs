@@ -130,4 +130,13 @@ public class NGUIStatisticLevelController : MonoBehaviour
 		pig.animation["pig"].speed = pigSpeed;
 		pig.animation.Play();
 	}
+
+	/// <summary>
+	/// Shakes the pig and returns how long its clip runs at pigSpeed.
+	/// </summary>
+	public float PlayPigAnimation()
+	{
+		ShakePig();
+		return pig.animation["pig"].length / pigSpeed;
+	}
 }

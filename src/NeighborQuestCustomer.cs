@@ -1,5 +1,4 @@
 using UnityEngine;
-using Quests.Customers;
 
 [AddComponentMenu("Quests/Customers/NeighborQuestCustomer")]
 public class NeighborQuestCustomer : QuestCustomer
@@ -10,7 +9,7 @@ public class NeighborQuestCustomer : QuestCustomer
 
     protected override void _InitCustomerType()
     {
-        if (_questCustomerType == QuestCustomerTypes.Undefined)
+        if (_questCustomerType == QuestCustomerTypes.None)
             _questCustomerType = QuestCustomerTypes.Neighbor;
     }
 

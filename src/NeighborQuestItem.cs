@@ -218,6 +218,61 @@ public partial class NeighborQuestItem : QuestItem
         }
     }
 	
+	private bool _starFallStarted;
+
+	/// <summary>
+	/// Shows the quest's progress: the capacity sliders, the box of the last fruit put in, the time
+	/// left with its reminder, and the star falling once the star time has run out.
+	/// </summary>
+	private void OnDataUpdated(BaseQuest quest)
+	{
+		sliderCapacityController.SetValue(quest.timesToCompleteCounter);
+
+		_InitInbox(quest);
+		if(spriteInbox != null)
+		{
+			// The box shows full once anything has been put in; the renderer reads this when the
+			// neighbour takes it.
+			spriteInbox.renderer.enabled = quest.timesToCompleteCounter > 0;
+		}
+
+		float timeLeft = -1f;
+		if(quest.data.limitedTime)
+		{
+			timeLeft = quest.data.dueTime - quest.timer;
+		}
+		else if(quest.data.starsLimitedTime && quest.data.giveStars && !quest.starsTimout)
+		{
+			timeLeft = quest.data.starsDueTime - quest.timer;
+		}
+		if(timeLeft >= 0f)
+		{
+			labelTime.text = GuiManager.timeToString2(timeLeft);
+			// The reminder starts once, when the time left drops to its interval; OnFinishedQuest
+			// restores the colour.
+			if(!_timeRemindAnimating && timeLeft <= timeRemind.intervalInSeconds)
+			{
+				_timeRemindAnimating = true;
+				labelTime.color = timeRemind.color;
+				GameService.instance.soundManager.PlayClip(timeRemind.soundType, false);
+			}
+		}
+
+		// A fresh quest clears the mark on Init's first update, so each quest's star falls once.
+		if(!quest.starsTimout)
+		{
+			_starFallStarted = false;
+		}
+		else if(!_starFallStarted && checkboxStar.isChecked)
+		{
+			_starFallStarted = true;
+			if(!_AnimateStarFall())
+			{
+				checkboxStar.isChecked = false;
+			}
+		}
+	}
+
 	private void OnCompleteQuest(BaseQuest quest){
         if(checkboxStar != null)
         {

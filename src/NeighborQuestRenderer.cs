@@ -336,7 +336,7 @@ public class NeighborQuestRenderer : QuestRenderer
     {
         Neighbor neighbor = neighbors[_currentNeighborIndex];
         string animationName = neighbor.prefix + "takeBoxHappy" + neighbor.postfix;
-        Service.GameService.instance.soundManager.PlayClip(neighbor.sex == 0 ? SoundTypes.MaleRewardQuestComplete : SoundTypes.FemaleRewardQuestComplete, false);
+        Service.GameService.instance.soundManager.PlayClip(neighbor.sex == 0 ? SoundTypes.NeigbourHappyMale : SoundTypes.NeigbourHappyFemale, false);
 
         neighbor.sprite.animationCompleteDelegate -= AnimationCompleteBackForBoxReverseHappy;
 
@@ -444,7 +444,7 @@ public class NeighborQuestRenderer : QuestRenderer
         Effect effect = null;
         EffectManager effectManager = Service.GameService.instance.effectManager;
         // Any event other than "Angry" plays the good icon.
-        EffectTypes type = (frame.eventInfo == "Angry") ? EffectTypes.BadIconElise : EffectTypes.GoodIconElize;
+        EffectTypes type = (frame.eventInfo == "Angry") ? EffectTypes.NeighbourAngry : EffectTypes.NeighbourHappy;
 
         // eventInt 1 spawns the icon effect; eventInt 2 stops it and starts the product animation.
         if (frame.eventInt == 1)
@@ -600,6 +600,66 @@ public class NeighborQuestRenderer : QuestRenderer
         _StartQuest(_currentStartingQuest);
 
         _AnimatingCompleteBackForBox();
+    }
+
+    /// <summary>
+    /// Puts the quest's box in the first free slot, the one _AnimatingPutBox played for: the slot
+    /// leaves allowedIndexes, a box from the recycler stands at the slot's position and is
+    /// registered for _CloseQuest, which undoes each step.
+    /// </summary>
+    private void _StartQuest(BaseQuest quest)
+    {
+        int index = allowedIndexes[0];
+        allowedIndexes.RemoveAt(0);
+
+        GameObject item;
+        if (quest.data.questType != QuestTypes.Sale)
+        {
+            item = _recyclerBoxes.nextFree;
+            NeighborQuestItem itemScript = item.GetComponent<NeighborQuestItem>();
+            itemScript.index = index;
+
+            ProductComponent[] components = quest.data.randomQuest ? quest.data.randomQuestProductComponents : quest.data.productComponents;
+            ContainerConstraintsController ccc = item.GetComponentInChildren<ContainerConstraintsController>();
+            if (ccc != null)
+            {
+                ccc.productType = quest.data.productType;
+                ccc.allowedComponents = new List<ProductComponent>(components);
+            }
+            // The box takes the fruit of the first product component; _CloseQuest frees it.
+            if (itemScript.sharedData != null)
+            {
+                itemScript.sharedData.fruitConstraintsController.allowedFruits.Add(components[0].componentType);
+            }
+
+            ActionQuest actionQuest = quest as ActionQuest;
+            if (actionQuest != null)
+            {
+                actionQuest.targetActionController = item.GetComponent<ActionController>();
+            }
+
+            item.transform.parent = cachedTransform;
+            item.transform.localPosition = boxes[index].position;
+            itemScript.Init(quest);
+        }
+        else
+        {
+            item = _recyclerSaleBoxes.nextFree;
+            SaleQuestItem itemScript = item.GetComponent<SaleQuestItem>();
+            itemScript.index = index;
+
+            item.transform.parent = cachedTransform;
+            item.transform.localPosition = boxes[index].position;
+            itemScript.Init(quest);
+        }
+
+        _startedItems.Add(quest.uid, item);
+
+        // The new box sorts in depth with the hatch and the boxes already standing.
+        if (deepGroupController != null)
+        {
+            deepGroupController.Init();
+        }
     }
 
     private void _ShowTask(BaseQuest quest, bool show)

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Service;
 
 // ==================================================================================== //
 public class NeighborQuestShortTips : GOTips
@@ -169,7 +170,7 @@ public class NeighborQuestShortTips : GOTips
 		{
 			foreach (Prize prize in quest.data.prizes)
 			{
-				if (prize.prizeCurrencyType == Service.CurrencyTypes.Soft)
+				if (prize.prizeCurrencyType == Service.CurrencyTypes.Money)
 				{
 					result += customer.GetMoneyPrize(prize, quest);
 				}
@@ -179,7 +180,7 @@ public class NeighborQuestShortTips : GOTips
 		{
 			foreach (Prize prize in quest.data.prizes)
 			{
-				if (prize.prizeCurrencyType == Service.CurrencyTypes.Soft)
+				if (prize.prizeCurrencyType == Service.CurrencyTypes.Money)
 				{
 					result += prize.amount;
 				}

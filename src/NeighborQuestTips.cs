@@ -1,4 +1,5 @@
 using UnityEngine;
+using Service;
 
 // ==================================================================================== //
 public class NeighborQuestTips : GOTips
@@ -131,7 +132,7 @@ public class NeighborQuestTips : GOTips
 		{
 			foreach (Prize prize in quest.data.prizes)
 			{
-				if (prize.prizeCurrencyType == Service.CurrencyTypes.Soft)
+				if (prize.prizeCurrencyType == Service.CurrencyTypes.Money)
 				{
 					result += customer.GetMoneyPrize(prize, quest);
 				}
@@ -141,7 +142,7 @@ public class NeighborQuestTips : GOTips
 		{
 			foreach (Prize prize in quest.data.prizes)
 			{
-				if (prize.prizeCurrencyType == Service.CurrencyTypes.Soft)
+				if (prize.prizeCurrencyType == Service.CurrencyTypes.Money)
 				{
 					result += prize.amount;
 				}

@@ -43,7 +43,7 @@ public class NotificationRenderer : MonoBehaviour,
 		// state.
 		if(false == questRenderer.showNotificatons) return;
 		if(null != questRenderer.notificationManager) {
-			questRenderer.notificationManager[NotificationTypes.QUEST_STARTED] += OnQuestStarted;
+			questRenderer.notificationManager[NotificationTypes.QuestStarted] += OnQuestStarted;
 		}
 		DeactivateNotification();	
 	}
@@ -66,7 +66,7 @@ public class NotificationRenderer : MonoBehaviour,
 		if(false == questRenderer.showNotificatons) return;
 		
 		if(null != questRenderer.notificationManager) {
-			questRenderer.notificationManager[NotificationTypes.QUEST_STARTED] += OnQuestStarted;
+			questRenderer.notificationManager[NotificationTypes.QuestStarted] += OnQuestStarted;
 		}
 	}
 

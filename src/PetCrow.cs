@@ -340,6 +340,50 @@ public partial class PetCrow : Pet, IPetCrow
 		return true;
 	}
 	
+	/// <summary>
+	/// A click on the crow. Hits closer together than minIntervalBetweenHits count once. Each hit
+	/// gives the running strategy its additional action, and every hitsToScare hits scare the crow.
+	/// </summary>
+	public void Hit()
+	{
+		float now = GameService.instance.currentTime;
+		if(runtimeData.timeLastHit >= 0 && now - runtimeData.timeLastHit < data.minIntervalBetweenHits)
+		{
+			return;
+		}
+		runtimeData.timeLastHit = now;
+		runtimeData.hitsCounter++;
+
+		if(_currentPetStrategy != null)
+		{
+			_currentPetStrategy.AdditionalAction();
+		}
+
+		if(runtimeData.hitsCounter < data.hitsToScare)
+		{
+			return;
+		}
+		runtimeData.hitsCounter = 0;
+		StartCoroutine(_Scare());
+	}
+
+	/// <summary>
+	/// The crow jumps up and is airborne afterwards; clicks are ignored while the scare clip plays
+	/// for scaringMovingTime, then enough scares kick it away.
+	/// </summary>
+	private IEnumerator _Scare()
+	{
+		runtimeData.scaring = true;
+		runtimeData.isScared = true;
+		runtimeData.scaredCounter++;
+		PlayAnimation(animationData[CrowAnimationType.SCARE].GetAnimationClip().name, false, 1f);
+
+		yield return StartCoroutine(_BreakableTime(data.scaringMovingTime));
+
+		runtimeData.scaring = false;
+		_CheckKickAway();
+	}
+
 	private void _CheckKickAway()
 	{
 		// When enough scares accumulate the crow is kicked away; otherwise only the current

@@ -40,6 +40,27 @@ public class PlantActionController : ActionController
 		lastDeletePlant = false;
 	}
 
+	/// <summary>
+	/// Asks before the hoe digs up a living plant. When "don't ask" was ticked for this fruit the
+	/// last time, that answer stands and no dialog is shown. The dialog's buttons hand the choice to
+	/// OnOkDeletePlant and OnCancelDeletePlant.
+	/// </summary>
+	public static void ShowDeletePlantDialog(PlantActionController plantActionController)
+	{
+		currentDeletePlantType = plantActionController._plant.fruit;
+		if (!lastShowDeletePlantDialog && lastDeletePlantType == currentDeletePlantType)
+		{
+			return;
+		}
+		currentShowDeletePlantDialog = true;
+
+		GameObject goDialog = Service.ResourcesService.instance.resourceManager.LoadFromResources("gui.dialog.delete.plant.prefab") as GameObject;
+		DeletePlantDialog dialog = goDialog.GetComponent<DeletePlantDialog>();
+		dialog.onDialogOk = delegate { OnOkDeletePlant(); };
+		dialog.onDialogCancel = delegate { OnCancelDeletePlant(); };
+		dialog.onDontAsk = delegate(DeletePlantDialog d) { currentShowDeletePlantDialog = !d.cbDontAsk.isChecked; };
+	}
+
     public ConditionState[] useCanStates;
     public ConditionState[] useHoeStates;
     public ConditionState[] useSoilStates;
@@ -283,7 +304,7 @@ public class PlantActionController : ActionController
 					break;
 				}
 			}
-		} else if (descriptor.stateType == PlantStateTypes.Format) {
+		} else if (descriptor.stateType == PlantStateTypes.Grow) {
 			helpTipsType = PlayerHelpTipsTypes.NeedWaiting;
 		}
 

@@ -211,6 +211,17 @@ public class PlantStateManager : IStateManager
 		currentState.UpdateState();
 	}
 	
+	public void	AfterUpdate()
+	{
+		if (currentState == null)
+			return;
+		
+		if (currentState.isActive == false)
+			return;
+		
+		currentState.AfterUpdate();
+	}
+	
 	public void	Deactivate(bool force)
 	{
 		if (currentState == null)

@@ -14,14 +14,14 @@ public class PlantsCounterQuest : BaseQuest
         if (addHandlers)
         {
             var ge = Service.GameService.instance.gameProgress.eventDispatcher;
-            var d = ge[Service.DigitalDataTypes.PlantsCount];
-            ge[Service.DigitalDataTypes.PlantsCount] = d + DigitalDataHandler;
+            var d = ge[Service.DigitalDataTypes.Statistic_PlantsCount];
+            ge[Service.DigitalDataTypes.Statistic_PlantsCount] = d + DigitalDataHandler;
         }
         else
         {
             var ge = Service.GameService.instance.gameProgress.eventDispatcher;
-            var d = ge[Service.DigitalDataTypes.PlantsCount];
-            ge[Service.DigitalDataTypes.PlantsCount] = d - DigitalDataHandler;
+            var d = ge[Service.DigitalDataTypes.Statistic_PlantsCount];
+            ge[Service.DigitalDataTypes.Statistic_PlantsCount] = d - DigitalDataHandler;
         }
     }
     

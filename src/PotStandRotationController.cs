@@ -83,6 +83,47 @@ public partial class PotStandRotationController : BaseBehaviour
 		}
 	}
 
+	/// <summary>
+	/// Turns the stand at once and waits for the player: a left click on an allowed place keeps
+	/// the turn, a right click or a game mode change takes it back.
+	/// </summary>
+	private void _Rotating()
+	{
+		_rotating = true;
+		_baseRotation = potStand.rotate;
+		_basePosition = potStand.cachedTransform.position;
+
+		// The turned footprint may be moved onto the grid, so the position is kept as well.
+		potStand.rotate = !_baseRotation;
+
+		Service.GameService.instance.gameProgress.eventDispatcher.onGameModeChanged += GameModeChangedHandler;
+	}
+
+	private void _Apply()
+	{
+		_rotating = false;
+		_baseRotation = potStand.rotate;
+
+		Service.GameService.instance.gameProgress.eventDispatcher.onGameModeChanged -= GameModeChangedHandler;
+	}
+
+	/// <summary>
+	/// Puts the stand back as it stood before the turn; without a turn in progress it does nothing.
+	/// </summary>
+	private void _Abort()
+	{
+		if (!_rotating)
+			return;
+
+		_rotating = false;
+
+		Service.GameService.instance.gameProgress.eventDispatcher.onGameModeChanged -= GameModeChangedHandler;
+
+		potStand.rotate = _baseRotation;
+		potStand.cachedTransform.position = _basePosition;
+		potStand.gFieldItem.NormalizePosition();
+	}
+
 	protected override void _Start()
 	{
 		base._Start();

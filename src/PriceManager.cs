@@ -91,7 +91,7 @@ public class PriceManager : EventDispatcher
             }
             if (descriptor.prefabName == null || descriptor.prefabName.Length == 0)
             {
-                if (descriptor.lot.objectType == GameObjectTypes.Seed)
+                if (descriptor.lot.objectType == ShelfTypes.Seeds)
                 {
                     // Seed names drop every "Seed" substring before the suffix is added, e.g.
                     // "TomatoSeed" becomes "Tomato Seed Prefab".
@@ -184,7 +184,7 @@ public class PriceManager : EventDispatcher
         {
             var targetModel = gameEvent.targetActionController.sharedData;
             UnityEngine.Transform effectAnchor = null;
-            if (targetModel != null && targetModel.sharedData.effectParent != null)
+            if (targetModel != null && targetModel.effectParent != null)
             {
                 effectAnchor = targetModel.effectParent;
             }

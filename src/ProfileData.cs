@@ -96,6 +96,10 @@ public class ProfileData : MonoBehaviour
 		{
 			return _viewValue;
 		}
+		set
+		{
+			_viewValue = value;
+		}
 	}
 
 	/// <summary>
@@ -171,13 +175,13 @@ public class ProfileData : MonoBehaviour
 				break;
 			case ProfileDataTypes.ProfileMoneyChange:
 			case ProfileDataTypes.ProfileMoney:
-				Service.GameService.instance.gameProgress.eventDispatcher[Service.DigitalDataTypes.Money] += OnMoneyChanges;
+				Service.GameService.instance.gameProgress.eventDispatcher[Service.DigitalDataTypes.Level_Money] += OnMoneyChanges;
 				break;
 			case ProfileDataTypes.ProfileStars:
-				Service.GameService.instance.gameProgress.eventDispatcher[Service.DigitalDataTypes.Stars] += OnCrystalsChanges;
+				Service.GameService.instance.gameProgress.eventDispatcher[Service.DigitalDataTypes.Profile_Crystals] += OnCrystalsChanges;
 				break;
 			case ProfileDataTypes.ProfileMoneyBox:
-				Service.GameService.instance.gameProgress.eventDispatcher[Service.DigitalDataTypes.MoneyBoxAmount] += OnMoneyChanges;
+				Service.GameService.instance.gameProgress.eventDispatcher[Service.DigitalDataTypes.Profile_MoneyBox] += OnMoneyChanges;
 				break;
 			}
 			return;
@@ -190,13 +194,13 @@ public class ProfileData : MonoBehaviour
 			break;
 		case ProfileDataTypes.ProfileMoneyChange:
 		case ProfileDataTypes.ProfileMoney:
-			Service.GameService.instance.gameProgress.eventDispatcher[Service.DigitalDataTypes.Money] -= OnMoneyChanges;
+			Service.GameService.instance.gameProgress.eventDispatcher[Service.DigitalDataTypes.Level_Money] -= OnMoneyChanges;
 			break;
 		case ProfileDataTypes.ProfileStars:
-			Service.GameService.instance.gameProgress.eventDispatcher[Service.DigitalDataTypes.Stars] -= OnCrystalsChanges;
+			Service.GameService.instance.gameProgress.eventDispatcher[Service.DigitalDataTypes.Profile_Crystals] -= OnCrystalsChanges;
 			break;
 		case ProfileDataTypes.ProfileMoneyBox:
-			Service.GameService.instance.gameProgress.eventDispatcher[Service.DigitalDataTypes.MoneyBoxAmount] -= OnMoneyChanges;
+			Service.GameService.instance.gameProgress.eventDispatcher[Service.DigitalDataTypes.Profile_MoneyBox] -= OnMoneyChanges;
 			break;
 		}
 	}

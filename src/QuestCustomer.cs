@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Events;
 using System.Collections.Generic;
 
 
@@ -832,11 +831,11 @@ public class QuestCustomer : EventDispatcher
 		this._handlersWereAdded = addHandlers;
 		if (addHandlers)
 		{
-		    Service.GameService.instance.gameProgress.eventDispatcher[QuestManagerEventTypes.NotifyQuestCustomers] += this.QuestManagerHandler;
+		    Service.GameService.instance.gameProgress.eventDispatcher[QuestManagerEventTypes.RegisterQuestCustomer] += this.QuestManagerHandler;
 		}
 	    else
 	    {
-			Service.GameService.instance.gameProgress.eventDispatcher[QuestManagerEventTypes.NotifyQuestCustomers] -= this.QuestManagerHandler;
+			Service.GameService.instance.gameProgress.eventDispatcher[QuestManagerEventTypes.RegisterQuestCustomer] -= this.QuestManagerHandler;
 	    }
 	}
 	

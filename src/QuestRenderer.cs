@@ -142,8 +142,8 @@ public class QuestRenderer : EventDispatcher, IServiceStageInit
     {
         // Subscribes to manager registration so this renderer is registered or unregistered
         // whenever the manager asks.
-        if (addHandlers) Service.GameService.instance.gameProgress.eventDispatcher[QuestManagerEventTypes.REGISTERED_RENDERERS] += QuestManagerHandler;
-        else Service.GameService.instance.gameProgress.eventDispatcher[QuestManagerEventTypes.REGISTERED_RENDERERS] -= QuestManagerHandler;
+        if (addHandlers) Service.GameService.instance.gameProgress.eventDispatcher[QuestManagerEventTypes.RegisterQuestRenderer] += QuestManagerHandler;
+        else Service.GameService.instance.gameProgress.eventDispatcher[QuestManagerEventTypes.RegisterQuestRenderer] -= QuestManagerHandler;
     }
 
     private void QuestManagerHandler(QuestManagerEventTypes dataType, QuestManager questManager, bool register)

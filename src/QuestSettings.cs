@@ -1,6 +1,4 @@
 using UnityEngine;
-using Quests.Conditions;
-using Quests.Customers;
 
 [System.Serializable]
 public class QuestSettings

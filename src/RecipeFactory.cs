@@ -83,7 +83,7 @@ public class FactoryProductSlot : ActionController {
                 return;
             }
         }
-        if (mBtnIndex == 1 && GameService.instance.mode == GameModeTypes.Rotation) {
+        if (mBtnIndex == 1 && GameService.instance.mode == GameModes.RotateMode) {
             _taskController.AbortTaskQueue();
         }
     }

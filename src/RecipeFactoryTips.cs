@@ -44,13 +44,13 @@ public partial class RecipeFactoryTips : GOTips
 		}
 		
 		Lot lot = new Lot();
-		lot.objectType = Service.ShelfTypes.Factories;
+		lot.objectType = ShelfTypes.Factories;
 		lot.factoryType = _model.factory.model.factoryType;
 		lot.upgradeLevel = UpgradeLevel.None;
 
 		// The lookup uses a factory lot with no upgrade level. A missing descriptor makes the next
 		// line fail.
-		Service.ProductBuyDescriptor pbd = Service.ShopService.instance.shopManager.priceManager.FindBuyDescriptor(lot);
+		ProductBuyDescriptor pbd = Service.ShopService.instance.shopManager.priceManager.FindBuyDescriptor(lot);
 		labelTitle.text = pbd.title;
 		
 		_InitRecipes();
@@ -82,5 +82,15 @@ public partial class RecipeFactoryTips : GOTips
 			rvc.ResetTime();
 			rvc.Ready(recipe.ready);
 		}
+	}
+	// ------------------------------------------------ //
+	/// <summary>
+	/// Puts the recipe in this tip's table as the craft window puts it in its own, and lays the
+	/// table out again.
+	/// </summary>
+	private void _AddRecipe(RecipeViewController rvc)
+	{
+		GuiFactoryCraftManager.AddRecipe(rvc, tbRecipes);
+		tbRecipes.Reposition();
 	}
 }

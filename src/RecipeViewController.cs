@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Service;
-using Service.Tutorial;
 
 public class RecipeViewController : MonoBehaviour, IRecipeView, ILinkStageInit
 {
@@ -201,9 +200,9 @@ public class RecipeViewController : MonoBehaviour, IRecipeView, ILinkStageInit
 
 	private void _FireGameEvent()
 	{
-		Service.GameProgressEventDispatcher eventDispatcher = Service.GameService.instance.gameProgress.eventDispatcher;
+		GameProgressEventDispatcher eventDispatcher = Service.GameService.instance.gameProgress.eventDispatcher;
 		// The event is built and fired only when something listens to the Factory category.
-		Service.GameProgressEventDispatcher.GameEventHandler handler = eventDispatcher[GameEventCategories.Factory];
+		GameProgressEventDispatcher.GameEventHandler handler = eventDispatcher[GameEventCategories.Factory];
 		if (handler != null) {
 			GameEvent gameEvent = new GameEvent(GameEventTypes.ProduceProduct, GameEventCategories.Factory);
 			gameEvent.lot = new Lot();

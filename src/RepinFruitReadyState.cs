@@ -80,7 +80,7 @@ public class RepinFruitReadyState : ComposeState
 
 	protected override void _InitExtraStateType()
 	{
-		if (this.extraStateType == ExtraStateTypes.Undefined)
+		if (this.extraStateType == ExtraStateTypes.None)
 		{
 			this.extraStateType = ExtraStateTypes.RipeFruitReadyState;
 		}

@@ -38,7 +38,7 @@ public class Seed : D3Tool
 		get { return _fruitFamily; }
 	}
 	
-	override protected void OnResolveSharedData(Service.SharedData sharedData)
+	override protected void OnResolveSharedData(SharedData sharedData)
 	{
 		base.OnResolveSharedData(sharedData);
 		_InitLot();

@@ -7,5 +7,6 @@ public enum ShelfTypes
     Factories,
     Tools,
     Stock,
-    Decorations
+    Decorations,
+    None
 }

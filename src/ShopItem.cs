@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Utils;
 
 public class ShopItem : BaseBehaviour
 {
@@ -345,27 +344,27 @@ public class ShopItem : BaseBehaviour
 		{
 		case Service.CurrencyTypes.Money:
 		{
-			GameProgressEventDispatcher.DigitalDataHandler digitalDataHandler = Service.GameService.instance.gameProgress.eventDispatcher[Service.DigitalDataTypes.Money];
+			GameProgressEventDispatcher.DigitalDataHandler digitalDataHandler = Service.GameService.instance.gameProgress.eventDispatcher[Service.DigitalDataTypes.Level_Money];
 			if (addHandlers)
 			{
-				Service.GameService.instance.gameProgress.eventDispatcher[Service.DigitalDataTypes.Money] = (GameProgressEventDispatcher.DigitalDataHandler)Delegate.Combine(digitalDataHandler, new GameProgressEventDispatcher.DigitalDataHandler(this.OnMoneyValueChanges));
+				Service.GameService.instance.gameProgress.eventDispatcher[Service.DigitalDataTypes.Level_Money] = (GameProgressEventDispatcher.DigitalDataHandler)Delegate.Combine(digitalDataHandler, new GameProgressEventDispatcher.DigitalDataHandler(this.OnMoneyValueChanges));
 			}
 			else
 			{
-				Service.GameService.instance.gameProgress.eventDispatcher[Service.DigitalDataTypes.Money] = (GameProgressEventDispatcher.DigitalDataHandler)Delegate.Remove(digitalDataHandler, new GameProgressEventDispatcher.DigitalDataHandler(this.OnMoneyValueChanges));
+				Service.GameService.instance.gameProgress.eventDispatcher[Service.DigitalDataTypes.Level_Money] = (GameProgressEventDispatcher.DigitalDataHandler)Delegate.Remove(digitalDataHandler, new GameProgressEventDispatcher.DigitalDataHandler(this.OnMoneyValueChanges));
 			}
 			break;
 		}
 		case Service.CurrencyTypes.Crystals:
 		{
-			GameProgressEventDispatcher.DigitalDataHandler digitalDataHandler = Service.GameService.instance.gameProgress.eventDispatcher[Service.DigitalDataTypes.Crystal];
+			GameProgressEventDispatcher.DigitalDataHandler digitalDataHandler = Service.GameService.instance.gameProgress.eventDispatcher[Service.DigitalDataTypes.Profile_Crystals];
 			if (addHandlers)
 			{
-				Service.GameService.instance.gameProgress.eventDispatcher[Service.DigitalDataTypes.Crystal] = (GameProgressEventDispatcher.DigitalDataHandler)Delegate.Combine(digitalDataHandler, new GameProgressEventDispatcher.DigitalDataHandler(this.OnCrystalsValueChanges));
+				Service.GameService.instance.gameProgress.eventDispatcher[Service.DigitalDataTypes.Profile_Crystals] = (GameProgressEventDispatcher.DigitalDataHandler)Delegate.Combine(digitalDataHandler, new GameProgressEventDispatcher.DigitalDataHandler(this.OnCrystalsValueChanges));
 			}
 			else
 			{
-				Service.GameService.instance.gameProgress.eventDispatcher[Service.DigitalDataTypes.Crystal] = (GameProgressEventDispatcher.DigitalDataHandler)Delegate.Remove(digitalDataHandler, new GameProgressEventDispatcher.DigitalDataHandler(this.OnCrystalsValueChanges));
+				Service.GameService.instance.gameProgress.eventDispatcher[Service.DigitalDataTypes.Profile_Crystals] = (GameProgressEventDispatcher.DigitalDataHandler)Delegate.Remove(digitalDataHandler, new GameProgressEventDispatcher.DigitalDataHandler(this.OnCrystalsValueChanges));
 			}
 			break;
 		}

@@ -465,6 +465,10 @@ public class ShopLot
 		{
 			return _count;
 		}
+		set
+		{
+			_count = value;
+		}
 	}
 
 	public Lot lot
@@ -484,6 +488,10 @@ public class ShopLot
 		get
 		{
 			return _lockedLot;
+		}
+		set
+		{
+			_lockedLot = value;
 		}
 	}
 

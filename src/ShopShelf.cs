@@ -159,6 +159,43 @@ public class ShopShelf : MonoBehaviour, IRendererStageInit, ILinkStageInit
 		}
 	}
 	
+	/// <summary>
+	/// Puts the item under the table, links item, lot and shelf, and lays the table out again. A
+	/// hidden lot comes with a null item and only raises the notification.
+	/// </summary>
+	public void AddLot(ShopItem shopItem, ShopLot shopLot)
+	{
+		if (shopItem != null)
+		{
+			shopItem.transform.parent = _table.transform;
+			shopItem.transform.localScale = Vector3.one;
+			shopItem.transform.localPosition = Vector3.zero;
+			shopItem.shopShelf = this;
+			shopItem.model = shopLot;
+			shopLot.shopItem = shopItem;
+			StartCoroutine(_Reposition());
+		}
+		if (_notificationManager != null)
+		{
+			_notificationManager.Notify(NotificationTypes.LotAdded, shopLot);
+		}
+	}
+
+	/// <summary>
+	/// The item leaves the table before it is destroyed, so the layout no longer counts it.
+	/// </summary>
+	public void RemoveLot(ShopItem shopItem)
+	{
+		ShopLot shopLot = shopItem.model;
+		shopItem.transform.parent = null;
+		Destroy(shopItem.gameObject);
+		StartCoroutine(_Reposition());
+		if (_notificationManager != null)
+		{
+			_notificationManager.Notify(NotificationTypes.LotRemoved, shopLot);
+		}
+	}
+
 	public void Activate()
 	{
 		if (_inited && Service.GuiService.instance.guiManager.guiShopManager != null)

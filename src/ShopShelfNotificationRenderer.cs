@@ -29,7 +29,7 @@ public class ShopShelfNotificationRenderer : MonoBehaviour,
 		if(shelf.shelfType != shelfType) return;
 		_shopShelf = shelf;
 		if(null != _shopShelf.notificationManager) {
-			_shopShelf.notificationManager[NotificationTypes.SHOP_UPDATE] += OnAddLot;
+			_shopShelf.notificationManager[NotificationTypes.LotAdded] += OnAddLot;
 		}
 	}
 

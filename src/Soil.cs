@@ -31,7 +31,7 @@ public class Soil : D3Tool
         get {  return GameService.instance.gameProgress.profile.profileProgress.progressData.soilUpgradeDescriptor; }
 	}
 
-    override protected void OnResolveSharedData(Service.SharedData sharedData)
+    override protected void OnResolveSharedData(SharedData sharedData)
     {
         base.OnResolveSharedData(sharedData);
         _InitLot();

@@ -457,7 +457,7 @@ public class SoundManager : MonoBehaviour, IServiceStageInit, ILinkStageInit, IH
 	/// failed to load. action selects srcActions, otherwise srcEvents. PlayOneShot overlaps earlier
 	/// sounds without replacing the source's clip.
 	/// </summary>
-	public void PlayClip(SoundTypes soundType, bool action)
+	public void PlayClip(SoundTypes soundType, bool action = false)
 	{
 		if (!_inited)
         {
@@ -793,11 +793,11 @@ public class SoundManager : MonoBehaviour, IServiceStageInit, ILinkStageInit, IH
     /// </summary>
     private void GameModeChangedHandler(GameModes oldMode, GameModes newMode)
     {
-        if (oldMode == GameModes.game)
+        if (oldMode == GameModes.Play)
         {
             audioSources.Pause();
         }
-        else if (newMode == GameModes.game)
+        else if (newMode == GameModes.Play)
         {
             audioSources.Unpause();
         }
@@ -810,7 +810,7 @@ public class SoundManager : MonoBehaviour, IServiceStageInit, ILinkStageInit, IH
 	{
         if (addHandlers)
         {
-            GameService.instance.gameProgress.eventDispatcher[ProfileDataTypes_.options] += ProfileChangedHandler;
+            GameService.instance.gameProgress.eventDispatcher[ProfileDataTypes_.Options_Audio] += ProfileChangedHandler;
             GameService.instance.gameProgress.eventDispatcher[ProfileDataTypes_.itemList] += ProfileChangedHandler;
             GameService.instance.gameProgress.eventDispatcher[ProfileDataTypes_.recipeList] += ProfileChangedHandler;
 
@@ -818,7 +818,7 @@ public class SoundManager : MonoBehaviour, IServiceStageInit, ILinkStageInit, IH
         }
         else
         {
-            GameService.instance.gameProgress.eventDispatcher[ProfileDataTypes_.options] -= ProfileChangedHandler;
+            GameService.instance.gameProgress.eventDispatcher[ProfileDataTypes_.Options_Audio] -= ProfileChangedHandler;
             GameService.instance.gameProgress.eventDispatcher[ProfileDataTypes_.itemList] -= ProfileChangedHandler;
             GameService.instance.gameProgress.eventDispatcher[ProfileDataTypes_.recipeList] -= ProfileChangedHandler;
 
@@ -919,7 +919,7 @@ public class SoundManager : MonoBehaviour, IServiceStageInit, ILinkStageInit, IH
 
     public void HandlersStageInit()
     {
-        GameService.instance.gameProgress.eventDispatcher[ProfileDataTypes_.options] += ProfileChangedHandler;
+        GameService.instance.gameProgress.eventDispatcher[ProfileDataTypes_.Options_Audio] += ProfileChangedHandler;
 
         GameService.instance.gameProgress.eventDispatcher.onGameModeChanged += GameModeChangedHandler;
     }

@@ -20,8 +20,17 @@ public class Splash : MonoBehaviour
     private float _length;
     private string _name;
     private bool _skip;
+    private bool _alive;
 
     private string _path = string.Empty;
+
+    /// <summary>
+    /// True while a splash runs its fade-in, wait and fade-out.
+    /// </summary>
+    public bool alive
+    {
+        get { return _alive; }
+    }
 
     /// <summary>
     /// Built once, on first read, from the working directory with a backslash separator, so the
@@ -89,9 +98,11 @@ public class Splash : MonoBehaviour
     /// </summary>
     private IEnumerator _ProcessSplash(float time)
     {
+        _alive = true;
         yield return StartCoroutine(_Fade(false));
         yield return StartCoroutine(_BreakableWait(time));
         yield return StartCoroutine(_Fade(true));
+        _alive = false;
     }
 
     /// <summary>

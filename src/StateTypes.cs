@@ -3,5 +3,8 @@ public enum StateTypes
     None,
     ConditionState,
     TimeState,
-    ComposeState
+    ComposeState,
+    Haluming,
+    ReloadSoil,
+    Invalid
 }

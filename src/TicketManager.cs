@@ -73,7 +73,7 @@ public class TicketManager : EventDispatcher {
                 this._unholdedTickets = new Dictionary<int, Ticket>();
                 foreach(Ticket ticket in this.tickets)
                 {
-                    if(ticket != null && !ticket.hold && ticket.type == TicketTypes.HARVEST)
+                    if(ticket != null && !ticket.hold && ticket.type == TicketTypes.RepinFruitReady)
                     {
                         this._unholdedTickets.Add(ticket.uid, ticket);
                     }
@@ -102,7 +102,7 @@ public class TicketManager : EventDispatcher {
 
         this._AddHandlers(ticket);
 
-        if(ticket.type == TicketTypes.HARVEST)
+        if(ticket.type == TicketTypes.RepinFruitReady)
         {
             // Goes through the property so the cache is built before the add; the new ticket is
             // not in the repository yet, so it is not added twice.
@@ -125,7 +125,7 @@ public class TicketManager : EventDispatcher {
 
         this._ticketRepository.Remove(ticketUid);
 
-        if(ticket.type == TicketTypes.HARVEST)
+        if(ticket.type == TicketTypes.RepinFruitReady)
         {
             this.unholdedTickets.Remove(ticket.uid);
         }
@@ -172,7 +172,7 @@ public class TicketManager : EventDispatcher {
     {
         foreach(Ticket ticket in this.unholdedTickets.Values)
         {
-            if(!ticket.hold && ticket.type == TicketTypes.HARVEST)
+            if(!ticket.hold && ticket.type == TicketTypes.RepinFruitReady)
             {
                 // Assumes every harvest ticket is owned by a RepinFruitReadyState; any other owner
                 // makes repin null.
@@ -212,7 +212,7 @@ public class TicketManager : EventDispatcher {
 
     private void FireHoldTicket(Ticket ticket)
     {
-        if(ticket.type == TicketTypes.HARVEST)
+        if(ticket.type == TicketTypes.RepinFruitReady)
         {
             // Uses the field, not the property. The cache must already exist, which OpenTicket and
             // GetTicketByPriority ensure.
@@ -224,7 +224,7 @@ public class TicketManager : EventDispatcher {
 
     private void FireUnholdTicket(Ticket ticket)
     {
-        if(ticket.type == TicketTypes.HARVEST)
+        if(ticket.type == TicketTypes.RepinFruitReady)
         {
             // Dictionary.Add throws if the uid is already present, so a ticket must be held before
             // it is released again.

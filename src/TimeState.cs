@@ -53,7 +53,7 @@ public class TimeState : AbstractState
 
 	protected override void _InitStateType()
 	{
-		if (this.stateType == StateTypes.Undefined)
+		if (this.stateType == StateTypes.None)
 		{
 			this.stateType = StateTypes.TimeState;
 		}

@@ -8,4 +8,5 @@ public enum TipsSector
     RightBottom,
     LeftBottom,
     LeftTop,
+    None,
 }

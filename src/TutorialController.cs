@@ -144,7 +144,7 @@ public class TutorialController : BaseBehaviour, IComparable
     /// <summary>
     /// Throws for a type not added beforehand, because the indexer is used without a key check.
     /// </summary>
-    public void ExecuteTutorial(TutorialTypes type, bool executed)
+    public void ExecuteTutorial(TutorialTypes type, bool executed = true)
     {
         _tutorialStatus[type] = executed;
     }
@@ -196,7 +196,16 @@ public class TutorialController : BaseBehaviour, IComparable
         VisibleArrow(show, arrowAnimation);
     }
 
-    public void VisibleArrow(bool isVisible, bool arrowAnimation)
+    /// <summary>
+    /// Hides the arrow and clears the shown mark, so the next ShowArrow starts it again.
+    /// </summary>
+    public void HideArrow()
+    {
+        VisibleArrow(false, false);
+        _isArrowShown = false;
+    }
+
+    public void VisibleArrow(bool isVisible, bool arrowAnimation = false)
     {
         if (_isArrowShown)
         {

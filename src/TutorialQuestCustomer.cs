@@ -4,7 +4,7 @@ public class TutorialQuestCustomer : QuestCustomer {
 	public TutorialNPCSettings[] npcSettings;
 	public bool lockDnDOnStart;
 	protected override void _InitCustomerType() {
-		if(_questCustomerType == QuestCustomerTypes.Quest )
+		if(_questCustomerType == QuestCustomerTypes.None )
 			_questCustomerType = QuestCustomerTypes.Tutorial;			
 	}
 	

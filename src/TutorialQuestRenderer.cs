@@ -1,19 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections;
-using Engine.Utils;
-using Engine.Quests;
-using Engine.Sources.Services;
-using Engine.Sources.Services.FarmItems;
-using Engine.Sources.Services.Gui;
-using Engine.Sources.Services.Gui.UITypes;
-using Engine.Sources.Services.Shops;
-using Engine.Sources.Services.Projects;
-using Engine.Sources.Services.Projects.Quests;
-using Engine.Sources.Services.Projects.Tutorial;
 using UnityEngine;
-using Engine.Sources.Services.Projects.Tutorial.AnchorTypes;
-using Engine.Sources.Services.Resources;
 
 /// <summary>
 /// Renders tutorial quests: starts and hides the helper character, points arrows at matching
@@ -371,6 +359,83 @@ public class TutorialQuestRenderer : QuestRenderer
 		}
 	}
 
+	/// <summary>
+	/// Waits one frame first, so the arrow started right after it has picked its target; then
+	/// places the NPC on its side, fills the replica and shows both unless the shop or the diary
+	/// is up.
+	/// </summary>
+	private IEnumerator _ShowNPC(BaseQuest quest)
+	{
+		yield return null;
+
+		// Clamped like Again, so a quest past the last NPC setting reuses the final one.
+		int index = quest.settingsIndex;
+		if (index >= npcSettings.Length)
+		{
+			index = npcSettings.Length - 1;
+		}
+		TutorialNPCSettings settings = npcSettings[index];
+
+		// Fetching the NPC first captures the sprite's base scale.
+		npc.showButton = settings.showOkButton;
+		npc.replica.label.text = quest.data.description;
+
+		// The NPC on the right faces the other way, so its sprite is mirrored from the base scale.
+		Vector3 spriteScale = _baseScale;
+		switch (settings.npcSide)
+		{
+			case NPCSide.Left:
+				goNPC.transform.localPosition = npcLeftPosition; break;
+			case NPCSide.Center:
+				goNPC.transform.localPosition = npcCenterPosition; break;
+			case NPCSide.Right:
+				goNPC.transform.localPosition = npcRightPosition;
+				spriteScale.x = -spriteScale.x;
+				break;
+		}
+		npc.spriteNPC.transform.localScale = spriteScale;
+
+		_isNPCShown = true;
+		npcVisible = !Service.GuiService.instance.guiManager.guiShopManager.isShown
+			&& !Service.GuiService.instance.guiManager.guiDiaryManager.isShown;
+
+		Vector3 target;
+		_SetupNPCReplicaPosition(npc, settings, quest, out target);
+
+		if (!string.IsNullOrEmpty(quest.data.animationPrefabName))
+		{
+			animPrefab = Service.ResourcesService.instance.resourceManager.LoadFromResources(quest.data.animationPrefabName) as GameObject;
+			animPrefab.transform.parent = goNPC.transform;
+		}
+	}
+
+	/// <summary>
+	/// A relative replica stands at npcReplicaPosition from the object the arrow points at, or from
+	/// the NPC when there is none; otherwise at that offset from the NPC. A dynamic replica moves
+	/// there, any other is put there at once.
+	/// </summary>
+	private void _SetupNPCReplicaPosition(NPC npc, TutorialNPCSettings settings, BaseQuest quest, out Vector3 target)
+	{
+		npc.replica.initedBasePosition = true;
+		npc.relativePosition = settings.npcReplicRelativePosition;
+
+		Transform anchor = npc.cachedTransform;
+		if (npc.relativePosition && _cachedTutorialController != null)
+		{
+			anchor = _cachedTutorialController.cachedTransform;
+		}
+		target = anchor.position + settings.npcReplicaPosition;
+
+		if (settings.dynamicReplica)
+		{
+			npc.replica.movementController.FireTargetChanged(target, "TutorialQuestRenderer._SetupNPCReplicaPosition");
+		}
+		else
+		{
+			npc.replica.cachedTransform.position = target;
+		}
+	}
+
 
 
 
@@ -686,12 +751,12 @@ public class TutorialQuestRenderer : QuestRenderer
 		
 		if (addHandlers)
 		{
-			Service.GameService.instance.gameProgress.eventDispatcher[UITypes.Shops] += OnShopOpen;
+			Service.GameService.instance.gameProgress.eventDispatcher[UITypes.Shop] += OnShopOpen;
 			Service.GameService.instance.gameProgress.eventDispatcher[UITypes.Diary] += OnDiaryOpen;
 		}
 		else
 		{
-			Service.GameService.instance.gameProgress.eventDispatcher[UITypes.Shops] -= OnShopOpen;
+			Service.GameService.instance.gameProgress.eventDispatcher[UITypes.Shop] -= OnShopOpen;
 			Service.GameService.instance.gameProgress.eventDispatcher[UITypes.Diary] -= OnDiaryOpen;
 		}
 

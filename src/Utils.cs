@@ -24,6 +24,11 @@ public partial class Utils
         return isIntersect(_1, _2) ? false : isInside(_1, _2.renderer.bounds.max);
     }
 
+    /// <summary>
+    /// The next session guid; guids count up from 0 and are unique only while the program runs.
+    /// </summary>
+    private static int _guid = 0;
+
     public static int SGenerateSessionGuid()
     {
         return _guid++;

@@ -1,4 +1,4 @@
-using Spine;
+using Extensions;
 using UnityEngine;
 using System.Collections;
 

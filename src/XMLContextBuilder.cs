@@ -142,11 +142,11 @@ public class XMLContextBuilder : BaseContextBuilder
     }
 
     /// <summary>
-    /// Only RAW descriptors are handled; anything else returns false before the base builder runs.
+    /// Only XML descriptors are handled; anything else returns false before the base builder runs.
     /// </summary>
     public override bool Build(IContextDescriptor descriptor, Transform parent)
     {
-        if ( descriptor.type != ContextDescriptorType.RAW ) return false;
+        if ( descriptor.type != ContextDescriptorTypes.XML ) return false;
         base.Build( descriptor, parent );
 
         var xmlDescriptor = descriptor as XMLContextDescriptor;

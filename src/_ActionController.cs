@@ -13,5 +13,25 @@ public class _ActionController : EventDispatcher, IActionProvider, IActionTarget
 	{
 		
 	}
+	
+	public bool ExecuteAction(BaseAction action)
+	{
+		if (actionProvider != null)
+		{
+			return actionProvider.ExecuteAction(action);
+		}
+		
+		return false;
+	}
+	
+	public bool ApplyAction(BaseAction action)
+	{
+		if (actionTarger != null)
+		{
+			return actionTarger.ApplyAction(action);
+		}
+		
+		return false;
+	}
 
 }

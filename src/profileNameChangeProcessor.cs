@@ -64,7 +64,7 @@ public class profileNameChangeProcessor : MonoBehaviour
 		}
 	}
 
-	public int validate (string text)
+	public static int validate (string text)
 	{
 		if (text.Length <= 0)
 		{

@@ -8,7 +8,7 @@ public class ActionFactoryImpl : IActionFactory
 	/// Maps an action type to its concrete action class. Any type not listed falls back to a
 	/// generic ToolAction.
 	/// </summary>
-	public AbstractAction CreateAction(Service.AvailableAction availableAction, Tool tool)
+	public AbstractAction CreateAction(AvailableAction availableAction, Tool tool)
 	{
 		AbstractAction action = null;
 		switch (availableAction.actionType)

@@ -4,6 +4,7 @@ namespace Service
     {
         Money,
         Stars,
-        Crystals
+        Crystals,
+        None
     }
 }

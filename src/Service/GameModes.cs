@@ -14,6 +14,7 @@ namespace Service {
         Any,
         DragMode,
         RotateMode,
-        PauseMode
+        PauseMode,
+        LevelLoading
     }
 }

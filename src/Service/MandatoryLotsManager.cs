@@ -144,7 +144,7 @@ namespace Service
 							D3Tool tool = pref.GetComponent<D3Tool>();
 							// A tool counts as owned when the lot has no upgrade level or the
 							// placed tool's capacity already meets it.
-							if(pbd.lot.upgradeLevel == ToolLevels.None 
+							if(pbd.lot.upgradeLevel == UpgradeLevel.None 
 								|| pbd.capacity <= tool.toolCapacity)
 							{
 								return true;

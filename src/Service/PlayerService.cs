@@ -1,5 +1,3 @@
-using Common;
-using Data;
 using System;
 using System.Collections.Generic;
 using System.Linq;

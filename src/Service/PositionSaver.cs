@@ -257,7 +257,7 @@ namespace Service
 						{
                             Tool tool = null;
 							o.transform.parent = GuiService.instance.guiManager.toolBox.transform;
-                            if (Common.Utils.GetValidatedComponent(o, out tool))
+                            if (Utils.GetValidatedComponent(o, out tool))
                             {
                                 tool.Upgrade(tool.upgradeDescriptor);
                             }

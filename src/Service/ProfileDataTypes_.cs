@@ -13,6 +13,9 @@ namespace Service
         Profile,
         Profile_Name,
         Options_Audio,
-        Options_Video
+        Options_Video,
+        Level,
+        itemList,
+        recipeList
     }
 }

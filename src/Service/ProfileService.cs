@@ -117,7 +117,7 @@ namespace Service
             {
                 // LEVEL_NONE means not yet chosen; it falls back to the profile's last unlocked
                 // level and keeps that value.
-                if (_levelUid == LevelTypes.LEVEL_NONE)
+                if (_levelUid == LevelTypes.None)
                     _levelUid = GameService.instance.gameProgress.profile.profileProgress.lastUnlockedLevelUid;
                 return _levelUid;
             }
@@ -632,6 +632,7 @@ namespace Service
 
         public LevelTypes _uid;
         public bool _completed=false;
+        public bool _started=false;
         public LevelProgressData _progressData;
 
         /// <summary>
@@ -671,6 +672,15 @@ namespace Service
         {
             get { return _completed; }
             set { _completed = value; }
+        }
+
+        /// <summary>
+        /// Set once the level has been loaded for the first time.
+        /// </summary>
+        public bool started
+        {
+            get { return _started; }
+            set { _started = value; }
         }
 
         public LevelStatisticManager statistic
@@ -888,7 +898,7 @@ namespace Service
             {
                 // ACH_NONE is skipped so only real achievement types get an entry, each starting
                 // not completed at progress 0.
-                if (achType == AchievementTypes.ACH_NONE)
+                if (achType == AchievementTypes.None)
                     continue;
 
                 var achProgress = new AchievementProgress(achType);

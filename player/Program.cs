@@ -1,0 +1,56 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using UnityEngine;
+
+/// <summary>
+/// The start: does Unity's part and no more. It opens the first scene (the main-menu roof, holding the
+/// GameObject named "workflow" with GameWorkflow and the roofs set as the scene sets them), then runs
+/// frames and prints what the game logs, until the game quits or the given number of seconds has passed.
+/// </summary>
+public static class Program
+{
+	public const string MAIN_MENU_SCENE = "MainMenu";
+	public const string MAP_SCENE = "Map";
+	private const float FRAME_TIME = 1f / 30f;
+
+	public static int Main(string[] args)
+	{
+		float seconds = args.Length > 0 ? float.Parse(args[0], CultureInfo.InvariantCulture) : float.MaxValue;
+		GameWorkflow workflow = OpenFirstScene();
+		Debug.Log("Scene " + Application.loadedLevelName + " opened with " + workflow.name);
+		while (!Host.quitRequested && Time.realtimeSinceStartup < seconds)
+			Host.Step(1, FRAME_TIME);
+		Debug.Log(Host.quitRequested ? "The game quit." : "Stopped after " + seconds + " s.");
+		foreach (GameObject go in UnityEngine.Object.FindObjectsOfType(typeof(GameObject)))
+			if (go.transform.parent == null)
+				Debug.Log("In the scene: " + go.name);
+		return 0;
+	}
+
+	/// <summary>
+	/// Creates the first scene's root objects with the game's own components.
+	/// </summary>
+	public static GameWorkflow OpenFirstScene()
+	{
+		GameWorkflow workflow = null;
+		Host.LoadScene(MAIN_MENU_SCENE, () =>
+		{
+			GameObject go = new GameObject("workflow");
+			workflow = go.AddComponent<GameWorkflow>();
+			workflow.roofs = Roofs();
+		});
+		return workflow;
+	}
+
+	/// <summary>
+	/// The roofs the first scene's workflow lists: the main menu, the map, and the American levels.
+	/// </summary>
+	public static List<Roof> Roofs()
+	{
+		List<Roof> roofs = new List<Roof>();
+		roofs.Add(new Roof { name = MAIN_MENU_SCENE, isMainMenu = true });
+		roofs.Add(new Roof { name = MAP_SCENE, isMap = true });
+		return roofs;
+	}
+}

@@ -1,0 +1,125 @@
+// Stand-in of NGUI (UI plug-in): UIInput, an editable text field shown through its label.
+using UnityEngine;
+
+public class UIInput : MonoBehaviour
+{
+	static UIInput _current;
+
+	public UILabel label;
+	public string caratChar = "|";
+
+	/// <summary>
+	/// Told of every input, with the typed characters as the argument.
+	/// </summary>
+	public GameObject eventReceiver;
+	public string functionName = "OnSubmit";
+
+	string _text = "";
+
+	public string text
+	{
+		get { return _text; }
+		set
+		{
+			_text = (value != null) ? value : "";
+			_UpdateLabel();
+		}
+	}
+
+	public bool selected
+	{
+		get { return _current == this; }
+		set
+		{
+			if (value)
+			{
+				if (_current != this)
+				{
+					UIInput old = _current;
+					_current = this;
+					if (old != null)
+					{
+						old._UpdateLabel();
+					}
+					_UpdateLabel();
+				}
+			}
+			else if (_current == this)
+			{
+				_current = null;
+				_UpdateLabel();
+			}
+		}
+	}
+
+	/// <summary>
+	/// Takes the text the label shows now (set from outside) as the field's text.
+	/// </summary>
+	public void InitName()
+	{
+		string shown = (label != null) ? label.text : "";
+		if (selected && !string.IsNullOrEmpty(caratChar) && shown.EndsWith(caratChar))
+		{
+			shown = shown.Substring(0, shown.Length - caratChar.Length);
+		}
+		text = shown;
+	}
+
+	void Awake()
+	{
+		if (label == null)
+		{
+			label = GetComponentInChildren<UILabel>();
+		}
+		if (label != null)
+		{
+			_text = label.text;
+		}
+	}
+
+	void OnSelect(bool isSelected)
+	{
+		selected = isSelected;
+	}
+
+	/// <summary>
+	/// Typed characters: '\b' erases the last one, Return and Enter are passed on without being
+	/// added, the rest are appended.
+	/// </summary>
+	void OnInput(string input)
+	{
+		if (!selected || !enabled || string.IsNullOrEmpty(input))
+		{
+			return;
+		}
+		string t = _text;
+		foreach (char c in input)
+		{
+			if (c == '\b')
+			{
+				if (t.Length > 0)
+				{
+					t = t.Substring(0, t.Length - 1);
+				}
+			}
+			else if (c != '\r' && c != '\n' && c >= ' ')
+			{
+				t += c;
+			}
+		}
+		text = t;
+
+		if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
+		{
+			eventReceiver.SendMessage(functionName, input, SendMessageOptions.DontRequireReceiver);
+		}
+	}
+
+	void _UpdateLabel()
+	{
+		if (label != null)
+		{
+			label.text = selected ? _text + caratChar : _text;
+		}
+	}
+}

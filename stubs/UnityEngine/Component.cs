@@ -1,0 +1,249 @@
+// Stand-in of the Unity engine (UnityEngine): Component and Behaviour, parts of a GameObject.
+using System;
+
+namespace UnityEngine
+{
+	public class Component : Object
+	{
+		internal GameObject _gameObject;
+		internal bool _awoken;
+
+		internal override string _GetName()
+		{
+			return (object)_gameObject != null ? _gameObject.name : base._GetName();
+		}
+
+		internal override void _SetName(string value)
+		{
+			if ((object)_gameObject != null) {
+				_gameObject.name = value;
+			} else {
+				base._SetName(value);
+			}
+		}
+
+		public GameObject gameObject
+		{
+			get { return _gameObject; }
+		}
+
+		public Transform transform
+		{
+			get { return (object)_gameObject != null ? _gameObject._transform : null; }
+		}
+
+		public string tag
+		{
+			get { return _gameObject.tag; }
+			set { _gameObject.tag = value; }
+		}
+
+		public bool CompareTag(string tag)
+		{
+			return _gameObject.CompareTag(tag);
+		}
+
+		#region Shortcuts (legacy)
+
+		public Renderer renderer { get { return GetComponent<Renderer>(); } }
+		public Animation animation { get { return GetComponent<Animation>(); } }
+		public Collider collider { get { return GetComponent<Collider>(); } }
+		public Camera camera { get { return GetComponent<Camera>(); } }
+		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
+		public Light light { get { return GetComponent<Light>(); } }
+		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
+		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
+		public GUIText guiText { get { return GetComponent<GUIText>(); } }
+		public GUITexture guiTexture { get { return GetComponent<GUITexture>(); } }
+
+		#endregion
+
+		#region Life (called by the frame loop)
+
+		internal virtual void _Awake()
+		{
+		}
+
+		internal virtual void _OnEnable()
+		{
+		}
+
+		internal virtual void _OnDisable()
+		{
+		}
+
+		internal virtual void _OnDestroy()
+		{
+		}
+
+		/// <summary>
+		/// The engine's own per-frame work (animation, audio and particle time), after coroutines and before LateUpdate.
+		/// </summary>
+		internal virtual void _Tick(float deltaTime)
+		{
+		}
+
+		#endregion
+
+		#region Components
+
+		public Component GetComponent(Type type)
+		{
+			return _gameObject.GetComponent(type);
+		}
+
+		public T GetComponent<T>()
+		{
+			return _gameObject.GetComponent<T>();
+		}
+
+		public Component GetComponent(string type)
+		{
+			return _gameObject.GetComponent(type);
+		}
+
+		public T[] GetComponents<T>()
+		{
+			return _gameObject.GetComponents<T>();
+		}
+
+		public Component[] GetComponents(Type type)
+		{
+			return _gameObject.GetComponents(type);
+		}
+
+		public T GetComponentInChildren<T>()
+		{
+			return _gameObject.GetComponentInChildren<T>();
+		}
+
+		public Component GetComponentInChildren(Type type)
+		{
+			return _gameObject.GetComponentInChildren(type);
+		}
+
+		public T[] GetComponentsInChildren<T>()
+		{
+			return _gameObject.GetComponentsInChildren<T>();
+		}
+
+		public T[] GetComponentsInChildren<T>(bool includeInactive)
+		{
+			return _gameObject.GetComponentsInChildren<T>(includeInactive);
+		}
+
+		public Component[] GetComponentsInChildren(Type type)
+		{
+			return _gameObject.GetComponentsInChildren(type);
+		}
+
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
+		{
+			return _gameObject.GetComponentsInChildren(type, includeInactive);
+		}
+
+		public T GetComponentInParent<T>()
+		{
+			return _gameObject.GetComponentInParent<T>();
+		}
+
+		public Component GetComponentInParent(Type type)
+		{
+			return _gameObject.GetComponentInParent(type);
+		}
+
+		#endregion
+
+		#region Messages
+
+		public void SendMessage(string methodName)
+		{
+			_gameObject.SendMessage(methodName);
+		}
+
+		public void SendMessage(string methodName, object value)
+		{
+			_gameObject.SendMessage(methodName, value);
+		}
+
+		public void SendMessage(string methodName, SendMessageOptions options)
+		{
+			_gameObject.SendMessage(methodName, options);
+		}
+
+		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		{
+			_gameObject.SendMessage(methodName, value, options);
+		}
+
+		public void BroadcastMessage(string methodName)
+		{
+			_gameObject.BroadcastMessage(methodName);
+		}
+
+		public void BroadcastMessage(string methodName, object parameter)
+		{
+			_gameObject.BroadcastMessage(methodName, parameter);
+		}
+
+		public void BroadcastMessage(string methodName, SendMessageOptions options)
+		{
+			_gameObject.BroadcastMessage(methodName, options);
+		}
+
+		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
+		{
+			_gameObject.BroadcastMessage(methodName, parameter, options);
+		}
+
+		public void SendMessageUpwards(string methodName)
+		{
+			_gameObject.SendMessageUpwards(methodName);
+		}
+
+		public void SendMessageUpwards(string methodName, object value)
+		{
+			_gameObject.SendMessageUpwards(methodName, value);
+		}
+
+		public void SendMessageUpwards(string methodName, SendMessageOptions options)
+		{
+			_gameObject.SendMessageUpwards(methodName, options);
+		}
+
+		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
+		{
+			_gameObject.SendMessageUpwards(methodName, value, options);
+		}
+
+		#endregion
+	}
+
+	public class Behaviour : Component
+	{
+		internal bool _enabled = true;
+
+		public bool enabled
+		{
+			get { return _enabled; }
+			set {
+				if (_enabled == value) {
+					return;
+				}
+				_enabled = value;
+				if (_awoken && !_destroyed && _gameObject._inScene && _gameObject.activeInHierarchy) {
+					if (value) {
+						_OnEnable();
+					} else {
+						_OnDisable();
+					}
+				}
+			}
+		}
+
+		public bool isActiveAndEnabled
+		{
+			get { return _enabled && (object)_gameObject != null && _gameObject.activeInHierarchy; }
+		}
+	}
+}

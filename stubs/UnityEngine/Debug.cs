@@ -1,0 +1,91 @@
+// Stand-in of the Unity engine (UnityEngine): Debug, printing to the console.
+using System;
+
+namespace UnityEngine
+{
+	public enum LogType
+	{
+		Error = 0,
+		Assert = 1,
+		Warning = 2,
+		Log = 3,
+		Exception = 4
+	}
+
+	public static class Debug
+	{
+		public static bool isDebugBuild = true;
+
+		public static void Log(object message)
+		{
+			_Write(LogType.Log, message);
+		}
+
+		public static void Log(object message, Object context)
+		{
+			_Write(LogType.Log, message);
+		}
+
+		public static void LogWarning(object message)
+		{
+			_Write(LogType.Warning, message);
+		}
+
+		public static void LogWarning(object message, Object context)
+		{
+			_Write(LogType.Warning, message);
+		}
+
+		public static void LogError(object message)
+		{
+			_Write(LogType.Error, message);
+		}
+
+		public static void LogError(object message, Object context)
+		{
+			_Write(LogType.Error, message);
+		}
+
+		public static void LogException(Exception exception)
+		{
+			Host.exceptions.Add(exception);
+			_Write(LogType.Exception, exception);
+		}
+
+		public static void LogException(Exception exception, Object context)
+		{
+			LogException(exception);
+		}
+
+		public static void DrawLine(Vector3 start, Vector3 end)
+		{
+		}
+
+		public static void DrawLine(Vector3 start, Vector3 end, Color color)
+		{
+		}
+
+		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration)
+		{
+		}
+
+		public static void DrawRay(Vector3 start, Vector3 dir)
+		{
+		}
+
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color)
+		{
+		}
+
+		public static void Break()
+		{
+			_Write(LogType.Log, "Debug.Break");
+		}
+
+		private static void _Write(LogType type, object message)
+		{
+			string text = message == null ? "Null" : message.ToString();
+			Console.WriteLine(type == LogType.Log ? text : type + ": " + text);
+		}
+	}
+}

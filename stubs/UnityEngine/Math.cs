@@ -1,0 +1,763 @@
+// Stand-in of the Unity engine (UnityEngine): Quaternion, Matrix4x4, Mathf and Random.
+using System;
+
+namespace UnityEngine
+{
+	[Serializable]
+	public struct Quaternion
+	{
+		public const float kEpsilon = 1e-6f;
+
+		public float x;
+		public float y;
+		public float z;
+		public float w;
+
+		public Quaternion(float x, float y, float z, float w)
+		{
+			this.x = x;
+			this.y = y;
+			this.z = z;
+			this.w = w;
+		}
+
+		public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
+
+		public float this[int index]
+		{
+			get { return index == 0 ? x : index == 1 ? y : index == 2 ? z : index == 3 ? w : throw new IndexOutOfRangeException("Invalid Quaternion index!"); }
+			set {
+				if (index == 0) x = value;
+				else if (index == 1) y = value;
+				else if (index == 2) z = value;
+				else if (index == 3) w = value;
+				else throw new IndexOutOfRangeException("Invalid Quaternion index!");
+			}
+		}
+
+		public void Set(float newX, float newY, float newZ, float newW)
+		{
+			x = newX;
+			y = newY;
+			z = newZ;
+			w = newW;
+		}
+
+		/// <summary>
+		/// Unity's order: rotated about z, then x, then y, in degrees.
+		/// </summary>
+		public Vector3 eulerAngles
+		{
+			get {
+				float r12 = 2f * (y * z - w * x);
+				float ex, ey, ez;
+				if (Math.Abs(r12) > 0.99999f) {
+					ex = r12 < 0f ? 90f : -90f;
+					float r00 = 1f - 2f * (y * y + z * z);
+					float r20 = 2f * (x * z - w * y);
+					ey = (float)Math.Atan2(-r20, r00) * Mathf.Rad2Deg;
+					ez = 0f;
+				} else {
+					ex = (float)Math.Asin(-r12) * Mathf.Rad2Deg;
+					float r02 = 2f * (x * z + w * y);
+					float r22 = 1f - 2f * (x * x + y * y);
+					float r10 = 2f * (x * y + w * z);
+					float r11 = 1f - 2f * (x * x + z * z);
+					ey = (float)Math.Atan2(r02, r22) * Mathf.Rad2Deg;
+					ez = (float)Math.Atan2(r10, r11) * Mathf.Rad2Deg;
+				}
+				return new Vector3(_Wrap(ex), _Wrap(ey), _Wrap(ez));
+			}
+			set { this = Euler(value); }
+		}
+
+		private static float _Wrap(float angle)
+		{
+			angle %= 360f;
+			if (angle < 0f) {
+				angle += 360f;
+			}
+			return angle >= 359.9999f ? 0f : angle + 0f;
+		}
+
+		public static Quaternion Euler(float x, float y, float z)
+		{
+			return AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
+		}
+
+		public static Quaternion Euler(Vector3 euler)
+		{
+			return Euler(euler.x, euler.y, euler.z);
+		}
+
+		public static Quaternion AngleAxis(float angle, Vector3 axis)
+		{
+			Vector3 n = axis.normalized;
+			if (n.sqrMagnitude == 0f) {
+				return identity;
+			}
+			float half = angle * Mathf.Deg2Rad * 0.5f;
+			float s = (float)Math.Sin(half);
+			return new Quaternion(n.x * s, n.y * s, n.z * s, (float)Math.Cos(half));
+		}
+
+		public void ToAngleAxis(out float angle, out Vector3 axis)
+		{
+			Quaternion q = Normalize(this);
+			angle = 2f * (float)Math.Acos(Mathf.Clamp(q.w, -1f, 1f)) * Mathf.Rad2Deg;
+			float s = (float)Math.Sqrt(1f - q.w * q.w);
+			axis = s < 1e-4f ? Vector3.right : new Vector3(q.x / s, q.y / s, q.z / s);
+		}
+
+		public static Quaternion LookRotation(Vector3 forward)
+		{
+			return LookRotation(forward, Vector3.up);
+		}
+
+		public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
+		{
+			Vector3 f = forward.normalized;
+			if (f.sqrMagnitude == 0f) {
+				return identity;
+			}
+			Vector3 r = Vector3.Cross(upwards, f).normalized;
+			if (r.sqrMagnitude == 0f) {
+				return FromToRotation(Vector3.forward, f);
+			}
+			Vector3 u = Vector3.Cross(f, r);
+			return _FromBasis(r, u, f);
+		}
+
+		private static Quaternion _FromBasis(Vector3 r, Vector3 u, Vector3 f)
+		{
+			float trace = r.x + u.y + f.z;
+			Quaternion q;
+			if (trace > 0f) {
+				float s = (float)Math.Sqrt(trace + 1f) * 2f;
+				q = new Quaternion((u.z - f.y) / s, (f.x - r.z) / s, (r.y - u.x) / s, 0.25f * s);
+			} else if (r.x > u.y && r.x > f.z) {
+				float s = (float)Math.Sqrt(1f + r.x - u.y - f.z) * 2f;
+				q = new Quaternion(0.25f * s, (u.x + r.y) / s, (f.x + r.z) / s, (u.z - f.y) / s);
+			} else if (u.y > f.z) {
+				float s = (float)Math.Sqrt(1f + u.y - r.x - f.z) * 2f;
+				q = new Quaternion((u.x + r.y) / s, 0.25f * s, (f.y + u.z) / s, (f.x - r.z) / s);
+			} else {
+				float s = (float)Math.Sqrt(1f + f.z - r.x - u.y) * 2f;
+				q = new Quaternion((f.x + r.z) / s, (f.y + u.z) / s, 0.25f * s, (r.y - u.x) / s);
+			}
+			return Normalize(q);
+		}
+
+		public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
+		{
+			Vector3 a = fromDirection.normalized, b = toDirection.normalized;
+			float d = Vector3.Dot(a, b);
+			if (d > 0.999999f) {
+				return identity;
+			}
+			if (d < -0.999999f) {
+				Vector3 axis = Vector3.Cross(Vector3.right, a);
+				if (axis.sqrMagnitude < 1e-6f) {
+					axis = Vector3.Cross(Vector3.up, a);
+				}
+				return AngleAxis(180f, axis);
+			}
+			Vector3 c = Vector3.Cross(a, b);
+			return Normalize(new Quaternion(c.x, c.y, c.z, 1f + d));
+		}
+
+		public static Quaternion Inverse(Quaternion q)
+		{
+			float n = Dot(q, q);
+			return n > 0f ? new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n) : identity;
+		}
+
+		public static float Dot(Quaternion a, Quaternion b)
+		{
+			return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
+		}
+
+		public static float Angle(Quaternion a, Quaternion b)
+		{
+			float d = Math.Min(Math.Abs(Dot(a, b)), 1f);
+			return d > 1f - kEpsilon ? 0f : (float)Math.Acos(d) * 2f * Mathf.Rad2Deg;
+		}
+
+		public static Quaternion Normalize(Quaternion q)
+		{
+			float m = (float)Math.Sqrt(Dot(q, q));
+			return m < Mathf.Epsilon ? identity : new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
+		}
+
+		public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
+		{
+			return LerpUnclamped(a, b, Mathf.Clamp01(t));
+		}
+
+		public static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
+		{
+			if (Dot(a, b) < 0f) {
+				b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
+			}
+			return Normalize(new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t));
+		}
+
+		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
+		{
+			t = Mathf.Clamp01(t);
+			float d = Dot(a, b);
+			if (d < 0f) {
+				b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
+				d = -d;
+			}
+			if (d > 0.9995f) {
+				return LerpUnclamped(a, b, t);
+			}
+			float angle = (float)Math.Acos(d);
+			float s = (float)Math.Sin(angle);
+			float wa = (float)Math.Sin((1f - t) * angle) / s, wb = (float)Math.Sin(t * angle) / s;
+			return new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb);
+		}
+
+		public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
+		{
+			float angle = Angle(from, to);
+			if (angle == 0f) {
+				return to;
+			}
+			return Slerp(from, to, Math.Min(1f, maxDegreesDelta / angle));
+		}
+
+		public static Quaternion operator *(Quaternion a, Quaternion b)
+		{
+			return new Quaternion(
+				a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
+				a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
+				a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x,
+				a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
+		}
+
+		public static Vector3 operator *(Quaternion q, Vector3 v)
+		{
+			Vector3 u = new Vector3(q.x, q.y, q.z);
+			Vector3 t = 2f * Vector3.Cross(u, v);
+			return v + q.w * t + Vector3.Cross(u, t);
+		}
+
+		public static bool operator ==(Quaternion a, Quaternion b)
+		{
+			return Dot(a, b) > 1f - kEpsilon;
+		}
+
+		public static bool operator !=(Quaternion a, Quaternion b)
+		{
+			return !(a == b);
+		}
+
+		public override bool Equals(object other)
+		{
+			if (!(other is Quaternion)) {
+				return false;
+			}
+			Quaternion q = (Quaternion)other;
+			return x.Equals(q.x) && y.Equals(q.y) && z.Equals(q.z) && w.Equals(q.w);
+		}
+
+		public override int GetHashCode()
+		{
+			return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1);
+		}
+
+		public override string ToString()
+		{
+			return string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
+		}
+	}
+
+	[Serializable]
+	public struct Matrix4x4
+	{
+		public float m00, m01, m02, m03;
+		public float m10, m11, m12, m13;
+		public float m20, m21, m22, m23;
+		public float m30, m31, m32, m33;
+
+		public float this[int row, int column]
+		{
+			get { return this[row + column * 4]; }
+			set { this[row + column * 4] = value; }
+		}
+
+		/// <summary>
+		/// Column-major index, as Unity's.
+		/// </summary>
+		public float this[int index]
+		{
+			get {
+				switch (index) {
+					case 0: return m00; case 1: return m10; case 2: return m20; case 3: return m30;
+					case 4: return m01; case 5: return m11; case 6: return m21; case 7: return m31;
+					case 8: return m02; case 9: return m12; case 10: return m22; case 11: return m32;
+					case 12: return m03; case 13: return m13; case 14: return m23; case 15: return m33;
+					default: throw new IndexOutOfRangeException("Invalid matrix index!");
+				}
+			}
+			set {
+				switch (index) {
+					case 0: m00 = value; break; case 1: m10 = value; break; case 2: m20 = value; break; case 3: m30 = value; break;
+					case 4: m01 = value; break; case 5: m11 = value; break; case 6: m21 = value; break; case 7: m31 = value; break;
+					case 8: m02 = value; break; case 9: m12 = value; break; case 10: m22 = value; break; case 11: m32 = value; break;
+					case 12: m03 = value; break; case 13: m13 = value; break; case 14: m23 = value; break; case 15: m33 = value; break;
+					default: throw new IndexOutOfRangeException("Invalid matrix index!");
+				}
+			}
+		}
+
+		public static Matrix4x4 identity
+		{
+			get { return new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f }; }
+		}
+
+		public static Matrix4x4 zero
+		{
+			get { return new Matrix4x4(); }
+		}
+
+		public bool isIdentity
+		{
+			get { return this == identity; }
+		}
+
+		public Vector4 GetColumn(int i)
+		{
+			return new Vector4(this[0, i], this[1, i], this[2, i], this[3, i]);
+		}
+
+		public Vector4 GetRow(int i)
+		{
+			return new Vector4(this[i, 0], this[i, 1], this[i, 2], this[i, 3]);
+		}
+
+		public void SetColumn(int i, Vector4 v)
+		{
+			this[0, i] = v.x; this[1, i] = v.y; this[2, i] = v.z; this[3, i] = v.w;
+		}
+
+		public void SetRow(int i, Vector4 v)
+		{
+			this[i, 0] = v.x; this[i, 1] = v.y; this[i, 2] = v.z; this[i, 3] = v.w;
+		}
+
+		public static Matrix4x4 Translate(Vector3 v)
+		{
+			Matrix4x4 m = identity;
+			m.m03 = v.x;
+			m.m13 = v.y;
+			m.m23 = v.z;
+			return m;
+		}
+
+		public static Matrix4x4 Scale(Vector3 v)
+		{
+			return new Matrix4x4 { m00 = v.x, m11 = v.y, m22 = v.z, m33 = 1f };
+		}
+
+		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
+		{
+			Vector3 r = q * Vector3.right, u = q * Vector3.up, f = q * Vector3.forward;
+			Matrix4x4 m = new Matrix4x4();
+			m.SetColumn(0, new Vector4(r.x * s.x, r.y * s.x, r.z * s.x, 0f));
+			m.SetColumn(1, new Vector4(u.x * s.y, u.y * s.y, u.z * s.y, 0f));
+			m.SetColumn(2, new Vector4(f.x * s.z, f.y * s.z, f.z * s.z, 0f));
+			m.SetColumn(3, new Vector4(pos.x, pos.y, pos.z, 1f));
+			return m;
+		}
+
+		public void SetTRS(Vector3 pos, Quaternion q, Vector3 s)
+		{
+			this = TRS(pos, q, s);
+		}
+
+		public static Matrix4x4 Ortho(float left, float right, float bottom, float top, float zNear, float zFar)
+		{
+			Matrix4x4 m = identity;
+			m.m00 = 2f / (right - left);
+			m.m11 = 2f / (top - bottom);
+			m.m22 = -2f / (zFar - zNear);
+			m.m03 = -(right + left) / (right - left);
+			m.m13 = -(top + bottom) / (top - bottom);
+			m.m23 = -(zFar + zNear) / (zFar - zNear);
+			return m;
+		}
+
+		public Matrix4x4 transpose
+		{
+			get {
+				Matrix4x4 t = new Matrix4x4();
+				for (int r = 0; r < 4; r++) {
+					for (int c = 0; c < 4; c++) {
+						t[r, c] = this[c, r];
+					}
+				}
+				return t;
+			}
+		}
+
+		public Matrix4x4 inverse
+		{
+			get { return Inverse(this); }
+		}
+
+		/// <summary>
+		/// Gauss-Jordan elimination; a singular matrix gives zero.
+		/// </summary>
+		public static Matrix4x4 Inverse(Matrix4x4 m)
+		{
+			float[,] a = new float[4, 8];
+			for (int r = 0; r < 4; r++) {
+				for (int c = 0; c < 4; c++) {
+					a[r, c] = m[r, c];
+				}
+				a[r, r + 4] = 1f;
+			}
+			for (int c = 0; c < 4; c++) {
+				int pivot = c;
+				for (int r = c + 1; r < 4; r++) {
+					if (Math.Abs(a[r, c]) > Math.Abs(a[pivot, c])) {
+						pivot = r;
+					}
+				}
+				if (Math.Abs(a[pivot, c]) < 1e-12f) {
+					return zero;
+				}
+				for (int k = 0; k < 8; k++) {
+					float tmp = a[c, k];
+					a[c, k] = a[pivot, k];
+					a[pivot, k] = tmp;
+				}
+				float p = a[c, c];
+				for (int k = 0; k < 8; k++) {
+					a[c, k] /= p;
+				}
+				for (int r = 0; r < 4; r++) {
+					if (r != c && a[r, c] != 0f) {
+						float f = a[r, c];
+						for (int k = 0; k < 8; k++) {
+							a[r, k] -= f * a[c, k];
+						}
+					}
+				}
+			}
+			Matrix4x4 result = new Matrix4x4();
+			for (int r = 0; r < 4; r++) {
+				for (int c = 0; c < 4; c++) {
+					result[r, c] = a[r, c + 4];
+				}
+			}
+			return result;
+		}
+
+		public Vector3 MultiplyPoint(Vector3 v)
+		{
+			Vector4 p = this * new Vector4(v.x, v.y, v.z, 1f);
+			return p.w != 0f && p.w != 1f ? new Vector3(p.x / p.w, p.y / p.w, p.z / p.w) : new Vector3(p.x, p.y, p.z);
+		}
+
+		public Vector3 MultiplyPoint3x4(Vector3 v)
+		{
+			return new Vector3(
+				m00 * v.x + m01 * v.y + m02 * v.z + m03,
+				m10 * v.x + m11 * v.y + m12 * v.z + m13,
+				m20 * v.x + m21 * v.y + m22 * v.z + m23);
+		}
+
+		public Vector3 MultiplyVector(Vector3 v)
+		{
+			return new Vector3(
+				m00 * v.x + m01 * v.y + m02 * v.z,
+				m10 * v.x + m11 * v.y + m12 * v.z,
+				m20 * v.x + m21 * v.y + m22 * v.z);
+		}
+
+		public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
+		{
+			Matrix4x4 m = new Matrix4x4();
+			for (int r = 0; r < 4; r++) {
+				for (int c = 0; c < 4; c++) {
+					m[r, c] = a[r, 0] * b[0, c] + a[r, 1] * b[1, c] + a[r, 2] * b[2, c] + a[r, 3] * b[3, c];
+				}
+			}
+			return m;
+		}
+
+		public static Vector4 operator *(Matrix4x4 m, Vector4 v)
+		{
+			return new Vector4(
+				m.m00 * v.x + m.m01 * v.y + m.m02 * v.z + m.m03 * v.w,
+				m.m10 * v.x + m.m11 * v.y + m.m12 * v.z + m.m13 * v.w,
+				m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23 * v.w,
+				m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
+		}
+
+		public static bool operator ==(Matrix4x4 a, Matrix4x4 b)
+		{
+			for (int i = 0; i < 16; i++) {
+				if (a[i] != b[i]) {
+					return false;
+				}
+			}
+			return true;
+		}
+
+		public static bool operator !=(Matrix4x4 a, Matrix4x4 b)
+		{
+			return !(a == b);
+		}
+
+		public override bool Equals(object other)
+		{
+			return other is Matrix4x4 && this == (Matrix4x4)other;
+		}
+
+		public override int GetHashCode()
+		{
+			return GetColumn(0).GetHashCode() ^ (GetColumn(1).GetHashCode() << 2) ^ (GetColumn(2).GetHashCode() >> 2) ^ (GetColumn(3).GetHashCode() >> 1);
+		}
+	}
+
+	public static class Mathf
+	{
+		public const float PI = (float)Math.PI;
+		public const float Infinity = float.PositiveInfinity;
+		public const float NegativeInfinity = float.NegativeInfinity;
+		public const float Deg2Rad = PI / 180f;
+		public const float Rad2Deg = 180f / PI;
+		public static readonly float Epsilon = float.Epsilon;
+
+		public static float Sin(float f) { return (float)Math.Sin(f); }
+		public static float Cos(float f) { return (float)Math.Cos(f); }
+		public static float Tan(float f) { return (float)Math.Tan(f); }
+		public static float Asin(float f) { return (float)Math.Asin(f); }
+		public static float Acos(float f) { return (float)Math.Acos(f); }
+		public static float Atan(float f) { return (float)Math.Atan(f); }
+		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
+		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
+		public static float Abs(float f) { return Math.Abs(f); }
+		public static int Abs(int value) { return Math.Abs(value); }
+		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
+		public static float Exp(float power) { return (float)Math.Exp(power); }
+		public static float Log(float f) { return (float)Math.Log(f); }
+		public static float Log(float f, float p) { return (float)Math.Log(f, p); }
+		public static float Log10(float f) { return (float)Math.Log10(f); }
+		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
+		public static float Floor(float f) { return (float)Math.Floor(f); }
+		public static float Round(float f) { return (float)Math.Round(f, MidpointRounding.ToEven); }
+		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
+		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
+		public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
+		public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
+
+		public static float Min(float a, float b) { return a < b ? a : b; }
+		public static int Min(int a, int b) { return a < b ? a : b; }
+		public static float Max(float a, float b) { return a > b ? a : b; }
+		public static int Max(int a, int b) { return a > b ? a : b; }
+
+		public static float Min(params float[] values)
+		{
+			if (values.Length == 0) {
+				return 0f;
+			}
+			float m = values[0];
+			foreach (float v in values) {
+				m = v < m ? v : m;
+			}
+			return m;
+		}
+
+		public static int Min(params int[] values)
+		{
+			if (values.Length == 0) {
+				return 0;
+			}
+			int m = values[0];
+			foreach (int v in values) {
+				m = v < m ? v : m;
+			}
+			return m;
+		}
+
+		public static float Max(params float[] values)
+		{
+			if (values.Length == 0) {
+				return 0f;
+			}
+			float m = values[0];
+			foreach (float v in values) {
+				m = v > m ? v : m;
+			}
+			return m;
+		}
+
+		public static int Max(params int[] values)
+		{
+			if (values.Length == 0) {
+				return 0;
+			}
+			int m = values[0];
+			foreach (int v in values) {
+				m = v > m ? v : m;
+			}
+			return m;
+		}
+
+		public static float Clamp(float value, float min, float max)
+		{
+			return value < min ? min : value > max ? max : value;
+		}
+
+		public static int Clamp(int value, int min, int max)
+		{
+			return value < min ? min : value > max ? max : value;
+		}
+
+		public static float Clamp01(float value)
+		{
+			return Clamp(value, 0f, 1f);
+		}
+
+		public static float Lerp(float a, float b, float t)
+		{
+			return a + (b - a) * Clamp01(t);
+		}
+
+		public static float LerpAngle(float a, float b, float t)
+		{
+			float delta = Repeat(b - a, 360f);
+			if (delta > 180f) {
+				delta -= 360f;
+			}
+			return a + delta * Clamp01(t);
+		}
+
+		public static float InverseLerp(float a, float b, float value)
+		{
+			return a != b ? Clamp01((value - a) / (b - a)) : 0f;
+		}
+
+		public static float MoveTowards(float current, float target, float maxDelta)
+		{
+			return Math.Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
+		}
+
+		public static float SmoothStep(float from, float to, float t)
+		{
+			t = Clamp01(t);
+			t = -2f * t * t * t + 3f * t * t;
+			return to * t + from * (1f - t);
+		}
+
+		public static float Repeat(float t, float length)
+		{
+			return t - Floor(t / length) * length;
+		}
+
+		public static float PingPong(float t, float length)
+		{
+			t = Repeat(t, length * 2f);
+			return length - Math.Abs(t - length);
+		}
+
+		public static float DeltaAngle(float current, float target)
+		{
+			float delta = Repeat(target - current, 360f);
+			return delta > 180f ? delta - 360f : delta;
+		}
+
+		public static bool Approximately(float a, float b)
+		{
+			return Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
+		}
+
+		public static bool IsPowerOfTwo(int value)
+		{
+			return value > 0 && (value & (value - 1)) == 0;
+		}
+
+		public static int NextPowerOfTwo(int value)
+		{
+			int p = 1;
+			while (p < value) {
+				p <<= 1;
+			}
+			return p;
+		}
+	}
+
+	public static class Random
+	{
+		private static System.Random _random = new System.Random();
+		private static int _seed;
+
+		public static int seed
+		{
+			get { return _seed; }
+			set {
+				_seed = value;
+				_random = new System.Random(value);
+			}
+		}
+
+		/// <summary>
+		/// Between min (included) and max (excluded); max itself when max is not above min.
+		/// </summary>
+		public static int Range(int min, int max)
+		{
+			if (max <= min) {
+				return min;
+			}
+			return _random.Next(min, max);
+		}
+
+		/// <summary>
+		/// Between min and max, both included.
+		/// </summary>
+		public static float Range(float min, float max)
+		{
+			return min + (float)_random.NextDouble() * (max - min);
+		}
+
+		public static float value
+		{
+			get { return (float)_random.NextDouble(); }
+		}
+
+		public static Vector2 insideUnitCircle
+		{
+			get {
+				double angle = _random.NextDouble() * 2.0 * Math.PI;
+				double radius = Math.Sqrt(_random.NextDouble());
+				return new Vector2((float)(Math.Cos(angle) * radius), (float)(Math.Sin(angle) * radius));
+			}
+		}
+
+		public static Vector3 onUnitSphere
+		{
+			get {
+				double z = _random.NextDouble() * 2.0 - 1.0;
+				double angle = _random.NextDouble() * 2.0 * Math.PI;
+				double r = Math.Sqrt(1.0 - z * z);
+				return new Vector3((float)(r * Math.Cos(angle)), (float)(r * Math.Sin(angle)), (float)z);
+			}
+		}
+
+		public static Vector3 insideUnitSphere
+		{
+			get { return onUnitSphere * (float)Math.Pow(_random.NextDouble(), 1.0 / 3.0); }
+		}
+
+		public static Quaternion rotation
+		{
+			get { return Quaternion.AngleAxis(Range(0f, 360f), onUnitSphere); }
+		}
+	}
+}
