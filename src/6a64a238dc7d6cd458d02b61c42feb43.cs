@@ -416,7 +416,10 @@ public class RecipeFactory : BaseBehaviour
 				break;
 			}
 
-			_waitingRecipes.Add(recipe);
+			// Mended: each failed retry added the recipe again; it is kept once.
+			if (!_waitingRecipes.Contains(recipe)) {
+				_waitingRecipes.Add(recipe);
+			}
 		}
 
 		// A start consumed components, so older waiting entries are dropped and rebuilt on the
@@ -469,7 +472,10 @@ public class RecipeFactory : BaseBehaviour
 		}
 
 		GameEvent gameEvent = new GameEvent(GameEventTypes.ProduceProduct, GameEventCategories.Produce);
-		BaseProduct product = _targetRecipe.view.slot.baseProduct;
+		// Mended: the product was read from the view's product slot, which an internal recipe never
+		// has (a NullReferenceException, no event) and which the view now lets go on finishing; the
+		// recipe's own base product has the same type and components.
+		BaseProduct product = _targetRecipe.baseProduct;
 		gameEvent.productType = product.productType;
 		gameEvent.components = product.fruitComponents.ToArray();
 		gameEvent.count = _targetRecipe.productCount;
@@ -510,10 +516,10 @@ public class RecipeFactory : BaseBehaviour
 	protected override void _Update()
 	{
 		base._Update();
-		// Product differs from Count, so OnSlotDataUpdate returns at once and the retry stops
-		// there.
+		// Mended: the retry went in as Product, which OnSlotDataUpdate ignores, so a waiting recipe
+		// never started when a product slot freed; it goes in as Count now.
 		if (_waitingRecipes.Count > 0) {
-			OnSlotDataUpdate(SlotDataTypes.Product, null);
+			OnSlotDataUpdate(SlotDataTypes.Count, null);
 		}
 	}
 

@@ -192,9 +192,8 @@ public class ActionQuest : BaseQuest {
 						if(!SCheckFruits(_data, gameEvent.components, false)) {
 							return;
 						}
-						// With product type None this returns in both cases, so such events never
-						// count.
-						return;
+						// Mended: a second, unconditional return here kept such events from ever
+						// counting.
 					} else {
 						ProductComponent[] productComponents = _data.randomQuest ? _data.randomQuestProductComponents : _data.productComponents;
 						if(data.productType != ProductTypes.SimpleFruit) {

@@ -318,7 +318,8 @@ public class AdditionalQuestRenderer : QuestRenderer
 	{
 		base.ComponentStageInit();
 
-		_recyclerBoxes = new ObjectRecycler( Resources.Load( "neighbor.quests.box.prefab" ) as GameObject );
+		// Mended: this took the neighbour box prefab, while the dev path (_Awake) uses the lift box.
+		_recyclerBoxes = new ObjectRecycler( Resources.Load( "lift.quests.box.prefab" ) as GameObject );
 		freeQuestSlots = allowedIndexes.Count;
 	}
 	//-------------------------------------------------------------------------

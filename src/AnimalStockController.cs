@@ -18,6 +18,9 @@ public class AnimalStockController : BaseBehaviour
 	private void AnimalCountChangedHandler(int oldValue, int newValue)
 	{
 		_countAnimal = newValue;
+		// Mended: at 0 Update hid the object and, inactive, never ran again to show it; the change
+		// is applied here as well.
+		DoUpdate();
 	}
 	
 	protected virtual void DoUpdate()

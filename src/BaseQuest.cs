@@ -121,6 +121,7 @@ public class BaseQuest : ISerializable {
     protected bool _starsTimout;
     protected int _questCustomerUid = -1;
     protected bool _animatingCrystals;
+    protected bool _shopLocked;
 
     protected GameEvent _lastGameEvent;
     protected QuestSettings _questSettings;
@@ -817,9 +818,10 @@ public class BaseQuest : ISerializable {
         if (!_CheckStrickFlow()) {
             return;
         }
-        if (data.lockShop) {
-            // Each increment is matched by a decrement in _FireFinishedQuest, so the shop stays
-            // locked until the quest finishes.
+        // Mended: this runs again on every item-count change and locked the shop each time, while
+        // _FireFinishedQuest unlocks it once, so the shop stayed locked; it now locks once.
+        if (data.lockShop && !_shopLocked) {
+            _shopLocked = true;
             GuiService.instance.guiManager.guiShopManager.lockedCounter++;
         }
         if (_timesToCompleteCounter > _data.timesToComplete) {
@@ -1185,7 +1187,8 @@ public class BaseQuest : ISerializable {
     }
 
     protected void _FireFinishedQuest() {
-        if (data.lockShop) {
+        if (data.lockShop && _shopLocked) {
+            _shopLocked = false;
             GuiService.instance.guiManager.guiShopManager.lockedCounter--;
         }
         _FireFinishedQuest(this);

@@ -107,7 +107,8 @@ public class BaseQuestItem : QuestItem
 			int index = 0;
             
             Debug.Log(1);
-            if (diaryController != null)
+            // Mended: the check was inverted, so the controller was never taken and _AddTask threw.
+            if (diaryController == null)
             {
                 Debug.Log(2);
                 diaryController = NGUIDiaryController.Instance;

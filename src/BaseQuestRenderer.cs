@@ -91,16 +91,16 @@ public class BaseQuestRenderer : QuestRenderer
 	protected override void OnStartQuest( BaseQuest quest )
 	{
 		GameObject goQuest = null;
-		// On the first start of a quest a null item is recorded under its uid, so a later start of
-		// the same uid reaches Init on a null object.
-		if( !_startedItems.TryGetValue( quest.uid, out goQuest ) )
+		// Mended: the first start records a null item under the quest's uid, and a restart called
+		// Init on it and threw; a restart now fills the diary and the panel again, as the first does.
+		if( !_startedItems.TryGetValue( quest.uid, out goQuest ) || goQuest == null )
 		{
 			diaryController = NGUIDiaryController.Instance;
 			diaryController.Init(quest);
 			
 			NGUIQuestPanelController.Instance.Init(quest);
 
-			_startedItems.Add( quest.uid, goQuest );
+			_startedItems[quest.uid] = goQuest;
 		}
 		else
 		{
@@ -161,6 +161,8 @@ public class BaseQuestRenderer : QuestRenderer
 	//-------------------------------------------------------
 	private void _SetupPersonCustomer(PersonCustomerTypes person)
 	{
+		// Mended: the body was empty, so the quest giver's picture was never set.
+		spritePerson.spriteName = SPersonTypeToCustomer( person );
 	}
 	//-------------------------------------------------------------------------
 	protected override void _Awake()

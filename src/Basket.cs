@@ -82,11 +82,11 @@ public class Basket : D3Tool
 		ProductComponent productComponent = new ProductComponent();
 		product.productType = ProductTypes.SimpleFruit;
 		product.fruitComponents.Add(productComponent);
-		// The amount to add is read from product.count, which is set to 1 here while the requested
-		// count sits on the component.
-		product.count = 1;
+		// Mended: the requested count was put on the component and product.count was 1, so a
+		// single unit was added whatever count asked for. One fruit a unit, count units.
+		product.count = count;
 		productComponent.componentType = type;
-		productComponent.count = count;
+		productComponent.count = 1;
 
 		FruitSettingsManager settings = GameService.instance.fruitSettingsManager;
 		FruitSettings fruitSettings = null;

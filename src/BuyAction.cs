@@ -74,7 +74,9 @@ public class BuyAction : ToolAction
             }
             else
             {
-                return true;
+                // Mended: an unaffordable lift counted as bought, with no failure event.
+                FireActionGameEvent(targetActionController, availableAction, false);
+                return false;
             }
         }
 

@@ -85,6 +85,7 @@ public class BuyLift : BaseBehaviour{
 		else
 			ShowInbox(true);
         if (price != null)
-            price.text = Mathf.RoundToInt(Service.ShopService.instance.priceManager.GetProductSinglePrice(type) * 3).ToString();
+            // Mended: the label showed single price x 3, BuyAction charges single price x capacity.
+            price.text = Mathf.RoundToInt(Service.ShopService.instance.priceManager.GetProductSinglePrice(type) * capacity).ToString();
 	}
 }

@@ -236,45 +236,45 @@ public class CheatsController : MonoBehaviour
 		if(Input.GetKey(KeyCode.RightControl) || Input.GetKey(KeyCode.LeftControl))
 		{
             LevelTypes levelType = LevelTypes.None;
-			// The F keys are checked in order, so the lowest one held wins. Holding the key
-			// reloads on every frame.
-			if(Input.GetKey(KeyCode.F1))
+			// The F keys are checked in order, so the lowest one pressed wins. Mended: GetKey
+			// (held) reloaded the level on every frame the keys stayed down; a press loads once.
+			if(Input.GetKeyDown(KeyCode.F1))
 			{
 				levelType = LevelTypes.Level_1;
 			}
-			else if(Input.GetKey(KeyCode.F2))
+			else if(Input.GetKeyDown(KeyCode.F2))
 			{
 				levelType = LevelTypes.Level_2;
 			}
-			else if(Input.GetKey(KeyCode.F3))
+			else if(Input.GetKeyDown(KeyCode.F3))
 			{
 				levelType = LevelTypes.Level_3;
 			}
-			else if(Input.GetKey(KeyCode.F4))
+			else if(Input.GetKeyDown(KeyCode.F4))
 			{
 				levelType = LevelTypes.Level_4;
 			}
-			else if(Input.GetKey(KeyCode.F5))
+			else if(Input.GetKeyDown(KeyCode.F5))
 			{
 				levelType = LevelTypes.Level_5;
 			}
-			else if(Input.GetKey(KeyCode.F6))
+			else if(Input.GetKeyDown(KeyCode.F6))
 			{
 				levelType = LevelTypes.Level_6;
 			}
-			else if(Input.GetKey(KeyCode.F7))
+			else if(Input.GetKeyDown(KeyCode.F7))
 			{
 				levelType = LevelTypes.Level_7;
 			}
-			else if(Input.GetKey(KeyCode.F8))
+			else if(Input.GetKeyDown(KeyCode.F8))
 			{
 				levelType = LevelTypes.Level_8;
 			}
-			else if(Input.GetKey(KeyCode.F9))
+			else if(Input.GetKeyDown(KeyCode.F9))
 			{
 				levelType = LevelTypes.Level_9;
 			}
-			else if(Input.GetKey(KeyCode.F10))
+			else if(Input.GetKeyDown(KeyCode.F10))
 			{
 				levelType = LevelTypes.Level_10;
 			}

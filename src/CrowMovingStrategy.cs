@@ -67,10 +67,10 @@ public partial class CrowMovingStrategy : PetStrategy {
 			if(hMin == -1) { hMin = 1; }
 			if(hMax == -1) { hMax = gFieldController.gField.rows; }
 
-			// Picks a value counted down from wMax. With wMin 10 and wMax 30, the result lies in
-			// 1..20 rather than 10..30, and equal bounds give wMax - wMin = 0.
-			int column = wMax - (wMin + Random.Range(0, wMax - wMin));
-			int row = hMax - (hMin + Random.Range(0, hMax - hMin));
+			// Mended: the cell was wMax - (wMin + Random.Range(0, wMax - wMin)), which lies in
+			// 1..(wMax - wMin), so a crow asked for 10..30 hopped to 1..20; it lies in wMin..wMax.
+			int column = Random.Range(wMin, wMax + 1);
+			int row = Random.Range(hMin, hMax + 1);
 			
 			// Clamps to valid cell indices, since the bounds can exceed the field size.
 			if(column < 0) {column = 0;}

@@ -200,7 +200,8 @@ public class Effect
       return;
     }
     
-    // Leaving game mode pauses; entering it from any other mode unpauses.
+    // Leaving game mode pauses; entering it from any other mode unpauses. Mended: the mode was
+    // GameModes.game, which does not exist; play is GameModes.Play.
     if (oldMode == GameModes.Play) {
       Pause();
     }

@@ -39,6 +39,9 @@ public class EmotionController : MonoBehaviour {
 	/// ends.
 	/// </summary>
 	public void SetEmotion(EmotionType type, bool isTime = false){
+		// Mended: a lasting mood (isTime false) becomes the current one that mood steps start from and
+		// timed moods fall back to; it was set only in Start.
+		if(!isTime) currentEmotion = type;
 		if(isTimeEmotionEffect){
 			savedEmotion = type;
 			return;
@@ -61,7 +64,7 @@ public class EmotionController : MonoBehaviour {
 		// A second timed emotion is ignored until the first expires, so only one Invoke is pending
 		// at a time.
 		if(isTimeEmotionEffect) return;
-		SetEmotion(timeEmotion);
+		SetEmotion(timeEmotion, true);
 		isTimeEmotionEffect = true;
 		savedEmotion = currentEmotion;
 		
@@ -90,7 +93,9 @@ public class EmotionController : MonoBehaviour {
 		// Steps down from the emotion that will be shown once any timed effect ends, not from the
 		// one on screen.
 		var target = isTimeEmotionEffect ? savedEmotion : currentEmotion;
-		if((int)currentEmotion - 1 >= 0)
+		// Mended: the guard checks the mood it steps down from (it checked currentEmotion, and a SAD
+		// target gave index -1).
+		if((int)target - 1 >= 0)
 			SetEmotion((EmotionType)((int)target - 1),false);
 	}
 	

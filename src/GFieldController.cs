@@ -127,7 +127,8 @@ public class GFieldController: EventDispatcher, IServiceStageInit {
         int wi = -1;
         if (WorldPositionToFieldPosition(item.templateBottomLeft + item.cachedTransform.position, out hi, out wi)) {
             if (_gField.rawGFieldController != null) {
-                absolutePaddings = _gField.rawGFieldController.PaddingsToAbsoluteCoordinates(item, hi, wi, _gField.cellHeight, _gField.cellWidth).ToArray();
+                // Mended: width and height were passed swapped against the parameters (cellWidth, cellHeight).
+                absolutePaddings = _gField.rawGFieldController.PaddingsToAbsoluteCoordinates(item, hi, wi, _gField.cellWidth, _gField.cellHeight).ToArray();
             } else {
                 return false;
             }
@@ -415,9 +416,8 @@ public class GFieldController: EventDispatcher, IServiceStageInit {
         // The int cast truncates toward zero; the earlier bounds checks keep the normalized value
         // non-negative, so this acts as a floor.
         wi = (int)(pos_normalize.x / width);
-        // Row index is derived by dividing by cell width too, so it is correct only while cells
-        // are square; with 10x20 cells, y = 45 gives row 4.
-        hi = (int)(pos_normalize.y / width);
+        // Mended: the row was pos.y / width, wrong for cells that are not square.
+        hi = (int)(pos_normalize.y / height);
         return true;
     }
 

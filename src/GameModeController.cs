@@ -3,6 +3,8 @@ using System;
 using System.Collections.Generic;
 using Service;
 
+// Mended: not serializable, so the scene never filled descriptors.
+[Serializable]
 public class SwitcherDecriptor
 {
 	public List<GameModes> gameModes;

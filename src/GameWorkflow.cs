@@ -208,6 +208,10 @@ public class GameWorkflow : MonoBehaviour
 	{
 		StopAllCoroutines();
 		
+		// Mended: the saved positions stayed marked used from the first load, so a replay brought
+		// back none of the tools, decor and stands of earlier levels.
+		GameService.instance.gameProgress.profile.profileProgress.roofProgress.progressData.positionSaver.Replay();
+		
 		StartCoroutine(_LoadRoof(model.currentRoof, model.currentRoof));
 	}
 
@@ -251,6 +255,14 @@ public class GameWorkflow : MonoBehaviour
 		
 		GameProgress_ progress = GameService.instance.gameProgress;
 		ProfileProgress profileProgress = progress.profile.profileProgress;
+		// Mended: nothing made the roof being loaded the current one, so the next and previous
+		// roofs, the completed level and the positions kept to American_1 Level_1. The map and
+		// the main menu are no level and leave the current level as it is.
+		if (!next.isMap && !next.isMainMenu)
+		{
+			model.currentRoof = next;
+			profileProgress.StartLevel(next.roofType, next.levelType);
+		}
 		RoofProgressData progressData = profileProgress.roofProgress.progressData;
 		// A level counts as first-time until its started flag is set. The flag is set here, before
 		// loading, so a replay or reload of the same level is never first-time again.
@@ -302,10 +314,13 @@ public class GameWorkflow : MonoBehaviour
 
 		// Saved positions are applied once per level by Load, which itself waits for
 		// OnLevelWasLoaded to set canLoadPositions back to true.
-		if (progressData.positionSaver != null)
+		// Mended: the map and the main menu, whose positions are never saved, took the level's
+		// items too, with no roof to put them on, and the load stopped there.
+		if (!next.isMap && !next.isMainMenu)
 			progressData.positionSaver.Load();
 
-		_WaitForBrief();
+		// Mended: called as a plain method it never ran, so loading ended while a brief played.
+		yield return StartCoroutine(_WaitForBrief());
 		
 		_currentOperation = null;
 
@@ -451,16 +466,16 @@ public class GameWorkflow : MonoBehaviour
 					// Each seed shows its filled amount times the price. For example, price 10 and
 					// filled 3 give 30.
 					duration = Mathf.Max(duration, GameService.instance.effectManager.PlayMovableChangeEffect(Mathf.RoundToInt(pbd.price * seed.filled), pbd.currency, true, null, seed.cachedTransform));
+					// Mended: the money took price x the item's statistic count, which planting
+					// never lowers, not the seeds shown here.
+					levelProgress.progressData.money += pbd.price * seed.filled;
 				}
 					
 
 				if (Utils.GetValidatedComponent<AlphaEffect>(seed.gameObject, out alphaEffect))
 					alphaEffect.StartEffect(duration);
 			}
-			
-			if (pbd != null)
-				levelProgress.progressData.money += (pbd.price * item.count);
-			}
+		}
 
 
 		yield return new WaitForSeconds(duration);
@@ -516,9 +531,11 @@ public class GameWorkflow : MonoBehaviour
 				if (Utils.GetValidatedComponent<AlphaEffect>(plant.gameObject, out alphaEffect))
 					alphaEffect.StartEffect(duration);
 			}
-			
-			levelProgress.progressData.money += bonus;
 		}
+		
+		// Mended: the running total of every type was added after each type, so the first type's
+		// fruit was paid again for each later one.
+		levelProgress.progressData.money += bonus;
 
 		yield return new WaitForSeconds(duration);
 		
@@ -818,11 +835,13 @@ public class GameWorkflow : MonoBehaviour
 				}
 				
 				
+				// Mended: these waits took the plain timer, so briefPause and a click ahead
+				// (briefTimeCounter) did not reach them; the panel's wait honours both.
 				if (config.isWaiter)
-					yield return StartCoroutine(_BreakableWait(config.duration));
+					yield return StartCoroutine(_BreakableWait(briefPanel, config.duration));
 				
 				if (postWait > 0)
-					yield return StartCoroutine(_BreakableWait(postWait));
+					yield return StartCoroutine(_BreakableWait(briefPanel, postWait));
 			}
 		}
 		else
@@ -886,14 +905,15 @@ public class GameWorkflow : MonoBehaviour
 	private IEnumerator _BreakableWait(Single time)
 	{
 		Single timeCounter = 0;
+		// Mended: nothing cleared _skip, so one skip (or opening the exit menu) ended every later
+		// wait at once; a skip now ends only the wait under way.
+		_skip = false;
 		
 		while (true)
 		{
 			yield return null;
 			timeCounter += Time.deltaTime;
 			
-			// _skip ends every breakable wait at once. Nothing here clears it, so it also cuts
-			// short any later brief.
 			if (timeCounter >= time || _skip)
 				break;
 		}
@@ -902,6 +922,7 @@ public class GameWorkflow : MonoBehaviour
 	private IEnumerator _BreakableWait(UIPanel brief, Single time)
 	{
 		briefTimeCounter = 0;
+		_skip = false;
 
 		while (true)
 		{
@@ -1130,6 +1151,13 @@ public class GameWorkflow : MonoBehaviour
 		
 		// Waits while the splash is alive. The wait is skipped in dev mode, in the Splash scene,
 		// or when the prefab has no Splash component.
+		// Mended: nothing started the producer and studio logos, so the splash never showed and
+		// the two show times were unused; each logo now runs in turn for its time.
+		if (!_devMode && !Application.loadedLevelName.Equals("Splash") && splash != null)
+		{
+			yield return splash.StartCoroutine(splash.ActivateProducerSplash(splashProducerShowTimeInSeconds));
+			yield return splash.StartCoroutine(splash.ActivateDevSplash(splashDevShowTimeInSeconds));
+		}
 		while (!_devMode && !Application.loadedLevelName.Equals("Splash") && splash != null && splash.alive)
 			yield return null;
 	}

@@ -56,9 +56,12 @@ public class GlowingController : MonoBehaviour, IHandlersStageInit {
 				_lastMode = Service.GameService.instance.mode;
 				
 				_isAllowedGameMode = BaseBehaviour.IsAllowedGameMode(allowedGameModes);
-				if (!_isAllowedGameMode) 
+				// Mended: isGlowing = false came back here and was ignored as the mode is now
+				// disallowed, so a glowing object stayed lit; the glow is taken off directly.
+				if (!_isAllowedGameMode && _isGlowing) 
 				{
-					isGlowing = false;
+					meshRenderer.material = _keyMaterial;
+					_isGlowing = false;
 				} 
 			}
 			return _isAllowedGameMode;
@@ -91,7 +94,8 @@ public class GlowingController : MonoBehaviour, IHandlersStageInit {
 		if (!ms.TryToGetMaterial(MaterialTypes.Glowing, _keyMaterial, out _chachedGlowingMaterial)) {
 			Material m			=  new Material(_keyMaterial);
 			m.shader			=  Shader.Find("Custom/Tone Colorizer Transparent");
-			m.SetColor("_Color", new Color(242F, 217F, 122F, 120F));
+			// Mended: the tint was given in 0-255, where Color takes 0-1.
+			m.SetColor("_Color", new Color(242F / 255F, 217F / 255F, 122F / 255F, 120F / 255F));
 		
 			// The new material is cached only if the service registers it.
 			if (ms.AddMaterial(MaterialTypes.Glowing, _keyMaterial, m)) {

@@ -3,8 +3,7 @@ using UnityEngine;
 public class HotkeysManager : MonoBehaviour
 {
     /// <summary>
-    /// Never set to true in this class, so Escape always triggers exit unless the flag is changed
-    /// elsewhere.
+    /// Set when Escape opens the exit dialog, cleared when the dialog is cancelled.
     /// </summary>
     private bool isExitDialogShown = false;
     void OnEnable()
@@ -23,6 +22,8 @@ public class HotkeysManager : MonoBehaviour
         if(Input.GetKeyDown(KeyCode.Escape) && !isExitDialogShown)
         {
             Service.GameService.instance.gameWorkflow.Exit();
+            // Mended: never set, so Escape with the dialog open asked to exit again.
+            isExitDialogShown = true;
         }
         if(Input.GetKeyDown(KeyCode.Return) && UIFirstStartController.Instance != null)
             UIFirstStartController.Instance.OnCreate();

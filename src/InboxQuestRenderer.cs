@@ -17,6 +17,49 @@ public class InboxQuestRenderer : QuestRenderer
 	private Dictionary<int, BaseQuest> _inboxQuests = new Dictionary<int, BaseQuest>();
 	private Dictionary<int, GameObject> _inboxItems = new Dictionary<int, GameObject>();
 	//-------------------------------------------------------------------------
+	// Mended: the renderer took no quest events and nothing put a quest in the inbox, so every
+	// handler below returned at once and no inbox box ever appeared.
+	public override void QuestHandlers( BaseQuest quest, bool addHandlers )
+	{
+		base.QuestHandlers( quest, addHandlers );
+
+		if( addHandlers )
+		{
+			quest.onInboxQuest += OnInboxQuest;
+			quest.onStartQuest += OnStartQuest;
+			quest.onInboxTimeoutQuest += OnTimeoutInboxQuest;
+			quest.onTimeoutQuest += OnTimeoutQuest;
+		}
+		else
+		{
+			quest.onInboxQuest -= OnInboxQuest;
+			quest.onStartQuest -= OnStartQuest;
+			quest.onInboxTimeoutQuest -= OnTimeoutInboxQuest;
+			quest.onTimeoutQuest -= OnTimeoutQuest;
+		}
+	}
+
+	//-------------------------------------------------------------------------
+	public override bool CanRender()
+	{
+		return true;
+	}
+
+	//-------------------------------------------------------------------------
+	protected override void OnInboxQuest( BaseQuest quest )
+	{
+		GameObject goQuest = _recyclerBoxes.nextFree;
+		goQuest.transform.parent = inboxTable.transform;
+		goQuest.GetComponent<InboxQuestItem>().Init( quest );
+
+		_inboxQuests.Add( quest.uid, quest );
+		_inboxItems.Add( quest.uid, goQuest );
+		inboxTable.repositionNow = true;
+
+		base.OnInboxQuest( quest );
+	}
+
+	//-------------------------------------------------------------------------
 	protected override void OnStartQuest( BaseQuest quest )
 	{
 		// Each handler returns early for quests not in the inbox, so events for other quests are

@@ -96,10 +96,12 @@ public class LocalizationManager : MonoBehaviour
 
 	public void Export(string path)
 	{
-		Dictionary<LocalizationRepositoryTypes, TranslationRepository> repoCash =
-			new Dictionary<LocalizationRepositoryTypes, TranslationRepository>();
+		// Mended: each repository type had its own document, yet every type is written to the same
+		// per-language file (RepositoryTypeToPath), so the file kept only the last type's strings.
+		// Types that share a file now share one document, keyed by that file.
+		Dictionary<string, TranslationRepository> repoCash = new Dictionary<string, TranslationRepository>();
 
-		Dictionary<LocalizationRepositoryTypes, XmlNode> xNodeCash = new Dictionary<LocalizationRepositoryTypes, XmlNode>();
+		Dictionary<string, XmlNode> xNodeCash = new Dictionary<string, XmlNode>();
 
 		Object[] localizers = GameObject.FindObjectsOfType(typeof(BaseLocalizer));
 
@@ -121,19 +123,20 @@ public class LocalizationManager : MonoBehaviour
 
 			if (lastRepoType != localizer.repositoryType)
 			{
-				if (!xNodeCash.TryGetValue(localizer.repositoryType, out parentNode))
+				string file = model.RepositoryTypeToPath(localizer.repositoryType);
+				if (!xNodeCash.TryGetValue(file, out parentNode))
 				{
 					XmlDocument doc = new XmlDocument();
 					parentNode = doc.CreateNode(XmlNodeType.Element, TAG_STRINGS, string.Empty);
 					doc.AppendChild(parentNode);
-					xNodeCash.Add(localizer.repositoryType, parentNode);
+					xNodeCash.Add(file, parentNode);
 				}
 
 
-				if (!repoCash.TryGetValue(localizer.repositoryType, out saxRepo))
+				if (!repoCash.TryGetValue(file, out saxRepo))
 				{
 					saxRepo = new TranslationRepository();
-					repoCash.Add(localizer.repositoryType, saxRepo);
+					repoCash.Add(file, saxRepo);
 				}
 			}
 
@@ -185,13 +188,11 @@ public class LocalizationManager : MonoBehaviour
 
 		bool error = false;
 
-		foreach (LocalizationRepositoryTypes type in xNodeCash.Keys)
+		foreach (string type in xNodeCash.Keys)
 		{
 			try
 			{
-				// All types share one file per language, so each type's document overwrites the
-				// last one written.
-				string fullPath = path + model.RepositoryTypeToPath(type);
+				string fullPath = path + type;
 				Directory.CreateDirectory(Path.GetDirectoryName(fullPath));
 				XmlDocument doc = xNodeCash[type].OwnerDocument;
 				// Files are written as UTF-8 whatever encoding the model holds.

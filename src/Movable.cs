@@ -72,11 +72,12 @@ public class Movable : BaseBehaviour
 
         speed = mementoComponent.GetFieldValue<float>(FLOAT_SPEED);
         _isDiffInited = mementoComponent.GetFieldValue<bool>(BOOL_IS_DIFF_INITED);
-        _currentTarget = mementoComponent.GetFieldValue<Vector3>(VECTOR3_CURERNT_TARGET);
-        _diff = mementoComponent.GetFieldValue<Vector3>(VECTOR3_DIFF);
+        // Mended: the vectors are saved as float[] and were read back as Vector3, a cast that threw.
+        _currentTarget = _currentTarget.ToVector3(mementoComponent.GetFieldValue<float[]>(VECTOR3_CURERNT_TARGET));
+        _diff = _diff.ToVector3(mementoComponent.GetFieldValue<float[]>(VECTOR3_DIFF));
         _angle = mementoComponent.GetFieldValue<float>(FLOAT_ANGLE);
         _step = mementoComponent.GetFieldValue<float>(FLOAT_STEP);
-        _target = mementoComponent.GetFieldValue<Vector3>(VECTOR3_TARGET);
+        _target = _target.ToVector3(mementoComponent.GetFieldValue<float[]>(VECTOR3_TARGET));
         _targetUpdated = mementoComponent.GetFieldValue<bool>(BOOL_TARGET_UPDATED);
     }
 

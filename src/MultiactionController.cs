@@ -142,7 +142,8 @@ public class MultiactionController : BaseBehaviour, IServiceStageInit
 	public void Reset()
 	{
 		_startActionController = null;
-		_isMultiaction = false;
+		// Mended: the backing field was written, so onMultiactionChanged never told of the drag's end.
+		isMultiaction = false;
 		_actions = null;
 	}
 

@@ -46,6 +46,7 @@ public class NGUIDiaryController : MonoBehaviour
 	[SerializeField] private Transform[] vertSeparators;
 	
 	private int lastCount=-1;
+	private string _titleKey;
 	/// <summary>
 	/// Expects a ComposeQuest; each child quest fills one visualTasks slot, so there must be at
 	/// least as many slots as child quests.
@@ -58,7 +59,11 @@ public class NGUIDiaryController : MonoBehaviour
 		var title = string.Empty;
 		if(locManager != null)
 			title = locManager.Translate(LocalizationRepositoryTypes.None, profileProgress.roofUid.ToString());
-		title = title + " "+locManager.Translate(LocalizationRepositoryTypes.None, levelTitle.text) + " ";
+		// Mended: the title key is the label's text from the scene, kept once; building from the
+		// label's current text appended each new title to the last one.
+		if(_titleKey == null)
+			_titleKey = levelTitle.text;
+		title = title + " "+locManager.Translate(LocalizationRepositoryTypes.None, _titleKey) + " ";
 		// Keeps only the part of the level uid after the first underscore as the level number;
 		// with no underscore IndexOf gives -1 and the whole uid is used.
 		title += profileProgress.roofProgress.levelUid.ToString().Substring(profileProgress.roofProgress.levelUid.ToString().IndexOf("_")+1);

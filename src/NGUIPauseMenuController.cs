@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Pause menu buttons; Menu, Level Map and Replay only log.
+/// Pause menu buttons.
 /// </summary>
 public class NGUIPauseMenuController : MonoBehaviour {
 	
@@ -15,11 +15,15 @@ public class NGUIPauseMenuController : MonoBehaviour {
 	private void OnMenu()
 	{
 		Debug.Log("On Menu");
+		// Mended: the button only wrote a log line.
+		Service.GameService.instance.gameWorkflow.OnMainMenu();
 	}
 	
 	private void OnLevelMap()
 	{
 		Debug.Log("On Level Map");
+		// Mended: the button only wrote a log line.
+		Service.GuiService.instance.guiManager.OnMap(gameObject);
 	}
 	
 	private void OnSettings()
@@ -30,5 +34,7 @@ public class NGUIPauseMenuController : MonoBehaviour {
 	private void OnReplay()
 	{
 		Debug.Log("On Replay");
+		// Mended: the button only wrote a log line.
+		Service.GameService.instance.gameWorkflow.OnReplayRoof();
 	}
 }

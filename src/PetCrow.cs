@@ -188,6 +188,15 @@ public partial class PetCrow : Pet, IPetCrow
 			
 			if(strategy == null) {Deactivate(); return false; }
 			
+			// Mended: crowLastAttackTime was never set, so once game time passed
+			// movingAroundTimeOut a crow never attacked twice in a row. It marks when the crow goes
+			// on the attack from anything else (before Init, which makes the strategy current), and
+			// attacks follow each other for that long.
+			if(strategy == _attacking && _currentPetStrategy != _attacking)
+			{
+				crowLastAttackTime = GameService.instance.currentTime;
+			}
+
 			if(strategy.Init(this) == false) { Deactivate(); return false; }
 			
 			AddHandlers(strategy);
@@ -245,9 +254,12 @@ public partial class PetCrow : Pet, IPetCrow
 			return _fromRoof;
 		}
 		
+		// Mended: the cases for the flights were CrowStartProgram and CrowMovingFromRoof, types of
+		// no strategy the crow runs, so an interrupted flight onto or off the roof deactivated the
+		// crow; they are the types of _start and _fromRoof.
 		switch(_currentPetStrategy.type)
 		{
-		case PetStrategyTypes.CrowStartProgram:
+		case PetStrategyTypes.CrowMovingToRoof:
 			return _idle;
 			
 		case PetStrategyTypes.CrowAtackingProgram:
@@ -256,7 +268,7 @@ public partial class PetCrow : Pet, IPetCrow
 		case PetStrategyTypes.CrowIdleProgram:
 			return _attacking;
 			
-		case PetStrategyTypes.CrowMovingFromRoof:
+		case PetStrategyTypes.CrowMovingFromRoofProgram:
 			return _fromRoof;
 		}
 		

@@ -220,6 +220,15 @@ public class PlantStateManager : IStateManager
 			return;
 		
 		currentState.AfterUpdate();
+
+		// Mended: nothing changed _currentStateIndex, so a plant never left its first state. A
+		// finished state hands on to the next one.
+		if (currentState.isDone)
+		{
+			currentState.Deactivate(false);
+			_currentStateIndex++;
+			Activate();
+		}
 	}
 	
 	public void	Deactivate(bool force)

@@ -44,4 +44,13 @@ public class PotLevelContextItem : LevelContextItem
         }
         base.UpdateModel();
     }
+
+    /// <summary>
+    /// Mended: there was no UpdateView, so a loaded layout never gave the pot its saved state.
+    /// </summary>
+    public override void UpdateView ()
+    {
+        pot.GetComponentInChildren<PotActionController>().stateManager.startStateIndex = localModel.startStateIndex;
+        base.UpdateView();
+    }
 }

@@ -37,4 +37,13 @@ public class PotPositionContextItem : LevelContextItem
         localModel.isFree = potPosition.isFree;
         base.UpdateModel();
     }
+
+    /// <summary>
+    /// Mended: there was no UpdateView, so a loaded layout never restored the free flag.
+    /// </summary>
+    public override void UpdateView ()
+    {
+        potPosition.isFree = localModel.isFree;
+        base.UpdateView();
+    }
 }

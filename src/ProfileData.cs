@@ -99,6 +99,7 @@ public class ProfileData : MonoBehaviour
 		set
 		{
 			_viewValue = value;
+			UpdateLabel();
 		}
 	}
 
@@ -226,8 +227,8 @@ public class ProfileData : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Only accumulates the delta into _viewValue. The label text changes when UpdateLabel is
-	/// called. For example, a change from 100 to 150 adds 50.
+	/// Adds the delta to the shown value and the label, e.g. a change from 100 to 150 adds 50.
+	/// Mended: the delta went into _viewValue only, so the label kept its old text.
 	/// </summary>
 	private void OnMoneyChanges(Service.DigitalDataTypes dataType, float oldValue, float newValue)
 	{
@@ -247,12 +248,12 @@ public class ProfileData : MonoBehaviour
 		// currency-change effect.
 		if (type == ProfileDataTypes.ProfileMoney)
 		{
-			_viewValue += newValue - oldValue;
+			viewValue += newValue - oldValue;
 			Service.GameService.instance.effectManager.PlayCurrencyChangeEffect(Mathf.RoundToInt(newValue - oldValue), Service.CurrencyTypes.Money, true, false, false, false, cachedTransform, false);
 		}
 		else
 		{
-			_viewValue += newValue - oldValue;
+			viewValue += newValue - oldValue;
 		}
 	}
 
@@ -270,7 +271,7 @@ public class ProfileData : MonoBehaviour
 		// Only ProfileStars labels track crystal deltas.
 		if (type == ProfileDataTypes.ProfileStars)
 		{
-			_viewValue += newValue - oldValue;
+			viewValue += newValue - oldValue;
 			Service.GameService.instance.effectManager.PlayCurrencyChangeEffect(Mathf.RoundToInt(newValue - oldValue), Service.CurrencyTypes.Crystals, true, false, false, false, cachedTransform, false);
 		}
 	}

@@ -6,13 +6,29 @@ public class ProfilesCreateButton : MonoBehaviour
 
 	public UIInput input;
 
+	/// <summary>
+	/// Mended: the body was empty. A valid new name becomes the current profile and joins the list,
+	/// so the next click on it loads it.
+	/// </summary>
 	private void CreateProfile()
 	{
+		if (profileNameChangeProcessor.validate(input.text) != 0)
+		{
+			return;
+		}
+		Service.PercistanceService.instance.CreateProfile(input.text);
+		textList.Add(input.text);
 	}
 
+	/// <summary>
+	/// Mended: this called ProfileService.LoadProfile(true), the dev flag, which reads no file and
+	/// ignores the name. The current profile is saved, then the typed one is read, as
+	/// UIProfilesMenuController.LoadPlayer does.
+	/// </summary>
 	private void LoadProfile()
 	{
-		if (!Service.ProfileService.instance.LoadProfile(true))
+		Service.ProfileService.instance.SaveProfile(false);
+		if (!Service.PercistanceService.instance.LoadProfile(input.text))
 		{
 			input.text = "invalid name";
 		}

@@ -266,6 +266,7 @@ public class QuestCustomer : EventDispatcher
 		quest.questSettings.added = true;
 		quest.questSettings.addedTime = _timer;
 		quest.questSettings.appearTimeCounter = 0;
+		this._lastBaseQuestSettingsIndex = quest.settingsIndex;
 		this._questCounter++;
 		quest.Reset();
 
@@ -612,6 +613,8 @@ public class QuestCustomer : EventDispatcher
 		// restart them. Dictionary.Add throws on a repeated index, and it needs the Base
 		// customer's dictionary.
 		this._cachedQuests.Add(quest.settingsIndex, quest);
+		// Mended: the index was read by NextBaseQuest but never set, so the chain never moved on.
+		this._lastBaseQuestSettingsIndex = settingsIndex;
 	    }
 	    this._QuestHandlers(quest, true);
 	    this._addedQuests.Add(uid, quest);

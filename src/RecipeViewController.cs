@@ -34,10 +34,21 @@ public class RecipeViewController : MonoBehaviour, IRecipeView, ILinkStageInit
 	}
 
 	/// <summary>
-	/// Does nothing here, so ready results pushed through IRecipeView change nothing on this view.
+	/// Mended: the body was empty, so the row never showed whether its recipe could start. The start
+	/// button is enabled while the recipe is ready and disabled otherwise; a row without one, like
+	/// a row without a time label, shows nothing.
 	/// </summary>
 	public void Ready(bool ready)
 	{
+		if (buttonStart == null) {
+			return;
+		}
+		if (ready) {
+			buttonStart.Enable();
+		}
+		else {
+			buttonStart.Disable();
+		}
 	}
 
 	/// <summary>
@@ -76,9 +87,20 @@ public class RecipeViewController : MonoBehaviour, IRecipeView, ILinkStageInit
 		StartCoroutine(_Init());
 	}
 
+	/// <summary>
+	/// Mended: ResetTime takes the working-time handler off again, but nothing put it on, so the
+	/// row's time never counted down; the row whose recipe starts puts it on now.
+	/// </summary>
 	public bool StartWork()
 	{
-		return OnStart();
+		if (!OnStart()) {
+			return false;
+		}
+		if (_dataModel != null && !_handlerWasAdded) {
+			_handlerWasAdded = true;
+			_dataModel.onWorkingTimeCounterChanged += WorkingTimeCounterChanged;
+		}
+		return true;
 	}
 
 	private IEnumerator _Init()
@@ -168,8 +190,12 @@ public class RecipeViewController : MonoBehaviour, IRecipeView, ILinkStageInit
 			Ready(false);
 		}
 		else {
+			// Mended: the slot was kept after the product was placed, so when another recipe
+			// finished later this view put its own product again into that slot once it was free,
+			// or into the other recipe's slot. Only the view whose recipe ran still holds one.
 			if (_cachedSlot != null) {
 				_cachedSlot.Init(_recipe, _factory);
+				_cachedSlot = null;
 			}
 			Ready(_recipe.ready);
 			ResetTime();

@@ -46,14 +46,14 @@ public class Rotable : BaseBehaviour {
 
         // Fields must be read under the same keys _OnSaveScene writes.
         speed = mementoComponent.GetFieldValue<float>(FLOAT_SPEED);
-        _target = mementoComponent.GetFieldValue<Vector3>(VECTOR3_TARGET);
+        // Mended: the target is saved as float[] and was read back as Vector3, a cast that threw.
+        _target = _target.ToVector3(mementoComponent.GetFieldValue<float[]>(VECTOR3_TARGET));
         _targetUpdated = mementoComponent.GetFieldValue<bool>(BOOL_TARGET_UPDATED);
     }
     protected override void _OnSaveScene(MementoComponent mementoComponent) {
         base._OnSaveScene(mementoComponent);
 
         mementoComponent.AddField(FLOAT_SPEED, speed);
-        // The target is stored as an array, but load reads it as a Vector3.
         mementoComponent.AddField(VECTOR3_TARGET, _target.ToArray());
         mementoComponent.AddField(BOOL_TARGET_UPDATED, _targetUpdated);
     }

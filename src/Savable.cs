@@ -63,6 +63,7 @@ public class Savable : EventDispatcher {
         // A fresh memento is built on each save, and listeners add their fields before it is
         // returned.
         Memento memento = new Memento(_prefabName, uid);
+        memento.SetTransform(cachedTransform, gameObject.active);
         _FireSaveScene(memento);
         returnedList.Add(memento);
     }

@@ -2,7 +2,7 @@ using UnityEngine;
 using Service;
 
 /// <summary>
-/// Seed pack; filled has no setter, so seedFilled changes only through the field.
+/// Seed pack; each planting spends one of seedFilled.
 /// </summary>
 public class Seed : D3Tool
 {
@@ -27,6 +27,9 @@ public class Seed : D3Tool
 	public override int filled
 	{
 		get { return seedFilled; }
+		// Mended: without a setter UseToolAction's filled -= 1 went to Tool's empty one, so
+		// planting never spent a seed.
+		set { seedFilled = value; _FireUpdateSliderData(); }
     }
     public override int capacity
     {
@@ -139,9 +142,10 @@ public class Seed : D3Tool
             _fruitFamily = GameService.instance.fruitSettingsManager.GetFamily(product);
         }
 
-        // AutoSetup adds the statistic, and HandlersStageInit does too, so one seed can be counted
-        // more than once.
-        _AddStatistic(seedFilled);
+        // Mended: on the staged path HandlersStageInit, which InitFlow runs right after this,
+        // counts the seed as well, so it was counted twice; this counts only on the dev path.
+        if (ContextService.dev)
+            _AddStatistic(seedFilled);
     }
 
     public override void HandlersStageInit()

@@ -385,9 +385,9 @@ public class ShopLot
 		}
 		set
 		{
-			// Unlike onBuy, which replaces its handler, assigning here adds to the existing
-			// handlers, so assigning twice keeps both.
-			_onDataUpdate += value;
+			// Mended: this did `_onDataUpdate += value`, so `onDataUpdate += h` doubled the whole
+			// list and `-= h` removed nothing; the value is now assigned, as onBuy does.
+			_onDataUpdate = value;
 		}
 	}
 
@@ -491,7 +491,12 @@ public class ShopLot
 		}
 		set
 		{
-			_lockedLot = value;
+			// A change is reported, so the shop item redraws its lock and price.
+			if (_lockedLot != value)
+			{
+				_lockedLot = value;
+				_FireDataUpdate();
+			}
 		}
 	}
 
@@ -892,10 +897,9 @@ public sealed class ShopTransaction
 			return true;
 		}
 
-		// The counter is raised before spawning, and the step that reaches groupCount spawns
-		// nothing. With groupCount 3, the first two calls each spawn an object and the third only
-		// reports completion.
-		_groupCountCounter++;
+		// Mended: the counter was raised before spawning, so the step that reached groupCount
+		// spawned nothing and a single item was never spawned. Now each of the first groupCount
+		// steps spawns one object, and the step after the last reports completion.
 		if (!isCompleted)
 		{
 			_go = ResourcesService.instance.resourceManager.LoadFromResources(_obj) as GameObject;
@@ -930,9 +934,10 @@ public sealed class ShopTransaction
 			{
 				GameService.instance.statisticManager.ShowPotStandsFreePlaces(true);
 			}
+			_groupCountCounter++;
 		}
 
-		return isCompleted;
+		return false;
 	}
 
 	public bool Rollback()

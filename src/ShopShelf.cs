@@ -161,10 +161,12 @@ public class ShopShelf : MonoBehaviour, IRendererStageInit, ILinkStageInit
 	
 	/// <summary>
 	/// Puts the item under the table, links item, lot and shelf, and lays the table out again. A
-	/// hidden lot comes with a null item and only raises the notification.
+	/// hidden lot comes with a null item and only raises the notification. Either way this shelf
+	/// handles the lot's purchase.
 	/// </summary>
 	public void AddLot(ShopItem shopItem, ShopLot shopLot)
 	{
+		shopLot.onBuy = _OnBuy;
 		if (shopItem != null)
 		{
 			shopItem.transform.parent = _table.transform;
@@ -261,6 +263,75 @@ public class ShopShelf : MonoBehaviour, IRendererStageInit, ILinkStageInit
 	///////////////////////////////////////////////////////////
 	//  PRIVATE METHODS
 	///////////////////////////////////////////////////////////
+	
+	/// <summary>
+	/// ShopLot.Buy has checked the price. A locked lot is unlocked for its unlock price. A hidden
+	/// lot, such as a key bought at its lock, has nothing to place and is paid at once. Any other
+	/// lot opens the shop's transaction: its items follow the mouse one by one, and the lot is paid
+	/// when the last one is put down; a rollback takes nothing.
+	/// </summary>
+	private void _OnBuy(ProductBuyDescriptor descriptor, ShopLot shopLot)
+	{
+		if (shopLot.lockedLot)
+		{
+			_Unlock(descriptor, shopLot);
+			return;
+		}
+		if (shopLot.shopItem == null)
+		{
+			_Bought(shopLot);
+			return;
+		}
+		ShopTransaction transaction = ShopService.instance.shopManager.GetSingleTransaction(descriptor, shopLot.shelf.shelfType);
+		transaction.ResetData();
+		if (descriptor.lot.packType != PackTypes.None)
+		{
+			PriceManager priceManager = ShopService.instance.priceManager;
+			transaction.isPack = true;
+			transaction.cp = descriptor.lot.packType == PackTypes.Small ? priceManager.smallPackCapacity : priceManager.largePackCapacity;
+		}
+		transaction.obj = Resources.Load(descriptor.prefabName.Trim());
+		transaction.onClose = delegate { _Bought(shopLot); };
+		transaction.onRollback = delegate { ShopService.instance.FireCancelBuy(descriptor.lot); };
+		transaction.Open();
+		ShopService.instance.FireStartBuy(descriptor.lot);
+		transaction.NextStep();
+	}
+	
+	/// <summary>
+	/// Stock lots are the player's own and cost nothing. A limited lot has one less left.
+	/// </summary>
+	private void _Bought(ShopLot shopLot)
+	{
+		if (shopLot.shelf.shelfType != ShelfTypes.Stock)
+		{
+			_SubtractPrice(shopLot.productBuyDescriptor);
+		}
+		ShopService.instance.shopManager.UpdateStatistic(shopLot.lot, shopLot.lot.groupCount);
+		if (ShopService.instance.mandatoryLotsManager.AddBoughtLot(shopLot))
+		{
+			shopLot.count--;
+		}
+		shopLot._FireDataUpdate();
+		ShopService.instance.FireFinishBuy(shopLot.lot);
+	}
+	
+	private void _Unlock(ProductBuyDescriptor descriptor, ShopLot shopLot)
+	{
+		GameProgress_ gameProgress = Service.GameService.instance.gameProgress;
+		switch (descriptor.unlockCurrency)
+		{
+		case CurrencyTypes.Money:
+			gameProgress.profile.profileProgress.roofProgress.levelProgress.progressData.money -= descriptor.unlockPrice;
+			break;
+			
+		case CurrencyTypes.Crystals:
+			gameProgress.profile.profileProgress.progressData.crystals -= descriptor.unlockPrice;
+			break;
+		}
+		shopLot.lockedLot = false;
+		ShopService.instance.FireUnlockLot(shopLot);
+	}
 	
 	private bool _SubtractPrice(ProductBuyDescriptor descriptor)
 	{

@@ -33,7 +33,7 @@ public class Splash : MonoBehaviour
     }
 
     /// <summary>
-    /// Built once, on first read, from the working directory with a backslash separator, so the
+    /// Built once, on first read, from the working directory, so the
     /// folder is looked up next to the running program.
     /// </summary>
     public string path
@@ -42,7 +42,8 @@ public class Splash : MonoBehaviour
         {
             if (_path == string.Empty)
             {
-                _path = Directory.GetCurrentDirectory() + @"\splash\";
+                // Mended: the folder was joined with backslashes, which name no folder off Windows.
+                _path = Path.Combine(Directory.GetCurrentDirectory(), "splash") + Path.DirectorySeparatorChar;
             }
 
             return _path;

@@ -22,6 +22,8 @@ public class StarsCounterController : MonoBehaviour
 	
 	private void _InitSlider()
 	{
+		// Mended: nothing set _inited, so Update never moved the slider.
+		this._inited = true;
 	}
 	
 	private void Update()
@@ -33,14 +35,17 @@ public class StarsCounterController : MonoBehaviour
 		
 		if (this._nos != GameService.instance.questManager.levelMaxStars)
 		{
-			this._nos = this.slider.numberOfSteps = GameService.instance.questManager.levelMaxStars;
+			// Mended: a slider of n steps has n positions, 0 to max needs max + 1; with max steps 4 of
+			// 10 crystals showed as 4/9.
+			this._nos = GameService.instance.questManager.levelMaxStars;
+			this.slider.numberOfSteps = this._nos + 1;
 		}
 
 		// Zero maximum would divide by zero, so the value is left unchanged.
 		if (this._nos != 0)
 		{
 			this.slider.sliderValue = GameService.instance.gameProgress.profile.profileProgress.progressData.crystals
-				/ System.Convert.ToSingle(this.slider.numberOfSteps);
+				/ System.Convert.ToSingle(this._nos);
 		}		
 	}
 }

@@ -277,9 +277,10 @@ public class TaskController: MovementController, IServiceStageInit {
 		if (_tasksMoveTo.Count > 0) {
             min = _tasksMoveTo.Peek().target;
 		}
-		// Both values assigned above are overwritten here, so the move always starts from
-		// basePlace.
-		min = basePlace;
+		// Mended: min was overwritten with basePlace, so the character walked to the object's
+		// centre (a ground click to the ground object's) instead of the working place nearest to
+		// where it will stand, which _MinDistance, used nowhere, picks.
+		min = basePlace + _MinDistance(min, basePlace, targets);
 
         IActionTask moveToTask = AddMoveToTask(ref min, basePlace, targets);
 		IActionTask workingTask = AddWorkingTask(targetActionController, basePlace);

@@ -174,11 +174,12 @@ public class TicketManager : EventDispatcher {
         {
             if(!ticket.hold && ticket.type == TicketTypes.RepinFruitReady)
             {
-                // Assumes every harvest ticket is owned by a RepinFruitReadyState; any other owner
-                // makes repin null.
+                // Mended: a GatherFruitState opens these tickets too, and for it repin was null (a
+                // NullReferenceException); its plant is the one of its state manager.
                 RepinFruitReadyState repin = ticket.ownerState as RepinFruitReadyState;
+                Plant plant = repin != null ? repin.plant : (ticket.ownerState as GatherFruitState).stateManager.plant;
 
-                if(repin.plant.fruit == fruit)
+                if(plant.fruit == fruit)
                 {
                     return ticket;
                 }

@@ -174,7 +174,13 @@ public class ToolArea : MonoBehaviour
             tool.inhandsState.onStateActivate -= InhandsStateActivateHandler;
             tool.inhandsState.onStateDeactivate -= InhandsStateDeactivateHandler;
 
-            tool.onArrived -= ArrivedHandler;
+            // Mended: the handlers were added to the DraggingController but removed from tool.onArrived.
+            DraggingController _toolDraggingController = tool.GetComponent<DraggingController>();
+            if (_toolDraggingController != null)
+            {
+                _toolDraggingController.onArrived -= ArrivedHandler;
+                _toolDraggingController.onCompleteArrive -= CompleteArriveHandler;
+            }
             Destroy(gFieldItem.gameObject);
         }
     }

@@ -273,14 +273,16 @@ public class XMLContextBuilder : BaseContextBuilder
     }
 
     /// <summary>
-    /// Instantiates the named prefab under the parent, then applies local position and scale;
+    /// Places the named prefab's instance under the parent, then applies local position and scale;
     /// returns null only when prefabName is absent.
     /// </summary>
     private GameObject _BuildCommon( XmlNode goNode, Transform parent ) {
         UnityEngine.Object obj = null;
         if ( _LoadPrefab( goNode, out obj ) == false ) { return null; }
 
-        var go = GameObject.Instantiate( obj ) as GameObject;
+        // Mended: _LoadPrefab's LoadFromResources already gives an instantiated copy, and a second
+        // Instantiate left that copy behind in the scene.
+        var go = obj as GameObject;
         // The parent is set before the local values so they are taken relative to it.
         go.transform.parent = parent;
         go.transform.localPosition = _GetPosition( goNode );

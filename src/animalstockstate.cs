@@ -13,9 +13,8 @@ public class AnimalStockState : ConditionState {
 
     #region interface implementation
     public override bool ApplyAction(AvailableAction action, object[] args) {
-        // Only an active, unpaused state filters actions; when inactive or paused every action is
-        // counted.
-        if (isActive && !isPaused && !IsAllowedAction(action)) {
+        // Mended: the guard let an inactive or paused state count every action.
+        if (!isActive || isPaused || !IsAllowedAction(action)) {
             return false;
         }
         // args[0] must be a boxed int; this throws on an empty array or another type. Each report

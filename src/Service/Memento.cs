@@ -116,6 +116,19 @@ namespace Service
             info.AddValue(BOOL_ACTIVE, _active);
         }
 
+		/// <summary>
+		/// Mended: nothing ever filled the transform and activity, so a restored object stood at the
+		/// origin with zero scale, inactive. Savable records them here on save.
+		/// </summary>
+		public void SetTransform(Transform transform, bool active) {
+			_position = transform.position;
+			_localPosition = transform.localPosition;
+			_localScale = transform.localScale;
+			_rotation = transform.rotation;
+			_localRotation = transform.localRotation;
+			_active = active;
+		}
+
 		public MementoComponent GetMementoComponent(string key) {
 			int index = _keys.IndexOf(key);
 			if (index == -1) {

@@ -161,6 +161,9 @@ namespace Service
 			{
 				return false;
 			}
+			// Mended: only GetProfilesList made the profiles folder, and the first profile is saved
+			// before anything lists them, so that save found no folder.
+			Directory.CreateDirectory(PROFILES_PATH);
 			FileStream file = new FileStream(string.Format(PROFILE_PATH, GameService.instance.gameProgress.profile.descriptor.name), FileMode.Create, FileAccess.Write);
 			_formatter.Serialize(file, GameService.instance.gameProgress.profile);
 			Debug.Log("Save videoOptions.fullscreen: " + GameService.instance.gameProgress.profile.options.videoOptions.fullScreen.ToString());
@@ -200,9 +203,13 @@ namespace Service
 			GameService.instance.gameProgress.profile = GameService.instance.gameProgress.CreateProfile(profileName);
 			GameService.instance.gameProgress.profile.options.videoOptions.Set(options.videoOptions);
 			ProfileService.instance.SaveProfile(false);
+			_cachedProfiles = null;
 		}
 		public void DeleteProfile(string profileName)
 		{
+			// Mended: the cached list was read once and never renewed, so the old profile screen
+			// (ProfileService.profiles) kept listing deleted names and missed new ones.
+			_cachedProfiles = null;
 			File.Delete(string.Format(PROFILE_PATH, profileName));
 		}
 

@@ -208,7 +208,7 @@ namespace Service
 		}
 		
 		/// <summary>
-		/// Returns false only for a tutorial that was never recorded.
+		/// True for a tutorial finished on this level, or on any level when finished ones are skipped.
 		/// </summary>
 		public bool IsTutorialComlpleted(TutorialTypes type) 
 		{
@@ -220,7 +220,9 @@ namespace Service
 				return true;
 			}
 			else {
-				return true;
+				// Mended: this returned true as well, so the level and the skip setting had no
+				// effect; on another level a finished tutorial counts only when skipping is on.
+				return skipCompletedTutorials;
 			}
 			
 		}

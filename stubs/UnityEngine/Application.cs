@@ -1,57 +1,25 @@
 // Stand-in of the Unity engine (UnityEngine): Application (levels, quit, paths), AsyncOperation and WWW.
 using System;
 using System.IO;
-using System.Text;
 
 namespace UnityEngine
 {
-	public enum RuntimePlatform
-	{
-		OSXEditor = 0,
-		OSXPlayer = 1,
-		WindowsPlayer = 2,
-		OSXWebPlayer = 3,
-		OSXDashboardPlayer = 4,
-		WindowsWebPlayer = 5,
-		WindowsEditor = 7,
-		IPhonePlayer = 8,
-		Android = 11,
-		LinuxPlayer = 13
-	}
-
 	public static class Application
 	{
 		internal static int _loadedLevel;
 		internal static string _loadedLevelName = "";
 		internal static bool _quitCancelled;
 
-		public static bool runInBackground = true;
-		public static int targetFrameRate = -1;
-
+		/// <summary>
+		/// The last address given to OpenURL.
+		/// </summary>
 		public static string lastOpenedURL;
 
 		public static int loadedLevel { get { return _loadedLevel; } }
 		public static string loadedLevelName { get { return _loadedLevelName; } }
 		public static bool isLoadingLevel { get { return World.pendingLevel != null; } }
-		public static int levelCount { get { return World.sceneNames.Count; } }
 		public static bool isPlaying { get { return true; } }
 		public static bool isEditor { get { return false; } }
-		public static bool isWebPlayer { get { return false; } }
-		public static string unityVersion { get { return "4.3.4f1"; } }
-		public static string version { get { return "1.0"; } }
-
-		public static RuntimePlatform platform
-		{
-			get {
-				return Environment.OSVersion.Platform == PlatformID.Win32NT ? RuntimePlatform.WindowsPlayer
-					: OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
-			}
-		}
-
-		public static SystemLanguage systemLanguage
-		{
-			get { return SystemLanguage.English; }
-		}
 
 		/// <summary>
 		/// ./Data under the working directory, created on first use.
@@ -67,11 +35,6 @@ namespace UnityEngine
 		public static string persistentDataPath
 		{
 			get { return _Folder(Path.Combine("Data", "persistent")); }
-		}
-
-		public static string temporaryCachePath
-		{
-			get { return _Folder(Path.Combine("Data", "cache")); }
 		}
 
 		private static string _Folder(string relative)
@@ -95,11 +58,6 @@ namespace UnityEngine
 		public static void LoadLevel(string name)
 		{
 			World.RequestLevel(name);
-		}
-
-		public static AsyncOperation LoadLevelAsync(int index)
-		{
-			return World.RequestLevel(World.SceneName(index));
 		}
 
 		public static AsyncOperation LoadLevelAsync(string levelName)
@@ -135,86 +93,42 @@ namespace UnityEngine
 			lastOpenedURL = url;
 			Console.WriteLine("OpenURL: " + url);
 		}
-
-		public static void ExternalCall(string functionName, params object[] args)
-		{
-		}
-	}
-
-	public enum SystemLanguage
-	{
-		English = 10,
-		Russian = 30,
-		Unknown = 42
 	}
 
 	public class AsyncOperation : YieldInstruction
 	{
 		internal bool _isDone;
 
-		public bool isDone { get { return _isDone; } }
-		public float progress { get { return _isDone ? 1f : 0.9f; } }
-		public int priority;
-		public bool allowSceneActivation = true;
+		public bool isDone
+		{
+			get { return _isDone; }
+		}
 	}
 
 	/// <summary>
-	/// Reads file:// addresses at once; other addresses end with an error, as there is no network here.
+	/// Done at once: a file:// address of a missing file, or any other address (there is no network here), ends with an error.
 	/// </summary>
-	public sealed class WWW : IDisposable
+	public sealed class WWW
 	{
-		private readonly string _url;
-		private readonly byte[] _bytes;
 		private readonly string _error;
 
 		public WWW(string url)
 		{
-			_url = url;
-			if (url.StartsWith("file://")) {
-				string path = url.Substring(7);
-				try {
-					_bytes = File.ReadAllBytes(path);
-				} catch (Exception e) {
-					_error = "Couldn't open file " + path + ": " + e.Message;
-				}
-			} else {
+			if (!url.StartsWith("file://")) {
 				_error = "Could not resolve host: " + url;
+			} else if (!File.Exists(url.Substring(7))) {
+				_error = "Couldn't open file " + url.Substring(7);
 			}
 		}
 
-		public string url { get { return _url; } }
-		public bool isDone { get { return true; } }
-		public float progress { get { return 1f; } }
-		public string error { get { return _error; } }
-		public byte[] bytes { get { return _bytes ?? new byte[0]; } }
-		public string text { get { return _bytes != null ? Encoding.UTF8.GetString(_bytes) : ""; } }
-
-		public AudioClip audioClip
+		public bool isDone
 		{
-			get { return GetAudioClip(false); }
+			get { return true; }
 		}
 
-		public AudioClip GetAudioClip(bool threeD)
+		public string error
 		{
-			AudioClip clip = new AudioClip();
-			clip.name = Path.GetFileNameWithoutExtension(_url);
-			return clip;
-		}
-
-		public Texture2D texture
-		{
-			get {
-				Texture2D texture = new Texture2D(1, 1);
-				texture.name = Path.GetFileNameWithoutExtension(_url);
-				if (_bytes != null) {
-					texture.LoadImage(_bytes);
-				}
-				return texture;
-			}
-		}
-
-		public void Dispose()
-		{
+			get { return _error; }
 		}
 	}
 }

@@ -1,26 +1,19 @@
-// Stand-in of the Unity engine (UnityEngine): audio sources, clips and the listener, and particle systems; time runs with the frames, nothing sounds or shows.
-using System;
+// Stand-in of the Unity engine (UnityEngine): audio sources and clips, and particle systems; time runs with the frames, nothing sounds or shows.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
+	/// <summary>
+	/// Sounds are not written: a clip is blank, of length 0 unless set.
+	/// </summary>
 	public sealed class AudioClip : Object
 	{
 		public float length;
-		public int samples;
-		public int channels = 2;
-		public int frequency = 44100;
 
 		public bool isReadyToPlay
 		{
 			get { return true; }
 		}
-	}
-
-	public sealed class AudioListener : Behaviour
-	{
-		public static float volume = 1f;
-		public static bool pause;
 	}
 
 	public sealed class AudioSource : Behaviour
@@ -30,17 +23,7 @@ namespace UnityEngine
 
 		public AudioClip clip;
 		public float volume = 1f;
-		public float pitch = 1f;
 		public bool loop;
-		public bool mute;
-		public bool playOnAwake = true;
-		public bool ignoreListenerVolume;
-		public bool ignoreListenerPause;
-		public int priority = 128;
-		public float minDistance = 1f;
-		public float maxDistance = 500f;
-		public float panLevel = 1f;
-		public float pan;
 
 		/// <summary>
 		/// The clips given to PlayOneShot, latest last.
@@ -64,22 +47,7 @@ namespace UnityEngine
 			_time = 0f;
 		}
 
-		public void Play(ulong delay)
-		{
-			Play();
-		}
-
-		public void PlayDelayed(float delay)
-		{
-			Play();
-		}
-
 		public void PlayOneShot(AudioClip clip)
-		{
-			PlayOneShot(clip, 1f);
-		}
-
-		public void PlayOneShot(AudioClip clip, float volumeScale)
 		{
 			if (clip != null) {
 				oneShots.Add(clip);
@@ -97,32 +65,20 @@ namespace UnityEngine
 			_isPlaying = false;
 		}
 
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position)
-		{
-		}
-
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume)
-		{
-		}
-
-		internal override void _Awake()
-		{
-			if (playOnAwake && clip != null) {
-				Play();
-			}
-		}
-
+		/// <summary>
+		/// A clip that is not looped stops at its end.
+		/// </summary>
 		internal override void _Tick(float deltaTime)
 		{
 			if (!_isPlaying) {
 				return;
 			}
-			_time += deltaTime * pitch;
+			_time += deltaTime;
 			if (_time >= clip.length) {
-				if (loop && clip.length > 0f) {
-					_time = Mathf.Repeat(_time, clip.length);
-				} else if (!loop) {
+				if (!loop) {
 					Stop();
+				} else if (clip.length > 0f) {
+					_time = Mathf.Repeat(_time, clip.length);
 				}
 			}
 		}
@@ -133,28 +89,21 @@ namespace UnityEngine
 		private bool _isPlaying;
 		private bool _isPaused;
 		private float _time;
-		private int _emitted;
 
 		public float duration = 5f;
 		public bool loop = true;
 		public float playbackSpeed = 1f;
 		public bool playOnAwake = true;
-		public bool enableEmission = true;
-		public float emissionRate = 10f;
-		public float startDelay;
-		public float startLifetime = 5f;
-		public float startSpeed = 5f;
-		public float startSize = 1f;
-		public float startRotation;
-		public Color startColor = Color.white;
-		public float gravityModifier;
-		public int maxParticles = 1000;
-		public uint randomSeed;
 
-		public bool isPlaying { get { return _isPlaying; } }
-		public bool isPaused { get { return _isPaused; } }
-		public bool isStopped { get { return !_isPlaying && !_isPaused; } }
-		public int particleCount { get { return _isPlaying || _isPaused ? _emitted : 0; } }
+		public bool isPlaying
+		{
+			get { return _isPlaying; }
+		}
+
+		public bool isPaused
+		{
+			get { return _isPaused; }
+		}
 
 		public float time
 		{
@@ -172,12 +121,14 @@ namespace UnityEngine
 			Play(true);
 		}
 
+		/// <summary>
+		/// From the start, or on from where a pause left it.
+		/// </summary>
 		public void Play(bool withChildren)
 		{
 			foreach (ParticleSystem system in _Systems(withChildren)) {
 				if (!system._isPaused) {
 					system._time = 0f;
-					system._emitted = 0;
 				}
 				system._isPlaying = true;
 				system._isPaused = false;
@@ -212,57 +163,13 @@ namespace UnityEngine
 			}
 		}
 
-		public void Clear()
-		{
-			Clear(true);
-		}
-
-		public void Clear(bool withChildren)
-		{
-			foreach (ParticleSystem system in _Systems(withChildren)) {
-				system._emitted = 0;
-			}
-		}
-
-		public void Emit(int count)
-		{
-			_emitted += count;
-		}
-
-		public bool IsAlive()
-		{
-			return IsAlive(true);
-		}
-
-		public bool IsAlive(bool withChildren)
-		{
-			foreach (ParticleSystem system in _Systems(withChildren)) {
-				if (system._isPlaying || system._isPaused) {
-					return true;
-				}
-			}
-			return false;
-		}
-
 		/// <summary>
-		/// Moves time on by t and leaves the system paused, as Unity does.
+		/// Restarts, moves time on by t and leaves the system paused, as Unity does.
 		/// </summary>
 		public void Simulate(float t)
 		{
-			Simulate(t, true, true);
-		}
-
-		public void Simulate(float t, bool withChildren)
-		{
-			Simulate(t, withChildren, true);
-		}
-
-		public void Simulate(float t, bool withChildren, bool restart)
-		{
-			foreach (ParticleSystem system in _Systems(withChildren)) {
-				if (restart) {
-					system._time = 0f;
-				}
+			foreach (ParticleSystem system in _Systems(true)) {
+				system._time = 0f;
 				system._isPlaying = true;
 				system._Advance(t);
 				system._isPlaying = false;
@@ -273,9 +180,6 @@ namespace UnityEngine
 		private void _Advance(float deltaTime)
 		{
 			_time += deltaTime;
-			if (enableEmission) {
-				_emitted += (int)(emissionRate * deltaTime);
-			}
 			if (_time >= duration) {
 				if (loop && duration > 0f) {
 					_time = Mathf.Repeat(_time, duration);

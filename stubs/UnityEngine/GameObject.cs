@@ -14,7 +14,6 @@ namespace UnityEngine
 		private string _tag = "Untagged";
 
 		public int layer;
-		public bool isStatic;
 
 		public GameObject() : this("New Game Object")
 		{
@@ -44,20 +43,10 @@ namespace UnityEngine
 			get { return _transform; }
 		}
 
-		public GameObject gameObject
-		{
-			get { return this; }
-		}
-
 		public string tag
 		{
 			get { return _tag; }
 			set { _tag = value ?? "Untagged"; }
-		}
-
-		public bool CompareTag(string tag)
-		{
-			return _tag == tag;
 		}
 
 		#region Shortcuts (legacy)
@@ -67,11 +56,7 @@ namespace UnityEngine
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public Light light { get { return GetComponent<Light>(); } }
-		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 		public GUIText guiText { get { return GetComponent<GUIText>(); } }
-		public GUITexture guiTexture { get { return GetComponent<GUITexture>(); } }
 
 		#endregion
 
@@ -144,11 +129,6 @@ namespace UnityEngine
 			return component;
 		}
 
-		public Component AddComponent(string className)
-		{
-			return AddComponent(World.FindType(className));
-		}
-
 		public T GetComponent<T>()
 		{
 			return (T)(object)GetComponent(typeof(T));
@@ -158,16 +138,6 @@ namespace UnityEngine
 		{
 			foreach (Component c in _components) {
 				if (type.IsInstanceOfType(c)) {
-					return c;
-				}
-			}
-			return null;
-		}
-
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in _components) {
-				if (c.GetType().Name == type || c.GetType().FullName == type) {
 					return c;
 				}
 			}
@@ -369,11 +339,6 @@ namespace UnityEngine
 				}
 			}
 			return null;
-		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			return FindGameObjectWithTag(tag);
 		}
 
 		public static GameObject FindGameObjectWithTag(string tag)

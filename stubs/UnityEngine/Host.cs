@@ -118,7 +118,7 @@ namespace UnityEngine
 	{
 		private static readonly HashSet<Type> _engineBases = new HashSet<Type> { typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour) };
 
-		internal static Object Clone(Object original, Vector3? position, Quaternion? rotation)
+		internal static Object Clone(Object original)
 		{
 			if (!original) {
 				throw new ArgumentException("The Object you want to instantiate is null.");
@@ -137,8 +137,8 @@ namespace UnityEngine
 				_CopyFields(pair.Key, pair.Value, map);
 			}
 			root.name = originalObject.name + "(Clone)";
-			root._transform.localPosition = position ?? originalObject._transform.position;
-			root._transform.localRotation = rotation ?? originalObject._transform.rotation;
+			root._transform.localPosition = originalObject._transform.position;
+			root._transform.localRotation = originalObject._transform.rotation;
 			if (root._inScene && World.deferAwake == 0) {
 				List<GameObject> subtree = new List<GameObject>();
 				World.Collect(root._transform, subtree);
@@ -158,7 +158,6 @@ namespace UnityEngine
 			copy._activeSelf = source._activeSelf;
 			copy.tag = source.tag;
 			copy.layer = source.layer;
-			copy.isStatic = source.isStatic;
 			copy._transform.localPosition = original.localPosition;
 			copy._transform.localRotation = original.localRotation;
 			copy._transform.localScale = original.localScale;

@@ -1,4 +1,4 @@
-// Stand-in of the Unity engine (UnityEngine): Quaternion, Matrix4x4, Mathf and Random.
+// Stand-in of the Unity engine (UnityEngine): Quaternion, Matrix4x4, Mathf and Random (with a seed).
 using System;
 
 namespace UnityEngine
@@ -6,7 +6,7 @@ namespace UnityEngine
 	[Serializable]
 	public struct Quaternion
 	{
-		public const float kEpsilon = 1e-6f;
+		private const float kEpsilon = 1e-6f;
 
 		public float x;
 		public float y;
@@ -22,26 +22,6 @@ namespace UnityEngine
 		}
 
 		public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
-
-		public float this[int index]
-		{
-			get { return index == 0 ? x : index == 1 ? y : index == 2 ? z : index == 3 ? w : throw new IndexOutOfRangeException("Invalid Quaternion index!"); }
-			set {
-				if (index == 0) x = value;
-				else if (index == 1) y = value;
-				else if (index == 2) z = value;
-				else if (index == 3) w = value;
-				else throw new IndexOutOfRangeException("Invalid Quaternion index!");
-			}
-		}
-
-		public void Set(float newX, float newY, float newZ, float newW)
-		{
-			x = newX;
-			y = newY;
-			z = newZ;
-			w = newW;
-		}
 
 		/// <summary>
 		/// Unity's order: rotated about z, then x, then y, in degrees.
@@ -101,14 +81,6 @@ namespace UnityEngine
 			return new Quaternion(n.x * s, n.y * s, n.z * s, (float)Math.Cos(half));
 		}
 
-		public void ToAngleAxis(out float angle, out Vector3 axis)
-		{
-			Quaternion q = Normalize(this);
-			angle = 2f * (float)Math.Acos(Mathf.Clamp(q.w, -1f, 1f)) * Mathf.Rad2Deg;
-			float s = (float)Math.Sqrt(1f - q.w * q.w);
-			axis = s < 1e-4f ? Vector3.right : new Vector3(q.x / s, q.y / s, q.z / s);
-		}
-
 		public static Quaternion LookRotation(Vector3 forward)
 		{
 			return LookRotation(forward, Vector3.up);
@@ -122,7 +94,7 @@ namespace UnityEngine
 			}
 			Vector3 r = Vector3.Cross(upwards, f).normalized;
 			if (r.sqrMagnitude == 0f) {
-				return FromToRotation(Vector3.forward, f);
+				return _FromToRotation(Vector3.forward, f);
 			}
 			Vector3 u = Vector3.Cross(f, r);
 			return _FromBasis(r, u, f);
@@ -148,7 +120,7 @@ namespace UnityEngine
 			return Normalize(q);
 		}
 
-		public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
+		private static Quaternion _FromToRotation(Vector3 fromDirection, Vector3 toDirection)
 		{
 			Vector3 a = fromDirection.normalized, b = toDirection.normalized;
 			float d = Vector3.Dot(a, b);
@@ -172,7 +144,7 @@ namespace UnityEngine
 			return n > 0f ? new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n) : identity;
 		}
 
-		public static float Dot(Quaternion a, Quaternion b)
+		private static float Dot(Quaternion a, Quaternion b)
 		{
 			return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 		}
@@ -183,7 +155,7 @@ namespace UnityEngine
 			return d > 1f - kEpsilon ? 0f : (float)Math.Acos(d) * 2f * Mathf.Rad2Deg;
 		}
 
-		public static Quaternion Normalize(Quaternion q)
+		private static Quaternion Normalize(Quaternion q)
 		{
 			float m = (float)Math.Sqrt(Dot(q, q));
 			return m < Mathf.Epsilon ? identity : new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
@@ -194,7 +166,7 @@ namespace UnityEngine
 			return LerpUnclamped(a, b, Mathf.Clamp01(t));
 		}
 
-		public static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
+		private static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
 		{
 			if (Dot(a, b) < 0f) {
 				b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
@@ -274,6 +246,9 @@ namespace UnityEngine
 		}
 	}
 
+	/// <summary>
+	/// Row-major fields m<row><column>, as Unity's.
+	/// </summary>
 	[Serializable]
 	public struct Matrix4x4
 	{
@@ -284,30 +259,21 @@ namespace UnityEngine
 
 		public float this[int row, int column]
 		{
-			get { return this[row + column * 4]; }
-			set { this[row + column * 4] = value; }
-		}
-
-		/// <summary>
-		/// Column-major index, as Unity's.
-		/// </summary>
-		public float this[int index]
-		{
 			get {
-				switch (index) {
-					case 0: return m00; case 1: return m10; case 2: return m20; case 3: return m30;
-					case 4: return m01; case 5: return m11; case 6: return m21; case 7: return m31;
-					case 8: return m02; case 9: return m12; case 10: return m22; case 11: return m32;
-					case 12: return m03; case 13: return m13; case 14: return m23; case 15: return m33;
+				switch (row * 4 + column) {
+					case 0: return m00; case 1: return m01; case 2: return m02; case 3: return m03;
+					case 4: return m10; case 5: return m11; case 6: return m12; case 7: return m13;
+					case 8: return m20; case 9: return m21; case 10: return m22; case 11: return m23;
+					case 12: return m30; case 13: return m31; case 14: return m32; case 15: return m33;
 					default: throw new IndexOutOfRangeException("Invalid matrix index!");
 				}
 			}
 			set {
-				switch (index) {
-					case 0: m00 = value; break; case 1: m10 = value; break; case 2: m20 = value; break; case 3: m30 = value; break;
-					case 4: m01 = value; break; case 5: m11 = value; break; case 6: m21 = value; break; case 7: m31 = value; break;
-					case 8: m02 = value; break; case 9: m12 = value; break; case 10: m22 = value; break; case 11: m32 = value; break;
-					case 12: m03 = value; break; case 13: m13 = value; break; case 14: m23 = value; break; case 15: m33 = value; break;
+				switch (row * 4 + column) {
+					case 0: m00 = value; break; case 1: m01 = value; break; case 2: m02 = value; break; case 3: m03 = value; break;
+					case 4: m10 = value; break; case 5: m11 = value; break; case 6: m12 = value; break; case 7: m13 = value; break;
+					case 8: m20 = value; break; case 9: m21 = value; break; case 10: m22 = value; break; case 11: m23 = value; break;
+					case 12: m30 = value; break; case 13: m31 = value; break; case 14: m32 = value; break; case 15: m33 = value; break;
 					default: throw new IndexOutOfRangeException("Invalid matrix index!");
 				}
 			}
@@ -318,165 +284,15 @@ namespace UnityEngine
 			get { return new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f }; }
 		}
 
-		public static Matrix4x4 zero
-		{
-			get { return new Matrix4x4(); }
-		}
-
-		public bool isIdentity
-		{
-			get { return this == identity; }
-		}
-
-		public Vector4 GetColumn(int i)
-		{
-			return new Vector4(this[0, i], this[1, i], this[2, i], this[3, i]);
-		}
-
-		public Vector4 GetRow(int i)
-		{
-			return new Vector4(this[i, 0], this[i, 1], this[i, 2], this[i, 3]);
-		}
-
-		public void SetColumn(int i, Vector4 v)
-		{
-			this[0, i] = v.x; this[1, i] = v.y; this[2, i] = v.z; this[3, i] = v.w;
-		}
-
-		public void SetRow(int i, Vector4 v)
-		{
-			this[i, 0] = v.x; this[i, 1] = v.y; this[i, 2] = v.z; this[i, 3] = v.w;
-		}
-
-		public static Matrix4x4 Translate(Vector3 v)
-		{
-			Matrix4x4 m = identity;
-			m.m03 = v.x;
-			m.m13 = v.y;
-			m.m23 = v.z;
-			return m;
-		}
-
-		public static Matrix4x4 Scale(Vector3 v)
-		{
-			return new Matrix4x4 { m00 = v.x, m11 = v.y, m22 = v.z, m33 = 1f };
-		}
-
 		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
 		{
-			Vector3 r = q * Vector3.right, u = q * Vector3.up, f = q * Vector3.forward;
-			Matrix4x4 m = new Matrix4x4();
-			m.SetColumn(0, new Vector4(r.x * s.x, r.y * s.x, r.z * s.x, 0f));
-			m.SetColumn(1, new Vector4(u.x * s.y, u.y * s.y, u.z * s.y, 0f));
-			m.SetColumn(2, new Vector4(f.x * s.z, f.y * s.z, f.z * s.z, 0f));
-			m.SetColumn(3, new Vector4(pos.x, pos.y, pos.z, 1f));
-			return m;
-		}
-
-		public void SetTRS(Vector3 pos, Quaternion q, Vector3 s)
-		{
-			this = TRS(pos, q, s);
-		}
-
-		public static Matrix4x4 Ortho(float left, float right, float bottom, float top, float zNear, float zFar)
-		{
-			Matrix4x4 m = identity;
-			m.m00 = 2f / (right - left);
-			m.m11 = 2f / (top - bottom);
-			m.m22 = -2f / (zFar - zNear);
-			m.m03 = -(right + left) / (right - left);
-			m.m13 = -(top + bottom) / (top - bottom);
-			m.m23 = -(zFar + zNear) / (zFar - zNear);
-			return m;
-		}
-
-		public Matrix4x4 transpose
-		{
-			get {
-				Matrix4x4 t = new Matrix4x4();
-				for (int r = 0; r < 4; r++) {
-					for (int c = 0; c < 4; c++) {
-						t[r, c] = this[c, r];
-					}
-				}
-				return t;
-			}
-		}
-
-		public Matrix4x4 inverse
-		{
-			get { return Inverse(this); }
-		}
-
-		/// <summary>
-		/// Gauss-Jordan elimination; a singular matrix gives zero.
-		/// </summary>
-		public static Matrix4x4 Inverse(Matrix4x4 m)
-		{
-			float[,] a = new float[4, 8];
-			for (int r = 0; r < 4; r++) {
-				for (int c = 0; c < 4; c++) {
-					a[r, c] = m[r, c];
-				}
-				a[r, r + 4] = 1f;
-			}
-			for (int c = 0; c < 4; c++) {
-				int pivot = c;
-				for (int r = c + 1; r < 4; r++) {
-					if (Math.Abs(a[r, c]) > Math.Abs(a[pivot, c])) {
-						pivot = r;
-					}
-				}
-				if (Math.Abs(a[pivot, c]) < 1e-12f) {
-					return zero;
-				}
-				for (int k = 0; k < 8; k++) {
-					float tmp = a[c, k];
-					a[c, k] = a[pivot, k];
-					a[pivot, k] = tmp;
-				}
-				float p = a[c, c];
-				for (int k = 0; k < 8; k++) {
-					a[c, k] /= p;
-				}
-				for (int r = 0; r < 4; r++) {
-					if (r != c && a[r, c] != 0f) {
-						float f = a[r, c];
-						for (int k = 0; k < 8; k++) {
-							a[r, k] -= f * a[c, k];
-						}
-					}
-				}
-			}
-			Matrix4x4 result = new Matrix4x4();
-			for (int r = 0; r < 4; r++) {
-				for (int c = 0; c < 4; c++) {
-					result[r, c] = a[r, c + 4];
-				}
-			}
-			return result;
-		}
-
-		public Vector3 MultiplyPoint(Vector3 v)
-		{
-			Vector4 p = this * new Vector4(v.x, v.y, v.z, 1f);
-			return p.w != 0f && p.w != 1f ? new Vector3(p.x / p.w, p.y / p.w, p.z / p.w) : new Vector3(p.x, p.y, p.z);
-		}
-
-		public Vector3 MultiplyPoint3x4(Vector3 v)
-		{
-			return new Vector3(
-				m00 * v.x + m01 * v.y + m02 * v.z + m03,
-				m10 * v.x + m11 * v.y + m12 * v.z + m13,
-				m20 * v.x + m21 * v.y + m22 * v.z + m23);
-		}
-
-		public Vector3 MultiplyVector(Vector3 v)
-		{
-			return new Vector3(
-				m00 * v.x + m01 * v.y + m02 * v.z,
-				m10 * v.x + m11 * v.y + m12 * v.z,
-				m20 * v.x + m21 * v.y + m22 * v.z);
+			Vector3 r = q * Vector3.right * s.x, u = q * Vector3.up * s.y, f = q * Vector3.forward * s.z;
+			return new Matrix4x4 {
+				m00 = r.x, m01 = u.x, m02 = f.x, m03 = pos.x,
+				m10 = r.y, m11 = u.y, m12 = f.y, m13 = pos.y,
+				m20 = r.z, m21 = u.z, m22 = f.z, m23 = pos.z,
+				m33 = 1f
+			};
 		}
 
 		public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
@@ -489,126 +305,32 @@ namespace UnityEngine
 			}
 			return m;
 		}
-
-		public static Vector4 operator *(Matrix4x4 m, Vector4 v)
-		{
-			return new Vector4(
-				m.m00 * v.x + m.m01 * v.y + m.m02 * v.z + m.m03 * v.w,
-				m.m10 * v.x + m.m11 * v.y + m.m12 * v.z + m.m13 * v.w,
-				m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23 * v.w,
-				m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
-		}
-
-		public static bool operator ==(Matrix4x4 a, Matrix4x4 b)
-		{
-			for (int i = 0; i < 16; i++) {
-				if (a[i] != b[i]) {
-					return false;
-				}
-			}
-			return true;
-		}
-
-		public static bool operator !=(Matrix4x4 a, Matrix4x4 b)
-		{
-			return !(a == b);
-		}
-
-		public override bool Equals(object other)
-		{
-			return other is Matrix4x4 && this == (Matrix4x4)other;
-		}
-
-		public override int GetHashCode()
-		{
-			return GetColumn(0).GetHashCode() ^ (GetColumn(1).GetHashCode() << 2) ^ (GetColumn(2).GetHashCode() >> 2) ^ (GetColumn(3).GetHashCode() >> 1);
-		}
 	}
 
 	public static class Mathf
 	{
 		public const float PI = (float)Math.PI;
-		public const float Infinity = float.PositiveInfinity;
-		public const float NegativeInfinity = float.NegativeInfinity;
 		public const float Deg2Rad = PI / 180f;
 		public const float Rad2Deg = 180f / PI;
 		public static readonly float Epsilon = float.Epsilon;
 
 		public static float Sin(float f) { return (float)Math.Sin(f); }
 		public static float Cos(float f) { return (float)Math.Cos(f); }
-		public static float Tan(float f) { return (float)Math.Tan(f); }
-		public static float Asin(float f) { return (float)Math.Asin(f); }
-		public static float Acos(float f) { return (float)Math.Acos(f); }
-		public static float Atan(float f) { return (float)Math.Atan(f); }
 		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
 		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
 		public static float Abs(float f) { return Math.Abs(f); }
 		public static int Abs(int value) { return Math.Abs(value); }
 		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
-		public static float Exp(float power) { return (float)Math.Exp(power); }
-		public static float Log(float f) { return (float)Math.Log(f); }
-		public static float Log(float f, float p) { return (float)Math.Log(f, p); }
-		public static float Log10(float f) { return (float)Math.Log10(f); }
 		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
 		public static float Floor(float f) { return (float)Math.Floor(f); }
 		public static float Round(float f) { return (float)Math.Round(f, MidpointRounding.ToEven); }
 		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
 		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
 		public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
-		public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
-
 		public static float Min(float a, float b) { return a < b ? a : b; }
 		public static int Min(int a, int b) { return a < b ? a : b; }
 		public static float Max(float a, float b) { return a > b ? a : b; }
 		public static int Max(int a, int b) { return a > b ? a : b; }
-
-		public static float Min(params float[] values)
-		{
-			if (values.Length == 0) {
-				return 0f;
-			}
-			float m = values[0];
-			foreach (float v in values) {
-				m = v < m ? v : m;
-			}
-			return m;
-		}
-
-		public static int Min(params int[] values)
-		{
-			if (values.Length == 0) {
-				return 0;
-			}
-			int m = values[0];
-			foreach (int v in values) {
-				m = v < m ? v : m;
-			}
-			return m;
-		}
-
-		public static float Max(params float[] values)
-		{
-			if (values.Length == 0) {
-				return 0f;
-			}
-			float m = values[0];
-			foreach (float v in values) {
-				m = v > m ? v : m;
-			}
-			return m;
-		}
-
-		public static int Max(params int[] values)
-		{
-			if (values.Length == 0) {
-				return 0;
-			}
-			int m = values[0];
-			foreach (int v in values) {
-				m = v > m ? v : m;
-			}
-			return m;
-		}
 
 		public static float Clamp(float value, float min, float max)
 		{
@@ -625,71 +347,14 @@ namespace UnityEngine
 			return Clamp(value, 0f, 1f);
 		}
 
-		public static float Lerp(float a, float b, float t)
-		{
-			return a + (b - a) * Clamp01(t);
-		}
-
-		public static float LerpAngle(float a, float b, float t)
-		{
-			float delta = Repeat(b - a, 360f);
-			if (delta > 180f) {
-				delta -= 360f;
-			}
-			return a + delta * Clamp01(t);
-		}
-
-		public static float InverseLerp(float a, float b, float value)
-		{
-			return a != b ? Clamp01((value - a) / (b - a)) : 0f;
-		}
-
-		public static float MoveTowards(float current, float target, float maxDelta)
-		{
-			return Math.Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
-		}
-
-		public static float SmoothStep(float from, float to, float t)
-		{
-			t = Clamp01(t);
-			t = -2f * t * t * t + 3f * t * t;
-			return to * t + from * (1f - t);
-		}
-
 		public static float Repeat(float t, float length)
 		{
 			return t - Floor(t / length) * length;
 		}
 
-		public static float PingPong(float t, float length)
-		{
-			t = Repeat(t, length * 2f);
-			return length - Math.Abs(t - length);
-		}
-
-		public static float DeltaAngle(float current, float target)
-		{
-			float delta = Repeat(target - current, 360f);
-			return delta > 180f ? delta - 360f : delta;
-		}
-
 		public static bool Approximately(float a, float b)
 		{
 			return Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
-		}
-
-		public static bool IsPowerOfTwo(int value)
-		{
-			return value > 0 && (value & (value - 1)) == 0;
-		}
-
-		public static int NextPowerOfTwo(int value)
-		{
-			int p = 1;
-			while (p < value) {
-				p <<= 1;
-			}
-			return p;
 		}
 	}
 
@@ -708,14 +373,11 @@ namespace UnityEngine
 		}
 
 		/// <summary>
-		/// Between min (included) and max (excluded); max itself when max is not above min.
+		/// Between min (included) and max (excluded); min when max is not above it.
 		/// </summary>
 		public static int Range(int min, int max)
 		{
-			if (max <= min) {
-				return min;
-			}
-			return _random.Next(min, max);
+			return max <= min ? min : _random.Next(min, max);
 		}
 
 		/// <summary>
@@ -729,35 +391,6 @@ namespace UnityEngine
 		public static float value
 		{
 			get { return (float)_random.NextDouble(); }
-		}
-
-		public static Vector2 insideUnitCircle
-		{
-			get {
-				double angle = _random.NextDouble() * 2.0 * Math.PI;
-				double radius = Math.Sqrt(_random.NextDouble());
-				return new Vector2((float)(Math.Cos(angle) * radius), (float)(Math.Sin(angle) * radius));
-			}
-		}
-
-		public static Vector3 onUnitSphere
-		{
-			get {
-				double z = _random.NextDouble() * 2.0 - 1.0;
-				double angle = _random.NextDouble() * 2.0 * Math.PI;
-				double r = Math.Sqrt(1.0 - z * z);
-				return new Vector3((float)(r * Math.Cos(angle)), (float)(r * Math.Sin(angle)), (float)z);
-			}
-		}
-
-		public static Vector3 insideUnitSphere
-		{
-			get { return onUnitSphere * (float)Math.Pow(_random.NextDouble(), 1.0 / 3.0); }
-		}
-
-		public static Quaternion rotation
-		{
-			get { return Quaternion.AngleAxis(Range(0f, 360f), onUnitSphere); }
 		}
 	}
 }

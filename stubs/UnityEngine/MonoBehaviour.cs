@@ -10,8 +10,6 @@ namespace UnityEngine
 	{
 		internal bool _started;
 
-		public bool useGUILayout = true;
-
 		internal override void _Awake()
 		{
 			Messages.Send(this, "Awake", null, false, true);
@@ -30,11 +28,6 @@ namespace UnityEngine
 		internal override void _OnDestroy()
 		{
 			Messages.Send(this, "OnDestroy", null, false, true);
-		}
-
-		public static void print(object message)
-		{
-			Debug.Log(message);
 		}
 
 		#region Coroutines
@@ -66,11 +59,6 @@ namespace UnityEngine
 			return _Start(routine, methodName);
 		}
 
-		public Coroutine StartCoroutine_Auto(IEnumerator routine)
-		{
-			return StartCoroutine(routine);
-		}
-
 		private Coroutine _Start(IEnumerator routine, string methodName)
 		{
 			if (routine == null) {
@@ -90,15 +78,6 @@ namespace UnityEngine
 		{
 			foreach (Coroutine c in World.coroutines.ToArray()) {
 				if (c._owner == this && c._methodName == methodName) {
-					c.Stop();
-				}
-			}
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (Coroutine c in World.coroutines.ToArray()) {
-				if (c._owner == this && c._routine == routine) {
 					c.Stop();
 				}
 			}
@@ -176,10 +155,6 @@ namespace UnityEngine
 	}
 
 	public sealed class WaitForEndOfFrame : YieldInstruction
-	{
-	}
-
-	public sealed class WaitForFixedUpdate : YieldInstruction
 	{
 	}
 

@@ -45,11 +45,6 @@ namespace UnityEngine
 			return copy;
 		}
 
-		public int GetInstanceID()
-		{
-			return _id;
-		}
-
 		public override bool Equals(object other)
 		{
 			if (other != null && !(other is Object)) {
@@ -102,17 +97,7 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original)
 		{
-			return Cloner.Clone(original, null, null);
-		}
-
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			return Cloner.Clone(original, position, rotation);
-		}
-
-		public static T Instantiate<T>(T original) where T : Object
-		{
-			return (T)Cloner.Clone(original, null, null);
+			return Cloner.Clone(original);
 		}
 
 		#endregion
@@ -141,22 +126,12 @@ namespace UnityEngine
 			Destroy(obj, 0f);
 		}
 
-		public static void DestroyObject(Object obj, float t)
-		{
-			Destroy(obj, t);
-		}
-
 		public static void DestroyImmediate(Object obj)
 		{
 			if (!obj) {
 				return;
 			}
 			World.DestroyNow(obj);
-		}
-
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
-		{
-			DestroyImmediate(obj);
 		}
 
 		public static void DontDestroyOnLoad(Object target)

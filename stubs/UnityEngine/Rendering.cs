@@ -1,5 +1,4 @@
 // Stand-in of the Unity engine (UnityEngine): renderers, materials, shaders, textures and meshes; they hold their state and draw nothing.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -22,10 +21,10 @@ namespace UnityEngine
 		public Material material
 		{
 			get {
-				if (_materials.Length == 0) {
+				if (_materials.Length == 0 || _materials[0] == null) {
 					_materials = new[] { new Material(Shader.Find("Diffuse")) };
 					_instanced = true;
-				} else if (!_instanced && _materials[0] != null) {
+				} else if (!_instanced) {
 					_materials[0] = new Material(_materials[0]);
 					_instanced = true;
 				}
@@ -68,9 +67,9 @@ namespace UnityEngine
 				if (mesh == null) {
 					return new Bounds(transform.position, Vector3.zero);
 				}
-				Bounds local = mesh._Bounds;
-				Bounds world = new Bounds(transform.TransformPoint(local.center), Vector3.zero);
+				Bounds local = mesh._bounds;
 				Vector3 min = local.min, max = local.max;
+				Bounds world = new Bounds(transform.TransformPoint(local.center), Vector3.zero);
 				for (int i = 0; i < 8; i++) {
 					world.Encapsulate(transform.TransformPoint(new Vector3((i & 1) == 0 ? min.x : max.x, (i & 2) == 0 ? min.y : max.y, (i & 4) == 0 ? min.z : max.z)));
 				}
@@ -99,24 +98,6 @@ namespace UnityEngine
 		}
 	}
 
-		public void SetPosition(int index, Vector3 position)
-		{
-			_positions[index] = position;
-		}
-
-		public void SetWidth(float start, float end)
-		{
-			startWidth = start;
-			endWidth = end;
-		}
-
-		public void SetColors(Color start, Color end)
-		{
-			startColor = start;
-			endColor = end;
-		}
-	}
-
 	public sealed class Shader : Object
 	{
 		private static readonly Dictionary<string, Shader> _shaders = new Dictionary<string, Shader>();
@@ -141,7 +122,6 @@ namespace UnityEngine
 			}
 			return shader;
 		}
-
 	}
 
 	public class Material : Object
@@ -177,6 +157,9 @@ namespace UnityEngine
 			set { _shader = value; }
 		}
 
+		/// <summary>
+		/// The shader's queue (3000 for a transparent one, else 2000) until set.
+		/// </summary>
 		public int renderQueue
 		{
 			get { return _renderQueue >= 0 ? _renderQueue : _shader != null ? _shader._renderQueue : 2000; }
@@ -195,7 +178,7 @@ namespace UnityEngine
 			set { _properties["_MainTex"] = value; }
 		}
 
-(string key, T defaultValue)
+		private T _Get<T>(string key, T defaultValue)
 		{
 			object value;
 			return _properties.TryGetValue(key, out value) && value is T ? (T)value : defaultValue;
@@ -215,91 +198,63 @@ namespace UnityEngine
 		{
 			return true;
 		}
-
 	}
 
-
+	public class Texture : Object
 	{
 		internal int _width;
 		internal int _height;
 
-		public virtual int width
+		public int width
 		{
 			get { return _width; }
-			set { _width = value; }
 		}
 
-		public virtual int height
+		public int height
 		{
 			get { return _height; }
-			set { _height = value; }
 		}
 	}
 
 	public class Texture2D : Texture
 	{
-		private Color[] _pixels;
-
 		public Texture2D(int width, int height)
 		{
 			_width = width;
 			_height = height;
-			_pixels = new Color[width * height];
-		}
-
-		internal override Object _Copy()
-		{
-			Texture2D copy = (Texture2D)base._Copy();
-			copy._pixels = (Color[])_pixels.Clone();
-			return copy;
 		}
 
 		/// <summary>
-		/// Takes the size from a PNG or JPEG header; the pixels are not decoded and stay blank.
+		/// Takes the size from a PNG or JPEG header; the pixels are not decoded.
 		/// </summary>
 		public bool LoadImage(byte[] data)
 		{
-			int w, h;
-			if (!_ReadSize(data, out w, out h)) {
-				return false;
-			}
-			_width = w;
-			_height = h;
-			_pixels = new Color[w * h];
-			return true;
-		}
-
-		private static bool _ReadSize(byte[] data, out int width, out int height)
-		{
-			width = height = 0;
 			if (data == null) {
 				return false;
 			}
 			if (data.Length >= 24 && data[0] == 0x89 && data[1] == (byte)'P' && data[2] == (byte)'N' && data[3] == (byte)'G') {
-				width = (data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19];
-				height = (data[20] << 24) | (data[21] << 16) | (data[22] << 8) | data[23];
+				_width = (data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19];
+				_height = (data[20] << 24) | (data[21] << 16) | (data[22] << 8) | data[23];
 				return true;
 			}
 			if (data.Length >= 4 && data[0] == 0xFF && data[1] == 0xD8) {
 				int i = 2;
 				while (i + 9 < data.Length && data[i] == 0xFF) {
 					byte marker = data[i + 1];
-					int length = (data[i + 2] << 8) | data[i + 3];
 					if (marker >= 0xC0 && marker <= 0xC3) {
-						height = (data[i + 5] << 8) | data[i + 6];
-						width = (data[i + 7] << 8) | data[i + 8];
+						_height = (data[i + 5] << 8) | data[i + 6];
+						_width = (data[i + 7] << 8) | data[i + 8];
 						return true;
 					}
-					i += 2 + length;
+					i += 2 + ((data[i + 2] << 8) | data[i + 3]);
 				}
 			}
 			return false;
 		}
 
-
+		public void Apply()
 		{
 		}
-
 	}
 
 	public sealed class Mesh : Object
@@ -307,7 +262,7 @@ namespace UnityEngine
 		private Vector3[] _vertices = new Vector3[0];
 		private Vector2[] _uv = new Vector2[0];
 		private int[] _triangles = new int[0];
-		private Bounds _bounds;
+		internal Bounds _bounds;
 
 		internal override Object _Copy()
 		{
@@ -318,12 +273,18 @@ namespace UnityEngine
 			return copy;
 		}
 
+		/// <summary>
+		/// Setting the vertices sets the bounds around them.
+		/// </summary>
 		public Vector3[] vertices
 		{
 			get { return (Vector3[])_vertices.Clone(); }
 			set {
 				_vertices = (Vector3[])value.Clone();
-				_RecalculateBounds();
+				_bounds = _vertices.Length > 0 ? new Bounds(_vertices[0], Vector3.zero) : new Bounds();
+				foreach (Vector3 v in _vertices) {
+					_bounds.Encapsulate(v);
+				}
 			}
 		}
 
@@ -352,11 +313,6 @@ namespace UnityEngine
 			get { return _vertices.Length; }
 		}
 
-		internal Bounds _Bounds
-		{
-			get { return _bounds; }
-		}
-
 		public void Clear()
 		{
 			_vertices = new Vector3[0];
@@ -364,20 +320,6 @@ namespace UnityEngine
 			_triangles = new int[0];
 			_bounds = new Bounds();
 		}
-
-		private void _RecalculateBounds()
-		{
-			if (_vertices.Length == 0) {
-				_bounds = new Bounds();
-				return;
-			}
-			Bounds b = new Bounds(_vertices[0], Vector3.zero);
-			foreach (Vector3 v in _vertices) {
-				b.Encapsulate(v);
-			}
-			_bounds = b;
-		}
-
 	}
 
 	public sealed class MeshFilter : Component
@@ -415,5 +357,4 @@ namespace UnityEngine
 			}
 		}
 	}
-
 }

@@ -1,7 +1,6 @@
 // Stand-in of the Unity engine (UnityEngine): Resources, TextAsset and PlayerPrefs.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Text;
 
@@ -16,27 +15,9 @@ namespace UnityEngine
 			get { return Encoding.UTF8.GetString(_bytes); }
 		}
 
-		public byte[] bytes
-		{
-			get { return _bytes; }
-		}
-
 		public override string ToString()
 		{
 			return text;
-		}
-	}
-
-	public class ScriptableObject : Object
-	{
-		public static ScriptableObject CreateInstance(Type type)
-		{
-			return (ScriptableObject)Activator.CreateInstance(type, true);
-		}
-
-		public static T CreateInstance<T>() where T : ScriptableObject
-		{
-			return (T)CreateInstance(typeof(T));
 		}
 	}
 
@@ -80,40 +61,9 @@ namespace UnityEngine
 			return asset;
 		}
 
-		public static Object[] LoadAll(string path)
-		{
-			return LoadAll(path, typeof(Object));
-		}
-
-		public static Object[] LoadAll(string path, Type systemTypeInstance)
-		{
-			List<Object> found = new List<Object>();
-			HashSet<string> names = new HashSet<string>();
-			foreach (string root in _Roots()) {
-				string folder = Path.Combine(root, path);
-				if (!Directory.Exists(folder)) {
-					continue;
-				}
-				foreach (string file in Directory.GetFiles(folder)) {
-					string name = Path.Combine(path, Path.GetFileNameWithoutExtension(file)).Replace('\\', '/');
-					if (names.Add(name)) {
-						Object asset = Load(name, systemTypeInstance);
-						if (asset != null) {
-							found.Add(asset);
-						}
-					}
-				}
-			}
-			return found.ToArray();
-		}
-
 		public static AsyncOperation UnloadUnusedAssets()
 		{
 			return new AsyncOperation { _isDone = true };
-		}
-
-		public static void UnloadAsset(Object assetToUnload)
-		{
 		}
 
 		private static IEnumerable<string> _Roots()
@@ -205,35 +155,28 @@ namespace UnityEngine
 	}
 
 	/// <summary>
-	/// Kept in memory, read from persistentDataPath/PlayerPrefs.txt on first use and written there by Save.
+	/// Kept in memory, read from persistentDataPath/PlayerPrefs.txt on first use and written there by Save,
+	/// one "key<TAB>value" a line (tab, newline and backslash escaped).
 	/// </summary>
 	public static class PlayerPrefs
 	{
-		private static Dictionary<string, object> _values;
+		private static Dictionary<string, string> _values;
 
 		private static string _File
 		{
 			get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt"); }
 		}
 
-		private static Dictionary<string, object> _Values
+		private static Dictionary<string, string> _Values
 		{
 			get {
 				if (_values == null) {
-					_values = new Dictionary<string, object>();
+					_values = new Dictionary<string, string>();
 					if (File.Exists(_File)) {
 						foreach (string line in File.ReadAllLines(_File)) {
 							string[] parts = line.Split('\t');
-							if (parts.Length != 3) {
-								continue;
-							}
-							string key = _Unescape(parts[1]), value = _Unescape(parts[2]);
-							if (parts[0] == "i") {
-								_values[key] = int.Parse(value, CultureInfo.InvariantCulture);
-							} else if (parts[0] == "f") {
-								_values[key] = float.Parse(value, CultureInfo.InvariantCulture);
-							} else {
-								_values[key] = value;
+							if (parts.Length == 2) {
+								_values[_Unescape(parts[0])] = _Unescape(parts[1]);
 							}
 						}
 					}
@@ -244,57 +187,25 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			_values = new Dictionary<string, object>();
+			_values = new Dictionary<string, string>();
 		}
 
-		public static void SetInt(string key, int value) { _Values[key] = value; }
-		public static void SetFloat(string key, float value) { _Values[key] = value; }
-		public static void SetString(string key, string value) { _Values[key] = value ?? ""; }
-
-		public static int GetInt(string key) { return GetInt(key, 0); }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static string GetString(string key) { return GetString(key, ""); }
-
-		public static int GetInt(string key, int defaultValue)
+		public static void SetString(string key, string value)
 		{
-			object value;
-			return _Values.TryGetValue(key, out value) && value is int ? (int)value : defaultValue;
+			_Values[key] = value ?? "";
 		}
 
-		public static float GetFloat(string key, float defaultValue)
+		public static string GetString(string key)
 		{
-			object value;
-			return _Values.TryGetValue(key, out value) && value is float ? (float)value : defaultValue;
-		}
-
-		public static string GetString(string key, string defaultValue)
-		{
-			object value;
-			return _Values.TryGetValue(key, out value) && value is string ? (string)value : defaultValue;
-		}
-
-		public static bool HasKey(string key)
-		{
-			return _Values.ContainsKey(key);
-		}
-
-		public static void DeleteKey(string key)
-		{
-			_Values.Remove(key);
-		}
-
-		public static void DeleteAll()
-		{
-			_Values.Clear();
+			string value;
+			return _Values.TryGetValue(key, out value) ? value : "";
 		}
 
 		public static void Save()
 		{
 			StringBuilder text = new StringBuilder();
-			foreach (KeyValuePair<string, object> pair in _Values) {
-				string kind = pair.Value is int ? "i" : pair.Value is float ? "f" : "s";
-				string value = pair.Value is float ? ((float)pair.Value).ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(pair.Value, CultureInfo.InvariantCulture);
-				text.Append(kind).Append('\t').Append(_Escape(pair.Key)).Append('\t').Append(_Escape(value)).Append('\n');
+			foreach (KeyValuePair<string, string> pair in _Values) {
+				text.Append(_Escape(pair.Key)).Append('\t').Append(_Escape(pair.Value)).Append('\n');
 			}
 			File.WriteAllText(_File, text.ToString());
 		}

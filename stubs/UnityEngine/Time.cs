@@ -9,22 +9,25 @@ namespace UnityEngine
 		internal static float _time;
 		internal static float _deltaTime;
 		internal static float _unscaledTime;
-		internal static float _unscaledDeltaTime;
-		internal static float _fixedTime;
 		internal static int _frameCount;
 		private static float _timeScale = 1f;
 
+		/// <summary>
+		/// Game time: the sum of the steps' deltaTime times timeScale.
+		/// </summary>
 		public static float time { get { return _time; } }
 		public static float deltaTime { get { return _deltaTime; } }
-		public static float smoothDeltaTime { get { return _deltaTime; } }
-		public static float unscaledTime { get { return _unscaledTime; } }
-		public static float unscaledDeltaTime { get { return _unscaledDeltaTime; } }
+
+		/// <summary>
+		/// The sum of the steps' deltaTime, whatever timeScale.
+		/// </summary>
 		public static float realtimeSinceStartup { get { return _unscaledTime; } }
-		public static float timeSinceLevelLoad { get { return _time - World.levelLoadTime; } }
-		public static float fixedTime { get { return _fixedTime; } }
 		public static int frameCount { get { return _frameCount; } }
+
+		/// <summary>
+		/// The game-time step of FixedUpdate.
+		/// </summary>
 		public static float fixedDeltaTime = 0.02f;
-		public static float maximumDeltaTime = 0.3333333f;
 
 		public static float timeScale
 		{
@@ -34,7 +37,7 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			_time = _deltaTime = _unscaledTime = _unscaledDeltaTime = _fixedTime = 0f;
+			_time = _deltaTime = _unscaledTime = 0f;
 			_frameCount = 0;
 			_timeScale = 1f;
 			fixedDeltaTime = 0.02f;
@@ -42,7 +45,7 @@ namespace UnityEngine
 	}
 
 	/// <summary>
-	/// The host or a test sets the state: mousePosition, SetKey, SetMouseButton, SetAxis, inputString.
+	/// The host or a test sets the state: mousePosition, SetKey, SetMouseButton, SetAxis.
 	/// A key or button pressed or released since the last frame reads as Down or Up during the next frame.
 	/// </summary>
 	public static class Input
@@ -55,9 +58,6 @@ namespace UnityEngine
 		private static readonly Dictionary<string, float> _axes = new Dictionary<string, float>();
 
 		public static Vector3 mousePosition = Vector3.zero;
-		public static string inputString = "";
-		public static bool multiTouchEnabled;
-		public static Vector3 acceleration = Vector3.zero;
 
 		#region Setting the state
 
@@ -102,7 +102,6 @@ namespace UnityEngine
 			_frameUp.Clear();
 			_axes.Clear();
 			mousePosition = Vector3.zero;
-			inputString = "";
 		}
 
 		#endregion
@@ -126,17 +125,17 @@ namespace UnityEngine
 
 		public static bool GetKey(string name)
 		{
-			return GetKey(KeyFromName(name));
+			return GetKey(_KeyFromName(name));
 		}
 
 		public static bool GetKeyDown(string name)
 		{
-			return GetKeyDown(KeyFromName(name));
+			return GetKeyDown(_KeyFromName(name));
 		}
 
 		public static bool GetKeyUp(string name)
 		{
-			return GetKeyUp(KeyFromName(name));
+			return GetKeyUp(_KeyFromName(name));
 		}
 
 		public static bool GetMouseButton(int button)
@@ -154,35 +153,10 @@ namespace UnityEngine
 			return GetKeyUp(KeyCode.Mouse0 + button);
 		}
 
-		public static bool GetButton(string buttonName)
-		{
-			return GetAxisRaw(buttonName) != 0f;
-		}
-
-		public static bool GetButtonDown(string buttonName)
-		{
-			return GetButton(buttonName);
-		}
-
-		public static bool GetButtonUp(string buttonName)
-		{
-			return false;
-		}
-
 		public static float GetAxis(string axisName)
 		{
 			float value;
 			return _axes.TryGetValue(axisName, out value) ? value : 0f;
-		}
-
-		public static float GetAxisRaw(string axisName)
-		{
-			return GetAxis(axisName);
-		}
-
-		public static bool anyKey
-		{
-			get { return _held.Count > 0 || _frameDown.Count > 0; }
 		}
 
 		public static bool anyKeyDown
@@ -190,15 +164,10 @@ namespace UnityEngine
 			get { return _frameDown.Count > 0; }
 		}
 
-		public static int touchCount
-		{
-			get { return 0; }
-		}
-
 		/// <summary>
 		/// Unity's key names: "a", "1", "escape", "return", "left shift", "f1", "mouse 0".
 		/// </summary>
-		public static KeyCode KeyFromName(string name)
+		private static KeyCode _KeyFromName(string name)
 		{
 			string n = name.Trim().ToLowerInvariant();
 			if (n.Length == 1 && char.IsDigit(n[0])) {
@@ -317,12 +286,6 @@ namespace UnityEngine
 	{
 		public int width;
 		public int height;
-		public int refreshRate;
-
-		public override string ToString()
-		{
-			return width + " x " + height + " @ " + refreshRate + "Hz";
-		}
 	}
 
 	/// <summary>
@@ -335,9 +298,6 @@ namespace UnityEngine
 		private static bool _fullScreen;
 
 		public static bool showCursor = true;
-		public static bool lockCursor;
-		public static int sleepTimeout;
-		public static float dpi = 96f;
 
 		public static int width { get { return _width; } }
 		public static int height { get { return _height; } }
@@ -350,26 +310,7 @@ namespace UnityEngine
 
 		public static Resolution currentResolution
 		{
-			get { return new Resolution { width = 1920, height = 1080, refreshRate = 60 }; }
-		}
-
-		public static Resolution[] resolutions
-		{
-			get {
-				return new[] {
-					new Resolution { width = 800, height = 600, refreshRate = 60 },
-					new Resolution { width = 1024, height = 768, refreshRate = 60 },
-					new Resolution { width = 1280, height = 720, refreshRate = 60 },
-					new Resolution { width = 1280, height = 1024, refreshRate = 60 },
-					new Resolution { width = 1366, height = 768, refreshRate = 60 },
-					new Resolution { width = 1920, height = 1080, refreshRate = 60 }
-				};
-			}
-		}
-
-		public static void SetResolution(int width, int height, bool fullscreen)
-		{
-			SetResolution(width, height, fullscreen, 0);
+			get { return new Resolution { width = 1920, height = 1080 }; }
 		}
 
 		public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate)

@@ -28,15 +28,13 @@ namespace UnityEngine
 		public Transform parent
 		{
 			get { return _parent; }
-			set { SetParent(value, true); }
+			set { _SetParent(value); }
 		}
 
-		public void SetParent(Transform newParent)
-		{
-			SetParent(newParent, true);
-		}
-
-		public void SetParent(Transform newParent, bool worldPositionStays)
+		/// <summary>
+		/// Keeps the world position, rotation and scale, as Unity's parent setter does.
+		/// </summary>
+		private void _SetParent(Transform newParent)
 		{
 			if ((object)newParent == _parent) {
 				return;
@@ -59,12 +57,10 @@ namespace UnityEngine
 					newParent._children.Add(this);
 				}
 			});
-			if (worldPositionStays) {
-				this.position = position;
-				this.rotation = rotation;
-				Vector3 parentScale = (object)_parent != null ? _parent.lossyScale : Vector3.one;
-				_localScale = new Vector3(_Divide(scale.x, parentScale.x), _Divide(scale.y, parentScale.y), _Divide(scale.z, parentScale.z));
-			}
+			this.position = position;
+			this.rotation = rotation;
+			Vector3 parentScale = (object)_parent != null ? _parent.lossyScale : Vector3.one;
+			_localScale = new Vector3(_Divide(scale.x, parentScale.x), _Divide(scale.y, parentScale.y), _Divide(scale.z, parentScale.z));
 		}
 
 		private static float _Divide(float a, float b)
@@ -127,44 +123,6 @@ namespace UnityEngine
 			return Find(name);
 		}
 
-		public bool IsChildOf(Transform parent)
-		{
-			for (Transform t = this; (object)t != null; t = t._parent) {
-				if ((object)t == parent) {
-					return true;
-				}
-			}
-			return false;
-		}
-
-		public void DetachChildren()
-		{
-			foreach (Transform child in _children.ToArray()) {
-				child.parent = null;
-			}
-		}
-
-		public int GetSiblingIndex()
-		{
-			return (object)_parent != null ? _parent._children.IndexOf(this) : 0;
-		}
-
-		public void SetAsFirstSibling()
-		{
-			if ((object)_parent != null) {
-				_parent._children.Remove(this);
-				_parent._children.Insert(0, this);
-			}
-		}
-
-		public void SetAsLastSibling()
-		{
-			if ((object)_parent != null) {
-				_parent._children.Remove(this);
-				_parent._children.Add(this);
-			}
-		}
-
 		#endregion
 
 		#region Local space
@@ -223,32 +181,16 @@ namespace UnityEngine
 		public Vector3 right
 		{
 			get { return rotation * Vector3.right; }
-			set { rotation = Quaternion.FromToRotation(Vector3.right, value); }
 		}
 
 		public Vector3 up
 		{
 			get { return rotation * Vector3.up; }
-			set { rotation = Quaternion.FromToRotation(Vector3.up, value); }
 		}
 
 		public Vector3 forward
 		{
 			get { return rotation * Vector3.forward; }
-			set { rotation = Quaternion.LookRotation(value); }
-		}
-
-		public Matrix4x4 localToWorldMatrix
-		{
-			get {
-				Matrix4x4 local = Matrix4x4.TRS(_localPosition, _localRotation, _localScale);
-				return (object)_parent != null ? _parent.localToWorldMatrix * local : local;
-			}
-		}
-
-		public Matrix4x4 worldToLocalMatrix
-		{
-			get { return localToWorldMatrix.inverse; }
 		}
 
 		public Vector3 TransformPoint(Vector3 position)
@@ -257,41 +199,11 @@ namespace UnityEngine
 			return (object)_parent != null ? _parent.TransformPoint(p) : p;
 		}
 
-		public Vector3 TransformPoint(float x, float y, float z)
-		{
-			return TransformPoint(new Vector3(x, y, z));
-		}
-
 		public Vector3 InverseTransformPoint(Vector3 position)
 		{
 			Vector3 p = (object)_parent != null ? _parent.InverseTransformPoint(position) : position;
 			p = Quaternion.Inverse(_localRotation) * (p - _localPosition);
 			return new Vector3(_Divide(p.x, _localScale.x), _Divide(p.y, _localScale.y), _Divide(p.z, _localScale.z));
-		}
-
-		public Vector3 InverseTransformPoint(float x, float y, float z)
-		{
-			return InverseTransformPoint(new Vector3(x, y, z));
-		}
-
-		public Vector3 TransformDirection(Vector3 direction)
-		{
-			return rotation * direction;
-		}
-
-		public Vector3 TransformDirection(float x, float y, float z)
-		{
-			return TransformDirection(new Vector3(x, y, z));
-		}
-
-		public Vector3 InverseTransformDirection(Vector3 direction)
-		{
-			return Quaternion.Inverse(rotation) * direction;
-		}
-
-		public Vector3 TransformVector(Vector3 vector)
-		{
-			return TransformPoint(vector) - TransformPoint(Vector3.zero);
 		}
 
 		#endregion
@@ -308,23 +220,13 @@ namespace UnityEngine
 			if (relativeTo == Space.World) {
 				position += translation;
 			} else {
-				position += TransformDirection(translation);
+				position += rotation * translation;
 			}
 		}
 
 		public void Translate(float x, float y, float z)
 		{
 			Translate(new Vector3(x, y, z), Space.Self);
-		}
-
-		public void Translate(float x, float y, float z, Space relativeTo)
-		{
-			Translate(new Vector3(x, y, z), relativeTo);
-		}
-
-		public void Translate(Vector3 translation, Transform relativeTo)
-		{
-			position += (object)relativeTo != null ? relativeTo.TransformDirection(translation) : translation;
 		}
 
 		public void Rotate(Vector3 eulerAngles)
@@ -347,49 +249,12 @@ namespace UnityEngine
 			Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);
 		}
 
-		public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo)
-		{
-			Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
-		}
-
-		public void Rotate(Vector3 axis, float angle)
-		{
-			Rotate(axis, angle, Space.Self);
-		}
-
-		public void Rotate(Vector3 axis, float angle, Space relativeTo)
-		{
-			Quaternion delta = Quaternion.AngleAxis(angle, axis);
-			if (relativeTo == Space.Self) {
-				_localRotation = _localRotation * delta;
-			} else {
-				rotation = delta * rotation;
-			}
-		}
-
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion delta = Quaternion.AngleAxis(angle, axis);
-			position = point + delta * (position - point);
-			rotation = delta * rotation;
-		}
-
 		public void LookAt(Transform target)
 		{
-			LookAt(target.position, Vector3.up);
+			_LookAt(target.position, Vector3.up);
 		}
 
-		public void LookAt(Transform target, Vector3 worldUp)
-		{
-			LookAt(target.position, worldUp);
-		}
-
-		public void LookAt(Vector3 worldPosition)
-		{
-			LookAt(worldPosition, Vector3.up);
-		}
-
-		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+		private void _LookAt(Vector3 worldPosition, Vector3 worldUp)
 		{
 			Vector3 forward = worldPosition - position;
 			if (forward.sqrMagnitude > 0f) {

@@ -1,7 +1,6 @@
 // Stand-in of the Unity engine (UnityEngine): the world of live objects, activation, destruction, levels and the frame loop.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -17,7 +16,6 @@ namespace UnityEngine
 		internal static int creatingAssets;
 		internal static int deferAwake;
 		internal static bool inEndOfFrame;
-		internal static float levelLoadTime;
 		internal static string pendingLevel;
 		private static readonly List<AsyncOperation> _pendingOperations = new List<AsyncOperation>();
 		private static float _fixedAccumulator;
@@ -40,7 +38,6 @@ namespace UnityEngine
 			creatingAssets = 0;
 			deferAwake = 0;
 			inEndOfFrame = false;
-			levelLoadTime = 0f;
 			pendingLevel = null;
 			_pendingOperations.Clear();
 			_fixedAccumulator = 0f;
@@ -254,7 +251,10 @@ namespace UnityEngine
 					break;
 				}
 			}
-			return found.ToArray();
+			// As in Unity, the array is of the asked type, so callers may cast it, e.g. (MeshFilter[]).
+			Object[] result = typeof(Object).IsAssignableFrom(type) ? (Object[])Array.CreateInstance(type, found.Count) : new Object[found.Count];
+			found.CopyTo(result);
+			return result;
 		}
 
 		internal static T[] Cast<T>(Component[] components)
@@ -264,18 +264,6 @@ namespace UnityEngine
 				result[i] = (T)(object)components[i];
 			}
 			return result;
-		}
-
-		internal static Type FindType(string name)
-		{
-			foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies()) {
-				foreach (Type type in assembly.GetTypes()) {
-					if ((type.Name == name || type.FullName == name) && typeof(Component).IsAssignableFrom(type)) {
-						return type;
-					}
-				}
-			}
-			throw new ArgumentException("AddComponent: class '" + name + "' not found.");
 		}
 
 		#endregion
@@ -353,7 +341,6 @@ namespace UnityEngine
 		internal static void Frame(float deltaTime)
 		{
 			Time._frameCount++;
-			Time._unscaledDeltaTime = deltaTime;
 			Time._unscaledTime += deltaTime;
 			Time._deltaTime = deltaTime * Time.timeScale;
 			Time._time += Time._deltaTime;
@@ -362,7 +349,6 @@ namespace UnityEngine
 			_fixedAccumulator += Time._deltaTime;
 			while (Time.fixedDeltaTime > 0f && _fixedAccumulator >= Time.fixedDeltaTime) {
 				_fixedAccumulator -= Time.fixedDeltaTime;
-				Time._fixedTime += Time.fixedDeltaTime;
 				_CallStarted("FixedUpdate");
 			}
 
@@ -480,7 +466,6 @@ namespace UnityEngine
 			pendingDestroys.RemoveAll(p => p.Key._destroyed);
 			Application._loadedLevelName = name;
 			Application._loadedLevel = SceneIndex(name);
-			levelLoadTime = Time.time;
 			Action build;
 			if (sceneBuilders.TryGetValue(name, out build) && build != null) {
 				deferAwake++;

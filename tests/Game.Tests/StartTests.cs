@@ -4,8 +4,6 @@ using System.IO;
 using Service;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace Game.Tests
 {
 	/// <summary>

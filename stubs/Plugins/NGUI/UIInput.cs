@@ -26,6 +26,10 @@ public class UIInput : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// Selecting takes the text the label shows (set from outside) as the field's text, as NGUI's
+	/// OnSelect does; the label then shows it with the caret.
+	/// </summary>
 	public bool selected
 	{
 		get { return _current == this; }
@@ -36,6 +40,10 @@ public class UIInput : MonoBehaviour
 				if (_current != this)
 				{
 					UIInput old = _current;
+					if (label != null)
+					{
+						_text = label.text;
+					}
 					_current = this;
 					if (old != null)
 					{
