@@ -115,7 +115,10 @@ public class GameWorkflow : MonoBehaviour
 			_goInitProfile = null;
 		}
 			
-		_ShowMainMenu();
+		// Mended: in the main-menu scene _FirstLaunch had shown the menu beside the init-profile
+		// screen already, so creating the first profile added a second menu over it.
+		if (_goMainmenu == null)
+			_ShowMainMenu();
 	}
 	
 	public void Map()
@@ -321,6 +324,16 @@ public class GameWorkflow : MonoBehaviour
 
 		// Mended: called as a plain method it never ran, so loading ended while a brief played.
 		yield return StartCoroutine(_WaitForBrief());
+		
+		// Mended: nothing started the level's countdown, nor showed its label. It counts the game
+		// time from the level's load, as _TimeBonus pays it (level time minus currentTime); a
+		// negative level time starts no timer and keeps the label hidden.
+		LevelTimeController levelTime = GameService.instance.levelTimeController;
+		if (levelTime != null && !next.isMap && !next.isMainMenu)
+		{
+			levelTime.StartTimer(0f, 0f, GameService.instance.roofManager.levelTimeInSeconds);
+			levelTime.Show(levelTime.started);
+		}
 		
 		_currentOperation = null;
 

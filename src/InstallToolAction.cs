@@ -21,15 +21,15 @@ public class InstallToolAction : ToolAction
         if(targetActionController.ApplyAction(availableAction, args))
         {
 			FireActionGameEvent(targetActionController, availableAction, true);
+	        // Mended: the tool was parented under the target only after its own state moved on, so
+	        // an installed lamp marked the player's shared data instead of the target's.
+	        _tool.cachedTransform.parent = targetActionController.cachedTransform;
 	        foreach(Tool hand in Service.PlayerService.instance.playerHands)
 	        if(hand != null)
 		        hand.actionController.ApplyAction(availableAction, args);
 
-	        // The hand is freed only after the target accepts. The tool is then parented under the
-	        // target's transform.
+	        // The hand is freed only after the target accepts.
 	        PlayerService.instance.FreeHand_Unsafe(Convert.ToInt32(_tool.hand));
-
-	        _tool.cachedTransform.parent = targetActionController.cachedTransform;
 
 	        // The field item is registered only after it has been reparented.
 	        if(gFieldItem != null)

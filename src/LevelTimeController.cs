@@ -46,6 +46,14 @@ public class LevelTimeController : TimeController
         }			
 	}
 	
+	/// <summary>
+	/// Mended: nothing redrew the label while the level ran, so it kept showing the full level time.
+	/// </summary>
+	public override void UpdateView()
+	{
+		_CustomInitView(true);
+	}
+	
 	protected override void _CustomInitView(bool inited)
 	{
 		if(!inited)

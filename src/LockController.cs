@@ -98,6 +98,9 @@ public partial class LockController: MonoBehaviour, ILinkStageInit, IHandlersSta
 		d.text.text = dialog.text;
 		d.text.transform.localPosition = dialog.textPosition;
 		d.text.transform.localScale = dialog.textScale;
+		// The price text carries the currency's "$code$" (SpecialSymbols.GetSpecialCode), which
+		// Process turns into spaces and an icon sprite in the label.
+		SpecialSymbols.instanse.Process(d.text);
 		d.dialogBackground.spriteName = dialog.dialogBackgroundSpriteName;
 		d.dialogBackground.transform.localScale = dialog.dialogBackgroundScale;
 		

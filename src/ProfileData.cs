@@ -98,8 +98,12 @@ public class ProfileData : MonoBehaviour
 		}
 		set
 		{
+			// Mended: the label jumped to the new value, so nothing ever started the counter that the
+			// bonus and the end-of-level statistics wait on, pause and resume; it now counts there.
+			float from = _viewValue;
 			_viewValue = value;
-			UpdateLabel();
+			if (fromToCounterEffect == null || !fromToCounterEffect.StartStopStartCounter(from, value))
+				UpdateLabel();
 		}
 	}
 

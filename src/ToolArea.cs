@@ -44,8 +44,7 @@ public class ToolArea : MonoBehaviour
             DraggingController _toolDraggingController = baseTool.GetComponent<DraggingController>();
             if (_toolDraggingController != null)
             {
-                // Arrival handlers go on the DraggingController, but OnDestroy detaches
-                // ArrivedHandler from tool.onArrived, and CompleteArriveHandler is never detached.
+                // Arrival handlers go on the DraggingController; OnDestroy takes them off again.
                 _toolDraggingController.onArrived += ArrivedHandler;
                 _toolDraggingController.onCompleteArrive += CompleteArriveHandler;
             }
@@ -149,6 +148,8 @@ public class ToolArea : MonoBehaviour
             gFieldItem = GetComponentInChildren<GFieldItem>();
         if (standInputDispatcher == null)
             standInputDispatcher = GetComponent<MouseDispatcher>();
+        // Mended: _AddHandlers was never called, so a click on the stand never put the tool back.
+        _AddHandlers();
     }
     /// <summary>
     /// Assumes the parent holds a Tool when none is assigned.

@@ -129,7 +129,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void HeldLevelKeysLoadTheLevelOnceAndShiftNGoesToTheNextRoof()
+		public void HeldLevelKeysLoadTheLevelOnceAndShiftNAndShiftPGoToTheNextAndPreviousRoof()
 		{
 			GameWorkflow workflow = Program.OpenFirstScene();
 			Frames(30);
@@ -152,6 +152,124 @@ namespace Game.Tests
 			Frames(30);
 			Assert.Equal(Program.LevelScene(LevelTypes.Level_3), Application.loadedLevelName);
 			Assert.True(workflow != null);
+
+			// Shift+P closes the level's statistics window and goes back a roof.
+			new GameObject("gui").AddComponent<GuiManager>().guiStatisticLevelManager = Add<GuiStatisticLevelManager>("gui.statistic");
+			Cheats(true);
+			Press(KeyCode.P, KeyCode.LeftShift);
+			Frames(30);
+			Assert.Equal(Program.LevelScene(LevelTypes.Level_2), Application.loadedLevelName);
+		}
+
+		[Fact]
+		public void AltP6CompletesTheLastStartedTriggerQuest()
+		{
+			ProfilesTests.Fresh();
+			GameService.instance.mode = GameModes.Play;
+			GameService.instance.Reset();
+			QuestDescriptorData data = QuestsTests.Data(QuestTypes.Trigger);
+			data.gameEventType = GameEventTypes.FullCan;
+			QuestManager manager = QuestsTests.Scene(go =>
+			{
+				go.AddComponent<TriggerQuestRenderer>();
+				TriggerQuestCustomer customer = go.AddComponent<TriggerQuestCustomer>();
+				customer._uid = 1;
+				customer.questSettings = new[] { QuestsTests.Settings(QuestsTests.Descriptor(go, data)) };
+			});
+			Frames(5);
+			BaseQuest quest = manager.GetQuest(0);
+			Assert.Equal(QuestStates.Started, quest.state);
+			Cheats(true);
+
+			Press(KeyCode.Alpha6, KeyCode.LeftAlt);
+			Assert.False(quest.completed);
+			Press(KeyCode.Alpha6, KeyCode.LeftAlt, KeyCode.P);
+			Assert.True(quest.completed);
+			Assert.Empty(Host.exceptions);
+		}
+
+		/// <summary>
+		/// The hero (TaskController with FieldMovable) walks right past a pot on a 10 x 10 field of 20-unit
+		/// cells; Shift+Y turns his detour round field items on.
+		/// </summary>
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)]
+		public void ShiftYMakesTheHeroWalkAroundAPotAndNRefreshesTheField(bool shiftY)
+		{
+			GameService.instance.mode = GameModes.Play;
+			GFieldItem pot = null;
+			FieldMovable hero = null;
+			Host.LoadScene("roof", () =>
+			{
+				GameObject grid = new GameObject("grid");
+				grid.AddComponent<RawGFieldController>();
+				GField field = grid.AddComponent<GField>();
+				field.pixelsWidth = field.pixelsHeight = 200;
+				field.columns = field.rows = 10;
+				field.center = new Vector3(100f, 100f);
+				grid.AddComponent<GFieldController>();
+				pot = Item(new GameObject("pot"), RawGField.GameCellType.Pot, new Vector3(100f, 100f));
+				GameObject gg = new GameObject("gg");
+				gg.AddComponent<MovementController>();
+				hero = gg.AddComponent<FieldMovable>();
+				hero.speed = 100f;
+				hero.allowedCells.AddRange(new[] { RawGField.GameCellType.Roof, RawGField.GameCellType.Player });
+				hero.gFieldItem = Item(gg, RawGField.GameCellType.Player, new Vector3(30f, 110f));
+				gg.AddComponent<TaskController>();
+			});
+			Cheats(true);
+			if (shiftY)
+				Press(KeyCode.Y, KeyCode.LeftShift);
+			Assert.Equal(shiftY, hero.DEVUsePathFinding);
+
+			hero.GetComponent<MovementController>().FireTargetChanged(new Vector3(170f, 110f), null);
+			bool throughPot = false;
+			for (int i = 0; i < 150; i++)
+			{
+				Frames(1, 0.02f);
+				Vector3 at = hero.transform.position;
+				throughPot |= at.x >= 100f && at.x < 120f && at.y >= 100f && at.y < 120f;
+			}
+			Assert.Equal(!shiftY, throughPot);
+			Assert.Equal(new Vector2(170f, 110f), (Vector2)hero.transform.position);
+
+			RawGField cells = GFieldService.instance.gFieldController.gField.rawGFieldController.rawGField;
+			pot.transform.position = new Vector3(145f, 45f);
+			Press(KeyCode.N);
+			Assert.Equal(new[] { RawGField.GameCellType.Roof, RawGField.GameCellType.Pot }, new[] { cells[5, 5], cells[2, 7] });
+			Assert.Empty(Host.exceptions);
+		}
+
+		private static GFieldItem Item(GameObject go, RawGField.GameCellType type, Vector3 position)
+		{
+			GFieldItem item = go.AddComponent<GFieldItem>();
+			item._itemType = type;
+			item._allowedOverlapped = new System.Collections.Generic.List<RawGField.GameCellType> { RawGField.GameCellType.Roof };
+			item._disallowedOverlapped = new System.Collections.Generic.List<RawGField.GameCellType>();
+			go.transform.position = position;
+			return item;
+		}
+
+		[Fact]
+		public void WithCheatsTheMapShowsEveryRoofAndTheZeroLevelCardsUnlocked()
+		{
+			GameService.enableCheats = true;
+			GameWorkflow workflow = FlowTests.Open();
+			FlowTests.MapScene();
+			workflow.Map();
+			Frames(3);
+			MapRoof[] roofs = UnityEngine.Object.FindObjectOfType<MapRoofsController>().roofs.ToArray();
+			System.Collections.Generic.List<MapLevelCard> cards = UnityEngine.Object.FindObjectOfType<MapLevelCardsController>().levelCards;
+			Assert.True(GameService.instance.gameProgress.profile.profileProgress[RoofTypes.American_2].locked);
+			Assert.All(roofs, roof => Assert.False(roof.buttonDisabled.disabled));
+			Assert.Equal(new[] { "fnishedLevel", "0/30" }, new[] { roofs[1].spriteStatus.spriteName, roofs[1].labelStatistic.text });
+
+			// Of the second roof's locked levels only the card named "...0.level" opens.
+			cards[1].name = "10.level";
+			UICamera.Click(roofs[1].gameObject);
+			Frames(30);
+			Assert.Equal(new[] { true, false }, new[] { cards[0].buttonDisabled.disabled, cards[1].buttonDisabled.disabled });
 		}
 
 		private class LevelLoadCounter : MonoBehaviour
@@ -330,6 +448,20 @@ namespace Game.Tests
 			Assert.Equal(new Pair(2, 0), path[6]);
 			map[1, 2] = 1;
 			Assert.Empty(FindPath.BFS(0, 0, 2, 0, map));
+		}
+
+		[Fact]
+		public void DevGridPathFinderStepsDiagonallyAroundBlockedCellsInsideTheBorder()
+		{
+			_GameField field = new _GameField(6, 5);
+			field._field[1][2] = field._field[2][2] = FieldItems.Plant;
+
+			FieldPos[] path = field._pathFinder.FindPath(new FieldPos(1, 1), new FieldPos(3, 1)).ToArray();
+			Assert.Equal(new[] { new FieldPos(1, 1), new FieldPos(1, 2), new FieldPos(2, 3), new FieldPos(3, 2), new FieldPos(3, 1) }, path);
+			Assert.True(field.CanMove(new FieldPos(2, 3)));
+			field._field[3][2] = FieldItems.Stock;
+			Assert.Empty(field._pathFinder.FindPath(new FieldPos(1, 1), new FieldPos(3, 1)));
+			Assert.Empty(field._pathFinder.FindPath(new FieldPos(0, 1), new FieldPos(1, 1)));
 		}
 
 		[Fact]

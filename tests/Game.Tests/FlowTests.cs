@@ -32,7 +32,7 @@ namespace Game.Tests
 		/// A new profile and the first scene, opened as at the start of a run; starting runs the splash
 		/// and config steps, else the main-menu scene shows its menu as on a later visit.
 		/// </summary>
-		private static GameWorkflow Open(bool starting = false)
+		internal static GameWorkflow Open(bool starting = false)
 		{
 			GameWorkflowModel model = Model;
 			model.roofs.Clear();
@@ -45,6 +45,7 @@ namespace Game.Tests
 			GameService.instance.gameProgress.eventDispatcher.onPositionSaver = null;
 			GameService.instance.gameProgress.eventDispatcher.onPositionSaverUpgrade = null;
 			GameService.instance.mode = GameModes.None;
+			Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "profiles"));
 			Host.CreatePrefab("1.config.prefab", go =>
 			{
 				go.AddComponent<DontDestroyOnLoad>();
@@ -59,7 +60,7 @@ namespace Game.Tests
 		/// <summary>
 		/// Opens the first scene and plays a level of the first roof to its end of loading.
 		/// </summary>
-		private static GameWorkflow Level(LevelTypes level)
+		internal static GameWorkflow Level(LevelTypes level)
 		{
 			GameWorkflow workflow = Open();
 			workflow.Play(RoofTypes.American_1, level);
@@ -95,7 +96,7 @@ namespace Game.Tests
 		/// <summary>
 		/// A component on an inactive object, so that its Awake waits until the scene's fields are set.
 		/// </summary>
-		private static T Held<T>(string name, Transform parent = null) where T : Component
+		internal static T Held<T>(string name, Transform parent = null) where T : Component
 		{
 			GameObject go = new GameObject(name);
 			go.SetActive(false);
@@ -124,7 +125,7 @@ namespace Game.Tests
 		/// <summary>
 		/// The map scene: roof buttons for the first two roofs and the level cards of two levels.
 		/// </summary>
-		private static void MapScene()
+		internal static void MapScene()
 		{
 			Host.RegisterScene(Program.MAP_SCENE, () =>
 			{
@@ -211,6 +212,44 @@ namespace Game.Tests
 		private static T Field<T>(object target, string field)
 		{
 			return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+		}
+
+		/// <summary>
+		/// The in-game menu: its menu, options and awards windows under the GUI manager, and its controller.
+		/// </summary>
+		private static GameMenuController GameMenu(out GuiManager gui)
+		{
+			gui = Add<GuiManager>("gui");
+			GuiWindowManager[] windows = new GuiWindowManager[3];
+			for (int i = 0; i < 3; i++)
+			{
+				windows[i] = Add<GuiWindowManager>("window." + i);
+				windows[i].targetWindow = windows[i].transform;
+			}
+			gui.guiMenuManager = windows[0];
+			gui.guiMenuOptionsManager = windows[1];
+			gui.guiMenuAwardsManager = windows[2];
+			return Add<GameMenuController>("menu");
+		}
+
+		/// <summary>
+		/// The awards screen: the UI camera it scrolls, its up button, its panel and start marker, no award items.
+		/// </summary>
+		private static UIAwardsController Awards(GameObject camera)
+		{
+			UIAwardsController awards = Add<UIAwardsController>("awards");
+			camera.AddComponent<Camera>();
+			GameObject up = new GameObject("up");
+			up.AddComponent<BoxCollider>();
+			UIButtonDisabled button = up.AddComponent<UIButtonDisabled>();
+			button.target = Add<UISprite>("up.sprite");
+			Set(awards, "uiCamera", camera);
+			Set(awards, "uiBtnDUp", button);
+			Set(awards, "shiftButtons", new List<GameObject>());
+			Set(awards, "panelAwardsTransform", new GameObject("panel.awards").transform);
+			Set(awards, "startCameraPosition", new GameObject("start"));
+			awards.achievements = new List<AchievementItem>();
+			return awards;
 		}
 
 		private static void Press(KeyCode key)
@@ -317,6 +356,46 @@ namespace Game.Tests
 
 			Assert.True(camera["left"].enabled);
 			Assert.Equal(new Vector3(-5000, -400, 0), GameObject.Find("bottom").transform.localPosition);
+		}
+
+		[Fact]
+		public void AwardsHideTheMenuPanelThenLowerTheCameraAndScrollASecondLater()
+		{
+			Open();
+			UIMainMenuController menu = MainMenu();
+			Animation camera = Field<Transform>(menu, "uiCamera").animation;
+			camera.AddClip(new AnimationClip { name = "down", length = 1 }, "down");
+			UIAwardsController awards = Awards(new GameObject("awards.camera"));
+			Frames(1);
+
+			UICamera.Deliver(menu.gameObject, "OnAwardsTapped");
+			Assert.False(awards.isHUD);
+			Frames(25);
+			Assert.False(camera.isPlaying);
+			Assert.False(Field<bool>(awards, "isAwardMenuNavigationActive"));
+			Frames(10);
+
+			Assert.True(camera["down"].enabled);
+			Assert.True(Field<bool>(awards, "isAwardMenuNavigationActive"));
+		}
+
+		[Fact]
+		public void TheFirstProfileMadeOnTheInitScreenLeavesOneMainMenu()
+		{
+			File.Delete(Path.Combine(Application.persistentDataPath, "config.dat"));
+			Host.CreatePrefab("ui.init.profile.prefab", go => go.AddComponent<FirstProfileCreateButton>().input = go.AddComponent<UIInput>());
+			Open(true);
+			GameObject init = Root("ui.init.profile.prefab(Clone)");
+			Assert.NotNull(Root("ui.mainmenu.prefab(Clone)"));
+
+			init.GetComponent<UIInput>().text = "Kim";
+			UICamera.Click(init);
+			Frames(1);
+
+			Assert.Equal("Kim", GameService.instance.gameProgress.profile.descriptor.name);
+			Assert.Null(Root("ui.init.profile.prefab(Clone)"));
+			Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(GameObject)).Cast<GameObject>(), go => go.name == "ui.mainmenu.prefab(Clone)");
+			File.Delete(Path.Combine(Application.persistentDataPath, "profiles", "Kim.profile"));
 		}
 
 		[Fact]
@@ -445,28 +524,61 @@ namespace Game.Tests
 		public void InGameMenuOpensAndItsMapButtonLeavesForTheMap()
 		{
 			Level(LevelTypes.Level_1);
-			GuiManager gui = Add<GuiManager>("gui");
-			GuiWindowManager[] windows = new GuiWindowManager[3];
-			for (int i = 0; i < 3; i++)
-			{
-				windows[i] = Add<GuiWindowManager>("window." + i);
-				windows[i].targetWindow = windows[i].transform;
-			}
-			gui.guiMenuManager = windows[0];
-			gui.guiMenuOptionsManager = windows[1];
-			gui.guiMenuAwardsManager = windows[2];
-			GameMenuController menu = Add<GameMenuController>("menu");
+			GuiManager gui;
+			GameMenuController menu = GameMenu(out gui);
 			Frames(1);
-			windows[1].Open(false);
+			gui.guiMenuOptionsManager.Open(false);
 
 			UICamera.Deliver(menu.gameObject, "OnMenu");
-			Assert.True(windows[0].isOpened);
-			Assert.False(windows[1].isOpened);
+			Assert.True(gui.guiMenuManager.isOpened);
+			Assert.False(gui.guiMenuOptionsManager.isOpened);
 
 			UICamera.Deliver(menu.gameObject, "OnMap");
 			Assert.False(gui.gameMenuOpened);
 			Frames(3);
 			Assert.Equal(Program.MAP_SCENE, Application.loadedLevelName);
+		}
+
+		[Fact]
+		public void InGameOptionsShowTheVolumesAndAwardsHoldTheStatisticsWaitUntilBack()
+		{
+			GameWorkflow workflow = Level(LevelTypes.Level_1);
+			GuiManager gui;
+			GameMenuController menu = GameMenu(out gui);
+			Add<WindowScript>("window");
+			NGUIPanelsController panels = Held<NGUIPanelsController>("panels");
+			UIPanel panel = Add<UIPanel>("options");
+			Set(panels, "startPanel", PanelType.NONE);
+			Set(panels, "panelsByType", new List<PanelByType> { new PanelByType { type = PanelType.OPTIONS, panel = panel } });
+			panels.gameObject.SetActive(true);
+			NGUIOptionsController options = Held<NGUIOptionsController>("options.controller");
+			UISlider music = Add<UISlider>("music");
+			object[] fields = { "uiSliderMusic", music, "uiSliderSound", Add<UISlider>("sound"), "uiCbFullScreen", Add<UICheckbox>("full"), "controller", panels.gameObject };
+			for (int i = 0; i < fields.Length; i += 2)
+				Set(options, (string)fields[i], fields[i + 1]);
+			options.gameObject.SetActive(true);
+			GameService.instance.gameProgress.profile.options.audioOptions.musicVolume = 0.3f;
+			GameObject camera = new GameObject("ui.camera");
+			UIAwardsController awards = Awards(camera);
+			Set(menu, "uiCamera", camera);
+			menu.roofAwards = Add<UIPanel>("roof.awards").gameObject;
+			Frames(1);
+
+			UICamera.Deliver(menu.gameObject, "OnOptions");
+			Assert.True(gui.guiMenuOptionsManager.isOpened && !gui.guiMenuManager.isOpened);
+			Assert.True(panel.enabled);
+			Assert.Equal(0.3f, music.sliderValue);
+			UICamera.Deliver(options.gameObject, "OnCancelPressed");
+			Assert.True(gui.guiMenuManager.isOpened && !gui.guiMenuOptionsManager.isOpened);
+			Assert.False(panel.enabled);
+
+			UICamera.Deliver(menu.gameObject, "OnAwards");
+			Assert.True(menu.roofAwards.GetComponent<UIPanel>().enabled);
+			Assert.Equal(-778f, camera.transform.position.y);
+			Assert.False(workflow.enableWaitStatistic);
+			UICamera.Deliver(awards.gameObject, "OnBack");
+			Assert.Equal(new Vector3(0, 0, -2000), camera.transform.position);
+			Assert.True(workflow.enableWaitStatistic);
 		}
 
 		[Fact]
@@ -702,6 +814,28 @@ namespace Game.Tests
 
 			Assert.Same(sound, GameService.instance.soundManager);
 			Assert.NotNull(sound.audioSources.srcActions);
+		}
+
+		[Fact]
+		public void AnObjectMadeDuringPlayGoesThroughTheStagesInOrderOnTheStagedPath()
+		{
+			ContextManager context = Add<ContextManager>("context");
+			ContextService.dev = false;
+			try
+			{
+				SoundManager sound = Add<SoundManager>("sound");
+				Assert.NotSame(sound, GameService.instance.soundManager);
+
+				ContextService.instance.InitFlow(sound.gameObject);
+
+				Assert.Same(sound, GameService.instance.soundManager);
+				Assert.True(sound.audioSources.srcGameMusic.loop);
+				Assert.Empty(context.links);
+			}
+			finally
+			{
+				ContextService.dev = true;
+			}
 		}
 
 		#endregion

@@ -393,6 +393,25 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheUCheatUnlocksEveryLockedLot()
+		{
+			World(100, 0, Pbd("Hoe", ShelfTypes.Tools, 30), Pbd("Tomato", ShelfTypes.Seeds, 5));
+			Lot hoe = Lot(ShelfTypes.Tools), tomato = Lot(ShelfTypes.Seeds);
+			hoe.locked = tomato.locked = true;
+			Launch(Shelf(ShelfTypes.Tools, hoe), Shelf(ShelfTypes.Seeds, tomato));
+			bool cheats = GameService.enableCheats;
+			GameService.enableCheats = true;
+			Child<GUIText>(null, "cheats").gameObject.AddComponent<CheatsController>();
+			Frames(1);
+			Input.SetKey(KeyCode.U, true);
+			Frames(1);
+			Input.SetKey(KeyCode.U, false);
+			GameService.enableCheats = cheats;
+			Assert.All(new[] { Find(ShelfTypes.Tools, hoe), Find(ShelfTypes.Seeds, tomato) }, lot => Assert.False(lot.lockedLot || lot.shopItem.spriteLocked.gameObject.activeSelf));
+			Assert.Equal(100f, level.money);
+		}
+
+		[Fact]
 		public void QuestPrizesAddLockAndRemoveLots()
 		{
 			World(100, 0, Pbd("Hoe", ShelfTypes.Tools, 30), Pbd("Tomato", ShelfTypes.Seeds, 5));
@@ -546,23 +565,54 @@ namespace Game.Tests
 			Assert.Same(lots, ShopService.instance.shopRandomLots.rndLots);
 		}
 
+		/// <summary>
+		/// The lock as the roof's prefab holds it: the key's dialog, and a state graph that shows its locked
+		/// area on the field until InstallTool with the key opens it and hides the area.
+		/// </summary>
 		[Theory]
-		[InlineData(false, "Buy key for 10$crst$?", 5f)]
+		[InlineData(false, "Buy key for 10     ?", 5f)]
 		[InlineData(true, "Complete quest Empty to get key.", 15f)]
-		public void ALockOffersItsKeyForCrystalsOrNamesTheQuestThatGivesIt(bool locked, string text, float crystalsLeft)
+		public void ALockOffersItsKeyForCrystalsOrNamesTheQuestThatGivesItAndTheBoughtKeyOpensIt(bool locked, string text, float crystalsLeft)
 		{
 			Lot key = Lot(ShelfTypes.Tools, 1, ToolTypes.KeyLadder_1);
 			key.hidden = true;
 			key.locked = locked;
 			GameObject lockObject = null;
+			GFieldItem area = null;
+			LadderAreaConditionState closed = null, open = null;
 			_build = () =>
 			{
-				new GameObject("symbols").AddComponent<SpecialSymbols>();
+				new GameObject("symbols").AddComponent<SpecialSymbols>().symbols = new List<SpecialSymbol> { new SpecialSymbol { code = "$crst$", spriteName = "crystal_small" } };
+				GameObject grid = new GameObject("grid");
+				grid.AddComponent<RawGFieldController>();
+				GField field = grid.AddComponent<GField>();
+				field.pixelsWidth = 200; field.pixelsHeight = 100; field.columns = 10; field.rows = 2;
+				field.center = new Vector3(100f, 50f);
+				grid.AddComponent<GFieldController>();
+				area = new GameObject("locked.area").AddComponent<GFieldItem>();
+				area._itemType = RawGField.GameCellType.LockedArea;
+				area._allowedOverlapped = new List<RawGField.GameCellType> { RawGField.GameCellType.Roof };
+				area._disallowedOverlapped = new List<RawGField.GameCellType>();
+				area.transform.position = new Vector3(55f, 65f);
 				lockObject = new GameObject("lock");
 				lockObject.AddComponent<MouseDispatcher>();
-				lockObject.AddComponent<ActionController>().workingPlaces = new Vector3[0];
+				ActionController actions = Child<ActionController>(lockObject, "lock.states");
+				actions.workingPlaces = new Vector3[0];
+				closed = State<LadderAreaConditionState>(actions.gameObject, "locked");
+				closed.availableAction = new AvailableAction(ActionTypes.InstallTool, ToolTypes.KeyLadder_1, ToolTypes.None);
+				closed.lockAreasOnActivate = new[] { area.gameObject };
+				closed.unlockAreasOnActivate = new GameObject[0];
+				open = State<LadderAreaConditionState>(actions.gameObject, "opened");
+				open.availableAction = new AvailableAction();
+				open.lockAreasOnActivate = new GameObject[0];
+				open.unlockAreasOnActivate = new[] { area.gameObject };
+				closed.nextState = open;
+				actions.stateManager = actions.gameObject.AddComponent<StateManager>();
+				actions.stateManager.stateFlow = new AbstractState[] { closed, open };
 				lockObject.AddComponent<BuyKeyDialogDefinition>();
-				lockObject.AddComponent<LockController>().lot = key;
+				LockController lockController = lockObject.AddComponent<LockController>();
+				lockController.lot = key;
+				lockController.actionController = actions;
 			};
 			Host.CreatePrefab("gui.dialog.prefab", go =>
 			{
@@ -576,10 +626,14 @@ namespace Game.Tests
 			});
 			World(0, 15, Pbd("KeyLadder", key, 10, CurrencyTypes.Crystals));
 			Launch(Shelf(ShelfTypes.Tools, key));
+			RawGField cells = GFieldService.instance.gFieldController.gField.rawGFieldController.rawGField;
+			Assert.Equal(RawGField.GameCellType.LockedArea, cells[1, 2]);
 
 			UICamera.Click(lockObject);
 			GameObject dialog = GameObject.Find("gui.dialog.prefab(Clone)");
-			Assert.Equal(text, dialog.GetComponent<Dialog>().text.text);
+			UILabel label = dialog.GetComponent<Dialog>().text;
+			Assert.Equal(text, label.text);
+			Assert.Equal(locked ? new string[0] : new[] { "crystal_small" }, label.GetComponentsInChildren<UISprite>().Select(s => s.spriteName));
 			Assert.Equal(!locked, dialog.GetComponent<Dialog>().cancelButton.activeSelf);
 			UICamera.Deliver(dialog, "OnOk", dialog);
 			Frames(1);
@@ -587,6 +641,10 @@ namespace Game.Tests
 			Assert.Equal(crystalsLeft, profile.crystals);
 			Assert.Equal(0, _roof.transform.childCount);
 			Assert.False(lockObject.GetComponent<LockController>().dialogOpened);
+			Assert.Same(locked ? closed : open, lockObject.GetComponentInChildren<StateManager>().currentState);
+			Assert.Equal(locked, area.gameObject.activeSelf);
+			Assert.Equal(locked ? RawGField.GameCellType.LockedArea : RawGField.GameCellType.Roof, cells[1, 2]);
+			NoExceptions();
 		}
 
 		[Fact]
@@ -629,6 +687,53 @@ namespace Game.Tests
 			Assert.True(shown.isShown);
 			Assert.Equal(new[] { "Hoe", "Level", "2/3", "Loosens the soil", "Price", "30", "hoe_big" },
 				new[] { shown.labelTitle.text, shown.labelTitleLevel.text, shown.labelLevel.text, shown.labelDescription.text, shown.labelTitlePrice.text, shown.labelPrice.text, shown.spriteIcon.spriteName });
+		}
+
+		[Fact]
+		public void HoveringASeedBagShowsItsTipWhoseCountFollowsThePlanting()
+		{
+			Host.CreatePrefab("seed.tips", go =>
+			{
+				SeedTips tips = go.AddComponent<SeedTips>();
+				tips.labelTitle = Label(go, "title");
+				tips.labelSeedCount = Label(go, "count");
+				tips.spriteIcon = Sprite(go, "icon", "");
+				tips.spriteArrow = Sprite(go, "arrow", "");
+			});
+			GameObject bag = null;
+			ActionController actions = null;
+			AvailableAction plant = new AvailableAction(ActionTypes.UseTool, ToolTypes.Seed, ToolTypes.None);
+			_build = () =>
+			{
+				new GameObject("multiaction").AddComponent<MultiactionController>();
+				bag = new GameObject("seed.bag");
+				bag.AddComponent<MouseDispatcher>();
+				bag.AddComponent<SharedData>().lot = Lot(ShelfTypes.Seeds);
+				actions = bag.AddComponent<ActionController>();
+				actions.workingPlaces = new Vector3[0];
+				ConditionState planting = State<ConditionState>(bag, "planting");
+				planting.availableAction = plant;
+				planting.countOfTimesToComplete = 6;
+				actions.stateManager = bag.AddComponent<StateManager>();
+				actions.stateManager.stateFlow = new AbstractState[] { planting };
+				SeedDataModel model = bag.AddComponent<SeedDataModel>();
+				model.titleSeed = "Tomato seeds";
+				model.spriteIconName = "tomato_seeds";
+				model.useState = planting;
+				TipsController tips = bag.AddComponent<TipsController>();
+				tips.prefabName = "seed.tips";
+				tips.parentObject = Child<Transform>(Child<Transform>(bag, "tips.parent").gameObject, "tips.anchor");
+			};
+			World(0, 0);
+
+			UICamera.Deliver(bag, "OnHover", true);
+			Frames(40, 0.05f);
+			SeedTips shown = (SeedTips)bag.GetComponent<TipsController>().cachedTips;
+			Assert.True(shown.isShown);
+			Assert.Equal(new[] { "Tomato seeds", "6", "tomato_seeds" }, new[] { shown.labelTitle.text, shown.labelSeedCount.text, shown.spriteIcon.spriteName });
+			Assert.True(actions.ApplyAction(plant, null));
+			Assert.Equal("5", shown.labelSeedCount.text);
+			NoExceptions();
 		}
 
 		[Fact]

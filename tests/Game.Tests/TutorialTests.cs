@@ -17,6 +17,7 @@ namespace Game.Tests
 		private TutorialController _seedBag;
 		private TutorialController _can;
 		private GuiShopManager _shop;
+		private Action<GameObject> _build;
 
 		public TutorialTests()
 		{
@@ -86,6 +87,10 @@ namespace Game.Tests
 				customer._uid = 5;
 				customer.npcSettings = new[] { new TutorialNPCSettings { npcSide = NPCSide.Right, showOkButton = true } };
 				customer.questSettings = Array.ConvertAll(steps, s => QuestsTests.Settings(QuestsTests.Descriptor(go, s)));
+				if (_build != null)
+				{
+					_build(go);
+				}
 			});
 		}
 
@@ -257,6 +262,176 @@ namespace Game.Tests
 			item.transform.position = new Vector3(110, 10, 0);
 			GameService.instance.onDnDChange(false, item);
 			Assert.Equal(1, step.timesToCompleteCounter);
+		}
+
+		/// <summary>
+		/// A plant with the tutorial controller its prefab holds (marked by ID, tens digit given) whose
+		/// state machine starts in the first of stages, each waiting for its tool.
+		/// </summary>
+		private static Plant PlantAt(string name, int targetID, params PlantStateTypes[] stages)
+		{
+			TutorialController tc = Target(name, TutorialTypes.UseCan);
+			tc.targetType = TutorialArrowTargetTypes.ID;
+			tc.targetID = targetID;
+			Plant plant = tc.gameObject.AddComponent<Plant>();
+			plant.spriteStatusIcon = Child<tk2dAnimatedSprite>(plant.gameObject, "icon");
+			plant.spriteStatusIcon.collection = plant.spriteStatusIcon.gameObject.AddComponent<tk2dSpriteCollectionData>();
+			plant.spriteStatusIcon.collection.spriteDefinitions = Array.ConvertAll(new[] { "ico-2-0000", "ico-5-0000", "hoe2", "icon_meshok" }, n => new tk2dSpriteDefinition { name = n });
+			plant.model.stateManager.stateDescriptors = new List<PlantStateDescriptor>(Array.ConvertAll(stages, t => new PlantStateDescriptor
+			{
+				stateType = t, _stateSettings = new StateSettings { duration = -1f, timesToComplete = 1 },
+				_animationSettings = new PlantAnimationSettings(), _effectSettings = new PlantEffectSettings { _effectPosition = new Position() }
+			}));
+			plant.model.stateManager.Activate();
+			return plant;
+		}
+
+		[Fact]
+		public void StepMarkedByIDPointsAtThePlantInTheStateItNeeds()
+		{
+			QuestDescriptorData water = Step(TutorialTypes.UseCan, GameEventTypes.FullCan);
+			water.targetType = TutorialArrowTargetTypes.ID;
+			water.targetID = 21;
+			Level(water);
+			Add<TicketManager>("tickets");
+			TutorialController ripe = PlantAt("ripe plant", 20, PlantStateTypes.GatherFruit).GetComponent<TutorialController>();
+			TutorialController thirsty = PlantAt("thirsty plant", 20, PlantStateTypes.NeedWater).GetComponent<TutorialController>();
+			Frames(8);
+
+			Assert.Equal(22, ripe.targetID);
+			Assert.True(thirsty.isArrowVisible);
+			Assert.False(ripe.isArrowShown);
+			Assert.False(_can.isArrowShown);
+		}
+
+		[Theory]
+		[InlineData(PlantStateTypes.NeedWater, 31)]
+		[InlineData(PlantStateTypes.GatherFruit, 32)]
+		[InlineData(PlantStateTypes.Weed, 33)]
+		[InlineData(PlantStateTypes.NeedSoil, 34)]
+		public void APlantMarksTheLastDigitOfItsTargetWhileItWaitsForItsTool(PlantStateTypes stage, int marked)
+		{
+			Add<TicketManager>("tickets");
+			Plant plant = PlantAt("plant", 30, stage, PlantStateTypes.Grow);
+			TutorialController tc = plant.GetComponent<TutorialController>();
+			Assert.Equal(marked, tc.targetID);
+
+			plant.model.stateManager.currentState.ForceComplete();
+			Frames(1);
+			Assert.Equal(PlantStateTypes.Grow, plant.model.stateManager.currentState.stateDescriptor.stateType);
+			Assert.Equal(30, tc.targetID);
+		}
+
+		/// <summary>
+		/// The shop's tool shelf, its item prefab (with the tutorial controller a shop item holds) and
+		/// the bought item's prefab, which follows the mouse until it is put down.
+		/// </summary>
+		internal static void ToolShelf(GameObject go, ProductBuyDescriptor pbd)
+		{
+			GameObject shop = GameObject.Find("shop");
+			shop.GetComponent<ShopManager>().shelfs = new[] { ShelfTypes.Tools };
+			shop.GetComponent<PriceManager>().productsToBuy = new[] { pbd };
+			shop.AddComponent<ShopRenderer>();
+			go.AddComponent<SoundManager>();
+			Child<Camera>(null, "camera").tag = "MainCamera";
+			Add<GuiDispatcher>("gui.dispatcher").roof = new GameObject("roof");
+			ShopShelf shelf = Child<ShopShelf>(null, "shelf.tools");
+			shelf.gameObject.AddComponent<UITable>();
+			shelf.shelfType = ShelfTypes.Tools;
+			shelf.uiDraggablePanel = shelf.gameObject.AddComponent<UIDraggablePanel>();
+			Host.CreatePrefab("shop.item.prefab", p =>
+			{
+				p.AddComponent<BoxCollider>();
+				p.AddComponent<MouseDispatcher>();
+				Set(QuestsTests.Filled<ShopItem>(p), "_cachedTransform", null);
+				p.AddComponent<SharedData>().lot = new Lot(pbd.lot);
+				TutorialController tc = Child<TutorialController>(p, "tutorial");
+				tc.parentObject = p;
+				tc.tutorialTypes = new List<TutorialTypes>();
+			});
+			Host.CreatePrefab(pbd.name + " Prefab", p =>
+			{
+				p.AddComponent<MouseDispatcher>();
+				p.AddComponent<MouseFollowingController>();
+				p.AddComponent<SharedData>().lot = new Lot(pbd.lot);
+			});
+		}
+
+		[Fact]
+		public void BuyStepLeadsTheBoughtItemsFromPlaceToPlace()
+		{
+			Lot hoes = new Lot { objectType = ShelfTypes.Tools, toolType = ToolTypes.Hoe, groupCount = 2 };
+			QuestDescriptorData buy = Step(TutorialTypes.BuyHoe, GameEventTypes.Buy);
+			buy.questType = QuestTypes.Buy;
+			buy.lot = hoes;
+			buy.shopShelf = ShelfTypes.Tools;
+			buy.timesToComplete = 2;
+			buy.showTargets = true;
+			buy.targetTagName = "HoePlace";
+			_build = go => ToolShelf(go, new ProductBuyDescriptor { name = "Hoe", title = "Hoe", price = 10, lot = hoes });
+			QuestManager manager = Level(buy);
+			UnityEngine.Object.FindObjectOfType<TutorialQuestCustomer>().questSettings[0].appearTime = 0.5f;
+			TutorialController[] places = { Target("place 1", TutorialTypes.BuyHoe), Target("place 2", TutorialTypes.BuyHoe) };
+			for (int i = 0; i < 2; i++)
+			{
+				places[i].tag = "HoePlace";
+				places[i].transform.position = new Vector3(100 * (i + 1), 0, 0);
+			}
+			GameService.instance.gameProgress.profile.profileProgress.roofProgress.levelProgress.progressData.money = 100;
+			Frames(1);
+			ShopItem item = ShopService.instance.shopManager.AddLot(ShelfTypes.Tools, new Lot(hoes)).shopItem;
+			Frames(30);
+			BaseQuest step = manager.GetQuest(0);
+			TutorialController itemArrow = item.sharedData.tutorialController;
+			Assert.True(itemArrow.isArrowVisible);
+			Assert.False(places[0].isArrowShown);
+
+			UICamera.Click(item.gameObject);
+			Frames(1);
+			Assert.False(itemArrow.isArrowVisible);
+			Assert.True(places[0].isArrowVisible);
+			Assert.False(places[1].isArrowShown);
+
+			Transform roof = GuiService.instance.guiManager.roof.transform;
+			Put(roof.GetChild(0), new Vector3(105, 5, 0));
+			Assert.True(places[0].IsExecutedTutorial(TutorialTypes.BuyHoe));
+			Assert.False(places[0].isArrowVisible);
+			Assert.True(places[1].isArrowVisible);
+			Assert.Equal(2, roof.childCount);
+
+			UICamera.Click(roof.GetChild(1).gameObject, -2);
+			Frames(1);
+			Assert.Equal(0, roof.childCount);
+			Assert.False(places[0].IsExecutedTutorial(TutorialTypes.BuyHoe));
+			Assert.False(places[0].isArrowVisible || places[1].isArrowVisible);
+			Assert.True(itemArrow.isArrowVisible);
+
+			UICamera.Click(item.gameObject);
+			Frames(1);
+			Assert.True(places[0].isArrowVisible);
+			Put(roof.GetChild(0), new Vector3(105, 5, 0));
+			Assert.True(places[1].isArrowVisible);
+
+			Put(roof.GetChild(1), new Vector3(100, 100, 0));
+			Assert.True(roof.GetChild(1).GetComponent<MouseFollowingController>().enabled);
+			Assert.True(ShopService.instance.shopManager.transaction.isOpen);
+			Put(roof.GetChild(1), new Vector3(200, 0, 0));
+			Frames(2);
+			Assert.False(ShopService.instance.shopManager.transaction.isOpen);
+			Assert.False(places[1].isArrowShown);
+			Assert.Equal(2, step.timesToCompleteCounter);
+			Assert.True(step.completed);
+			Assert.Empty(Host.exceptions);
+		}
+
+		/// <summary>
+		/// The player puts the item following the mouse down at position.
+		/// </summary>
+		private static void Put(Transform item, Vector3 position)
+		{
+			item.position = position;
+			UICamera.Click(item.gameObject);
+			Frames(1);
 		}
 	}
 }
