@@ -144,8 +144,11 @@ public static class FindPath {
 		map[start.X, start.Y] = 1;
 			
 			
+		List<Pair> given = new List<Pair>(target);
 		Find(start, target);
-		nearestTarget = finalTarget;
+		// Mended: Find drops unreachable targets from the list and counted its index in what was
+		// left, while the caller (TaskController) indexes its working places with it.
+		nearestTarget = finalTarget < 0 ? -1 : given.IndexOf(target[finalTarget]);
 
 		// Если нет пути
 		if (!IsTargetFinded)
@@ -187,8 +190,8 @@ public static class FindPath {
 	/// target, and the cheapest target reached in that wave wins.
 	/// </summary>
 	static void Find(List<Pair> start, List<Pair> target) {
-		// Removes out-of-range and impassable targets from the caller's list. The returned
-		// nearestTarget indexes the pruned list.
+		// Removes out-of-range and impassable targets from the caller's list; finalTarget indexes
+		// the pruned list.
 		if (!RemoveUnreachableTargets(target)) {
 			return;
 		}

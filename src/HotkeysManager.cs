@@ -3,7 +3,9 @@ using UnityEngine;
 public class HotkeysManager : MonoBehaviour
 {
     /// <summary>
-    /// Set when Escape opens the exit dialog, cleared when the dialog is cancelled.
+    /// Never set to true in this class, so Escape always triggers exit. Left so: Exit only shows
+    /// dialogs that are already shown, and setting it here would keep Escape dead after the
+    /// in-game, map or cartoon dialog is cancelled, since only the main menu's Cancel clears it.
     /// </summary>
     private bool isExitDialogShown = false;
     void OnEnable()
@@ -22,8 +24,6 @@ public class HotkeysManager : MonoBehaviour
         if(Input.GetKeyDown(KeyCode.Escape) && !isExitDialogShown)
         {
             Service.GameService.instance.gameWorkflow.Exit();
-            // Mended: never set, so Escape with the dialog open asked to exit again.
-            isExitDialogShown = true;
         }
         if(Input.GetKeyDown(KeyCode.Return) && UIFirstStartController.Instance != null)
             UIFirstStartController.Instance.OnCreate();

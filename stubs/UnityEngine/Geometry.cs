@@ -19,10 +19,10 @@ namespace UnityEngine
 			_height = height;
 		}
 
-		public float x { get { return _x; } set { _x = value; } }
-		public float y { get { return _y; } set { _y = value; } }
-		public float width { get { return _width; } set { _width = value; } }
-		public float height { get { return _height; } set { _height = value; } }
+		public float x { get { return _x; } }
+		public float y { get { return _y; } }
+		public float width { get { return _width; } }
+		public float height { get { return _height; } }
 		public float xMin { get { return _x; } }
 		public float yMin { get { return _y; } }
 		public float xMax { get { return _x + _width; } }
@@ -81,9 +81,8 @@ namespace UnityEngine
 			_extents = size * 0.5f;
 		}
 
-		public Vector3 center { get { return _center; } set { _center = value; } }
-		public Vector3 extents { get { return _extents; } set { _extents = value; } }
-		public Vector3 size { get { return _extents * 2f; } set { _extents = value * 0.5f; } }
+		public Vector3 center { get { return _center; } }
+		public Vector3 extents { get { return _extents; } }
 		public Vector3 min { get { return _center - _extents; } }
 		public Vector3 max { get { return _center + _extents; } }
 

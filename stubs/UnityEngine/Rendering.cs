@@ -51,10 +51,6 @@ namespace UnityEngine
 		public Material[] sharedMaterials
 		{
 			get { return (Material[])_materials.Clone(); }
-			set {
-				_materials = (Material[])value.Clone();
-				_instanced = false;
-			}
 		}
 
 		/// <summary>
@@ -203,16 +199,10 @@ namespace UnityEngine
 	public class Texture : Object
 	{
 		internal int _width;
-		internal int _height;
 
 		public int width
 		{
 			get { return _width; }
-		}
-
-		public int height
-		{
-			get { return _height; }
 		}
 	}
 
@@ -221,11 +211,10 @@ namespace UnityEngine
 		public Texture2D(int width, int height)
 		{
 			_width = width;
-			_height = height;
 		}
 
 		/// <summary>
-		/// Takes the size from a PNG or JPEG header; the pixels are not decoded.
+		/// Takes the width from a PNG or JPEG header; the pixels are not decoded.
 		/// </summary>
 		public bool LoadImage(byte[] data)
 		{
@@ -234,7 +223,6 @@ namespace UnityEngine
 			}
 			if (data.Length >= 24 && data[0] == 0x89 && data[1] == (byte)'P' && data[2] == (byte)'N' && data[3] == (byte)'G') {
 				_width = (data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19];
-				_height = (data[20] << 24) | (data[21] << 16) | (data[22] << 8) | data[23];
 				return true;
 			}
 			if (data.Length >= 4 && data[0] == 0xFF && data[1] == 0xD8) {
@@ -242,7 +230,6 @@ namespace UnityEngine
 				while (i + 9 < data.Length && data[i] == 0xFF) {
 					byte marker = data[i + 1];
 					if (marker >= 0xC0 && marker <= 0xC3) {
-						_height = (data[i + 5] << 8) | data[i + 6];
 						_width = (data[i + 7] << 8) | data[i + 8];
 						return true;
 					}
@@ -250,10 +237,6 @@ namespace UnityEngine
 				}
 			}
 			return false;
-		}
-
-		public void Apply()
-		{
 		}
 	}
 
@@ -341,10 +324,6 @@ namespace UnityEngine
 					_instanced = true;
 				}
 				return _mesh;
-			}
-			set {
-				_mesh = value;
-				_instanced = true;
 			}
 		}
 

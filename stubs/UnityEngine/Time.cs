@@ -45,8 +45,8 @@ namespace UnityEngine
 	}
 
 	/// <summary>
-	/// The host or a test sets the state: mousePosition, SetKey, SetMouseButton, SetAxis.
-	/// A key or button pressed or released since the last frame reads as Down or Up during the next frame.
+	/// The host or a test sets the state: mousePosition, SetKey, SetAxis.
+	/// A key pressed or released since the last frame reads as Down or Up during the next frame.
 	/// </summary>
 	public static class Input
 	{
@@ -68,11 +68,6 @@ namespace UnityEngine
 			} else if (!pressed && _held.Remove(key)) {
 				_up.Add(key);
 			}
-		}
-
-		public static void SetMouseButton(int button, bool pressed)
-		{
-			SetKey(KeyCode.Mouse0 + button, pressed);
 		}
 
 		public static void SetAxis(string axisName, float value)
@@ -123,78 +118,10 @@ namespace UnityEngine
 			return _frameUp.Contains(key);
 		}
 
-		public static bool GetKey(string name)
-		{
-			return GetKey(_KeyFromName(name));
-		}
-
-		public static bool GetKeyDown(string name)
-		{
-			return GetKeyDown(_KeyFromName(name));
-		}
-
-		public static bool GetKeyUp(string name)
-		{
-			return GetKeyUp(_KeyFromName(name));
-		}
-
-		public static bool GetMouseButton(int button)
-		{
-			return GetKey(KeyCode.Mouse0 + button);
-		}
-
-		public static bool GetMouseButtonDown(int button)
-		{
-			return GetKeyDown(KeyCode.Mouse0 + button);
-		}
-
-		public static bool GetMouseButtonUp(int button)
-		{
-			return GetKeyUp(KeyCode.Mouse0 + button);
-		}
-
 		public static float GetAxis(string axisName)
 		{
 			float value;
 			return _axes.TryGetValue(axisName, out value) ? value : 0f;
-		}
-
-		public static bool anyKeyDown
-		{
-			get { return _frameDown.Count > 0; }
-		}
-
-		/// <summary>
-		/// Unity's key names: "a", "1", "escape", "return", "left shift", "f1", "mouse 0".
-		/// </summary>
-		private static KeyCode _KeyFromName(string name)
-		{
-			string n = name.Trim().ToLowerInvariant();
-			if (n.Length == 1 && char.IsDigit(n[0])) {
-				return KeyCode.Alpha0 + (n[0] - '0');
-			}
-			if (n.StartsWith("[") && n.EndsWith("]") && n.Length == 3 && char.IsDigit(n[1])) {
-				return KeyCode.Keypad0 + (n[1] - '0');
-			}
-			if (n.StartsWith("mouse ")) {
-				return KeyCode.Mouse0 + int.Parse(n.Substring(6));
-			}
-			if (n == "enter") {
-				return KeyCode.KeypadEnter;
-			}
-			string[] words = n.Split(' ');
-			string joined = "";
-			foreach (string w in words) {
-				joined += w;
-			}
-			KeyCode key;
-			if (Enum.TryParse(joined, true, out key)) {
-				return key;
-			}
-			if (words.Length == 2 && Enum.TryParse(words[1] + words[0], true, out key)) {
-				return key;
-			}
-			throw new ArgumentException("Input Key named: " + name + " is unknown");
 		}
 
 		#endregion
@@ -202,84 +129,39 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None = 0,
-		Backspace = 8,
-		Tab = 9,
-		Clear = 12,
 		Return = 13,
 		Pause = 19,
 		Escape = 27,
-		Space = 32,
-		Exclaim = 33,
-		DoubleQuote = 34,
-		Hash = 35,
-		Dollar = 36,
-		Ampersand = 38,
-		Quote = 39,
-		LeftParen = 40,
-		RightParen = 41,
-		Asterisk = 42,
-		Plus = 43,
-		Comma = 44,
-		Minus = 45,
-		Period = 46,
-		Slash = 47,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		Colon = 58,
-		Semicolon = 59,
-		Less = 60,
-		Equals = 61,
-		Greater = 62,
-		Question = 63,
-		At = 64,
-		LeftBracket = 91,
-		Backslash = 92,
-		RightBracket = 93,
-		Caret = 94,
-		Underscore = 95,
-		BackQuote = 96,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		Delete = 127,
-		Keypad0 = 256, Keypad1, Keypad2, Keypad3, Keypad4, Keypad5, Keypad6, Keypad7, Keypad8, Keypad9,
-		KeypadPeriod = 266,
-		KeypadDivide = 267,
-		KeypadMultiply = 268,
-		KeypadMinus = 269,
-		KeypadPlus = 270,
-		KeypadEnter = 271,
-		KeypadEquals = 272,
-		UpArrow = 273,
-		DownArrow = 274,
-		RightArrow = 275,
-		LeftArrow = 276,
-		Insert = 277,
-		Home = 278,
-		End = 279,
-		PageUp = 280,
-		PageDown = 281,
-		F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12, F13, F14, F15,
-		Numlock = 300,
-		CapsLock = 301,
-		ScrollLock = 302,
+		Alpha1 = 49,
+		Alpha3 = 51,
+		Alpha4 = 52,
+		Alpha5 = 53,
+		Alpha6 = 54,
+		E = 101,
+		I = 105,
+		L = 108,
+		M = 109,
+		N = 110,
+		P = 112,
+		T = 116,
+		U = 117,
+		Y = 121,
+		F1 = 282,
+		F2 = 283,
+		F3 = 284,
+		F4 = 285,
+		F5 = 286,
+		F6 = 287,
+		F7 = 288,
+		F8 = 289,
+		F9 = 290,
+		F10 = 291,
 		RightShift = 303,
 		LeftShift = 304,
 		RightControl = 305,
 		LeftControl = 306,
 		RightAlt = 307,
-		LeftAlt = 308,
-		RightApple = 309,
-		RightCommand = 309,
-		LeftApple = 310,
-		LeftCommand = 310,
-		LeftWindows = 311,
-		RightWindows = 312,
-		AltGr = 313,
-		Help = 315,
-		Print = 316,
-		SysReq = 317,
-		Break = 318,
-		Menu = 319,
-		Mouse0 = 323, Mouse1, Mouse2, Mouse3, Mouse4, Mouse5, Mouse6
+		LeftAlt = 308
 	}
 
 	public struct Resolution

@@ -178,21 +178,6 @@ namespace UnityEngine
 			get { return (object)_parent != null ? Vector3.Scale(_parent.lossyScale, _localScale) : _localScale; }
 		}
 
-		public Vector3 right
-		{
-			get { return rotation * Vector3.right; }
-		}
-
-		public Vector3 up
-		{
-			get { return rotation * Vector3.up; }
-		}
-
-		public Vector3 forward
-		{
-			get { return rotation * Vector3.forward; }
-		}
-
 		public Vector3 TransformPoint(Vector3 position)
 		{
 			Vector3 p = _localPosition + _localRotation * Vector3.Scale(_localScale, position);

@@ -434,13 +434,21 @@ namespace Game.Tests
 			Assert.Equal(count, sounds.actionSounds.Count);
 		}
 
+		/// <summary>
+		/// BFS, and FindIt as the hero's DEV_BFSPathFinding uses it: the index it gives is the one of the
+		/// working place reached among all those given, the wall's one included.
+		/// </summary>
 		[Fact]
-		public void PathFindingGoesAroundWalls()
+		public void PathFindingGoesAroundWallsToTheWorkingPlaceItNames()
 		{
 			int[,] map = {
 				{ 0, 0, 0 },
 				{ 1, 1, 0 },
 				{ 0, 0, 0 } };
+			int reached;
+			System.Collections.Generic.List<Pair> cells = FindPath.FindIt((int[,])map.Clone(), new Pair(0, 0), new System.Collections.Generic.List<Pair> { new Pair(1, 0), new Pair(2, 0) }, out reached);
+			Assert.Equal(1, reached);
+			Assert.Equal(new Pair(2, 0), cells[cells.Count - 1]);
 
 			System.Collections.Generic.List<Pair> path = FindPath.BFS(0, 0, 2, 0, map);
 			Assert.Equal(7, path.Count);

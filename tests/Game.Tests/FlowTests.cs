@@ -252,6 +252,26 @@ namespace Game.Tests
 			return awards;
 		}
 
+		/// <summary>
+		/// The level's panels controller (main, options and pause panels) and its options window.
+		/// </summary>
+		private static Dictionary<PanelType, UIPanel> Panels(PanelType start, out UISlider music, out NGUIOptionsController options)
+		{
+			Add<WindowScript>("window");
+			NGUIPanelsController panels = Held<NGUIPanelsController>("panels");
+			Dictionary<PanelType, UIPanel> shown = new[] { PanelType.MAIN, PanelType.OPTIONS, PanelType.PAUSE_MENU }.ToDictionary(t => t, t => Add<UIPanel>(t.ToString()));
+			Set(panels, "startPanel", start);
+			Set(panels, "panelsByType", shown.Select(p => new PanelByType { type = p.Key, panel = p.Value }).ToList());
+			panels.gameObject.SetActive(true);
+			options = Held<NGUIOptionsController>("options.controller");
+			music = Add<UISlider>("music");
+			object[] fields = { "uiSliderMusic", music, "uiSliderSound", Add<UISlider>("sound"), "uiCbFullScreen", Add<UICheckbox>("full"), "controller", panels.gameObject };
+			for (int i = 0; i < fields.Length; i += 2)
+				Set(options, (string)fields[i], fields[i + 1]);
+			options.gameObject.SetActive(true);
+			return shown;
+		}
+
 		private static void Press(KeyCode key)
 		{
 			Input.SetKey(key, true);
@@ -545,18 +565,9 @@ namespace Game.Tests
 			GameWorkflow workflow = Level(LevelTypes.Level_1);
 			GuiManager gui;
 			GameMenuController menu = GameMenu(out gui);
-			Add<WindowScript>("window");
-			NGUIPanelsController panels = Held<NGUIPanelsController>("panels");
-			UIPanel panel = Add<UIPanel>("options");
-			Set(panels, "startPanel", PanelType.NONE);
-			Set(panels, "panelsByType", new List<PanelByType> { new PanelByType { type = PanelType.OPTIONS, panel = panel } });
-			panels.gameObject.SetActive(true);
-			NGUIOptionsController options = Held<NGUIOptionsController>("options.controller");
-			UISlider music = Add<UISlider>("music");
-			object[] fields = { "uiSliderMusic", music, "uiSliderSound", Add<UISlider>("sound"), "uiCbFullScreen", Add<UICheckbox>("full"), "controller", panels.gameObject };
-			for (int i = 0; i < fields.Length; i += 2)
-				Set(options, (string)fields[i], fields[i + 1]);
-			options.gameObject.SetActive(true);
+			UISlider music;
+			NGUIOptionsController options;
+			UIPanel panel = Panels(PanelType.NONE, out music, out options)[PanelType.OPTIONS];
 			GameService.instance.gameProgress.profile.options.audioOptions.musicVolume = 0.3f;
 			GameObject camera = new GameObject("ui.camera");
 			UIAwardsController awards = Awards(camera);
@@ -613,6 +624,66 @@ namespace Game.Tests
 			Assert.Equal(scene, Application.loadedLevelName);
 			if (scene == Program.MAIN_MENU_SCENE)
 				Assert.NotNull(Root("ui.mainmenu.prefab(Clone)"));
+		}
+
+		[Theory]
+		[InlineData("OnContinue", PanelType.MAIN)]
+		[InlineData("OnSettings", PanelType.OPTIONS)]
+		public void PauseMenuContinueAndSettingsShowTheirPanelInsteadOfThePause(string message, PanelType shown)
+		{
+			Level(LevelTypes.Level_1);
+			UISlider music;
+			NGUIOptionsController options;
+			Dictionary<PanelType, UIPanel> panels = Panels(PanelType.PAUSE_MENU, out music, out options);
+			NGUIPauseMenuController pause = Held<NGUIPauseMenuController>("pause");
+			Set(pause, "controller", NGUIPanelsController.Instance);
+			pause.gameObject.SetActive(true);
+			GameService.instance.gameProgress.profile.options.audioOptions.musicVolume = 0.7f;
+			Frames(1);
+			Assert.True(panels[PanelType.PAUSE_MENU].enabled);
+
+			UICamera.Deliver(pause.gameObject, message);
+
+			Assert.Equal(new[] { shown }, panels.Where(p => p.Value.enabled).Select(p => p.Key));
+			if (shown == PanelType.OPTIONS)
+				Assert.Equal(0.7f, music.sliderValue);
+		}
+
+		/// <summary>
+		/// R2RController.Play has no caller (Roof.r2rPrefabName is read by nothing), so it is played here
+		/// as a roof change would: the centre roof leaves, the right one comes in, with its own clip.
+		/// </summary>
+		[Fact]
+		public void RoofTransitionRampsItsThreeClipsUpToTheBaseSpeedAndDown()
+		{
+			R2RController r2r = Add<R2RController>("r2r");
+			r2r.settings = new R2RSettings();
+			r2r.centerRoof = new GameObject("center").transform;
+			r2r.rightRoof = new GameObject("right").transform;
+			Transform[] owners = { Child<Transform>(r2r.centerRoof.gameObject, "roof"), Child<Transform>(r2r.rightRoof.gameObject, "roof"), r2r.transform };
+			string[] clips = { "center-left", "right-center", "r2r.right" };
+			AnimationState[] states = new AnimationState[3];
+			for (int i = 0; i < 3; i++)
+			{
+				Animation animation = owners[i].gameObject.AddComponent<Animation>();
+				animation.AddClip(new AnimationClip { name = clips[i], length = 10 }, clips[i]);
+				states[i] = animation[clips[i]];
+			}
+
+			r2r.Play(R2RDirectionTypes.Right);
+			List<float> speeds = new List<float>();
+			for (int i = 0; i < 90; i++)
+			{
+				Assert.All(states, state => Assert.True(state.enabled && state.speed == states[0].speed));
+				speeds.Add(states[0].speed);
+				Frames(1);
+			}
+
+			Assert.Equal(1f, speeds[0]);
+			Assert.InRange(speeds.Max(), 3f, 3.1f);
+			// The slow-down ends at the end speed or once the base time of clip time has run, here first.
+			Assert.InRange(speeds.Last(), 1f, 1.5f);
+			Assert.Equal(speeds.Last(), speeds[speeds.Count - 10]);
 		}
 
 		[Fact]
@@ -713,7 +784,7 @@ namespace Game.Tests
 		#region Exit
 
 		[Fact]
-		public void EscapeOpensTheExitDialogOnceAndQuittingAsksFirst()
+		public void EscapeOpensTheExitDialogAndQuittingAsksFirst()
 		{
 			Open();
 			UIMainMenuController menu = MainMenu();
@@ -726,14 +797,9 @@ namespace Game.Tests
 			Press(KeyCode.Escape);
 			Assert.True(dialog.activeSelf);
 			Assert.True(Field<GameObject>(menu, "uiBackgroundBlackout").activeSelf);
-			menu.HideExitWindow();
-			Press(KeyCode.Escape);
+			UICamera.Deliver(buttons.gameObject, "OnCancelPressed");
 			Assert.False(dialog.activeSelf);
-			UICamera.Deliver(buttons.gameObject, "OnCancelPressed");
-			Press(KeyCode.Escape);
-			Assert.True(dialog.activeSelf);
 
-			UICamera.Deliver(buttons.gameObject, "OnCancelPressed");
 			Application.Quit();
 			Assert.False(Host.quitRequested);
 			Assert.True(dialog.activeSelf);
@@ -743,6 +809,30 @@ namespace Game.Tests
 			UICamera.Deliver(buttons.gameObject, "OnOkPressed");
 			Assert.True(Host.quitRequested);
 			Assert.True(File.Exists(file));
+		}
+
+		[Fact]
+		public void OnTheMapEscapeShowsItsExitDialogAgainAfterACancel()
+		{
+			GameWorkflow workflow = Open();
+			workflow.Map();
+			Frames(3);
+			Add<HotkeysManager>("hotkeys");
+			NGUIMapExitDialogController map = Held<NGUIMapExitDialogController>("map.exit");
+			UIPanel panel = Add<UIPanel>("map.exit.panel");
+			Set(map, "panel", panel);
+			map.gameObject.SetActive(true);
+			NGUIExitDialogController buttons = Add<NGUIExitDialogController>("exit.buttons");
+			Frames(1);
+			Assert.False(panel.enabled);
+
+			for (int i = 0; i < 2; i++)
+			{
+				Press(KeyCode.Escape);
+				Assert.True(panel.enabled && panel.gameObject.activeSelf);
+				UICamera.Deliver(buttons.gameObject, "OnMapCancelPressed");
+				Assert.False(panel.enabled || panel.gameObject.activeSelf);
+			}
 		}
 
 		[Fact]

@@ -328,9 +328,11 @@ namespace Game.Tests
 		}
 
 		[Theory]
-		[InlineData(TipsSector.BottomLeft, -16f)]
-		[InlineData(TipsSector.TopLeft, 0f)]
-		public void TipBackgroundGrowsWithTheLinesOfItsText(TipsSector sector, float moved)
+		[InlineData("AutoScaleTip", TipsSector.BottomLeft, -16f)]
+		[InlineData("AutoScaleTip", TipsSector.TopLeft, 0f)]
+		[InlineData("AutoScaleNeighbourTip", TipsSector.TopLeft, 16f)]
+		[InlineData("AutoScaleToolTip", TipsSector.BottomLeft, 0f)]
+		public void TipBackgroundGrowsWithTheLinesOfItsText(string scalerType, TipsSector sector, float moved)
 		{
 			GameObject tip = new GameObject("tip");
 			GOTips tips = tip.AddComponent<GOTips>();
@@ -340,7 +342,7 @@ namespace Game.Tests
 			label.lineWidth = 48;
 			UISprite field = Child<UISprite>(tip, "field");
 			field.transform.localScale = new Vector3(120f, 40f, 1f);
-			Component scaler = tip.AddComponent(typeof(GOTips).Assembly.GetType("AutoScaleTip"));
+			Component scaler = tip.AddComponent(typeof(GOTips).Assembly.GetType(scalerType));
 			Set(scaler, "label", label);
 			Set(scaler, "field", field);
 			Set(scaler, "tips", tips);

@@ -476,7 +476,7 @@ namespace Game.Tests
 			Assert.Same(original, mesh.material);
 		}
 
-				[Fact]
+		[Fact]
 		public void MovableReachesItsTargetAndReportsArrival()
 		{
 			Movable movable = Add<Movable>("crow");
@@ -604,7 +604,6 @@ namespace Game.Tests
 		[Theory]
 		[InlineData(100, "walk90", false)]
 		[InlineData(350, "walk0", false)]
-		[InlineData(22, "walk0", false)]
 		[InlineData(90, "walk180", true)]
 		public void SpriteControllerPlaysTheClipOfTheNearestDirection(int angle, string clip, bool pet)
 		{

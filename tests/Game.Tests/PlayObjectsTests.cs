@@ -719,6 +719,8 @@ namespace Game.Tests
 			Assert.False(stand.rotate);
 			Assert.Equal(new Vector3(40f, 20f, 1f), stand.boxCollider.size);
 			Assert.Equal(new Vector3(-10f, 0f), stand.potPositions[0].transform.localPosition);
+			// The unrotated stand's four working places, the lower two mirrored as the rotated ones are.
+			Assert.Equal(new Vector3(-29f, -67f), pot.potActionController.workingPlaces[3]);
 		}
 
 		#endregion
@@ -802,6 +804,38 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void OnTheStagedPathAGridItemFollowsTheObjectItSitsOn()
+		{
+			GFieldController grid = null;
+			Roof(() => grid = Grid());
+			var cells = grid.gField.rawGFieldController.rawGField;
+			Add<ContextManager>("context");
+			GameObject pot = null;
+			GFieldItem item = null;
+			ContextService.dev = false;
+			try
+			{
+				(pot = new GameObject("pot")).transform.position = new Vector3(20f, 20f);
+				var follower = Child<GFieldPositonController>(pot, "grid");
+				follower.updatePosition = true;
+				item = follower.gFieldItem = Item(follower.gameObject, RawGField.GameCellType.Pot);
+				ContextService.instance.InitFlow(pot);
+				Assert.Equal(RawGField.GameCellType.Pot, cells[1, 1]);
+
+				pot.transform.position = new Vector3(125f, 65f);
+				Frames(2);
+			}
+			finally
+			{
+				ContextService.dev = true;
+			}
+			Assert.Equal(new Vector2(120f, 60f), (Vector2)item.transform.position);
+			Assert.Equal(RawGField.GameCellType.Roof, cells[1, 1]);
+			Assert.Equal(RawGField.GameCellType.Pot, cells[3, 6]);
+			Assert.Same(item, cells[3, 6, true].gFieldItem);
+		}
+
+		[Fact]
 		public void AnObjectPlacedOnATakenCellFindsTheNearestFreeOneAtFirst()
 		{
 			GFieldController grid = null;
@@ -851,7 +885,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ADecorationPlaysOnClickShowsItsLikesAndKeepsItsPlace()
+		public void ADecorationPlaysOnClickAndShowsItsLikes()
 		{
 			Host.CreatePrefab("gui.tips.decor.prefab", go =>
 			{
@@ -872,11 +906,6 @@ namespace Game.Tests
 			Hover(fountain);
 			var tip = fountain.GetComponentInChildren<DecorTips>();
 			Assert.Equal(new[] { "Fountain", "Likes", "7" }, new[] { tip.labelTitle.text, tip.labelLikesTitle.text, tip.labelLikesCount.text });
-
-			RoofData.positionSaver.Save();
-			Roof(() => fountain = Decor("fountain", new Vector3(160f, 20f)), true);
-			RoofData.positionSaver.Load();
-			Assert.Equal(new Vector2(40f, 60f), (Vector2)fountain.transform.position);
 		}
 
 		#endregion

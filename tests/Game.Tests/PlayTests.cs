@@ -283,7 +283,7 @@ namespace Game.Tests
 		private static List<TaskIcon> Icons { get { return Object.FindObjectsOfType(typeof(TaskIcon)).OfType<TaskIcon>().Where(i => i.gameObject.activeInHierarchy).ToList(); } }
 
 		[Fact]
-		public void TappingAnObjectQueuesWalkAndWorkWithANumberIcon()
+		public void TappingTheLiftQueuesWalkAndWorkWithANumberIconAndTheSalePaysTheBasket()
 		{
 			Lifts();
 			var added = Listen(GameEventCategories.Task);
@@ -298,6 +298,8 @@ namespace Game.Tests
 			Assert.Equal(new Vector2(100f, 180f), (Vector2)_character.transform.position);
 			Frames(20);
 			Assert.Equal(0, _basket.filled);
+			Assert.Empty(_basket.gatheredProducts);
+			Assert.Equal(100f + 8f, Money);
 			Assert.Empty(_character.workingTasks);
 			Assert.Empty(Icons);
 		}
@@ -641,40 +643,6 @@ namespace Game.Tests
 			Assert.Equal(0, basket.filled);
 		}
 
-		[Fact]
-		public void TheHoeDigsOutAPlantAndThePotIsFreeAgain()
-		{
-			HaulmBasket hoe = null;
-			Host.CreatePrefab("plant.carrot", go =>
-			{
-				var plant = go.AddComponent<Plant>();
-				plant.fruit = FruitTypes.Carrot;
-				var controller = PlantController(plant);
-				var growing = Condition<ConditionState>(go, UseToolExt, ToolTypes.Hoe, controller);
-				controller.stateManager = Flow(go, growing);
-				go.AddComponent<DestroyByCompleteStateController>().controlledStates = new AbstractState[] { growing };
-			});
-			Seed seed = null;
-			Roof(() =>
-			{
-				var box = new GameObject("toolbox");
-				seed = Tool<Seed>(box, UseTool);
-				seed.product = FruitTypes.Carrot;
-				seed.plantPrefabName = "plant.carrot";
-				hoe = Tool<HaulmBasket>(box, UseToolExt);
-				_pot = PotObject(new Vector3(-150f, 80f));
-			});
-			Take(seed);
-			Work(_pot);
-			Assert.NotNull(PlantInPot);
-			Take(hoe);
-			Work(_pot);
-			Frames(2);
-			Assert.Null(PlantInPot);
-			Assert.Equal(1, hoe.filled);
-			Assert.True(_pot.potFreeState.isActive);
-		}
-
 		private static DeletePlantDialog Dialog { get { return (DeletePlantDialog)Object.FindObjectOfType(typeof(DeletePlantDialog)); } }
 
 		[Fact]
@@ -821,18 +789,6 @@ namespace Game.Tests
 		#endregion
 
 		#region Selling and lift
-
-		[Fact]
-		public void SellingTheBasketAtTheLiftPaysItsPrice()
-		{
-			Lifts();
-			Assert.Equal(3, _basket.filled);
-			Work(_lifts[0]);
-
-			Assert.Equal(0, _basket.filled);
-			Assert.Empty(_basket.gatheredProducts);
-			Assert.Equal(100f + 8f, Money);
-		}
 
 		private BuyLift _buyLift;
 

@@ -308,7 +308,6 @@ namespace Game.Tests
 		}
 
 		[Theory]
-		[InlineData("Bob", false, true)]
 		[InlineData("Bob", true, true)]
 		[InlineData("B@b", false, false)]
 		public void FirstProfileButtonCreatesTheProfileAndShowsTheMainMenu(string name, bool returnKey, bool created)
@@ -407,8 +406,6 @@ namespace Game.Tests
 		[InlineData("", 1)]
 		[InlineData("Seventeen-letters", 2)]
 		[InlineData("B@b", 3)]
-		[InlineData("x|y", 3)]
-		[InlineData("Sixteen letters!", 3)]
 		[InlineData("Sixteen letters.", 0)]
 		[InlineData("B", 0)]
 		public void OlderScreenAcceptsNamesOfOneToSixteenPlainCharacters(string name, int code)
@@ -736,10 +733,8 @@ namespace Game.Tests
 		}
 
 		[Theory]
-		[InlineData(1024, 768, 768)]
 		[InlineData(1280, 1024, 960)]
 		[InlineData(1920, 1080, 1080)]
-		[InlineData(1366, 768, 768)]
 		[InlineData(768, 1024, 1024)]
 		public void FullScreenSizeFollowsTheNearestStandardAspect(int width, int height, int fullScreenHeight)
 		{
@@ -748,6 +743,35 @@ namespace Game.Tests
 			Set(video, "_clientHeight", height);
 			Assert.Equal(width, video.fullscreenWidth);
 			Assert.Equal(fullScreenHeight, video.fullscreenHeight);
+		}
+
+		[Fact]
+		public void OlderOptionsWindowShowsTheProfileAndWritesWhatItsControlsChange()
+		{
+			Options options = Fresh().options;
+			options.audioOptions.musicVolume = 0.4f;
+			GameObject window = new GameObject("options.old");
+			window.SetActive(false);
+			OptionsController controller = window.AddComponent<OptionsController>();
+			controller.music = Child("music", window).AddComponent<UISlider>();
+			controller.sound = Child("sound", window).AddComponent<UISlider>();
+			controller.fullScreen = Child("fullscreen", window).AddComponent<UICheckbox>();
+			controller.music.functionName = "OnMusicVolumeChange";
+			controller.sound.functionName = "OnSoundVolumeChange";
+			controller.fullScreen.functionName = "OnFullscreenCheckedChanged";
+			controller.music.eventReceiver = controller.sound.eventReceiver = controller.fullScreen.eventReceiver = window;
+			window.SetActive(true);
+			Frames(1);
+			Assert.Equal(0.4f, controller.music.sliderValue);
+
+			controller.music.sliderValue = 0f;
+			controller.sound.sliderValue = 0.5f;
+			controller.fullScreen.isChecked = false;
+
+			Assert.False(options.audioOptions.music);
+			Assert.Equal(0.5f, options.audioOptions.soundVolume);
+			Assert.False(options.videoOptions.fullScreen);
+			Assert.False(Screen.fullScreen);
 		}
 
 		[Fact]

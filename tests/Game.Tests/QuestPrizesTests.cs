@@ -304,7 +304,8 @@ namespace Game.Tests
 			Assert.True(tip.isShown);
 			Assert.Equal("30?", tip.labelSalePrice.text);
 			Assert.Equal("1 x Soil", tip.labelDescription.text);
-			string time = tip.labelTime.text;
+			string time = GuiManager.timeToString2(sale.dueTime - quest.timer);
+			Assert.Equal(time, tip.labelTime.text);
 			Frames(30, 1f);
 			Assert.NotEqual(time, tip.labelTime.text);
 			Assert.Equal(GuiManager.timeToString2(sale.dueTime - quest.timer), tip.labelTime.text);

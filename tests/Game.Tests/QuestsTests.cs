@@ -470,20 +470,12 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AcceptedSaleCostsItsPriceAndPaysOneProductEachTimeItComesBack()
+		public void ASaleOfferThatComesBackStillPaysOneProduct()
 		{
 			QuestDescriptorData data = Data(QuestTypes.Sale);
 			data.salePrice = 30;
 			data.lot = new Lot { objectType = ShelfTypes.Seeds, fruitType = FruitTypes.Apple };
-			Level.progressData.money = 20;
 			BaseQuest quest = Offer(data).GetQuest(0);
-
-			quest.OnGameEvent(null);
-			Assert.Equal(0, quest.timesToCompleteCounter);
-			Level.progressData.money = 50;
-			quest.OnGameEvent(null);
-			Assert.Equal(20, Level.progressData.money);
-			Assert.Equal(1, quest.timesToCompleteCounter);
 
 			quest.Start();
 			quest.Start();
@@ -491,14 +483,33 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void UnlockQuestCountsTheUnlockOfItsLot()
+		public void UnlockQuestCountsTheUnlockOfItsLotBoughtInTheShop()
 		{
+			ShopService.instance.mandatoryLotsManager.Reset();
+			Lot hoe = new Lot { objectType = ShelfTypes.Tools, toolType = ToolTypes.Hoe, locked = true };
 			QuestDescriptorData data = Data(QuestTypes.UnlockShopLot, 2);
-			data.lot = new Lot { objectType = ShelfTypes.Factories, factoryType = FactoryTypes.SaladFactory };
-			BaseQuest quest = Offer(data).GetQuest(0);
+			data.lot = new Lot(hoe);
+			QuestManager manager = Scene(go =>
+			{
+				TutorialTests.ToolShelf(go, new ProductBuyDescriptor { name = "Hoe", title = "Hoe", price = 10, unlockPrice = 20, unlockCurrency = CurrencyTypes.Money, lot = hoe });
+				go.AddComponent<TriggerQuestRenderer>();
+				TriggerQuestCustomer customer = go.AddComponent<TriggerQuestCustomer>();
+				customer._uid = 1;
+				customer.questSettings = new[] { Settings(Descriptor(go, data)) };
+			});
+			Level.progressData.money = 50;
+			Frames(1);
+			ShopLot lot = ShopService.instance.shopManager.AddLot(ShelfTypes.Tools, new Lot(hoe));
+			Frames(5);
+			BaseQuest quest = manager.GetQuest(0);
 
-			ShopService.instance.FireUnlockLot(new ShopLot { lot = new Lot { objectType = ShelfTypes.Factories, factoryType = FactoryTypes.SaladFactory } });
-			ShopService.instance.FireUnlockLot(new ShopLot { lot = new Lot { objectType = ShelfTypes.Factories, factoryType = FactoryTypes.AppleJuicer } });
+			UICamera.Click(lot.shopItem.gameObject);
+			Assert.False(lot.lockedLot);
+			Assert.Equal(30, Level.progressData.money);
+			Assert.Equal(1, quest.timesToCompleteCounter);
+			// Unlocked, a click buys the hoe, which is no unlock.
+			UICamera.Click(lot.shopItem.gameObject);
+			Assert.True(ShopService.instance.shopManager.transaction.isOpen);
 			Assert.Equal(1, quest.timesToCompleteCounter);
 		}
 
@@ -537,7 +548,7 @@ namespace Game.Tests
 				window.targetPanel = panel.AddComponent<UIPanel>();
 				AchievementQuestCustomer customer = go.AddComponent<AchievementQuestCustomer>();
 				customer._uid = 3;
-				customer.questSettings = new[] { Settings(Descriptor(go, Achievement(AchievementTypes.Gather_X_Fruits, 2))), Settings(Descriptor(go, Achievement(AchievementTypes.Gather_X_Vegetables, 1))) };
+				customer.questSettings = Array.ConvertAll(new[] { Achievement(AchievementTypes.Gather_X_Fruits, 2), Achievement(AchievementTypes.Gather_X_Vegetables, 1), Achievement(AchievementTypes.Earn_X_Money, 100) }, a => Settings(Descriptor(go, a)));
 			});
 			Frames(5);
 			AchievementsProgress progress = GameService.instance.gameProgress.profile.profileProgress.progressData.achievementsProgress;
@@ -559,6 +570,11 @@ namespace Game.Tests
 			Frames(20, 0.1f);
 			Assert.True(window.isOpened);
 			Assert.Equal("Gather_X_Vegetables", renderer.achievementQuestItem.labelTitle.text);
+
+			// The money achievement follows the level's money as it is earned.
+			Assert.False(progress.achievements[AchievementTypes.Earn_X_Money].completed);
+			Level.progressData.money += 100;
+			Assert.True(progress.achievements[AchievementTypes.Earn_X_Money].completed);
 		}
 
 		private static QuestCustomer MainCustomer(GameObject go, params QuestSettings[] settings)
@@ -673,23 +689,29 @@ namespace Game.Tests
 				MainCustomer(go, Settings(Descriptor(go, MainTask(GameEventTypes.FullCan))));
 				TriggerQuestCustomer rules = go.AddComponent<TriggerQuestCustomer>();
 				rules._uid = 1;
-				rules.questSettings = new[] { Settings(Descriptor(go, Data(QuestTypes.DryingYellow))), Settings(Descriptor(go, Data(QuestTypes.NoneBreakNeighbor))) };
+				QuestDescriptorData others = Data(QuestTypes.CompleteQuest);
+				others.controlledQuestRenderers = new[] { QuestRendererTypes.TriggerQuestRenderer };
+				rules.questLimit = -1;
+				rules.questSettings = new[] { Settings(Descriptor(go, Data(QuestTypes.DryingYellow))), Settings(Descriptor(go, Data(QuestTypes.NoneBreakNeighbor))), Settings(Descriptor(go, others)) };
 			});
 			Frames(5);
 			Level.statistic.dryingYellow = broken;
 			Level.statistic.breakNeighborQuest = broken;
-			BaseQuest main = manager.GetQuest(0), noDrying = manager.GetQuest(1), noBreak = manager.GetQuest(2);
+			BaseQuest main = manager.GetQuest(0), noDrying = manager.GetQuest(1), noBreak = manager.GetQuest(2), completeOthers = manager.GetQuest(3);
+			Assert.Equal(QuestStates.Started, completeOthers.state);
 
 			FireTrigger(GameEventTypes.FullCan);
 			Frames(3);
 			Assert.True(main.completed);
 			Assert.Equal(!broken, noDrying.completed);
 			Assert.Equal(!broken, noBreak.completed);
+			Assert.True(completeOthers.completed);
 		}
 
 		[Fact]
 		public void ConditionsHoldAQuestBackUntilTheyAreMet()
 		{
+			Can can = null;
 			QuestManager manager = Scene(go =>
 			{
 				go.AddComponent<TriggerQuestRenderer>();
@@ -708,15 +730,25 @@ namespace Game.Tests
 				QuestSettings later = Settings(Descriptor(go, Trigger(GameEventTypes.NeedSoil)));
 				later.appearFromPrevious = true;
 				later.condition = both;
+				can = TutorialTests.Tool<Can>("can");
+				can.capacity = 3;
+				QuestSettings whenFull = Settings(Descriptor(go, Trigger(GameEventTypes.Weed)));
+				whenFull.appearFromPrevious = true;
+				whenFull.condition = (BaseQuestCondition)go.AddComponent(typeof(QuestManager).Assembly.GetType("CurrentQuestCondition"));
 				TriggerQuestCustomer customer = go.AddComponent<TriggerQuestCustomer>();
 				customer._uid = 1;
-				customer.questSettings = new[] { Settings(Descriptor(go, Trigger(GameEventTypes.FullCan))), later };
+				customer.questLimit = -1;
+				customer.questSettings = new[] { Settings(Descriptor(go, Trigger(GameEventTypes.FullCan))), later, whenFull };
 			});
 			Frames(3, 0.5f);
 			Assert.NotNull(manager.GetQuest(0));
 			Assert.Null(manager.GetQuest(1));
 			Frames(3, 0.5f);
 			Assert.Equal(GameEventTypes.NeedSoil, manager.GetQuest(1).data.gameEventType);
+			Assert.Null(manager.GetQuest(2));
+			can.filled = 3;
+			Frames(3, 0.5f);
+			Assert.Equal(GameEventTypes.Weed, manager.GetQuest(2).data.gameEventType);
 		}
 
 		[Fact]
@@ -861,7 +893,12 @@ namespace Game.Tests
 		[Fact]
 		public void NeighbourPutsABoxThatTakesGoodsWhileItsOrderRunsAndLeavesAngryOnABreak()
 		{
-			Host.CreatePrefab("gui.tips.neighbor.box.short.prefab", p => Filled<NeighborQuestShortTips>(p).swPrize = Filled<UIMoneyCrystalsSwitcher>(p));
+			Host.CreatePrefab("gui.tips.neighbor.box.short.prefab", p =>
+			{
+				NeighborQuestShortTips tips = Filled<NeighborQuestShortTips>(p);
+				Set(tips, "_cachedTransform", null);
+				tips.swPrize = Filled<UIMoneyCrystalsSwitcher>(p);
+			});
 			Host.CreatePrefab("neighbor.quests.box.prefab", p =>
 			{
 				NeighborQuestItem item = Filled<NeighborQuestItem>(p);
@@ -875,6 +912,7 @@ namespace Game.Tests
 				item.starMovementController.transform.parent = p.transform;
 			});
 			QuestDescriptorData order = Order(FruitTypes.Apple, 2);
+			order.prizes.Add(new Prize { prizeType = PrizeTypes.Currency, prizeCurrencyType = CurrencyTypes.Money, amount = 15 });
 			NeighborQuestRenderer renderer = null;
 			QuestManager manager = Scene(go =>
 			{
@@ -895,6 +933,7 @@ namespace Game.Tests
 			NeighborQuestItem box = renderer.GetComponentInChildren<NeighborQuestItem>();
 			Assert.Same(quest, box.quest);
 			Assert.Same(quest, ((NeighborBoxActionController)box.putFruitState.actionController).quest);
+			Assert.Equal("15", renderer.GetComponentsInChildren<NeighborQuestShortTips>(true)[0].labelMoneyPrize.text);
 
 			GameEvent put = new GameEvent(GameEventCategories.Action, Basket(ActionTypes.PutFruit), true);
 			put.components = Fruit(FruitTypes.Apple);

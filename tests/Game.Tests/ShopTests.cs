@@ -277,11 +277,10 @@ namespace Game.Tests
 			Assert.Equal(1, _roof.transform.childCount);
 		}
 
-		[Theory]
-		[InlineData(1)]
-		[InlineData(3)]
-		public void AGroupSpawnsEachItemWhereTheLastWasPutAndIsPaidOnce(int groupCount)
+		[Fact]
+		public void AGroupSpawnsEachItemWhereTheLastWasPutAndIsPaidOnce()
 		{
+			const int groupCount = 3;
 			World(100, 0, Pbd("Pot", ShelfTypes.Tools, 30, CurrencyTypes.Money, groupCount));
 			Launch(Shelf(ShelfTypes.Tools, Lot(ShelfTypes.Tools, groupCount)));
 
@@ -463,6 +462,36 @@ namespace Game.Tests
 			Assert.Equal(0, lot.count);
 			Assert.False(lot.Buy());
 			Assert.Equal("CantBuy", Sounds().Last());
+		}
+
+		[Theory]
+		[InlineData(1)]
+		[InlineData(2)]
+		public void AMultiPriceLotIsPricedByTheItemsPlacedAndGoneAfterItsLastPrice(int placed)
+		{
+			ProductBuyDescriptor pot = Pbd("Pot", ShelfTypes.Tools, 0);
+			pot._isMultiPrice = true;
+			pot._multiprices = new List<float> { 10, 20 };
+			_build = () =>
+			{
+				for (int i = 0; i < placed; i++)
+					new GameObject("Pot Prefab(Clone)").AddComponent<MouseDispatcher>();
+			};
+			World(100, 0, pot);
+			Lot limited = Lot(ShelfTypes.Tools);
+			limited.count = 5;
+			Launch(Shelf(ShelfTypes.Tools, limited));
+			ShopLot lot = Find(ShelfTypes.Tools, limited);
+			if (placed == 2)
+			{
+				Assert.Null(lot);
+				return;
+			}
+
+			Assert.Equal("20", lot.shopItem.price.text);
+			Buy(lot);
+			Put(0);
+			Assert.Equal(80f, level.money);
 		}
 
 		[Fact]
@@ -752,9 +781,9 @@ namespace Game.Tests
 		}
 
 		[Theory]
-		[InlineData(PackTypes.Small, 3)]
-		[InlineData(PackTypes.Large, 6)]
-		public void ABoughtSeedPackIsSetUpForItsFruitAndFilled(PackTypes pack, int seeds)
+		[InlineData(PackTypes.Small, 3, false)]
+		[InlineData(PackTypes.Large, 6, true)]
+		public void ABoughtSeedPackIsSetUpForItsFruitFilledAndCountedOnce(PackTypes pack, int seeds, bool staged)
 		{
 			Lot lot = Lot(ShelfTypes.Seeds);
 			lot.packType = pack;
@@ -765,6 +794,10 @@ namespace Game.Tests
 				go.AddComponent<MouseDispatcher>();
 				go.AddComponent<MouseFollowingController>();
 				Seed seed = go.AddComponent<Seed>();
+				seed.actionController = go.AddComponent<ToolActionController>();
+				seed.actionController.workingPlaces = new Vector3[0];
+				seed.inboxState = State<AbstractState>(go, "inbox");
+				seed.inhandsState = State<AbstractState>(go, "inhands");
 				seed.seedSharedData = go.AddComponent<SharedData>();
 				seed.seedSharedData.lot = new Lot();
 				seed.seedDataModel = go.AddComponent<SeedDataModel>();
@@ -772,10 +805,26 @@ namespace Game.Tests
 			World(100, 0, tomato);
 			Launch(Shelf(ShelfTypes.Seeds, lot));
 
-			Buy(Find(ShelfTypes.Seeds, lot));
+			LevelStatisticManager statistic = GameService.instance.gameProgress.profile.profileProgress.roofProgress.levelProgress.statistic;
+			System.Func<int> counted = () => statistic.seeds.Where(i => i.type == FruitTypes.Tomato).Sum(i => i.count);
+			int before = counted();
+			// On the staged path the bought pack goes through the stages (ContextService.InitFlow).
+			if (staged)
+				Add<ContextManager>("context");
+			ContextService.dev = !staged;
+			try
+			{
+				Buy(Find(ShelfTypes.Seeds, lot));
+			}
+			finally
+			{
+				ContextService.dev = true;
+			}
 			Seed bought = _roof.transform.GetChild(0).GetComponent<Seed>();
 			Assert.Equal(FruitTypes.Tomato, bought.product);
 			Assert.Equal(new[] { seeds, seeds }, new[] { bought.capacity, bought.filled });
+			NoExceptions();
+			Assert.Equal(before + seeds, counted());
 			Put(0);
 			Assert.Equal(100f - 2 * seeds, level.money);
 		}

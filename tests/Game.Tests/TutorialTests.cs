@@ -196,7 +196,7 @@ namespace Game.Tests
 		/// <summary>
 		/// A tool as its prefab holds it: the action controller and the in-box and in-hands states.
 		/// </summary>
-		private static T Tool<T>(string name) where T : Tool
+		internal static T Tool<T>(string name) where T : Tool
 		{
 			GameObject go = new GameObject(name);
 			go.SetActive(false);

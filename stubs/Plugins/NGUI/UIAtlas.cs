@@ -18,13 +18,11 @@ public class UIAtlas : MonoBehaviour
 	public Material spriteMaterial
 	{
 		get { return _material; }
-		set { _material = value; }
 	}
 
 	public List<Sprite> spriteList
 	{
 		get { return _sprites; }
-		set { _sprites = value; }
 	}
 
 	public Sprite GetSprite(string name)

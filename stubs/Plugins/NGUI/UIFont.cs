@@ -4,7 +4,6 @@ using UnityEngine;
 public class UIFont : MonoBehaviour
 {
 	[SerializeField] int _size;
-	[SerializeField] Material _material;
 
 	/// <summary>
 	/// Pixel height of one line; 0 while the font data is not loaded.
@@ -12,12 +11,5 @@ public class UIFont : MonoBehaviour
 	public int size
 	{
 		get { return _size; }
-		set { _size = value; }
-	}
-
-	public Material material
-	{
-		get { return _material; }
-		set { _material = value; }
 	}
 }

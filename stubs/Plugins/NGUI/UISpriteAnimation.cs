@@ -22,25 +22,6 @@ public class UISpriteAnimation : MonoBehaviour
 		set { _fps = value; }
 	}
 
-	public string namePrefix
-	{
-		get { return _namePrefix; }
-		set
-		{
-			if (_namePrefix != value)
-			{
-				_namePrefix = value;
-				_RebuildSpriteList();
-			}
-		}
-	}
-
-	public bool loop
-	{
-		get { return _loop; }
-		set { _loop = value; }
-	}
-
 	/// <summary>
 	/// Goes back to the first frame and plays again.
 	/// </summary>

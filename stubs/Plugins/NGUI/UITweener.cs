@@ -48,31 +48,6 @@ public abstract class UITweener : MonoBehaviour
 	float _amountPerDelta = 1f;
 	float _delayLeft = -1f;
 
-	/// <summary>
-	/// Runs the tween forward (to 1) or backward (to 0) from where it is.
-	/// </summary>
-	public void Play(bool forward)
-	{
-		_amountPerDelta = forward ? 1f : -1f;
-		enabled = true;
-	}
-
-	/// <summary>
-	/// Puts the tween back at its start and restarts its delay.
-	/// </summary>
-	public void Reset()
-	{
-		_factor = (_amountPerDelta < 0f) ? 1f : 0f;
-		_delayLeft = -1f;
-		Sample(_factor, false);
-	}
-
-	public void Toggle()
-	{
-		_amountPerDelta = (_factor > 0f) ? -Mathf.Abs(_amountPerDelta) : Mathf.Abs(_amountPerDelta);
-		enabled = true;
-	}
-
 	public void Sample(float factor, bool isFinished)
 	{
 		float val = Mathf.Clamp01(factor);

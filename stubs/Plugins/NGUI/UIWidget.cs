@@ -63,7 +63,6 @@ public abstract class UIWidget : MonoBehaviour
 	public virtual Material material
 	{
 		get { return _material; }
-		set { _material = value; }
 	}
 
 	public Transform cachedTransform
