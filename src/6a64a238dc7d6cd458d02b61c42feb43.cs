@@ -416,7 +416,6 @@ public class RecipeFactory : BaseBehaviour
 				break;
 			}
 
-			// Mended: each failed retry added the recipe again; it is kept once.
 			if (!_waitingRecipes.Contains(recipe)) {
 				_waitingRecipes.Add(recipe);
 			}
@@ -472,9 +471,7 @@ public class RecipeFactory : BaseBehaviour
 		}
 
 		GameEvent gameEvent = new GameEvent(GameEventTypes.ProduceProduct, GameEventCategories.Produce);
-		// Mended: the product was read from the view's product slot, which an internal recipe never
-		// has (a NullReferenceException, no event) and which the view now lets go on finishing; the
-		// recipe's own base product has the same type and components.
+		// An internal recipe has no view slot, so the recipe's own product is read.
 		BaseProduct product = _targetRecipe.baseProduct;
 		gameEvent.productType = product.productType;
 		gameEvent.components = product.fruitComponents.ToArray();
@@ -516,8 +513,7 @@ public class RecipeFactory : BaseBehaviour
 	protected override void _Update()
 	{
 		base._Update();
-		// Mended: the retry went in as Product, which OnSlotDataUpdate ignores, so a waiting recipe
-		// never started when a product slot freed; it goes in as Count now.
+		// OnSlotDataUpdate acts on Count only.
 		if (_waitingRecipes.Count > 0) {
 			OnSlotDataUpdate(SlotDataTypes.Count, null);
 		}

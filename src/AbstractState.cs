@@ -426,8 +426,6 @@ public class AbstractState : StateDispatcher, IStateManager, IState {
 
     #region unity stuff
     protected override void Awake() {
-        // Mended: BaseBehaviour.Awake was not called, so on the dev path no state found its Locked,
-        // ZOrder or Savable and no state's _Awake ran.
         base.Awake();
         _baseNextState = nextState;
 

@@ -122,7 +122,7 @@ public class ActionController : EventDispatcher
 	#region HANDLERS
 	public virtual void ClickHandler(int mBtnIndex)
 	{
-		// A right click in Initial mode aborts the whole task queue, even when this component is
+		// A right click in Play mode aborts the whole task queue, even when this component is
 		// disabled, because the enabled check comes after it.
 		if ((mBtnIndex == 1) && (Service.GameService.instance.mode == Service.GameModes.Play) )
 		{
@@ -166,7 +166,7 @@ public class ActionController : EventDispatcher
 			return;
 		}
 
-		// Outside Initial and BoughtPaused, any press closes the shop before isAllowedUpdate is
+		// Outside Play and BoughtPaused, any press closes the shop before isAllowedUpdate is
 		// checked.
 		if (Service.GameService.instance.mode != Service.GameModes.Play && Service.GameService.instance.mode != Service.GameModes.BoughtPaused)
 		{

@@ -192,8 +192,6 @@ public class ActionQuest : BaseQuest {
 						if(!SCheckFruits(_data, gameEvent.components, false)) {
 							return;
 						}
-						// Mended: a second, unconditional return here kept such events from ever
-						// counting.
 					} else {
 						ProductComponent[] productComponents = _data.randomQuest ? _data.randomQuestProductComponents : _data.productComponents;
 						if(data.productType != ProductTypes.SimpleFruit) {

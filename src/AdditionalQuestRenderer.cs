@@ -318,7 +318,6 @@ public class AdditionalQuestRenderer : QuestRenderer
 	{
 		base.ComponentStageInit();
 
-		// Mended: this took the neighbour box prefab, while the dev path (_Awake) uses the lift box.
 		_recyclerBoxes = new ObjectRecycler( Resources.Load( "lift.quests.box.prefab" ) as GameObject );
 		freeQuestSlots = allowedIndexes.Count;
 	}

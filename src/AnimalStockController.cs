@@ -13,13 +13,11 @@ public class AnimalStockController : BaseBehaviour
 	}
 	
 	/// <summary>
-	/// Only caches the count; Update applies it to the object's active state.
+	/// Caches the count and applies it at once, since a hidden object's Update does not run.
 	/// </summary>
 	private void AnimalCountChangedHandler(int oldValue, int newValue)
 	{
 		_countAnimal = newValue;
-		// Mended: at 0 Update hid the object and, inactive, never ran again to show it; the change
-		// is applied here as well.
 		DoUpdate();
 	}
 	

@@ -17,37 +17,20 @@ public class AreaWaypoint : MonoBehaviour
 		public LinkLine line;
 	}
 
+	public int index { get; set; }
 	public Transform topLeft;
 	public Transform bottomRight;
 	public List<AreaLink> links = new List<AreaLink>();
-
-	private int _index;
-	private Vector3 _linkPoint = Vector3.zero;
-	private AreaWaypoint _previousArea;
-
-	public int index
-	{
-		get { return _index; }
-		set { _index = value; }
-	}
-
 	/// <summary>
 	/// Where the path of the current search enters this area.
 	/// </summary>
-	public Vector3 linkPoint
-	{
-		get { return _linkPoint; }
-		set { _linkPoint = value; }
-	}
-
+	[HideInInspector]
+	public Vector3 linkPoint = Vector3.zero;
 	/// <summary>
 	/// The area the current search came from.
 	/// </summary>
-	public AreaWaypoint previousArea
-	{
-		get { return _previousArea; }
-		set { _previousArea = value; }
-	}
+	[HideInInspector]
+	public AreaWaypoint previousArea;
 
 	/// <summary>
 	/// Tests pos against the world rectangle of the two corners, edges included; z is ignored.

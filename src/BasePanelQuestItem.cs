@@ -37,7 +37,6 @@ public class BasePanelQuestItem : QuestItem
 
 		_InitTasks(quest);
 		tableTasks.repositionNow = true;
-		// Mended: nothing called this, so the panel never showed who gave the quest.
 		_SetupPersonCustomer(quest.data.personCustomer);
 	}
 

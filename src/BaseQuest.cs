@@ -818,8 +818,6 @@ public class BaseQuest : ISerializable {
         if (!_CheckStrickFlow()) {
             return;
         }
-        // Mended: this runs again on every item-count change and locked the shop each time, while
-        // _FireFinishedQuest unlocks it once, so the shop stayed locked; it now locks once.
         if (data.lockShop && !_shopLocked) {
             _shopLocked = true;
             GuiService.instance.guiManager.guiShopManager.lockedCounter++;
@@ -1187,7 +1185,7 @@ public class BaseQuest : ISerializable {
     }
 
     protected void _FireFinishedQuest() {
-        if (data.lockShop && _shopLocked) {
+        if (_shopLocked) {
             _shopLocked = false;
             GuiService.instance.guiManager.guiShopManager.lockedCounter--;
         }

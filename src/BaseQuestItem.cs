@@ -107,7 +107,6 @@ public class BaseQuestItem : QuestItem
 			int index = 0;
             
             Debug.Log(1);
-            // Mended: the check was inverted, so the controller was never taken and _AddTask threw.
             if (diaryController == null)
             {
                 Debug.Log(2);

@@ -91,8 +91,7 @@ public class BaseQuestRenderer : QuestRenderer
 	protected override void OnStartQuest( BaseQuest quest )
 	{
 		GameObject goQuest = null;
-		// Mended: the first start records a null item under the quest's uid, and a restart called
-		// Init on it and threw; a restart now fills the diary and the panel again, as the first does.
+		// The item recorded for a base quest is null, so a restart fills the diary and the panel again.
 		if( !_startedItems.TryGetValue( quest.uid, out goQuest ) || goQuest == null )
 		{
 			diaryController = NGUIDiaryController.Instance;
@@ -161,7 +160,6 @@ public class BaseQuestRenderer : QuestRenderer
 	//-------------------------------------------------------
 	private void _SetupPersonCustomer(PersonCustomerTypes person)
 	{
-		// Mended: the body was empty, so the quest giver's picture was never set.
 		spritePerson.spriteName = SPersonTypeToCustomer( person );
 	}
 	//-------------------------------------------------------------------------

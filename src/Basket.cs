@@ -82,8 +82,7 @@ public class Basket : D3Tool
 		ProductComponent productComponent = new ProductComponent();
 		product.productType = ProductTypes.SimpleFruit;
 		product.fruitComponents.Add(productComponent);
-		// Mended: the requested count was put on the component and product.count was 1, so a
-		// single unit was added whatever count asked for. One fruit a unit, count units.
+		// One fruit a unit, count units.
 		product.count = count;
 		productComponent.componentType = type;
 		productComponent.count = 1;

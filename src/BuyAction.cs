@@ -74,7 +74,6 @@ public class BuyAction : ToolAction
             }
             else
             {
-                // Mended: an unaffordable lift counted as bought, with no failure event.
                 FireActionGameEvent(targetActionController, availableAction, false);
                 return false;
             }

@@ -85,7 +85,6 @@ public class BuyLift : BaseBehaviour{
 		else
 			ShowInbox(true);
         if (price != null)
-            // Mended: the label showed single price x 3, BuyAction charges single price x capacity.
             price.text = Mathf.RoundToInt(Service.ShopService.instance.priceManager.GetProductSinglePrice(type) * capacity).ToString();
 	}
 }

@@ -7,20 +7,15 @@ public class ChainState : ConditionState {
 	public ChainDescriptor[] chains;
 
     /// <summary>
-    /// Mended: ApplyToChain was never called and the result was always false. As PutFruitAction
-    /// passes it, args[0] is the applying number and args[1] the basket whose first product is the
-    /// food; the state completes when a chain does.
+    /// As PutFruitAction passes it, args[0] is the applying number and args[1] the basket whose
+    /// first product is the food; the state completes when a chain does.
     /// </summary>
     public override bool ApplyAction(AvailableAction action, object[] args){
         if (!CanProceed(action)){
             return false;
         }
 
-        Basket basket = (args != null && args.Length == 2) ? args[1] as Basket : null;
-        if (basket == null || basket.gatheredProducts.Count == 0){
-            return false;
-        }
-        FruitTypes foodType = basket.gatheredProducts[0].fruitComponents[0].componentType;
+        FruitTypes foodType = ((Basket)args[1]).gatheredProducts[0].fruitComponents[0].componentType;
 
         bool applyActionResult = false;
         foreach (ChainDescriptor chainDescriptor in chains){

@@ -236,8 +236,7 @@ public class CheatsController : MonoBehaviour
 		if(Input.GetKey(KeyCode.RightControl) || Input.GetKey(KeyCode.LeftControl))
 		{
             LevelTypes levelType = LevelTypes.None;
-			// The F keys are checked in order, so the lowest one pressed wins. Mended: GetKey
-			// (held) reloaded the level on every frame the keys stayed down; a press loads once.
+			// The F keys are checked in order, so the lowest one pressed wins.
 			if(Input.GetKeyDown(KeyCode.F1))
 			{
 				levelType = LevelTypes.Level_1;

@@ -67,8 +67,6 @@ public partial class CrowMovingStrategy : PetStrategy {
 			if(hMin == -1) { hMin = 1; }
 			if(hMax == -1) { hMax = gFieldController.gField.rows; }
 
-			// Mended: the cell was wMax - (wMin + Random.Range(0, wMax - wMin)), which lies in
-			// 1..(wMax - wMin), so a crow asked for 10..30 hopped to 1..20; it lies in wMin..wMax.
 			int column = Random.Range(wMin, wMax + 1);
 			int row = Random.Range(hMin, hMax + 1);
 			

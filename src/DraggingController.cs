@@ -81,7 +81,7 @@ public class DraggingController : MovementController
 			sharedData.dragging = false;
 		}
 		_FireDnDChange(false);
-		_FireCompleteArrive();
+		_DispatchEvent(_onCompleteArrive, null, "DraggingController.OnCompleteArrive");
 	}
 
 	private void _FireDnDChange(bool isDragging)
@@ -90,11 +90,6 @@ public class DraggingController : MovementController
 			return;
 
 		GameService.instance.onDnDChange(isDragging, sharedData != null ? sharedData.tutorialController : null);
-	}
-
-	private void _FireCompleteArrive()
-	{
-		_DispatchEvent(_onCompleteArrive, null, "DraggingController.OnCompleteArrive");
 	}
 
 	protected override void _Update()

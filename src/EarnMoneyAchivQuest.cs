@@ -19,9 +19,8 @@ public class EarnMoneyAchivQuest : AchievQuest {
 		if (addHandlers) {
 			if (!data.checkBalance)
 				return;
-			// Mended: this listened for SilverCoins, which nothing fires, so the goal was checked only
-			// at the start. Every change of the level's money rechecks the balance; nothing is
-			// counted, the total is read again each time.
+			// Every change of the level's money rechecks the balance; nothing is counted, the total is
+			// read again each time.
 			GameService.instance.gameProgress.eventDispatcher[DigitalDataTypes.Level_Money] += DigitalDataHandler;
 		} else
 			GameService.instance.gameProgress.eventDispatcher[DigitalDataTypes.Level_Money] -= DigitalDataHandler;

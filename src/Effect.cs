@@ -200,8 +200,7 @@ public class Effect
       return;
     }
     
-    // Leaving game mode pauses; entering it from any other mode unpauses. Mended: the mode was
-    // GameModes.game, which does not exist; play is GameModes.Play.
+    // Leaving game mode pauses; entering it from any other mode unpauses.
     if (oldMode == GameModes.Play) {
       Pause();
     }

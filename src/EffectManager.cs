@@ -41,8 +41,6 @@ public class EffectManager : MonoBehaviour
     float duration = 0;
     EffectManager em = GameService.instance.effectManager;
     Effect effect = null;
-    // Mended: the test was against CurrencyTypes.money, which does not exist, so money flew to the
-    // crystals counter.
     EffectTypes et = currency == CurrencyTypes.Money ? EffectTypes.MoneyMovable : EffectTypes.CrystalsMovable;
 
     if (!em.GetEffect(et, effectParent, parentChild, out effect))

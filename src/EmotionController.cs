@@ -39,8 +39,7 @@ public class EmotionController : MonoBehaviour {
 	/// ends.
 	/// </summary>
 	public void SetEmotion(EmotionType type, bool isTime = false){
-		// Mended: a lasting mood (isTime false) becomes the current one that mood steps start from and
-		// timed moods fall back to; it was set only in Start.
+		// A lasting mood becomes the current one; a timed one is only shown.
 		if(!isTime) currentEmotion = type;
 		if(isTimeEmotionEffect){
 			savedEmotion = type;
@@ -93,8 +92,6 @@ public class EmotionController : MonoBehaviour {
 		// Steps down from the emotion that will be shown once any timed effect ends, not from the
 		// one on screen.
 		var target = isTimeEmotionEffect ? savedEmotion : currentEmotion;
-		// Mended: the guard checks the mood it steps down from (it checked currentEmotion, and a SAD
-		// target gave index -1).
 		if((int)target - 1 >= 0)
 			SetEmotion((EmotionType)((int)target - 1),false);
 	}

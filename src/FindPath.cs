@@ -146,8 +146,7 @@ public static class FindPath {
 			
 		List<Pair> given = new List<Pair>(target);
 		Find(start, target);
-		// Mended: Find drops unreachable targets from the list and counted its index in what was
-		// left, while the caller (TaskController) indexes its working places with it.
+		// The caller indexes the list as it gave it, before Find pruned it.
 		nearestTarget = finalTarget < 0 ? -1 : given.IndexOf(target[finalTarget]);
 
 		// Если нет пути

@@ -19,8 +19,8 @@ public class FirstProfileCreateButton : MonoBehaviour
     }
 
     /// <summary>
-    /// Mended: the body was empty, so no profile was made. A name that passes the old screen's
-    /// rule becomes the new profile, and the init-profile screen gives way to the main menu.
+    /// A name that passes the old screen's rule becomes the new profile, and the init-profile
+    /// screen gives way to the main menu.
     /// </summary>
     void CreateProfile()
     {

@@ -127,7 +127,6 @@ public class GFieldController: EventDispatcher, IServiceStageInit {
         int wi = -1;
         if (WorldPositionToFieldPosition(item.templateBottomLeft + item.cachedTransform.position, out hi, out wi)) {
             if (_gField.rawGFieldController != null) {
-                // Mended: width and height were passed swapped against the parameters (cellWidth, cellHeight).
                 absolutePaddings = _gField.rawGFieldController.PaddingsToAbsoluteCoordinates(item, hi, wi, _gField.cellWidth, _gField.cellHeight).ToArray();
             } else {
                 return false;
@@ -416,7 +415,6 @@ public class GFieldController: EventDispatcher, IServiceStageInit {
         // The int cast truncates toward zero; the earlier bounds checks keep the normalized value
         // non-negative, so this acts as a floor.
         wi = (int)(pos_normalize.x / width);
-        // Mended: the row was pos.y / width, wrong for cells that are not square.
         hi = (int)(pos_normalize.y / height);
         return true;
     }

@@ -69,7 +69,6 @@ public class GFieldPositonController : MonoBehaviour, IComponentStageInit
     }
 
     public virtual void ComponentStageInit() {
-        // Mended: only ContextService.dev set this, so on the staged path Update always returned.
         _initComponent = true;
 
         _previousPosition = gFieldItem.cachedTransform.parent.position;

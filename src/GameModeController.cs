@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using Service;
 
-// Mended: not serializable, so the scene never filled descriptors.
 [Serializable]
 public class SwitcherDecriptor
 {

@@ -115,8 +115,7 @@ public class GameWorkflow : MonoBehaviour
 			_goInitProfile = null;
 		}
 			
-		// Mended: in the main-menu scene _FirstLaunch had shown the menu beside the init-profile
-		// screen already, so creating the first profile added a second menu over it.
+		// In the main-menu scene _FirstLaunch has shown the menu already.
 		if (_goMainmenu == null)
 			_ShowMainMenu();
 	}
@@ -211,8 +210,7 @@ public class GameWorkflow : MonoBehaviour
 	{
 		StopAllCoroutines();
 		
-		// Mended: the saved positions stayed marked used from the first load, so a replay brought
-		// back none of the tools, decor and stands of earlier levels.
+		// A replay brings the saved positions back once more.
 		GameService.instance.gameProgress.profile.profileProgress.roofProgress.progressData.positionSaver.Replay();
 		
 		StartCoroutine(_LoadRoof(model.currentRoof, model.currentRoof));
@@ -258,9 +256,7 @@ public class GameWorkflow : MonoBehaviour
 		
 		GameProgress_ progress = GameService.instance.gameProgress;
 		ProfileProgress profileProgress = progress.profile.profileProgress;
-		// Mended: nothing made the roof being loaded the current one, so the next and previous
-		// roofs, the completed level and the positions kept to American_1 Level_1. The map and
-		// the main menu are no level and leave the current level as it is.
+		// The map and the main menu are no level and leave the current one as it is.
 		if (!next.isMap && !next.isMainMenu)
 		{
 			model.currentRoof = next;
@@ -316,18 +312,14 @@ public class GameWorkflow : MonoBehaviour
 		}
 
 		// Saved positions are applied once per level by Load, which itself waits for
-		// OnLevelWasLoaded to set canLoadPositions back to true.
-		// Mended: the map and the main menu, whose positions are never saved, took the level's
-		// items too, with no roof to put them on, and the load stopped there.
+		// OnLevelWasLoaded to set canLoadPositions back to true; the map and the main menu have none.
 		if (!next.isMap && !next.isMainMenu)
 			progressData.positionSaver.Load();
 
-		// Mended: called as a plain method it never ran, so loading ended while a brief played.
 		yield return StartCoroutine(_WaitForBrief());
 		
-		// Mended: nothing started the level's countdown, nor showed its label. It counts the game
-		// time from the level's load, as _TimeBonus pays it (level time minus currentTime); a
-		// negative level time starts no timer and keeps the label hidden.
+		// The countdown runs from the level's load, as _TimeBonus pays it (level time minus
+		// currentTime); a negative level time starts no timer and keeps the label hidden.
 		LevelTimeController levelTime = GameService.instance.levelTimeController;
 		if (levelTime != null && !next.isMap && !next.isMainMenu)
 		{
@@ -479,8 +471,6 @@ public class GameWorkflow : MonoBehaviour
 					// Each seed shows its filled amount times the price. For example, price 10 and
 					// filled 3 give 30.
 					duration = Mathf.Max(duration, GameService.instance.effectManager.PlayMovableChangeEffect(Mathf.RoundToInt(pbd.price * seed.filled), pbd.currency, true, null, seed.cachedTransform));
-					// Mended: the money took price x the item's statistic count, which planting
-					// never lowers, not the seeds shown here.
 					levelProgress.progressData.money += pbd.price * seed.filled;
 				}
 					
@@ -546,8 +536,6 @@ public class GameWorkflow : MonoBehaviour
 			}
 		}
 		
-		// Mended: the running total of every type was added after each type, so the first type's
-		// fruit was paid again for each later one.
 		levelProgress.progressData.money += bonus;
 
 		yield return new WaitForSeconds(duration);
@@ -848,8 +836,6 @@ public class GameWorkflow : MonoBehaviour
 				}
 				
 				
-				// Mended: these waits took the plain timer, so briefPause and a click ahead
-				// (briefTimeCounter) did not reach them; the panel's wait honours both.
 				if (config.isWaiter)
 					yield return StartCoroutine(_BreakableWait(briefPanel, config.duration));
 				
@@ -918,8 +904,7 @@ public class GameWorkflow : MonoBehaviour
 	private IEnumerator _BreakableWait(Single time)
 	{
 		Single timeCounter = 0;
-		// Mended: nothing cleared _skip, so one skip (or opening the exit menu) ended every later
-		// wait at once; a skip now ends only the wait under way.
+		// A skip ends only the wait under way.
 		_skip = false;
 		
 		while (true)
@@ -1162,10 +1147,9 @@ public class GameWorkflow : MonoBehaviour
 		
 		Splash splash = go.GetComponent<Splash>();
 		
-		// Waits while the splash is alive. The wait is skipped in dev mode, in the Splash scene,
-		// or when the prefab has no Splash component.
-		// Mended: nothing started the producer and studio logos, so the splash never showed and
-		// the two show times were unused; each logo now runs in turn for its time.
+		// Each logo shows in turn for its time, then the splash is waited for while it is alive.
+		// Both are skipped in dev mode, in the Splash scene, or when the prefab has no Splash
+		// component.
 		if (!_devMode && !Application.loadedLevelName.Equals("Splash") && splash != null)
 		{
 			yield return splash.StartCoroutine(splash.ActivateProducerSplash(splashProducerShowTimeInSeconds));

@@ -50,7 +50,6 @@ public class GatherFruitAction : ToolAction
                     // no more than the lift holds.
                     if(buyLift.filled > 0)
                     {
-                        // Mended: the event below named the last plant's fruit for lift fruit.
                         _gatheredFruit = buyLift.type;
                         basket.AddProduct(buyLift.type, 1);
 	                    buyLift.filled--;

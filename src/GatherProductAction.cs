@@ -24,9 +24,8 @@ public class GatherProductAction : ToolAction
 			{
 				Service.FruitTypes type = BaseQuest.GetFruitTypeByProductType(factoryProductSlot.baseProduct.productType);
 
-				// Mended: the slot's count was overwritten with what did not fit (0 when the unit
-				// fits), so the first unit taken emptied the slot. The slot now loses the unit the
-				// basket took; once it is empty, it is handed back to the factory renderer.
+				// The slot loses the unit the basket took. Once it is empty, it is handed back to the
+				// factory renderer.
 				int leftOver = basket.AddProduct(type, 1);
 				factoryProductSlot.baseProduct.count -= 1 - leftOver;
 				if (factoryProductSlot.baseProduct.count == 0)

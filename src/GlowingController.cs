@@ -56,8 +56,7 @@ public class GlowingController : MonoBehaviour, IHandlersStageInit {
 				_lastMode = Service.GameService.instance.mode;
 				
 				_isAllowedGameMode = BaseBehaviour.IsAllowedGameMode(allowedGameModes);
-				// Mended: isGlowing = false came back here and was ignored as the mode is now
-				// disallowed, so a glowing object stayed lit; the glow is taken off directly.
+				// The setter ignores a disallowed mode, so the glow is taken off here.
 				if (!_isAllowedGameMode && _isGlowing) 
 				{
 					meshRenderer.material = _keyMaterial;
@@ -94,7 +93,6 @@ public class GlowingController : MonoBehaviour, IHandlersStageInit {
 		if (!ms.TryToGetMaterial(MaterialTypes.Glowing, _keyMaterial, out _chachedGlowingMaterial)) {
 			Material m			=  new Material(_keyMaterial);
 			m.shader			=  Shader.Find("Custom/Tone Colorizer Transparent");
-			// Mended: the tint was given in 0-255, where Color takes 0-1.
 			m.SetColor("_Color", new Color(242F / 255F, 217F / 255F, 122F / 255F, 120F / 255F));
 		
 			// The new material is cached only if the service registers it.

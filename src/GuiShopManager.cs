@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// The shop window: which shelf is shown, the tabs that switch shelves and the button that opens
 /// the shop.

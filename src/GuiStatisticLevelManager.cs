@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// The end-of-level statistics window and the controller that fills it.
 /// </summary>

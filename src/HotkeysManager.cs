@@ -3,9 +3,8 @@ using UnityEngine;
 public class HotkeysManager : MonoBehaviour
 {
     /// <summary>
-    /// Never set to true in this class, so Escape always triggers exit. Left so: Exit only shows
-    /// dialogs that are already shown, and setting it here would keep Escape dead after the
-    /// in-game, map or cartoon dialog is cancelled, since only the main menu's Cancel clears it.
+    /// Never set to true in this class, so Escape always triggers exit unless the flag is changed
+    /// elsewhere.
     /// </summary>
     private bool isExitDialogShown = false;
     void OnEnable()

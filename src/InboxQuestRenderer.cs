@@ -17,8 +17,6 @@ public class InboxQuestRenderer : QuestRenderer
 	private Dictionary<int, BaseQuest> _inboxQuests = new Dictionary<int, BaseQuest>();
 	private Dictionary<int, GameObject> _inboxItems = new Dictionary<int, GameObject>();
 	//-------------------------------------------------------------------------
-	// Mended: the renderer took no quest events and nothing put a quest in the inbox, so every
-	// handler below returned at once and no inbox box ever appeared.
 	public override void QuestHandlers( BaseQuest quest, bool addHandlers )
 	{
 		base.QuestHandlers( quest, addHandlers );

@@ -21,8 +21,7 @@ public class InstallToolAction : ToolAction
         if(targetActionController.ApplyAction(availableAction, args))
         {
 			FireActionGameEvent(targetActionController, availableAction, true);
-	        // Mended: the tool was parented under the target only after its own state moved on, so
-	        // an installed lamp marked the player's shared data instead of the target's.
+	        // The tool is parented under the target before its own state moves on.
 	        _tool.cachedTransform.parent = targetActionController.cachedTransform;
 	        foreach(Tool hand in Service.PlayerService.instance.playerHands)
 	        if(hand != null)

@@ -47,7 +47,7 @@ public class LevelTimeController : TimeController
 	}
 	
 	/// <summary>
-	/// Mended: nothing redrew the label while the level ran, so it kept showing the full level time.
+	/// Redraws the time left as the level runs.
 	/// </summary>
 	public override void UpdateView()
 	{

@@ -96,10 +96,9 @@ public class LocalizationManager : MonoBehaviour
 
 	public void Export(string path)
 	{
-		// Mended: each repository type had its own document, yet every type is written to the same
-		// per-language file (RepositoryTypeToPath), so the file kept only the last type's strings.
-		// Types that share a file now share one document, keyed by that file.
-		Dictionary<string, TranslationRepository> repoCash = new Dictionary<string, TranslationRepository>();
+		// Types that share a file share one document, keyed by that file.
+		Dictionary<string, TranslationRepository> repoCash =
+			new Dictionary<string, TranslationRepository>();
 
 		Dictionary<string, XmlNode> xNodeCash = new Dictionary<string, XmlNode>();
 

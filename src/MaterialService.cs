@@ -38,19 +38,14 @@ public sealed class MaterialService
 	{
 		material = null;
 		Dictionary<Material, Material> materials;
-		return key != null && _materials.TryGetValue(materialType, out materials) && materials.TryGetValue(key, out material);
+		return _materials.TryGetValue(materialType, out materials) && materials.TryGetValue(key, out material);
 	}
 
 	/// <summary>
-	/// False, and nothing kept, when the key has no material or already has one of this kind.
+	/// False, and nothing kept, when the key already has a material of this kind.
 	/// </summary>
 	public bool AddMaterial(MaterialTypes materialType, Material key, Material material)
 	{
-		if (key == null)
-		{
-			return false;
-		}
-
 		Dictionary<Material, Material> materials;
 		if (!_materials.TryGetValue(materialType, out materials))
 		{

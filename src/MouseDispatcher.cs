@@ -80,8 +80,7 @@ public class MouseDispatcher: EventDispatcher
 
     private void OnDrag(Vector2 delta)
     {
-        // Joined: MultiactionController.CheckDrag, called from nowhere, turns a drag from the
-        // pressed object into a multiaction, which hovering then extends.
+        // A drag from the pressed object starts a multiaction, which hovering then extends.
         if (this._multiactionController != null)
         {
             this._multiactionController.CheckDrag(GetComponent<ActionController>());

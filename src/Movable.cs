@@ -72,7 +72,7 @@ public class Movable : BaseBehaviour
 
         speed = mementoComponent.GetFieldValue<float>(FLOAT_SPEED);
         _isDiffInited = mementoComponent.GetFieldValue<bool>(BOOL_IS_DIFF_INITED);
-        // Mended: the vectors are saved as float[] and were read back as Vector3, a cast that threw.
+        // The vectors are saved as float[].
         _currentTarget = _currentTarget.ToVector3(mementoComponent.GetFieldValue<float[]>(VECTOR3_CURERNT_TARGET));
         _diff = _diff.ToVector3(mementoComponent.GetFieldValue<float[]>(VECTOR3_DIFF));
         _angle = mementoComponent.GetFieldValue<float>(FLOAT_ANGLE);

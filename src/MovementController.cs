@@ -33,24 +33,14 @@ public class MovementController : EventDispatcher
 		set { _onArrived = value; }
 	}
 
-	private float _previousAngle;
-
 	/// <summary>
 	/// Heading of the last move in degrees, 0 to 360 from +X; the Movable writes it when a move
 	/// starts.
 	/// </summary>
-	public float previousAngle
-	{
-		get { return _previousAngle; }
-		set { _previousAngle = value; }
-	}
+	public float previousAngle;
 
 	public void FireTargetChanged(Vector3 target, string dispatcherHandlerName)
 	{
-		if (dispatcherHandlerName == null || dispatcherHandlerName == string.Empty)
-		{
-			dispatcherHandlerName = "MovementController.OnTargetChanged";
-		}
 		_DispatchEvent(_onTargetChanged, new object[] { target }, dispatcherHandlerName);
 	}
 
@@ -64,25 +54,12 @@ public class MovementController : EventDispatcher
 
 	public void FireAbortMovement(string dispatcherHandlerName)
 	{
-		if (dispatcherHandlerName == null || dispatcherHandlerName == string.Empty)
-		{
-			dispatcherHandlerName = "MovementController.OnAbortMovement";
-		}
 		_DispatchEvent(_onAbortMovement, null, dispatcherHandlerName);
-	}
-
-	public void FireArrived(string dispatcherHandlerName)
-	{
-		if (dispatcherHandlerName == null || dispatcherHandlerName == string.Empty)
-		{
-			dispatcherHandlerName = "MovementController.OnArrived";
-		}
-		_DispatchEvent(_onArrived, null, dispatcherHandlerName);
 	}
 
 	public virtual void OnArrived()
 	{
-		FireArrived("MovementController.OnArrived");
+		_DispatchEvent(_onArrived, null, "MovementController.OnArrived");
 	}
 
 	private IEnumerator _FireTargetChangedInTime(Vector3 target, float time, string dispatcherHandlerName)

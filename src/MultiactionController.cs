@@ -142,7 +142,6 @@ public class MultiactionController : BaseBehaviour, IServiceStageInit
 	public void Reset()
 	{
 		_startActionController = null;
-		// Mended: the backing field was written, so onMultiactionChanged never told of the drag's end.
 		isMultiaction = false;
 		_actions = null;
 	}

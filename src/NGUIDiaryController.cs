@@ -59,8 +59,7 @@ public class NGUIDiaryController : MonoBehaviour
 		var title = string.Empty;
 		if(locManager != null)
 			title = locManager.Translate(LocalizationRepositoryTypes.None, profileProgress.roofUid.ToString());
-		// Mended: the title key is the label's text from the scene, kept once; building from the
-		// label's current text appended each new title to the last one.
+		// The title key is the label's text from the scene, kept once.
 		if(_titleKey == null)
 			_titleKey = levelTitle.text;
 		title = title + " "+locManager.Translate(LocalizationRepositoryTypes.None, _titleKey) + " ";

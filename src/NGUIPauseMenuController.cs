@@ -15,14 +15,12 @@ public class NGUIPauseMenuController : MonoBehaviour {
 	private void OnMenu()
 	{
 		Debug.Log("On Menu");
-		// Mended: the button only wrote a log line.
 		Service.GameService.instance.gameWorkflow.OnMainMenu();
 	}
 	
 	private void OnLevelMap()
 	{
 		Debug.Log("On Level Map");
-		// Mended: the button only wrote a log line.
 		Service.GuiService.instance.guiManager.OnMap(gameObject);
 	}
 	
@@ -34,7 +32,6 @@ public class NGUIPauseMenuController : MonoBehaviour {
 	private void OnReplay()
 	{
 		Debug.Log("On Replay");
-		// Mended: the button only wrote a log line.
 		Service.GameService.instance.gameWorkflow.OnReplayRoof();
 	}
 }

@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// A creature that runs strategies one after another. The running strategy reports its end through
 /// onStop, and the pet then starts the next one in _StartNextProgram.
@@ -11,10 +9,14 @@ public abstract class Pet : BaseBehaviour
 	/// </summary>
 	public string animationPrefix = string.Empty;
 
+	/// <summary>
+	/// Set while a moving strategy runs.
+	/// </summary>
+	public bool moving;
+
 	protected PetStrategy _currentPetStrategy;
 
 	private bool _busy;
-	private bool _moving;
 	private Movable _movable;
 	private PetMovementController _movementController;
 
@@ -24,12 +26,6 @@ public abstract class Pet : BaseBehaviour
 	public bool busy
 	{
 		get { return _busy; }
-	}
-
-	public bool moving
-	{
-		get { return _moving; }
-		set { _moving = value; }
 	}
 
 	public Movable movable

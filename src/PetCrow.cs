@@ -188,10 +188,7 @@ public partial class PetCrow : Pet, IPetCrow
 			
 			if(strategy == null) {Deactivate(); return false; }
 			
-			// Mended: crowLastAttackTime was never set, so once game time passed
-			// movingAroundTimeOut a crow never attacked twice in a row. It marks when the crow goes
-			// on the attack from anything else (before Init, which makes the strategy current), and
-			// attacks follow each other for that long.
+			// Going on the attack from anything else starts the movingAroundTimeOut clock.
 			if(strategy == _attacking && _currentPetStrategy != _attacking)
 			{
 				crowLastAttackTime = GameService.instance.currentTime;
@@ -254,9 +251,6 @@ public partial class PetCrow : Pet, IPetCrow
 			return _fromRoof;
 		}
 		
-		// Mended: the cases for the flights were CrowStartProgram and CrowMovingFromRoof, types of
-		// no strategy the crow runs, so an interrupted flight onto or off the roof deactivated the
-		// crow; they are the types of _start and _fromRoof.
 		switch(_currentPetStrategy.type)
 		{
 		case PetStrategyTypes.CrowMovingToRoof:
@@ -366,10 +360,7 @@ public partial class PetCrow : Pet, IPetCrow
 		runtimeData.timeLastHit = now;
 		runtimeData.hitsCounter++;
 
-		if(_currentPetStrategy != null)
-		{
-			_currentPetStrategy.AdditionalAction();
-		}
+		_currentPetStrategy.AdditionalAction();
 
 		if(runtimeData.hitsCounter < data.hitsToScare)
 		{

@@ -12,7 +12,6 @@ public abstract class PetProgram : PetStrategy
 
 	protected int _currentStepIndex = -1;
 
-	private PetStrategy _currentStep;
 	private int _repeatCounter;
 
 	#region implemented abstract members of PetStrategy
@@ -22,42 +21,25 @@ public abstract class PetProgram : PetStrategy
 	/// </summary>
 	protected abstract override bool _Init();
 
+	/// <summary>
+	/// The running step makes itself the pet's current strategy, so the pet updates and stops the
+	/// step itself.
+	/// </summary>
 	protected override void _Start()
 	{
 		_currentStepIndex = -1;
-		_currentStep = null;
 
-		if (steps == null || steps.Count == 0 || !_NextStep(steps[0]))
+		if (!_NextStep(steps[0]))
 		{
 			Stop();
-		}
-	}
-
-	protected override void _Update()
-	{
-		if (_currentStep != null && _currentStep.started && !_currentStep.stopped)
-		{
-			_currentStep.Update();
-		}
-	}
-
-	/// <summary>
-	/// A program stopped from outside stops its running step too, without hearing back from it.
-	/// </summary>
-	protected override void _Stop()
-	{
-		if (_currentStep != null && !_currentStep.stopped)
-		{
-			_RemoveStepHandlers(_currentStep);
-			_currentStep.Stop();
 		}
 	}
 
 	#endregion
 
 	/// <summary>
-	/// Makes, inits and starts the strategy of step; false when it cannot be made or its Init fails.
-	/// Moving to another step sets how many times that step repeats.
+	/// Makes, inits and starts the strategy of step; false when its Init fails. Moving to another
+	/// step sets how many times that step repeats.
 	/// </summary>
 	protected bool _NextStep(PetProgramStep step)
 	{
@@ -69,12 +51,11 @@ public abstract class PetProgram : PetStrategy
 		}
 
 		PetStrategy strategy = PetStrategyFactory.instance.CreatePetStrategy(pet, step.strategyType, step);
-		if (strategy == null || !strategy.Init(pet))
+		if (!strategy.Init(pet))
 		{
 			return false;
 		}
 
-		_currentStep = strategy;
 		strategy.onStop += StepStopHandler;
 		strategy.Start();
 		return true;

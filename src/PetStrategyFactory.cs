@@ -31,14 +31,12 @@ public sealed class PetStrategyFactory
 	}
 
 	/// <summary>
-	/// Null, with an error logged, for a type that has no class (None, Program).
+	/// Null, with an error logged, for a type that no crow runs.
 	/// </summary>
 	public PetStrategy CreatePetStrategy(Pet pet, PetStrategyTypes type, PetProgramStep step)
 	{
 		switch (type)
 		{
-		case PetStrategyTypes.CrowMoving:
-			return new CrowMovingStrategy();
 		case PetStrategyTypes.CrowMovingToRoof:
 			return new CrowMovingToRoofStrategy();
 		case PetStrategyTypes.CrowMovingFromRoof:
@@ -59,8 +57,6 @@ public sealed class PetStrategyFactory
 			return new CrowStartAttackingProgram();
 		case PetStrategyTypes.CrowIdleProgram:
 			return new CrowIdleProgram();
-		case PetStrategyTypes.CrowStartProgram:
-			return new CrowStartProgram();
 		case PetStrategyTypes.CrowMovingFromRoofProgram:
 			return new CrowMovingFromRoofProgram();
 		}

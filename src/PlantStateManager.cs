@@ -221,8 +221,7 @@ public class PlantStateManager : IStateManager
 		
 		currentState.AfterUpdate();
 
-		// Mended: nothing changed _currentStateIndex, so a plant never left its first state. A
-		// finished state hands on to the next one.
+		// A finished state hands on to the next one.
 		if (currentState.isDone)
 		{
 			currentState.Deactivate(false);

@@ -45,9 +45,6 @@ public class PotLevelContextItem : LevelContextItem
         base.UpdateModel();
     }
 
-    /// <summary>
-    /// Mended: there was no UpdateView, so a loaded layout never gave the pot its saved state.
-    /// </summary>
     public override void UpdateView ()
     {
         pot.GetComponentInChildren<PotActionController>().stateManager.startStateIndex = localModel.startStateIndex;

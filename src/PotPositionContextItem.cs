@@ -38,9 +38,6 @@ public class PotPositionContextItem : LevelContextItem
         base.UpdateModel();
     }
 
-    /// <summary>
-    /// Mended: there was no UpdateView, so a loaded layout never restored the free flag.
-    /// </summary>
     public override void UpdateView ()
     {
         potPosition.isFree = localModel.isFree;

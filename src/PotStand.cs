@@ -264,7 +264,6 @@ public class PotStand : StateController
                     new Vector3(-30f, 35f, 0f),
                     new Vector3(30f, 35f, 0f),
                     new Vector3(29f, -67f, 0f),
-                    // Mended: (29, -67) stood twice; the lower-left place mirrors it.
                     new Vector3(-29f, -67f, 0f)
                 };
             }

@@ -108,13 +108,10 @@ public partial class PotStandRotationController : BaseBehaviour
 	}
 
 	/// <summary>
-	/// Puts the stand back as it stood before the turn; without a turn in progress it does nothing.
+	/// Puts the stand back as it stood before the turn.
 	/// </summary>
 	private void _Abort()
 	{
-		if (!_rotating)
-			return;
-
 		_rotating = false;
 
 		Service.GameService.instance.gameProgress.eventDispatcher.onGameModeChanged -= GameModeChangedHandler;

@@ -109,12 +109,10 @@ public partial class PrizeCarpetSlot : MonoBehaviour, IComponentStageInit {
 
     /// <summary>
     /// Builds the item the slot shows for a lot: the lot's shop prefab, set up as the shop sets up
-    /// a bought one. A lot missing from the price list gives null, which Set refuses.
+    /// a bought one.
     /// </summary>
     private GameObject _AutoSetupItem(Lot lot) {
         ProductBuyDescriptor pbd = ShopService.instance.priceManager.FindBuyDescriptor(lot);
-        if (pbd == null)
-            return null;
         GameObject go = ResourcesService.instance.resourceManager.LoadFromResources(pbd.prefabName) as GameObject;
         if (pbd.autoSetup) {
             go.GetComponent<Seed>().AutoSetup(pbd);

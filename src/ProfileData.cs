@@ -98,8 +98,7 @@ public class ProfileData : MonoBehaviour
 		}
 		set
 		{
-			// Mended: the label jumped to the new value, so nothing ever started the counter that the
-			// bonus and the end-of-level statistics wait on, pause and resume; it now counts there.
+			// The counter, when there is one, counts the label up to the new value.
 			float from = _viewValue;
 			_viewValue = value;
 			if (fromToCounterEffect == null || !fromToCounterEffect.StartStopStartCounter(from, value))
@@ -232,7 +231,6 @@ public class ProfileData : MonoBehaviour
 
 	/// <summary>
 	/// Adds the delta to the shown value and the label, e.g. a change from 100 to 150 adds 50.
-	/// Mended: the delta went into _viewValue only, so the label kept its old text.
 	/// </summary>
 	private void OnMoneyChanges(Service.DigitalDataTypes dataType, float oldValue, float newValue)
 	{

@@ -7,8 +7,7 @@ public class ProfilesCreateButton : MonoBehaviour
 	public UIInput input;
 
 	/// <summary>
-	/// Mended: the body was empty. A valid new name becomes the current profile and joins the list,
-	/// so the next click on it loads it.
+	/// A valid new name becomes the current profile and joins the list.
 	/// </summary>
 	private void CreateProfile()
 	{
@@ -21,9 +20,7 @@ public class ProfilesCreateButton : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Mended: this called ProfileService.LoadProfile(true), the dev flag, which reads no file and
-	/// ignores the name. The current profile is saved, then the typed one is read, as
-	/// UIProfilesMenuController.LoadPlayer does.
+	/// The current profile is saved, then the typed one is read.
 	/// </summary>
 	private void LoadProfile()
 	{

@@ -613,7 +613,6 @@ public class QuestCustomer : EventDispatcher
 		// restart them. Dictionary.Add throws on a repeated index, and it needs the Base
 		// customer's dictionary.
 		this._cachedQuests.Add(quest.settingsIndex, quest);
-		// Mended: the index was read by NextBaseQuest but never set, so the chain never moved on.
 		this._lastBaseQuestSettingsIndex = settingsIndex;
 	    }
 	    this._QuestHandlers(quest, true);

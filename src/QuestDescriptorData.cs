@@ -209,8 +209,6 @@ public class QuestDescriptorData
                                             return false;
                                     }
                                 }
-                                // Mended: an "else return false" here made two product-None
-                                // quests never equal once their fruit matched.
                             }
                             break;
 

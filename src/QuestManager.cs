@@ -539,8 +539,7 @@ public class QuestManager : EventDispatcher, IServiceStageInit {
 			}
 		}
 		
-		// Mended: a quest finishing here can start another (the next main quest), which joins
-		// _updateQuests at once and broke this loop; the loop runs over a copy.
+		// A quest finishing here can start the next one, so the loop runs over a copy.
 		foreach(BaseQuest quest in new List<BaseQuest>(_updateQuests.Values)) {
 			if(!_lastAddedToUpdateList.Contains(quest.uid))
 				quest.DoUpdate();

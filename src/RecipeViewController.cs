@@ -34,15 +34,10 @@ public class RecipeViewController : MonoBehaviour, IRecipeView, ILinkStageInit
 	}
 
 	/// <summary>
-	/// Mended: the body was empty, so the row never showed whether its recipe could start. The start
-	/// button is enabled while the recipe is ready and disabled otherwise; a row without one, like
-	/// a row without a time label, shows nothing.
+	/// The start button is enabled while the recipe is ready and disabled otherwise.
 	/// </summary>
 	public void Ready(bool ready)
 	{
-		if (buttonStart == null) {
-			return;
-		}
 		if (ready) {
 			buttonStart.Enable();
 		}
@@ -88,15 +83,14 @@ public class RecipeViewController : MonoBehaviour, IRecipeView, ILinkStageInit
 	}
 
 	/// <summary>
-	/// Mended: ResetTime takes the working-time handler off again, but nothing put it on, so the
-	/// row's time never counted down; the row whose recipe starts puts it on now.
+	/// The row whose recipe starts counts its time down until ResetTime.
 	/// </summary>
 	public bool StartWork()
 	{
 		if (!OnStart()) {
 			return false;
 		}
-		if (_dataModel != null && !_handlerWasAdded) {
+		if (!_handlerWasAdded) {
 			_handlerWasAdded = true;
 			_dataModel.onWorkingTimeCounterChanged += WorkingTimeCounterChanged;
 		}
@@ -190,9 +184,7 @@ public class RecipeViewController : MonoBehaviour, IRecipeView, ILinkStageInit
 			Ready(false);
 		}
 		else {
-			// Mended: the slot was kept after the product was placed, so when another recipe
-			// finished later this view put its own product again into that slot once it was free,
-			// or into the other recipe's slot. Only the view whose recipe ran still holds one.
+			// Only the view whose recipe ran holds a slot, and it fills it once.
 			if (_cachedSlot != null) {
 				_cachedSlot.Init(_recipe, _factory);
 				_cachedSlot = null;

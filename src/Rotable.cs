@@ -46,7 +46,6 @@ public class Rotable : BaseBehaviour {
 
         // Fields must be read under the same keys _OnSaveScene writes.
         speed = mementoComponent.GetFieldValue<float>(FLOAT_SPEED);
-        // Mended: the target is saved as float[] and was read back as Vector3, a cast that threw.
         _target = _target.ToVector3(mementoComponent.GetFieldValue<float[]>(VECTOR3_TARGET));
         _targetUpdated = mementoComponent.GetFieldValue<bool>(BOOL_TARGET_UPDATED);
     }

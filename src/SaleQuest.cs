@@ -23,8 +23,7 @@ public class SaleQuest : BaseQuest
             data.prizes.Clear();
         }
         data.givePrize = true;
-        // Mended: every start added one more product prize to the shared data, so a returning
-        // offer paid one product more each time; the one an earlier start added goes first.
+        // The product prize an earlier start added goes first.
         data.prizes.RemoveAll(p => p.prizeType == PrizeTypes.Product && p.lot.LotEquals(data.lot));
         data.prizes.Add(prize);
     }

@@ -64,8 +64,6 @@ public class SaleQuestTips : GOTips
 			// The deadline is reset to now plus dueTime on every Init, and Init also runs on every
 			// _UpdateView.
 			_model.targetTime = Service.GameService.instance.currentTime + quest.data.dueTime;
-			// Mended: the label showed the clock time of the deadline and was reset on every
-			// refresh; it shows the time left, as the item and the model do.
 			labelTime.text = GuiManager.timeToString2(quest.data.dueTime - quest.timer);
 			_AddHandlers();
 		}

@@ -27,8 +27,6 @@ public class Seed : D3Tool
 	public override int filled
 	{
 		get { return seedFilled; }
-		// Mended: without a setter UseToolAction's filled -= 1 went to Tool's empty one, so
-		// planting never spent a seed.
 		set { seedFilled = value; _FireUpdateSliderData(); }
     }
     public override int capacity
@@ -142,8 +140,7 @@ public class Seed : D3Tool
             _fruitFamily = GameService.instance.fruitSettingsManager.GetFamily(product);
         }
 
-        // Mended: on the staged path HandlersStageInit, which InitFlow runs right after this,
-        // counts the seed as well, so it was counted twice; this counts only on the dev path.
+        // On the staged path HandlersStageInit counts the seed.
         if (ContextService.dev)
             _AddStatistic(seedFilled);
     }

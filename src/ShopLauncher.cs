@@ -385,8 +385,6 @@ public class ShopLot
 		}
 		set
 		{
-			// Mended: this did `_onDataUpdate += value`, so `onDataUpdate += h` doubled the whole
-			// list and `-= h` removed nothing; the value is now assigned, as onBuy does.
 			_onDataUpdate = value;
 		}
 	}
@@ -897,9 +895,8 @@ public sealed class ShopTransaction
 			return true;
 		}
 
-		// Mended: the counter was raised before spawning, so the step that reached groupCount
-		// spawned nothing and a single item was never spawned. Now each of the first groupCount
-		// steps spawns one object, and the step after the last reports completion.
+		// Each of the first groupCount steps spawns one object; the step after the last reports
+		// completion.
 		if (!isCompleted)
 		{
 			_go = ResourcesService.instance.resourceManager.LoadFromResources(_obj) as GameObject;

@@ -793,7 +793,6 @@ public class SoundManager : MonoBehaviour, IServiceStageInit, ILinkStageInit, IH
     /// </summary>
     private void GameModeChangedHandler(GameModes oldMode, GameModes newMode)
     {
-        // Mended: the mode was GameModes.game, which does not exist; play is GameModes.Play.
         if (oldMode == GameModes.Play)
         {
             audioSources.Pause();
@@ -811,8 +810,6 @@ public class SoundManager : MonoBehaviour, IServiceStageInit, ILinkStageInit, IH
 	{
         if (addHandlers)
         {
-            // Mended: the key was ProfileDataTypes_.options, which audio options never fire;
-            // they fire Options_Audio (also in HandlersStageInit).
             GameService.instance.gameProgress.eventDispatcher[ProfileDataTypes_.Options_Audio] += ProfileChangedHandler;
             GameService.instance.gameProgress.eventDispatcher[ProfileDataTypes_.itemList] += ProfileChangedHandler;
             GameService.instance.gameProgress.eventDispatcher[ProfileDataTypes_.recipeList] += ProfileChangedHandler;

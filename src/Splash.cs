@@ -42,7 +42,6 @@ public class Splash : MonoBehaviour
         {
             if (_path == string.Empty)
             {
-                // Mended: the folder was joined with backslashes, which name no folder off Windows.
                 _path = Path.Combine(Directory.GetCurrentDirectory(), "splash") + Path.DirectorySeparatorChar;
             }
 

@@ -22,7 +22,6 @@ public class StarsCounterController : MonoBehaviour
 	
 	private void _InitSlider()
 	{
-		// Mended: nothing set _inited, so Update never moved the slider.
 		this._inited = true;
 	}
 	
@@ -35,8 +34,7 @@ public class StarsCounterController : MonoBehaviour
 		
 		if (this._nos != GameService.instance.questManager.levelMaxStars)
 		{
-			// Mended: a slider of n steps has n positions, 0 to max needs max + 1; with max steps 4 of
-			// 10 crystals showed as 4/9.
+			// n steps give n positions, so 0 to max takes max + 1.
 			this._nos = GameService.instance.questManager.levelMaxStars;
 			this.slider.numberOfSteps = this._nos + 1;
 		}

@@ -277,9 +277,7 @@ public class TaskController: MovementController, IServiceStageInit {
 		if (_tasksMoveTo.Count > 0) {
             min = _tasksMoveTo.Peek().target;
 		}
-		// Mended: min was overwritten with basePlace, so the character walked to the object's
-		// centre (a ground click to the ground object's) instead of the working place nearest to
-		// where it will stand, which _MinDistance, used nowhere, picks.
+		// The working place nearest to where the character will stand.
 		min = basePlace + _MinDistance(min, basePlace, targets);
 
         IActionTask moveToTask = AddMoveToTask(ref min, basePlace, targets);
@@ -679,7 +677,7 @@ public class TaskController: MovementController, IServiceStageInit {
 			var trgArr = new List<Pair>();
 			foreach (var place in workingPlaces) {
 				int wpX, wpY;
-				GFieldController.Instance.WorldPositionToFieldPosition(place + workingPlace, out wpX, out wpY);
+				GFieldController.Instance.WorldPositionToFieldPosition(place + basePlace, out wpX, out wpY);
 				trgArr.Add(new Pair(wpY, wpX));
 			}
 			int realTrg;
@@ -700,8 +698,8 @@ public class TaskController: MovementController, IServiceStageInit {
 			if (targets.Count > 0) {
 				// The last waypoint is replaced by the exact working spot that was found instead
 				// of a cell center.
-				targets[targets.Count -1] = workingPlace + workingPlaces[realTrg];
-				workingPlace = workingPlace + workingPlaces[realTrg];
+				targets[targets.Count -1] = basePlace + workingPlaces[realTrg];
+				workingPlace = basePlace + workingPlaces[realTrg];
 			}
 
 		} else if (_pathFindingController != null) {

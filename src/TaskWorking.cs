@@ -365,9 +365,7 @@ public class TaskWorking: ActionTask
             {
                 _durationCounter += Time.deltaTime;
             }
-            // Mended: _waitDeletePlantDialog was set and never read, so the hoe dug the plant out
-            // before the delete-plant dialog was answered. The work now ends only once the dialog
-            // is closed, and a Cancel undoes it as an abort does.
+            // The work waits for the delete-plant dialog's answer; Cancel undoes it as an abort does.
             else if (!_waitDeletePlantDialog || UnityEngine.Object.FindObjectOfType(typeof(DeletePlantDialog)) == null)
             {
                 if (_waitDeletePlantDialog && !PlantActionController.lastDeletePlant)

@@ -174,8 +174,7 @@ public class TicketManager : EventDispatcher {
         {
             if(!ticket.hold && ticket.type == TicketTypes.RepinFruitReady)
             {
-                // Mended: a GatherFruitState opens these tickets too, and for it repin was null (a
-                // NullReferenceException); its plant is the one of its state manager.
+                // A GatherFruitState opens these tickets too; its plant is its state manager's.
                 RepinFruitReadyState repin = ticket.ownerState as RepinFruitReadyState;
                 Plant plant = repin != null ? repin.plant : (ticket.ownerState as GatherFruitState).stateManager.plant;
 

@@ -472,7 +472,6 @@ public class Tool : MovementController, ITool, IServiceStageInit
     /// </summary>
     protected override void _Start()
     {
-        // Mended: base._Start was not called, so a tool never found its AnimationController.
         base._Start();
         if (boxObject != null)
         {

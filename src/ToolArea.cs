@@ -148,7 +148,6 @@ public class ToolArea : MonoBehaviour
             gFieldItem = GetComponentInChildren<GFieldItem>();
         if (standInputDispatcher == null)
             standInputDispatcher = GetComponent<MouseDispatcher>();
-        // Mended: _AddHandlers was never called, so a click on the stand never put the tool back.
         _AddHandlers();
     }
     /// <summary>
@@ -175,7 +174,6 @@ public class ToolArea : MonoBehaviour
             tool.inhandsState.onStateActivate -= InhandsStateActivateHandler;
             tool.inhandsState.onStateDeactivate -= InhandsStateDeactivateHandler;
 
-            // Mended: the handlers were added to the DraggingController but removed from tool.onArrived.
             DraggingController _toolDraggingController = tool.GetComponent<DraggingController>();
             if (_toolDraggingController != null)
             {

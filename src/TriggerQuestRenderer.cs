@@ -13,8 +13,7 @@ public class TriggerQuestRenderer : QuestRenderer
     }
 
     /// <summary>
-    /// Mended: the renderer joined none of its quests' events, as every other renderer does, so it
-    /// never knew its last started quest nor told CompleteQuestQuest of a completed one.
+    /// Follows its quests' start and completion, as the other renderers do.
     /// </summary>
     public override void QuestHandlers(BaseQuest quest, bool addHandlers)
     {
@@ -39,8 +38,6 @@ public class TriggerQuestRenderer : QuestRenderer
         _questRendererType = QuestRendererTypes.TriggerQuestRenderer;
         base._Awake();
 
-        // Mended: unlike every other renderer this one never registered with QuestsService, so
-        // CompleteQuestQuest (S_GetRendererByType) and the Alt+P+6 cheat found no trigger renderer.
         if (!Service.ContextService.dev) return;
 
         Service.QuestsService.instance.triggerQuestRenderer = this;

@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// The arrow prefab's own component; TutorialController moves, scales and animates it through the
 /// base behaviour.

@@ -184,8 +184,7 @@ public class UIProfilesMenuController : MonoBehaviour
         // re-evaluates the button state using the name with the '|' removed.
         if (inputSymbol == "\r" || inputSymbol == "\n" || inputSymbol == "\r\n" )
         {
-            // Mended: the selected input shows its caret in the nickname label, which the actions
-            // read as the name, so Enter made "Name|"; leaving the field drops it, as a click does.
+            // Leaving the field drops the caret from the label the actions read, as a click does.
             uiInputName.selected = false;
             leftBtnAction();
         }

@@ -280,8 +280,7 @@ public class XMLContextBuilder : BaseContextBuilder
         UnityEngine.Object obj = null;
         if ( _LoadPrefab( goNode, out obj ) == false ) { return null; }
 
-        // Mended: _LoadPrefab's LoadFromResources already gives an instantiated copy, and a second
-        // Instantiate left that copy behind in the scene.
+        // LoadFromResources already gives an instantiated copy.
         var go = obj as GameObject;
         // The parent is set before the local values so they are taken relative to it.
         go.transform.parent = parent;

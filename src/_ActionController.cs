@@ -16,22 +16,12 @@ public class _ActionController : EventDispatcher, IActionProvider, IActionTarget
 	
 	public bool ExecuteAction(BaseAction action)
 	{
-		if (actionProvider != null)
-		{
-			return actionProvider.ExecuteAction(action);
-		}
-		
-		return false;
+		return actionProvider.ExecuteAction(action);
 	}
 	
 	public bool ApplyAction(BaseAction action)
 	{
-		if (actionTarger != null)
-		{
-			return actionTarger.ApplyAction(action);
-		}
-		
-		return false;
+		return actionTarger.ApplyAction(action);
 	}
 
 }

@@ -13,7 +13,7 @@ public class AnimalStockState : ConditionState {
 
     #region interface implementation
     public override bool ApplyAction(AvailableAction action, object[] args) {
-        // Mended: the guard let an inactive or paused state count every action.
+        // Only an active, unpaused state counts allowed actions.
         if (!isActive || isPaused || !IsAllowedAction(action)) {
             return false;
         }

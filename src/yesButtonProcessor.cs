@@ -24,7 +24,6 @@ public class yesButtonProcessor : MonoBehaviour
 		NGUITools.SetActive(messageBox, false);
 		// Deletes the profile named by the label, after the confirmation box closes.
 		ProfileService.instance.DeleteProfile(profileNameContainer.text);
-		// Mended: loadProfilesList was set but never used, so the deleted name stayed listed.
 		loadProfilesList.init();
 	}
 }

@@ -47,19 +47,14 @@ namespace Service
 
 		#region AddStage
 
+		/// <summary>
+		/// Without a ContextManager (the dev path) nothing is kept.
+		/// </summary>
 		public void AddStage(IServiceStageInit stage)
 		{
 			if (contextManager != null)
 			{
 				_Add(contextManager.services, stage);
-			}
-		}
-
-		public void AddStage(IManagerStageInit stage)
-		{
-			if (contextManager != null)
-			{
-				_Add(contextManager.managers, stage);
 			}
 		}
 
@@ -103,14 +98,6 @@ namespace Service
 			}
 		}
 
-		public void AddStage(IStartStageInit stage)
-		{
-			if (contextManager != null)
-			{
-				_Add(contextManager.start, stage);
-			}
-		}
-
 		/// <summary>
 		/// Named with a stage interface, registers that stage only; given the part itself, registers
 		/// every stage interface it implements.
@@ -120,13 +107,11 @@ namespace Service
 			bool all = !typeof(T).IsInterface;
 
 			if (all || typeof(T) == typeof(IServiceStageInit)) AddStage(stage as IServiceStageInit);
-			if (all || typeof(T) == typeof(IManagerStageInit)) AddStage(stage as IManagerStageInit);
 			if (all || typeof(T) == typeof(IRendererStageInit)) AddStage(stage as IRendererStageInit);
 			if (all || typeof(T) == typeof(IBroadcastStageInit)) AddStage(stage as IBroadcastStageInit);
 			if (all || typeof(T) == typeof(ILinkStageInit)) AddStage(stage as ILinkStageInit);
 			if (all || typeof(T) == typeof(IHandlersStageInit)) AddStage(stage as IHandlersStageInit);
 			if (all || typeof(T) == typeof(IComponentStageInit)) AddStage(stage as IComponentStageInit);
-			if (all || typeof(T) == typeof(IStartStageInit)) AddStage(stage as IStartStageInit);
 		}
 
 		/// <summary>
@@ -144,15 +129,12 @@ namespace Service
 		#endregion
 
 		/// <summary>
-		/// Sets up an object made during play the way the scene's objects were set up: on the dev
-		/// path Unity's Awake and Start already do it, and running the stages as well would subscribe
-		/// handlers twice. Otherwise every part of the object registers (InitContext) and only the
-		/// newly registered entries run, stage by stage in ContextManager's order, and are then
-		/// removed.
+		/// Sets up an object made during play: its parts register (InitContext), and only the new
+		/// entries run, stage by stage, and are removed. On the dev path Awake and Start do it.
 		/// </summary>
 		public void InitFlow(GameObject gameObject)
 		{
-			if (dev || gameObject == null || contextManager == null)
+			if (dev)
 			{
 				return;
 			}
@@ -160,24 +142,20 @@ namespace Service
 			ContextManager cm = contextManager;
 
 			int services = cm.services.Count;
-			int managers = cm.managers.Count;
 			int renderers = cm.renderers.Count;
 			int broadcast = cm.broadcast.Count;
 			int links = cm.links.Count;
 			int handlers = cm.handlers.Count;
 			int components = cm.components.Count;
-			int start = cm.start.Count;
 
 			gameObject.BroadcastMessage("InitContext", SendMessageOptions.DontRequireReceiver);
 
 			_Run(cm.services, services, s => s.ServiceStageInit());
-			_Run(cm.managers, managers, s => s.ManagerStageInit());
 			_Run(cm.renderers, renderers, s => s.RendererStageInit());
 			_Run(cm.broadcast, broadcast, s => s.BroadcastStageInit());
 			_Run(cm.links, links, s => s.LinkStageInit());
 			_Run(cm.handlers, handlers, s => s.HandlersStageInit());
 			_Run(cm.components, components, s => s.ComponentStageInit());
-			_Run(cm.start, start, s => s.StartStageInit());
 		}
 
 		private static void _Run<T>(List<T> list, int from, Action<T> init)

@@ -37,19 +37,14 @@ namespace Service
 		}
 
 		/// <summary>
-		/// Fills in whatever has not registered yet (in the editor, or before Awake has run): the
-		/// controller that GFieldController.Instance holds, else the ones found in the scene.
+		/// Fills in from the scene whatever has not registered yet (in the editor, or before Awake
+		/// has run).
 		/// </summary>
 		public void InitGFieldSystem()
 		{
 			if (gFieldController == null)
 			{
-				gFieldController = GFieldController.Instance;
-
-				if (gFieldController == null)
-				{
-					gFieldController = Object.FindObjectOfType(typeof(GFieldController)) as GFieldController;
-				}
+				gFieldController = Object.FindObjectOfType(typeof(GFieldController)) as GFieldController;
 			}
 
 			if (gFieldRenderer == null)

@@ -62,9 +62,8 @@ namespace Service
 		/// </summary>
 		public static void Play()
 		{
-			if (pauseCounter <= 0)
+			if (pauseCounter == 0)
 			{
-				pauseCounter = 0;
 				return;
 			}
 
@@ -75,15 +74,10 @@ namespace Service
 		}
 
 		/// <summary>
-		/// The help sprite of a type is named after it; None has no sprite.
+		/// The help sprite of a type is named after it.
 		/// </summary>
 		public static string SPlayerHelpTipsType2SpriteName(PlayerHelpTipsTypes helpType)
 		{
-			if (helpType == PlayerHelpTipsTypes.None)
-			{
-				return null;
-			}
-
 			return helpType.ToString();
 		}
 

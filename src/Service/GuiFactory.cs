@@ -55,11 +55,6 @@ namespace Service
 		/// </summary>
 		public void UpdateTipsData(TipsDefinition tipsDefinition, Tips tips)
 		{
-			if (tipsDefinition == null || tips == null)
-			{
-				return;
-			}
-
 			tips.transform.localPosition = tipsDefinition.tipsPosition;
 			tips.transform.localScale = tipsDefinition.tipsScale;
 			tips.sharedData = tipsDefinition.sharedData;
@@ -104,27 +99,13 @@ namespace Service
 			}
 
 			WarnMessage warnMessage = go.GetComponent<WarnMessage>();
-			if (warnMessage != null && warnMessage.labelMessage != null)
-			{
-				warnMessage.labelMessage.text = message;
-			}
+			warnMessage.labelMessage.text = message;
 			return warnMessage;
 		}
 
-		/// <summary>
-		/// An object of a kind without a pool is destroyed.
-		/// </summary>
 		public void ReleaseObject(GameObject go, RecyclerTypes recyclerType)
 		{
-			ObjectRecycler recycler;
-			if (_recyclers.TryGetValue(recyclerType, out recycler))
-			{
-				recycler.FreeObject(go);
-			}
-			else
-			{
-				Object.Destroy(go);
-			}
+			_recyclers[recyclerType].FreeObject(go);
 		}
 
 		/// <summary>
@@ -139,10 +120,7 @@ namespace Service
 			}
 
 			GameObject go = recycler.nextFree;
-			if (parent != null)
-			{
-				go.transform.parent = parent.transform;
-			}
+			go.transform.parent = parent.transform;
 			return go;
 		}
 	}

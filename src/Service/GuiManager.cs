@@ -83,7 +83,7 @@ namespace Service
 		{
 			get
 			{
-				return guiDispatcher != null ? guiDispatcher.toolBox : null;
+				return guiDispatcher.toolBox;
 			}
 		}
 
@@ -117,10 +117,7 @@ namespace Service
 			set
 			{
 				_showGrayBackground = value;
-				if (grayBackground != null)
-				{
-					grayBackground.SetActive(value);
-				}
+				grayBackground.SetActive(value);
 			}
 		}
 

@@ -117,8 +117,7 @@ namespace Service
         }
 
 		/// <summary>
-		/// Mended: nothing ever filled the transform and activity, so a restored object stood at the
-		/// origin with zero scale, inactive. Savable records them here on save.
+		/// Savable records the transform and activity here on save.
 		/// </summary>
 		public void SetTransform(Transform transform, bool active) {
 			_position = transform.position;

@@ -161,8 +161,7 @@ namespace Service
 			{
 				return false;
 			}
-			// Mended: only GetProfilesList made the profiles folder, and the first profile is saved
-			// before anything lists them, so that save found no folder.
+			// The first profile is saved before anything lists the profiles and makes their folder.
 			Directory.CreateDirectory(PROFILES_PATH);
 			FileStream file = new FileStream(string.Format(PROFILE_PATH, GameService.instance.gameProgress.profile.descriptor.name), FileMode.Create, FileAccess.Write);
 			_formatter.Serialize(file, GameService.instance.gameProgress.profile);
@@ -207,8 +206,6 @@ namespace Service
 		}
 		public void DeleteProfile(string profileName)
 		{
-			// Mended: the cached list was read once and never renewed, so the old profile screen
-			// (ProfileService.profiles) kept listing deleted names and missed new ones.
 			_cachedProfiles = null;
 			File.Delete(string.Format(PROFILE_PATH, profileName));
 		}

@@ -220,8 +220,6 @@ namespace Service
 				return true;
 			}
 			else {
-				// Mended: this returned true as well, so the level and the skip setting had no
-				// effect; on another level a finished tutorial counts only when skipping is on.
 				return skipCompletedTutorials;
 			}
 			

@@ -217,8 +217,6 @@ namespace Service
 				{
 					return _aspect16x9;
 				}
-				// Mended: a landscape screen nearer 4:3 fell through to the portrait 3:4 below, so
-				// the full-screen height came out as width / 0.75.
 				return _aspect4x3;
 			}
 			else

@@ -17,14 +17,11 @@ namespace Util
 		}
 
 		/// <summary>
-		/// Makes count copies at once; with a null prefab nothing is made.
+		/// Makes count copies at once.
 		/// </summary>
 		public ObjectRecycler(GameObject prefab, int count)
 		{
 			_prefab = prefab;
-			if (_prefab == null)
-				return;
-
 			for (int i = 0; i < count; i++)
 			{
 				GameObject go = Object.Instantiate(_prefab) as GameObject;
