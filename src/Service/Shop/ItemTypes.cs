@@ -1,4 +1,4 @@
-namespace Service.Shop
+namespace Service
 {
     public enum ItemTypes
     {
