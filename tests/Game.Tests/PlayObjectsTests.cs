@@ -13,30 +13,9 @@ namespace Game.Tests
 	/// Objects on the roof: tips, pots and stands, installed tools, areas, tool looks and places,
 	/// warnings and decorations. Each test builds the roof as the level scene holds it (as PlayTests does).
 	/// </summary>
-	public class PlayObjectsTests : GameTest
+	public class PlayObjectsTests : RoofTest
 	{
 		#region The roof
-
-		private TaskController _character;
-		private AnimationSwitcher _switcher;
-		private GameObject _model;
-
-		private static T Condition<T>(GameObject parent, ActionTypes action, ToolTypes tool, ActionController controller, int times = 1, float duration = 0.5f) where T : ConditionState
-		{
-			var state = State<T>(parent, action + "." + tool);
-			state.availableAction = new AvailableAction(action, tool, ToolTypes.None);
-			state.availableAction.duration = duration;
-			state.actionController = controller;
-			state.countOfTimesToComplete = times;
-			return state;
-		}
-
-		private static StateManager Flow(GameObject go, params AbstractState[] states)
-		{
-			var manager = go.AddComponent<StateManager>();
-			manager.stateFlow = states;
-			return manager;
-		}
 
 		/// <summary>A tool in its box: TakeTool there; in the hands PutTool and the given actions.</summary>
 		private static T Tool<T>(GameObject box, ToolTypes type, int times, params ActionTypes[] uses) where T : Tool
@@ -65,19 +44,6 @@ namespace Game.Tests
 			return tool;
 		}
 
-		/// <summary>An object to work on: its controller and a flow of one repeatable state taking the action.</summary>
-		private static ActionController Target(string name, Vector3 position, ActionTypes action, ToolTypes tool)
-		{
-			var go = new GameObject(name);
-			go.transform.position = position;
-			go.AddComponent<MouseDispatcher>();
-			go.AddComponent<SharedData>().lot = new Lot();
-			var controller = go.AddComponent<ActionController>();
-			controller.workingPlaces = new Vector3[] { new Vector3(0f, -20f) };
-			controller.stateManager = Flow(go, Condition<ConditionState>(go, action, tool, controller, 1000));
-			return controller;
-		}
-
 		/// <summary>A grid of 10 × 5 cells of 20 × 20 over (0, 0)-(200, 100).</summary>
 		private static GFieldController Grid()
 		{
@@ -96,110 +62,6 @@ namespace Game.Tests
 			item._allowedOverlapped = new List<RawGField.GameCellType> { RawGField.GameCellType.Roof };
 			item._disallowedOverlapped = new List<RawGField.GameCellType>();
 			return item;
-		}
-
-		private static T Sprite<T>(GameObject parent, string name, params string[] sprites) where T : tk2dBaseSprite
-		{
-			var sprite = Child<T>(parent, name);
-			var collection = sprite.gameObject.AddComponent<tk2dSpriteCollectionData>();
-			collection.spriteDefinitions = Array.ConvertAll(sprites, n => new tk2dSpriteDefinition { name = n });
-			sprite.collection = collection;
-			return sprite;
-		}
-
-		/// <summary>The level's managers and the character; build adds the test's objects. A next level keeps the saved places.</summary>
-		private void Roof(Action build = null, bool nextLevel = false)
-		{
-			GameService.instance.Reset();
-			GameService.instance.mode = GameModes.Play;
-			var player = PlayerService.instance;
-			player.playerHands[0] = player.playerHands[1] = null;
-			player.ResetActions();
-			GameService.instance.canLoadPositions = true;
-			if (!nextLevel)
-			{
-				RoofData.positionSaver.Clear();
-				GameService.instance.gameProgress.profile.profileProgress.progressData._canUpgradeDescriptor = null;
-			}
-			Host.CreatePrefab("gui.tips.player.prefab", tips =>
-			{
-				var playerTips = tips.AddComponent<PlayerTips>();
-				playerTips.spriteIcon = Child<UISprite>(tips, "icon");
-				playerTips.spriteArrow = Child<UISprite>(tips, "arrow");
-			});
-			Host.CreatePrefab("task.icon.number.prefab", icon => icon.AddComponent<TaskIcon>().labelNumber = Child<UILabel>(icon, "label"));
-			Host.LoadScene("level.roof", () =>
-			{
-				var camera = new GameObject("camera");
-				camera.tag = "MainCamera";
-				var lens = camera.AddComponent<Camera>();
-				lens.orthographic = true;
-				lens.orthographicSize = 540f;
-				var managers = new GameObject("managers");
-				managers.AddComponent<EffectManager>().effects = new EffectDescriptor[0];
-				managers.AddComponent<SoundManager>();
-				managers.AddComponent<RoofManager>().startMoney = 100;
-				managers.AddComponent<TicketManager>();
-				var fruits = managers.AddComponent<FruitSettingsManager>();
-				fruits.fruitFamilySettings.Add(new FruitFamilySettings { family = FruitFamilyTypes.Vegetable, fruits = { FruitTypes.Tomato, FruitTypes.Carrot } });
-				fruits.fruitSettings.Add(new FruitSettings { fruitType = FruitTypes.Carrot, rndQuestTipsDescription = "Carrots" });
-				fruits.fruitSettings.Add(new FruitSettings { fruitType = FruitTypes.Tomato, rndQuestTipsDescription = "Tomatoes" });
-				var shop = managers.AddComponent<ShopManager>();
-				shop.shelfs = new ShelfTypes[0];
-				var prices = managers.AddComponent<PriceManager>();
-				prices.productsToSell = new[] { new ProductSellDescriptor { toolType = ToolTypes.Basket, fruitType = FruitTypes.Tomato, price = 2.5f } };
-				prices.productsToBuy = new ProductBuyDescriptor[0];
-				shop.priceManager = prices;
-				managers.AddComponent<MultiactionController>().allowedMultiactions = new List<AvailableAction>();
-				var gui = new GameObject("gui");
-				gui.AddComponent<GuiManager>();
-				gui.AddComponent<GuiDispatcher>().roof = new GameObject("roof");
-				var player = Child<Transform>(new GameObject("roof.objects"), "player").gameObject;
-				player.AddComponent<Player>();
-				_character = player.AddComponent<TaskController>();
-				_character.runSpeed = _character.walkSpeed = 1000f;
-				player.AddComponent<Movable>().speed = 1000f;
-				player.AddComponent<RotationController>();
-				var rotable = player.AddComponent<Rotable>();
-				rotable.targetObject = player.transform;
-				rotable.axisVertex = Child<Transform>(player, "axis");
-				rotable.speed = 100000f;
-				player.AddComponent<SharedData>().lot = new Lot();
-				_switcher = player.AddComponent<AnimationSwitcher>();
-				_switcher.seeds = new Transform[0];
-				_switcher.canParent = Child<Transform>(player, "hand.can");
-				_switcher.animationDescriptors = new[] { new AnimationDescriptor { action = new AvailableAction(TakeTool, ToolTypes.Any, ToolTypes.None), animationName = "take", specifyTarget = false } };
-				_model = Child<ToolAnimationController>(player, "model").gameObject;
-				_character.playerHelpTipsAtlas = Child<UIAtlas>(player, "atlas.help");
-				_character.playerTipsTimeController = Child<TimeController>(player, "tips.timer");
-				if (build != null) build();
-			});
-			Frames(2);
-		}
-
-		private static RoofProgressData RoofData { get { return GameService.instance.gameProgress.profile.profileProgress.roofProgress.progressData; } }
-
-		private void Work(ActionController target)
-		{
-			target.AddTasks();
-			for (int i = 0; i < 300 && _character.workingTasks.Count > 0; i++)
-			{
-				Frames(1);
-			}
-			Assert.Empty(_character.workingTasks);
-		}
-
-		private static void Take(Tool tool)
-		{
-			Assert.True(PlayerService.instance.TakeTool(tool, false, false));
-		}
-
-		/// <summary>No test may leave an exception logged.</summary>
-		public override void Dispose()
-		{
-			string errors = string.Join("\n", Host.exceptions);
-			base.Dispose();
-			Assert.True(errors.Length == 0, errors);
 		}
 
 		#endregion
@@ -274,12 +136,6 @@ namespace Game.Tests
 			Assert.True(tip.swStatus.goCanIconBox.activeSelf && !tip.swStatus.goTimeBox.activeSelf);
 		}
 
-		private static PlantStateDescriptor Stage(PlantStateTypes type, float duration = -1f, int times = 1)
-		{
-			return new PlantStateDescriptor { stateType = type, _stateSettings = new StateSettings { duration = duration, timesToComplete = times },
-				_animationSettings = new PlantAnimationSettings(), _effectSettings = new PlantEffectSettings { _effectPosition = new Position() } };
-		}
-
 		[Fact]
 		public void TheBasketTipIsTitledByItsFirstProduct()
 		{
@@ -335,7 +191,7 @@ namespace Game.Tests
 				warn.targetAction = new AvailableAction(UseTool, ToolTypes.Can, ToolTypes.None);
 				warn.condition = ConditionTypes.MinValue;
 				warn.guiParentObject = can.gameObject;
-				plant = Target("plant", new Vector3(0f, 100f), UseTool, ToolTypes.Can);
+				plant = Target<ActionController>("plant", new Vector3(0f, 100f), UseTool, ToolTypes.Can, ActionControllerTypes.None);
 			});
 			Take(can);
 			Work(plant);
@@ -473,7 +329,7 @@ namespace Game.Tests
 				lights.onPlantState = lit;
 				lights.lampScale = 1.5f;
 				lights.controlledStates = new AbstractState[] { lit };
-				bed = Target("bed", new Vector3(110f, 50f), InstallTool, ToolTypes.Lamp);
+				bed = Target<ActionController>("bed", new Vector3(110f, 50f), InstallTool, ToolTypes.Lamp, ActionControllerTypes.None);
 			});
 			Take(lamp);
 			Assert.Equal(1, PlayerService.instance.installToolActionCounter);
@@ -547,25 +403,12 @@ namespace Game.Tests
 		{
 			var go = Child<MouseDispatcher>(parent, name).gameObject;
 			go.AddComponent<BoxCollider>();
-			go.AddComponent<SharedData>().lot = new Lot();
-			var controller = go.AddComponent<PotActionController>();
-			controller.workingPlaces = new Vector3[] { new Vector3(0f, -20f) };
-			var free = Condition<ConditionState>(go, UseTool, ToolTypes.Seed, controller);
-			var used = Condition<PotUsedConditionState>(go, Reset, ToolTypes.Any, controller);
-			free.nextState = used;
-			used.nextState = free;
-			controller.stateManager = Flow(go, free, used);
-			controller.potFreeState = free;
-			controller.potUsedState = used;
-			var pot = go.AddComponent<Pot>();
-			pot.allowedSeeds = new List<FruitFamilyTypes> { FruitFamilyTypes.Any };
-			pot.disallowedSeeds = new List<FruitFamilyTypes>();
-			pot.freeState = free;
-			pot.usedState = used;
-			pot.controlledStates = new AbstractState[] { free, used };
-			pot.spriteShadow = Child<tk2dSprite>(go, "shadow");
+			var pot = Pot(go);
 			if (broken)
 			{
+				var controller = go.GetComponent<PotActionController>();
+				var free = pot.freeState;
+				var used = pot.usedState;
 				var brokenState = Condition<ConditionState>(go, Repair, ToolTypes.None, controller, 1, 2f);
 				brokenState.nextState = free;
 				controller.stateManager.stateFlow = new AbstractState[] { brokenState, free, used };
