@@ -10,23 +10,16 @@ namespace Game.Tests
 	/// What a finished quest pays and where its goods go: side quests carried in lift boxes, prizes on
 	/// the prize carpet and in the shop, the sale offer's tip.
 	/// </summary>
-	public class QuestPrizesTests : GameTest
+	public class QuestPrizesTests : QuestTest
 	{
-		private Profile_ _profile;
-
-		public QuestPrizesTests()
+		public QuestPrizesTests() : base("prizes")
 		{
-			_profile = GameService.instance.gameProgress.profile;
-			GameService.instance.gameProgress.profile = GameService.instance.gameProgress.CreateProfile("prizes");
-			GameService.instance.mode = GameModes.Play;
-			GameService.instance.Reset();
 			ShopService.instance.mandatoryLotsManager.Reset();
 		}
 
 		public override void Dispose()
 		{
 			DraggingController.lockDragging = false;
-			GameService.instance.gameProgress.profile = _profile;
 			base.Dispose();
 		}
 

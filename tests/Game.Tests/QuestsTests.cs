@@ -11,24 +11,10 @@ namespace Game.Tests
 	/// Quests as a level scene holds them: the quest manager, the executor, renderers and customers on
 	/// scene objects, run by the frame loop.
 	/// </summary>
-	public class QuestsTests : GameTest
+	public class QuestsTests : QuestTest
 	{
-		private Profile_ _profile;
-		public QuestsTests()
+		public QuestsTests() : base("quests")
 		{
-			_profile = GameService.instance.gameProgress.profile;
-			GameService.instance.gameProgress.profile = GameService.instance.gameProgress.CreateProfile("quests");
-			GameService.instance.mode = GameModes.Play;
-			GameService.instance.Reset();
-		}
-
-		/// <summary>
-		/// Ends the scene as a level change does, so its objects leave the lasting dispatcher.
-		/// </summary>
-		public override void Dispose()
-		{
-			GameService.instance.gameProgress.profile = _profile;
-			base.Dispose();
 		}
 
 		internal static QuestDescriptor Descriptor(GameObject parent, QuestDescriptorData data)

@@ -10,21 +10,16 @@ namespace Game.Tests
 	/// Tutorial steps as a level scene runs them: a tutorial customer offers them, the tutorial renderer
 	/// points arrows and shows the helper character, controllers mark the targets.
 	/// </summary>
-	public class TutorialTests : GameTest
+	public class TutorialTests : QuestTest
 	{
-		private Profile_ _profile;
 		private TutorialQuestRenderer _renderer;
 		private TutorialController _seedBag;
 		private TutorialController _can;
 		private GuiShopManager _shop;
 		private Action<GameObject> _build;
 
-		public TutorialTests()
+		public TutorialTests() : base("tutorial")
 		{
-			_profile = GameService.instance.gameProgress.profile;
-			GameService.instance.gameProgress.profile = GameService.instance.gameProgress.CreateProfile("tutorial");
-			GameService.instance.mode = GameModes.Play;
-			GameService.instance.Reset();
 			Host.CreatePrefab("tutorial.arrow.down.prefab", p => p.AddComponent<TutorialArrow>());
 			Host.CreatePrefab("tutorial.npc.prefab", p =>
 			{
@@ -39,7 +34,6 @@ namespace Game.Tests
 		public override void Dispose()
 		{
 			Host.LoadScene("end");
-			GameService.instance.gameProgress.profile = _profile;
 			base.Dispose();
 		}
 
