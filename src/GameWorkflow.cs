@@ -257,7 +257,8 @@ public class GameWorkflow : MonoBehaviour
 		GameProgress_ progress = GameService.instance.gameProgress;
 		ProfileProgress profileProgress = progress.profile.profileProgress;
 		// The map and the main menu are no level and leave the current one as it is.
-		if (!next.isMap && !next.isMainMenu)
+		bool isLevel = !next.isMap && !next.isMainMenu;
+		if (isLevel)
 		{
 			model.currentRoof = next;
 			profileProgress.StartLevel(next.roofType, next.levelType);
@@ -313,7 +314,7 @@ public class GameWorkflow : MonoBehaviour
 
 		// Saved positions are applied once per level by Load, which itself waits for
 		// OnLevelWasLoaded to set canLoadPositions back to true; the map and the main menu have none.
-		if (!next.isMap && !next.isMainMenu)
+		if (isLevel)
 			progressData.positionSaver.Load();
 
 		yield return StartCoroutine(_WaitForBrief());
@@ -321,7 +322,7 @@ public class GameWorkflow : MonoBehaviour
 		// The countdown runs from the level's load, as _TimeBonus pays it (level time minus
 		// currentTime); a negative level time starts no timer and keeps the label hidden.
 		LevelTimeController levelTime = GameService.instance.levelTimeController;
-		if (levelTime != null && !next.isMap && !next.isMainMenu)
+		if (levelTime != null && isLevel)
 		{
 			levelTime.StartTimer(0f, 0f, GameService.instance.roofManager.levelTimeInSeconds);
 			levelTime.Show(levelTime.started);
