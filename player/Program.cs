@@ -18,11 +18,12 @@ public static class Program
 	private const float FRAME_TIME = 1f / 30f;
 
 	/// <summary>
-	/// The scene name of a level of the first roof, e.g. "American_1.Level_2".
+	/// The scene name of a level of the first roof in the game's own style, e.g. "1.roof.2.level"; SoundManager
+	/// gives game music to scene names holding "level".
 	/// </summary>
 	public static string LevelScene(LevelTypes level)
 	{
-		return RoofTypes.American_1 + "." + level;
+		return (int)RoofTypes.American_1 + ".roof." + (int)level + ".level";
 	}
 
 	public static int Main(string[] args)

@@ -166,9 +166,9 @@ public class NGUIOptionsController : MonoBehaviour
 		
 
 		_musicVolume = uiSliderMusic.sliderValue;
-		options.audioOptions.musicVolume = _musicVolume;
-		// A volume of zero also turns that channel off.
+		// A volume of zero also turns that channel off; set first, as only the volume fires Options_Audio.
 		options.audioOptions.music = _musicVolume > 0 ? true : false;
+		options.audioOptions.musicVolume = _musicVolume;
 	}
 	
 	private void OnSoundVolumeChanged()

@@ -607,7 +607,7 @@ namespace Game.Tests
 		}
 
 		[Theory]
-		[InlineData("OnReplay", "American_1.Level_2")]
+		[InlineData("OnReplay", "1.roof.2.level")]
 		[InlineData("OnLevelMap", Program.MAP_SCENE)]
 		[InlineData("OnMenu", Program.MAIN_MENU_SCENE)]
 		public void PauseMenuButtonsLeaveTheLevel(string message, string scene)

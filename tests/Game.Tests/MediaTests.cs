@@ -29,7 +29,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>The sound manager as the config prefab holds it, after its clips have loaded.</summary>
-		private static SoundManager Sound()
+		internal static SoundManager Sound()
 		{
 			GameService.instance.mode = GameModes.None;
 			Audio.sound = true;
@@ -281,8 +281,8 @@ namespace Game.Tests
 			Assert.Equal("PreloaderMusic", sm.audioSources.srcGameMusic.clip.name);
 			Assert.True(sm.audioSources.srcGameMusic.isPlaying);
 
-			Host.RegisterScene("roof.level.1");
-			Application.LoadLevel("roof.level.1");
+			Program.OpenFirstScene();
+			Application.LoadLevel(Program.LevelScene(LevelTypes.Level_2));
 			Frames(1);
 			Assert.Equal("GameMusic", sm.audioSources.srcGameMusic.clip.name);
 		}
@@ -350,10 +350,24 @@ namespace Game.Tests
 			Assert.Equal("Roof level", label.Translate("Level\r"));
 			Assert.Equal("Lift", label.Translate("Lift"));
 			Assert.Equal("Shop", manager.Translate(LocalizationRepositoryTypes.Game, "Shop"));
+		}
+
+		[Fact]
+		public void KeyDialogAsksForTheKeyAndNamesItsQuestInRussian()
+		{
 			LocalizationModel.lang = Languages.Russian;
-			manager._model = new LocalizationModel();
-			Assert.Equal("Complete quest {0} to get key.", label.Translate("Complete quest {0} to get key."));
+			Add<LocalizationManager>("localization")._model = new LocalizationModel();
+			Add<SpecialSymbols>("symbols");
+			QuestDescriptor quest = Add<QuestDescriptor>("quest");
+			Set(quest, "_data", new QuestDescriptorData { title = "Tomatoes" });
+
+			BuyKeyDialogDefinition key = Scene<BuyKeyDialogDefinition>("lock", d => { d.price = 35f; d.currencyType = CurrencyTypes.Crystals; d.questDescriptor = quest; });
+			string question = key.text;
+			key.SetupCompleteQuestStatement();
 			LocalizationModel.lang = Languages.English;
+
+			Assert.Equal("Купить ключ за 35$crst$?", question);
+			Assert.Equal("Выполните задание Tomatoes, чтобы получить ключ.", key.text);
 		}
 
 		[Fact]

@@ -706,6 +706,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void MusicSliderToZeroStopsTheMusicAndBackPlaysItAtTheNewVolume()
+		{
+			Fresh();
+			SoundManager sm = MediaTests.Sound();
+			UISlider music, sound;
+			UICheckbox fullScreen;
+			Options(out music, out sound, out fullScreen);
+
+			music.sliderValue = 0f;
+			Assert.False(sm.audioSources.srcGameMusic.isPlaying);
+			music.sliderValue = 0.5f;
+			Assert.True(sm.audioSources.srcGameMusic.isPlaying);
+			Assert.Equal(0.5f, sm.audioSources.srcGameMusic.volume);
+		}
+
+		[Fact]
 		public void FullScreenCheckboxSwitchesTheWindowAndTooLargeWindowsStayFullScreen()
 		{
 			VideoOptions video = Fresh().options.videoOptions;
