@@ -7,14 +7,15 @@ public class ProfilesCreateButton : MonoBehaviour
 	public UIInput input;
 
 	/// <summary>
-	/// A valid new name becomes the current profile and joins the list.
+	/// A valid new name becomes the current profile, after the current one is saved, and joins the list.
 	/// </summary>
 	private void CreateProfile()
 	{
-		if (profileNameChangeProcessor.validate(input.text) != 0)
+		if (profileNameChangeProcessor.validate(input.text) != 0 || textList.getIndex(input.text) >= 0)
 		{
 			return;
 		}
+		Service.ProfileService.instance.SaveProfile(false);
 		Service.PercistanceService.instance.CreateProfile(input.text);
 		textList.Add(input.text);
 	}

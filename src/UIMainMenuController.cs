@@ -172,6 +172,7 @@ public class UIMainMenuController : MonoBehaviour, IWindowHideable
             HideAllWindows();
             // Windows close before the profile is created under the entered name.
             PercistanceService.instance.CreateProfile(profileName);
+            GameService.instance.gameWorkflow.ShowMainMenu();
     }
 
     public void SwitchPlayer(string name) 

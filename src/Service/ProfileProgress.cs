@@ -208,7 +208,7 @@ namespace Service
 		}
 		
 		/// <summary>
-		/// True for a tutorial finished on this level, or on any level when finished ones are skipped.
+		/// Returns false only for a tutorial that was never recorded.
 		/// </summary>
 		public bool IsTutorialComlpleted(TutorialTypes type) 
 		{
@@ -220,7 +220,7 @@ namespace Service
 				return true;
 			}
 			else {
-				return skipCompletedTutorials;
+				return true;
 			}
 			
 		}

@@ -169,7 +169,7 @@ namespace Game.Tests
 		/// The main menu as its prefab holds it: the menu controller with its panels, the panel hider,
 		/// the exit dialog beside the menu camera, and the first-start screen with its name input.
 		/// </summary>
-		private static UIMainMenuController MainMenu()
+		internal static UIMainMenuController MainMenu()
 		{
 			UIMainMenuController menu = Held<UIMainMenuController>("menu");
 			Transform ui = menu.transform;
@@ -209,7 +209,7 @@ namespace Game.Tests
 			return menu;
 		}
 
-		private static T Field<T>(object target, string field)
+		internal static T Field<T>(object target, string field)
 		{
 			return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
 		}
@@ -272,7 +272,7 @@ namespace Game.Tests
 			return shown;
 		}
 
-		private static void Press(KeyCode key)
+		internal static void Press(KeyCode key)
 		{
 			Input.SetKey(key, true);
 			Frames(1);

@@ -340,10 +340,11 @@ namespace Game.Tests
 				Assert.Equal(name, Current.descriptor.name);
 		}
 
-		[Fact]
-		public void OlderScreenCreatesANewNameThenLoadsIt()
+		/// <summary>
+		/// The older profile screen: the name list filled from the saved profiles, the name field and the create button.
+		/// </summary>
+		private static ProfilesCreateButton OlderScreen()
 		{
-			Profiles("Ann");
 			GameObject screen = new GameObject("profiles.screen");
 			ProfilesCreateButton button = Child("create", screen).AddComponent<ProfilesCreateButton>();
 			button.textList = TextList(screen);
@@ -352,6 +353,33 @@ namespace Game.Tests
 			list.textList = button.textList;
 			list.scrollBar = button.textList.scrollBar;
 			Frames(1);
+			return button;
+		}
+
+		[Fact]
+		public void FirstStartScreenGoesWithItsProfileSoALaterReturnKeepsThePlayer()
+		{
+			Profiles();
+			GameWorkflow workflow = FlowTests.Open();
+			UIMainMenuController initScreen = FlowTests.MainMenu();
+			Set(workflow, "_goInitProfile", initScreen.gameObject);
+			FlowTests.Field<GameObject>(initScreen, "uiFirstStart").SetActiveRecursively(true);
+			Add<HotkeysManager>("hotkeys");
+			FlowTests.Field<UILabel>(initScreen, "uiLabelFirstStartName").text = "Mira";
+			FlowTests.Press(KeyCode.Return);
+			Assert.True(initScreen == null);
+			Current.profileProgress.progressData.moneyBox = 66;
+
+			FlowTests.Press(KeyCode.Return);
+			Assert.Equal("Mira", Current.descriptor.name);
+			Assert.Equal(66, Current.profileProgress.progressData.moneyBox);
+		}
+
+		[Fact]
+		public void OlderScreenCreatesANewNameThenLoadsIt()
+		{
+			Profiles("Ann");
+			ProfilesCreateButton button = OlderScreen();
 			Assert.Equal(0, button.textList.getIndex("Ann"));
 
 			button.input.text = "Bob";
@@ -366,6 +394,26 @@ namespace Game.Tests
 			Assert.Equal("Ann", Current.descriptor.name);
 			PercistanceService.instance.LoadProfile("Bob");
 			Assert.Equal(7, Current.profileProgress.progressData.moneyBox);
+		}
+
+		[Fact]
+		public void OlderScreenReturnKeepsAListedNameAndSavesTheCurrentPlayerBeforeANewOne()
+		{
+			Profiles("Nina");
+			Current.profileProgress.progressData.moneyBox = 88;
+			ProfilesCreateButton button = OlderScreen();
+			button.input.text = "Nina";
+			button.input.selected = true;
+			FlowTests.Press(KeyCode.Return);
+			Assert.Equal(88, Current.profileProgress.progressData.moneyBox);
+			Assert.Equal(0, button.textList.getIndex("Nina"));
+
+			Current.profileProgress.progressData.moneyBox = 55;
+			button.input.text = "Tom";
+			FlowTests.Press(KeyCode.Return);
+			Assert.Equal("Tom", Current.descriptor.name);
+			PercistanceService.instance.LoadProfile("Nina");
+			Assert.Equal(55, Current.profileProgress.progressData.moneyBox);
 		}
 
 		[Fact]

@@ -155,19 +155,16 @@ namespace Game.Tests
 			Assert.NotNull(manager.GetQuest(0));
 		}
 
-		[Theory]
-		[InlineData(false)]
-		[InlineData(true)]
-		public void TutorialFinishedOnAnotherLevelCountsOnlyWhenSkipping(bool skip)
+		[Fact]
+		public void TutorialFinishedOnLevelOneIsNotOfferedOnLevelTwo()
 		{
 			ProfileProgress progress = GameService.instance.gameProgress.profile.profileProgress;
-			progress.skipCompletedTutorials = skip;
 			progress.roofProgress.levelUid = LevelTypes.Level_1;
-			progress.CompleteTutorial(TutorialTypes.UseHoe);
-			Assert.True(progress.IsTutorialComlpleted(TutorialTypes.UseHoe));
+			progress.CompleteTutorial(TutorialTypes.SeedToPot);
 			progress.roofProgress.levelUid = LevelTypes.Level_2;
-			Assert.Equal(skip, progress.IsTutorialComlpleted(TutorialTypes.UseHoe));
-			Assert.False(progress.IsTutorialComlpleted(TutorialTypes.UseSoil));
+			QuestManager manager = Level(Step(TutorialTypes.SeedToPot, GameEventTypes.FullCan));
+			Frames(8);
+			Assert.Null(manager.GetQuest(0));
 		}
 
 		[Fact]
