@@ -33,8 +33,7 @@ public class PlantStateManager : IStateManager
     {
         get 
 		{
-			// -2 marks "not computed"; the sum is cached from the current index on and is not
-			// refreshed when the index changes.
+			// -2 marks "not computed"; the sum is cached from the current index on.
 			if(_cachedRipeTime == -2f)
 			{
 				bool done = true;
@@ -226,6 +225,7 @@ public class PlantStateManager : IStateManager
 		{
 			currentState.Deactivate(false);
 			_currentStateIndex++;
+			_cachedRipeTime = -2f;
 			Activate();
 		}
 	}

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 using System.Collections.Generic;
 using Service;
 
@@ -30,6 +31,14 @@ public class Pot : StateController
 
 	public virtual void ShowHelp()
 	{
+		StartCoroutine(_ShowHelp());
+	}
+
+	private IEnumerator _ShowHelp()
+	{
+		sharedData.tutorialController.ShowArrow();
+		yield return new WaitForSeconds(QuestsService.instance.tutorialQuestRenderer.arrowSettings.arrowAppearTime);
+		sharedData.tutorialController.HideArrow();
 	}
 
     /// <summary>

@@ -203,7 +203,6 @@ public class QuestCustomer : EventDispatcher
 		}
 	}
 
-	protected int _customerUid = -1;
 	private bool _handlersWereAdded = false;
 	
 	public virtual int maxStars
@@ -261,7 +260,7 @@ public class QuestCustomer : EventDispatcher
 		// Breaking happens before the quest is added back into _addedQuests, so the restarted
 		// quest is never broken by its own restart.
 		this.BreakAllAddedQuests();
-		quest.questCustomerUid = _customerUid;
+		quest.questCustomerUid = _uid;
 		quest.questSettings.Reset();
 		quest.questSettings.added = true;
 		quest.questSettings.addedTime = _timer;
@@ -605,7 +604,7 @@ public class QuestCustomer : EventDispatcher
 	    settings.appearTimeCounter = 0;
 	    int uid = this._AddQuest(settings);
 	    BaseQuest quest = Service.GameService.instance.questManager.GetQuest(uid);
-	    quest.questCustomerUid = _customerUid;
+	    quest.questCustomerUid = _uid;
 	    quest.settingsIndex = settingsIndex;
 	    if (quest.data.isBaseQuest)
 	    { 

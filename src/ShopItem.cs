@@ -224,7 +224,9 @@ public class ShopItem : BaseBehaviour
 
 	private IEnumerator _ShowHelp()
 	{
-		yield break;
+		this.sharedData.tutorialController.ShowArrow();
+		yield return new WaitForSeconds(Service.QuestsService.instance.tutorialQuestRenderer.arrowSettings.arrowAppearTime);
+		this.sharedData.tutorialController.HideArrow();
 	}
 
 	/// <summary>

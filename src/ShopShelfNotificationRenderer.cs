@@ -3,6 +3,7 @@ using UnityEngine;
 public class ShopShelfNotificationRenderer : MonoBehaviour,
 	IHandlersStageInit, IComponentStageInit {
 	public ShelfTypes shelfType;
+	public Transform notification;
 	
 	private ShopShelf _shopShelf;
 	/// <summary>
@@ -16,11 +17,13 @@ public class ShopShelfNotificationRenderer : MonoBehaviour,
 
 	private void ActivateNotification() {
 		if(_isActive) return;
+		notification.gameObject.SetActiveRecursively(true);
 		_isActive = true;
 	}
 
 	private void DeactivateNotification() {
 		if(!_isActive) return;
+		notification.gameObject.SetActiveRecursively(false);
 		_isActive = false;
 	}
 

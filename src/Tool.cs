@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using Service;
 using UnityEngine;
@@ -260,6 +261,14 @@ public class Tool : MovementController, ITool, IServiceStageInit
 
     public virtual void ShowHelp()
     {
+        StartCoroutine(_ShowHelp());
+    }
+
+    private IEnumerator _ShowHelp()
+    {
+        sharedData.tutorialController.ShowArrow();
+        yield return new WaitForSeconds(QuestsService.instance.tutorialQuestRenderer.arrowSettings.arrowAppearTime);
+        sharedData.tutorialController.HideArrow();
     }
 
     public void _SetupTakeFromPrizeCarpet()

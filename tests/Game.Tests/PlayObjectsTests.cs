@@ -113,7 +113,7 @@ namespace Game.Tests
 				plant.model.fruitType = FruitTypes.Tomato;
 				plant.spriteStatusIcon = Sprite<tk2dAnimatedSprite>(go, "icon", "ico-2-0000", "ico-5-0000");
 				plant.spriteWeed = Sprite<tk2dSprite>(go, "weed");
-				plant.model.stateManager.stateDescriptors = new List<PlantStateDescriptor> { Stage(PlantStateTypes.Grow, 90f), Stage(PlantStateTypes.NeedWater), Stage(PlantStateTypes.GatherFruit, -1f, 3) };
+				plant.model.stateManager.stateDescriptors = new List<PlantStateDescriptor> { Stage(PlantStateTypes.Grow, 150f), Stage(PlantStateTypes.Grow, 45f), Stage(PlantStateTypes.NeedWater), Stage(PlantStateTypes.GatherFruit, -1f, 3) };
 				var controller = go.AddComponent<PlantActionController>();
 				controller._plant = plant;
 				controller.DEVExp = plant.DEVExp = true;
@@ -129,9 +129,12 @@ namespace Game.Tests
 			Assert.Equal("Tomatoes", tip.labelTitle.text);
 			Assert.Equal("2", tip.labelPriceValue.text);
 			Assert.True(tip.swStatus.goTimeBox.activeSelf);
-			Assert.StartsWith("1:", tip.swStatus.labelTime.text);
-			Frames(90, 1f);
+			Assert.Equal("3:15", tip.swStatus.labelTime.text);
+			Frames(160, 1f);
 			Assert.False(tip.isShown);
+			Hover(plant.gameObject);
+			Assert.Equal("0:35", tip.swStatus.labelTime.text);
+			Frames(40, 1f);
 			Hover(plant.gameObject);
 			Assert.True(tip.swStatus.goCanIconBox.activeSelf && !tip.swStatus.goTimeBox.activeSelf);
 		}

@@ -269,6 +269,39 @@ namespace Game.Tests
 			Assert.Equal(new Vector2(10f, 5f), (Vector2)basket.transform.position);
 		}
 
+		[Fact]
+		public void ShowMeOnAPlantingTaskPointsAtTheSeedBagAWhileThenWithTheSeedInHandAtAFreePot()
+		{
+			Host.CreatePrefab("tutorial.arrow.down.prefab", p => p.AddComponent<TutorialArrow>());
+			Seed seed = null;
+			Roof(() =>
+			{
+				Add<TutorialQuestRenderer>("tutorial").arrowSettings = new TutorialArrowSettings();
+				seed = Tool<Seed>(new GameObject("toolbox"), UseTool);
+				seed.product = FruitTypes.Tomato;
+				_pot = PotObject(Vector3.zero);
+				foreach (GameObject go in new[] { seed.gameObject, _pot.gameObject })
+				{
+					var tc = go.AddComponent<TutorialController>();
+					tc.parentObject = go;
+					tc.tutorialTypes = new List<TutorialTypes>();
+				}
+			});
+			var plant = QuestsTests.Data(QuestTypes.Action);
+			plant.action = new AvailableAction(UseTool, ToolTypes.Seed, ToolTypes.None);
+			var task = QuestsTests.Filled<PanelQuestTask>(new GameObject("task"));
+			task.gameObject.AddComponent<MouseDispatcher>();
+			task.Init(new ActionQuest(0, plant, QuestCustomerTypes.Base), 0);
+
+			UICamera.Click(task.gameObject);
+			Assert.True(seed.sharedData.tutorialController.isArrowVisible);
+			Frames(10);
+			Assert.False(seed.sharedData.tutorialController.isArrowShown);
+			Take(seed);
+			UICamera.Click(task.gameObject);
+			Assert.True(_pot.sharedData.tutorialController.isArrowVisible);
+		}
+
 		#endregion
 
 		#region Plants

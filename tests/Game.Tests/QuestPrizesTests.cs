@@ -329,9 +329,11 @@ namespace Game.Tests
 			buy.lot = hoe;
 			GuiShopManager gui = null;
 			ShopTabController tabs = null;
+			Host.CreatePrefab("tutorial.arrow.down.prefab", p => p.AddComponent<TutorialArrow>());
 			QuestManager manager = QuestsTests.Scene(go =>
 			{
 				TutorialTests.ToolShelf(go, Pbd(hoe));
+				go.AddComponent<TutorialQuestRenderer>().arrowSettings = new TutorialArrowSettings();
 				GuiService.instance.guiManager = go.AddComponent<GuiManager>();
 				gui = GuiService.instance.guiManager.guiShopManager = go.AddComponent<GuiShopManager>();
 				gui.targetWindow = new GameObject("shop window").transform;
@@ -354,7 +356,7 @@ namespace Game.Tests
 				customer.questSettings = new[] { QuestsTests.Settings(QuestsTests.Descriptor(go, buy)) };
 			});
 			Frames(1);
-			ShopService.instance.shopManager.AddLot(ShelfTypes.Tools, new Lot(hoe));
+			ShopItem item = ShopService.instance.shopManager.AddLot(ShelfTypes.Tools, new Lot(hoe)).shopItem;
 			Frames(5);
 			PanelQuestTask task = QuestsTests.Filled<PanelQuestTask>(new GameObject("task"));
 			task.gameObject.AddComponent<MouseDispatcher>();
@@ -366,6 +368,9 @@ namespace Game.Tests
 			Assert.Equal(1, tabs.currentTabIndex);
 			Assert.True(tabs.tabs[1].uiPanel.enabled);
 			Assert.False(tabs.tabs[0].uiPanel.enabled);
+			Assert.True(item.sharedData.tutorialController.isArrowVisible);
+			Frames(10);
+			Assert.False(item.sharedData.tutorialController.isArrowShown);
 			Assert.Empty(Host.exceptions);
 		}
 

@@ -898,7 +898,7 @@ namespace Game.Tests
 				item.starMovementController.transform.parent = p.transform;
 			});
 			QuestDescriptorData order = Order(FruitTypes.Apple, 2);
-			order.prizes.Add(new Prize { prizeType = PrizeTypes.Currency, prizeCurrencyType = CurrencyTypes.Money, amount = 15 });
+			order.prizes.Add(new Prize { prizeType = PrizeTypes.Currency, prizeCurrencyType = CurrencyTypes.Money, amount = 22 });
 			NeighborQuestRenderer renderer = null;
 			QuestManager manager = Scene(go =>
 			{
@@ -912,6 +912,8 @@ namespace Game.Tests
 				customer._uid = 2;
 				customer.questSettings = new[] { Settings(Descriptor(go, order)) };
 			});
+			// The automatic prize pays the sell price of the two apples: 2 x 7.5.
+			ShopService.instance.priceManager.productsToSell = new[] { new ProductSellDescriptor { toolType = ToolTypes.Basket, fruitType = FruitTypes.Apple, price = 7.5f } };
 			Frames(5);
 			ActionQuest quest = (ActionQuest)manager.GetQuest(0);
 			Assert.False(renderer.CanRender());

@@ -116,6 +116,7 @@ namespace Game.Tests
 				new GameObject("effects").AddComponent<EffectManager>().effects = new EffectDescriptor[0];
 				_marker = new GameObject("marker.seeds").AddComponent<ShopShelfNotificationRenderer>();
 				_marker.shelfType = ShelfTypes.Seeds;
+				_marker.notification = Child<Transform>(_marker.gameObject, "new");
 				FruitFamilySettings vegetables = new FruitFamilySettings();
 				vegetables.family = FruitFamilyTypes.Vegetable;
 				vegetables.fruits.Add(FruitTypes.Tomato);
@@ -415,12 +416,13 @@ namespace Game.Tests
 		{
 			World(100, 0, Pbd("Hoe", ShelfTypes.Tools, 30), Pbd("Tomato", ShelfTypes.Seeds, 5));
 			Launch(Shelf(ShelfTypes.Tools, Lot(ShelfTypes.Tools)));
+			Assert.False(_marker.notification.gameObject.activeSelf);
 
 			_manager.AddLots(new[] { Lot(ShelfTypes.Seeds) });
 			Frames(1);
 			ShopLot tomato = Find(ShelfTypes.Seeds, Lot(ShelfTypes.Seeds));
 			Assert.Equal("Tomato", tomato.shopItem.title.text);
-			Assert.True((bool)typeof(ShopShelfNotificationRenderer).GetField("_isActive", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(_marker));
+			Assert.True(_marker.notification.gameObject.activeSelf);
 
 			_manager.LockLots(new[] { Lot(ShelfTypes.Seeds) }, true);
 			Assert.True(tomato.shopItem.spriteLocked.gameObject.activeSelf);
