@@ -327,6 +327,9 @@ public class GameWorkflow : MonoBehaviour
 			levelTime.StartTimer(0f, 0f, GameService.instance.roofManager.levelTimeInSeconds);
 			levelTime.Show(levelTime.started);
 		}
+		PetInteractionManager pets = PetService.instance.petInteractionManager;
+		if (pets != null && isLevel)
+			pets.ActivateCrow();
 		
 		_currentOperation = null;
 

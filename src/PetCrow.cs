@@ -236,7 +236,8 @@ public partial class PetCrow : Pet, IPetCrow
 			return value < data.attackingChance ? _attacking : _idle;
 
 		case PetStrategyTypes.CrowMovingFromRoofProgram:
-			return _start;
+			// A kicked-away crow ends its raid off the roof; one that left by itself comes back.
+			return _runtimeData.kickAway ? null : _start;
 		}
 
 		Debug.LogError("Not implemented");
@@ -282,10 +283,11 @@ public partial class PetCrow : Pet, IPetCrow
 	}
 
 	/// <summary>
-	/// Flags such as kickAway, flying and previousPrefix are left untouched.
+	/// Flags such as flying and previousPrefix are left untouched.
 	/// </summary>
 	private void _Reset()
 	{
+		runtimeData.kickAway = false;
 		runtimeData.hitsCounter = 0;
 		runtimeData.index = -1;
 		runtimeData.isNormal = false;

@@ -1,8 +1,11 @@
 using UnityEngine;
+using System.Collections.Generic;
 using Service;
 
 public class PetInteractionManager : BaseBehaviour
 {
+	public List<CrowSettings> crowSettings = new List<CrowSettings>();
+
 	public bool bowl
     {
         get
@@ -33,9 +36,41 @@ public class PetInteractionManager : BaseBehaviour
 		return this._initCrow;
 	}
 
+	/// <summary>
+	/// Once the crow is activated, sends it in for the next entry when the level time passes the
+	/// entry's appear time, or, with isRelativeTime, when that much time has passed since the entry
+	/// relativeSettingsIndex was deactivated.
+	/// </summary>
 	protected override void _Update ()
 	{
-
+		CrowSettings settings = _initCrow ? crowSettings.Find(s => !s.activated) : null;
+		if (settings == null)
+		{
+			return;
+		}
+		float time = GameService.instance.currentTime;
+		if (settings.isRelativeTime)
+		{
+			CrowSettings previous = crowSettings[settings.relativeSettingsIndex];
+			if (!previous.deactivated)
+			{
+				return;
+			}
+			time -= previous.deactivatedTime;
+		}
+		if (time < settings.appearTimeInSeconds)
+		{
+			return;
+		}
+		settings.activated = true;
+		settings.activatedTime = GameService.instance.currentTime;
+		_crow.data = settings.descriptor;
+		_crow.onDeactivate = crow =>
+		{
+			settings.deactivated = true;
+			settings.deactivatedTime = GameService.instance.currentTime;
+		};
+		_crow.Activate();
 	}
     
 	protected override void _Awake()
@@ -54,5 +89,6 @@ public class PetInteractionManager : BaseBehaviour
 
 	private Pet _cat;
 	
-	private Pet _crow;
+	[SerializeField]
+	private PetCrow _crow;
 }

@@ -8,12 +8,13 @@ namespace Game.Tests
 {
 	/// <summary>
 	/// Crows on a roof, the way a roof scene holds them: the roof's field, the ticket manager, the hero,
-	/// ripe plants that offer themselves to pests, and a crow with its movement, animation and head. The
-	/// scheduler that sends crows in is not in the game's code, so a test activates the crow itself.
+	/// ripe plants that offer themselves to pests, the pet manager and a crow with its movement, animation
+	/// and head. A test activates the crow itself, or lets a level's pet manager send it in.
 	/// </summary>
 	public class PetsTests : GameTest
 	{
 		private PetCrow _crow;
+		private PetInteractionManager _pets;
 		private TicketManager _tickets;
 		private List<RepinFruitReadyState> _ripe = new List<RepinFruitReadyState>();
 
@@ -53,14 +54,15 @@ namespace Game.Tests
 
 		/// <summary>
 		/// The roof: a 40 x 40 field of 20-unit cells around the origin, the ticket manager, the hero
-		/// and a crow with the given tuning; plants adds the ripe plants. Started and run one frame.
+		/// and a crow with the given tuning; plants adds the ripe plants. Started and run one frame, or,
+		/// given a level, only registered as its scene.
 		/// </summary>
-		private void BuildRoof(CrowDescriptorData data, System.Action plants = null)
+		private void BuildRoof(CrowDescriptorData data, System.Action plants = null, string level = null)
 		{
 			GameService.instance.Reset();
 			GameService.pauseCounter = 0;
 			GameService.instance.mode = GameModes.Any;
-			Host.LoadScene("Roof", () => {
+			System.Action build = () => {
 				GameObject field = new GameObject("field");
 				GField gField = field.AddComponent<GField>();
 				gField.columns = 40;
@@ -69,7 +71,7 @@ namespace Game.Tests
 				gField.pixelsHeight = 800;
 				field.AddComponent<GFieldController>();
 				_tickets = new GameObject("tickets").AddComponent<TicketManager>();
-				new GameObject("pets").AddComponent<PetInteractionManager>();
+				_pets = new GameObject("pets").AddComponent<PetInteractionManager>();
 
 				GameObject hero = new GameObject("gg");
 				hero.transform.position = new Vector3(300, -300, 0);
@@ -87,6 +89,7 @@ namespace Game.Tests
 				go.AddComponent<PetMovementController>();
 				go.AddComponent<Movable>();
 				_crow = go.AddComponent<PetCrow>();
+				Set(_pets, "_crow", _crow);
 				_crow.inputDispather = mouse;
 				_crow.data = data;
 				_crow.animationData = new Dictionary<CrowAnimationType, CrowAnimationSettings>();
@@ -99,7 +102,12 @@ namespace Game.Tests
 				if (plants != null) {
 					plants();
 				}
-			});
+			};
+			if (level != null) {
+				Host.RegisterScene(level, build);
+				return;
+			}
+			Host.LoadScene("Roof", build);
 			Frames(3);
 		}
 
@@ -135,6 +143,18 @@ namespace Game.Tests
 				Frames(1, 1f / 30f);
 			}
 			return Doing == type;
+		}
+
+		/// <summary>
+		/// Runs frames of 1/30 s while the crow's busy is busy, at most 30 s; the game time it changed at.
+		/// </summary>
+		private float RunWhile(bool busy)
+		{
+			for (int i = 0; i < 900 && _crow.busy == busy; i++) {
+				Frames(1, 1f / 30f);
+			}
+			Assert.NotEqual(busy, _crow.busy);
+			return GameService.instance.currentTime;
 		}
 
 		[Fact]
@@ -195,11 +215,35 @@ namespace Game.Tests
 			Click();
 			Assert.Equal(0, _crow.runtimeData.hitsCounter);
 
-			// Off the roof it waits, then flies back in.
+			// Off the roof it waits, then its raid ends.
 			Assert.True(RunUntil(PetStrategyTypes.CrowPeck));
 			Assert.True(Mathf.Abs(_crow.transform.position.x) > 400 || Mathf.Abs(_crow.transform.position.y) > 400);
-			Assert.True(RunUntil(PetStrategyTypes.CrowMovingToRoof, 15f));
-			Assert.True(_crow.busy);
+			RunWhile(true);
+			Assert.Empty(Host.exceptions);
+		}
+
+		[Fact]
+		public void ALevelSendsItsCrowInAtEachEntrysTimeTheSecondAfterTheFirstIsScaredOff()
+		{
+			GameWorkflow workflow = FlowTests.Open();
+			CrowSettings first = new CrowSettings { descriptor = Data(), appearTimeInSeconds = 5f };
+			CrowSettings second = new CrowSettings { descriptor = Data(), appearTimeInSeconds = 3f, isRelativeTime = true, relativeSettingsIndex = 0 };
+			first.descriptor.watchingTime = 30f;
+			BuildRoof(Data(), () => {
+				new GameObject("roof").AddComponent<RoofManager>();
+				_pets.crowSettings.Add(first);
+				_pets.crowSettings.Add(second);
+			}, Program.LevelScene(LevelTypes.Level_1));
+			workflow.Play(RoofTypes.American_1, LevelTypes.Level_1);
+			Frames(5);
+
+			Assert.InRange(RunWhile(false), 5f, 5.1f);
+			Assert.Same(first.descriptor, _crow.data);
+			Assert.True(RunUntil(PetStrategyTypes.CrowWatch));
+			Click();
+			float scaredOff = RunWhile(true);
+			Assert.InRange(RunWhile(false), scaredOff + 3f, scaredOff + 3.1f);
+			Assert.Same(second.descriptor, _crow.data);
 			Assert.Empty(Host.exceptions);
 		}
 
