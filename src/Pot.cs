@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections;
 using System.Collections.Generic;
 using Service;
 
@@ -31,14 +30,7 @@ public class Pot : StateController
 
 	public virtual void ShowHelp()
 	{
-		StartCoroutine(_ShowHelp());
-	}
-
-	private IEnumerator _ShowHelp()
-	{
-		sharedData.tutorialController.ShowArrow();
-		yield return new WaitForSeconds(QuestsService.instance.tutorialQuestRenderer.arrowSettings.arrowAppearTime);
-		sharedData.tutorialController.HideArrow();
+		StartCoroutine(sharedData.tutorialController.ShowHelp());
 	}
 
     /// <summary>

@@ -224,9 +224,7 @@ public class ShopItem : BaseBehaviour
 
 	private IEnumerator _ShowHelp()
 	{
-		this.sharedData.tutorialController.ShowArrow();
-		yield return new WaitForSeconds(Service.QuestsService.instance.tutorialQuestRenderer.arrowSettings.arrowAppearTime);
-		this.sharedData.tutorialController.HideArrow();
+		yield return base.StartCoroutine(this.sharedData.tutorialController.ShowHelp());
 	}
 
 	/// <summary>

@@ -1,4 +1,3 @@
-using System.Collections;
 using System.Collections.Generic;
 using Service;
 using UnityEngine;
@@ -261,14 +260,7 @@ public class Tool : MovementController, ITool, IServiceStageInit
 
     public virtual void ShowHelp()
     {
-        StartCoroutine(_ShowHelp());
-    }
-
-    private IEnumerator _ShowHelp()
-    {
-        sharedData.tutorialController.ShowArrow();
-        yield return new WaitForSeconds(QuestsService.instance.tutorialQuestRenderer.arrowSettings.arrowAppearTime);
-        sharedData.tutorialController.HideArrow();
+        StartCoroutine(sharedData.tutorialController.ShowHelp());
     }
 
     public void _SetupTakeFromPrizeCarpet()

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 
 using UnityEngine;
@@ -194,6 +195,16 @@ public class TutorialController : BaseBehaviour, IComparable
         _isArrowShown = true;
 
         VisibleArrow(show, arrowAnimation);
+    }
+
+    /// <summary>
+    /// A quest's "show me": the arrow for the tutorial arrow time, then hidden again.
+    /// </summary>
+    public IEnumerator ShowHelp()
+    {
+        ShowArrow();
+        yield return new WaitForSeconds(Service.QuestsService.instance.tutorialQuestRenderer.arrowSettings.arrowAppearTime);
+        HideArrow();
     }
 
     /// <summary>
