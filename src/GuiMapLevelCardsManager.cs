@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// Window of the map's level cards. Hiding shrinks the cards to almost nothing and showing grows
-/// them back over animationTime seconds; onCompleteAnimation is called when either ends.
+/// them back over animationTime seconds; the onCompleteAnimation set when either starts is called
+/// when it ends.
 /// </summary>
 public class GuiMapLevelCardsManager : GuiWindowManager
 {
@@ -36,6 +37,7 @@ public class GuiMapLevelCardsManager : GuiWindowManager
 	/// </summary>
 	private IEnumerator _Animate(Vector3 toScale)
 	{
+		CompleteAnimationHandler onComplete = onCompleteAnimation;
 		Vector3 fromScale = targetWindow.localScale;
 		float time = 0f;
 		while (time < animationTime)
@@ -46,9 +48,9 @@ public class GuiMapLevelCardsManager : GuiWindowManager
 		}
 		targetWindow.localScale = toScale;
 
-		if (onCompleteAnimation != null)
+		if (onComplete != null)
 		{
-			onCompleteAnimation();
+			onComplete();
 		}
 	}
 }

@@ -42,34 +42,30 @@ namespace Service
 		/// </summary>
 		public static int pauseCounter;
 
-		private static GameModes _modeBeforePause;
-
 		/// <summary>
-		/// The first pause switches to Paused and remembers the mode; the last matching Play brings
-		/// it back, unless something else changed the mode meanwhile.
+		/// The first pause switches to Paused; the last matching Play resumes play.
 		/// </summary>
 		public static void Pause()
 		{
 			if (pauseCounter++ == 0)
 			{
-				_modeBeforePause = instance.mode;
 				instance.mode = GameModes.Paused;
 			}
 		}
 
 		/// <summary>
-		/// A Play without a pending Pause does nothing.
+		/// Resumes play once no pause is pending, even when nothing paused it.
 		/// </summary>
 		public static void Play()
 		{
-			if (pauseCounter == 0)
+			if (pauseCounter > 0)
 			{
-				return;
+				pauseCounter--;
 			}
 
-			if (--pauseCounter == 0 && instance.mode == GameModes.Paused)
+			if (pauseCounter == 0)
 			{
-				instance.mode = _modeBeforePause;
+				instance.mode = GameModes.Play;
 			}
 		}
 

@@ -105,8 +105,14 @@ namespace Service
 				return _statisticManager;
 			}
 		}
+		/// <summary>
+		/// The statistic manager stops listening and is rebuilt empty on next use.
+		/// </summary>
 		public void ResetStatistic()
 		{
+			if(_statisticManager != null)
+				_statisticManager.Deinit();
+			_statisticManager = null;
 		}
 		
 		public RoofTypes lastUnlockedRoofUid {

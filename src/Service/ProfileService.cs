@@ -718,6 +718,7 @@ namespace Service
 
         public void ResetStatistic()
         {
+            _levelStatisticManager = null;
         }
 
     }

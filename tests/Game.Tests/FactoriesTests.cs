@@ -527,7 +527,7 @@ namespace Game.Tests
 			Assert.Equal(GameModes.Paused, GameService.instance.mode);
 			UICamera.Deliver(craft.gameObject, "OnClose");
 			Assert.False(craft.isOpened);
-			Assert.Equal(GameModes.Any, GameService.instance.mode);
+			Assert.Equal(GameModes.Play, GameService.instance.mode);
 			Assert.Empty(Host.exceptions);
 		}
 	

@@ -123,7 +123,8 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// The map scene: roof buttons for the first two roofs and the level cards of two levels.
+		/// The map scene: the cards window opened and shown at start with the cards of three levels, and the
+		/// buttons of three roofs.
 		/// </summary>
 		internal static void MapScene()
 		{
@@ -138,7 +139,7 @@ namespace Game.Tests
 				levels.tutorialArrow.localScale = Vector3.zero;
 				levels.roofName = Add<UILabel>("roof.name");
 				levels.levelCards = new List<MapLevelCard>();
-				for (int i = 1; i <= 2; i++)
+				for (int i = 1; i <= 3; i++)
 				{
 					MapLevelCard card = Clickable<MapLevelCard>("card." + i);
 					card.levelCardsController = levels;
@@ -151,7 +152,7 @@ namespace Game.Tests
 				MapRoofsController controller = Add<MapRoofsController>("roofs");
 				controller.levelCardsController = levels;
 				controller.roofs = new List<MapRoof>();
-				foreach (RoofTypes uid in new[] { RoofTypes.American_1, RoofTypes.American_2 })
+				foreach (RoofTypes uid in new[] { RoofTypes.American_1, RoofTypes.American_2, RoofTypes.American_3 })
 				{
 					MapRoof roof = Clickable<MapRoof>("roof." + uid);
 					roof.roofsController = controller;
@@ -465,7 +466,7 @@ namespace Game.Tests
 			GameWorkflow workflow = Open();
 			MapScene();
 			workflow.Map();
-			Frames(3);
+			Frames(30);
 			MapLevelCardsController levels = UnityEngine.Object.FindObjectOfType<MapLevelCardsController>();
 			MapLevelCard second = levels.levelCards[1];
 			MapRoof[] roofs = UnityEngine.Object.FindObjectOfType<MapRoofsController>().roofs.ToArray();
@@ -477,17 +478,18 @@ namespace Game.Tests
 			Assert.Equal("bigZamok", roofs[1].spriteStatus.spriteName);
 			Assert.Equal(Vector3.one, levels.tutorialArrow.localScale);
 			Assert.False(GameService.instance.gameProgress.profile.showTutorialArrow);
-
-			UICamera.Click(roofs[1].gameObject);
-			Frames(2);
-			Assert.True(levels.transform.localScale.x < 1);
-			Frames(30);
-			Assert.Equal("American_2", levels.roofName.text);
-			Assert.Same(Progress[RoofTypes.American_2, LevelTypes.Level_2], second.model);
 			Assert.Equal(Vector3.one, levels.transform.localScale);
 
-			UICamera.Click(roofs[0].gameObject);
-			Frames(30);
+			foreach (RoofTypes uid in new[] { RoofTypes.American_3, RoofTypes.American_1 })
+			{
+				UICamera.Click(roofs.First(r => r.roofUid == uid).gameObject);
+				Frames(2);
+				Assert.True(levels.transform.localScale.x < 1);
+				Frames(30);
+				Assert.Equal(uid.ToString(), levels.roofName.text);
+				Assert.Same(Progress[uid, LevelTypes.Level_2], second.model);
+				Assert.Equal(Vector3.one, levels.transform.localScale);
+			}
 			UICamera.Click(second.gameObject);
 			Assert.Equal(GuiWindowManager.__vectorAlmostZero, levels.tutorialArrow.localScale);
 			Assert.Equal("cardGreen_push", second.transform.FindChild("sprite.background").GetComponent<UISprite>().spriteName);
@@ -758,9 +760,12 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void StatisticsOkSavesTheProfileAndGoesToTheNextRoof()
+		public void StatisticsOkSavesTheProfileResetsTheStatisticsAndGoesToTheNextRoof()
 		{
 			Level(LevelTypes.Level_1);
+			LevelProgress level = Progress.roofProgress.levelProgress;
+			level.statistic.plants.Add(new StatisticItem<Plant> { type = FruitTypes.Tomato });
+			StatisticManager profileStatistic = Progress.statisticManager;
 			Add<GuiManager>("gui");
 			NGUIStatisticLevelController statistic = Held<NGUIStatisticLevelController>("statistic");
 			bool fired = false;
@@ -771,6 +776,9 @@ namespace Game.Tests
 			UICamera.Deliver(statistic.gameObject, "OnOkPressed", statistic.gameObject);
 			Assert.True(fired);
 			Assert.True(File.Exists(file));
+			Assert.Empty(level.statistic.plants);
+			Assert.NotSame(profileStatistic, Progress.statisticManager);
+			Assert.False(profileStatistic._handlersWereAdded);
 			Frames(10);
 			Assert.Equal(Program.LevelScene(LevelTypes.Level_1), Application.loadedLevelName);
 

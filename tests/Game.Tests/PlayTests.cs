@@ -95,7 +95,7 @@ namespace Game.Tests
 		private Basket _basket;
 
 		/// <summary>Three sell lifts and a basket of three tomatoes in the hand.</summary>
-		private void Lifts()
+		private void Lifts(GameWorkflow workflow = null)
 		{
 			Roof(() =>
 			{
@@ -105,7 +105,7 @@ namespace Game.Tests
 				{
 					_lifts[i] = Target<ActionController>("lift." + i, new Vector3(100f * i, 200f), Sell, ToolTypes.Basket, ActionControllerTypes.Sell);
 				}
-			});
+			}, false, workflow);
 			_basket.basketCapacity = 9;
 			Take(_basket);
 			_basket.AddProduct(FruitTypes.Tomato, 3);
@@ -135,10 +135,20 @@ namespace Game.Tests
 			Assert.Empty(Icons);
 		}
 
+		/// <summary>The level is loaded as the map's card loads it, and its first quest opens the diary.</summary>
 		[Fact]
-		public void ARightClickAbortsTheWholeQueue()
+		public void OnceTheFirstQuestsDiaryIsClosedARightClickAbortsTheWholeQueue()
 		{
-			Lifts();
+			Lifts(FlowTests.Open());
+			var diary = Add<GuiDiaryManager>("diary");
+			diary.targetWindow = new GameObject("diary window").transform;
+			var ok = diary.targetWindow.gameObject.AddComponent<NGUIDiaryController>();
+			Set(ok, "guiManager", GuiService.instance.guiManager);
+			Frames(1);
+			GuiService.instance.guiManager.OnDiary();
+			UICamera.Deliver(ok.gameObject, "OnOkPressed");
+			Assert.Equal(GameModes.Play, GameService.instance.mode);
+
 			UICamera.Click(_lifts[1].gameObject);
 			UICamera.Click(_lifts[2].gameObject);
 			Assert.Equal(2, Icons.Count);

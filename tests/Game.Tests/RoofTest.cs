@@ -88,8 +88,8 @@ namespace Game.Tests
 		}
 
 		/// <summary>The level's managers and the character; build adds the test's objects (Awake runs after all).
-		/// A next level keeps the saved places.</summary>
-		protected void Roof(Action build = null, bool nextLevel = false)
+		/// A next level keeps the saved places. With a workflow the scene is the first level, loaded by its Play.</summary>
+		protected void Roof(Action build = null, bool nextLevel = false, GameWorkflow workflow = null)
 		{
 			GameService.instance.Reset();
 			GameService.instance.mode = GameModes.Play;
@@ -112,7 +112,7 @@ namespace Game.Tests
 				playerTips.spriteArrow = Child<UISprite>(tips, "arrow");
 			});
 			Host.CreatePrefab("task.icon.number.prefab", icon => icon.AddComponent<TaskIcon>().labelNumber = Child<UILabel>(icon, "label"));
-			Host.LoadScene("level.roof", () =>
+			Action scene = () =>
 			{
 				var camera = new GameObject("camera");
 				camera.tag = "MainCamera";
@@ -161,8 +161,15 @@ namespace Game.Tests
 				_character.playerHelpTipsAtlas = Child<UIAtlas>(player, "atlas.help");
 				_character.playerTipsTimeController = Child<TimeController>(player, "tips.timer");
 				if (build != null) build();
-			});
-			Frames(2);
+			};
+			if (workflow == null)
+				Host.LoadScene("level.roof", scene);
+			else
+			{
+				Host.RegisterScene(Program.LevelScene(LevelTypes.Level_1), scene);
+				workflow.Play(RoofTypes.American_1, LevelTypes.Level_1);
+			}
+			Frames(workflow == null ? 2 : 5);
 		}
 
 		protected static RoofProgressData RoofData { get { return GameService.instance.gameProgress.profile.profileProgress.roofProgress.progressData; } }
