@@ -184,11 +184,6 @@ namespace UnityEngine
 			return World.Cast<T>(GetComponentsInChildren(typeof(T), includeInactive));
 		}
 
-		public Component[] GetComponentsInChildren(Type type)
-		{
-			return GetComponentsInChildren(type, false);
-		}
-
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
 		{
 			List<Component> found = new List<Component>();
@@ -205,22 +200,6 @@ namespace UnityEngine
 			foreach (Transform child in t._children) {
 				_CollectInChildren(child, type, includeInactive, found);
 			}
-		}
-
-		public T GetComponentInParent<T>()
-		{
-			return (T)(object)GetComponentInParent(typeof(T));
-		}
-
-		public Component GetComponentInParent(Type type)
-		{
-			for (Transform t = _transform; (object)t != null; t = t._parent) {
-				Component found = t._gameObject.GetComponent(type);
-				if (found != null) {
-					return found;
-				}
-			}
-			return null;
 		}
 
 		#endregion
@@ -248,16 +227,6 @@ namespace UnityEngine
 			Messages.CheckReceiver(received, methodName, options);
 		}
 
-		public void BroadcastMessage(string methodName)
-		{
-			BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter)
-		{
-			BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
-		}
-
 		public void BroadcastMessage(string methodName, SendMessageOptions options)
 		{
 			BroadcastMessage(methodName, null, options);
@@ -279,30 +248,6 @@ namespace UnityEngine
 				received |= _Broadcast(child, methodName, parameter);
 			}
 			return received;
-		}
-
-		public void SendMessageUpwards(string methodName)
-		{
-			SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessageUpwards(string methodName, object value)
-		{
-			SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessageUpwards(string methodName, SendMessageOptions options)
-		{
-			SendMessageUpwards(methodName, null, options);
-		}
-
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-		{
-			bool received = false;
-			for (Transform t = _transform; (object)t != null; t = t._parent) {
-				received |= Messages.SendToObject(t._gameObject, methodName, value);
-			}
-			Messages.CheckReceiver(received, methodName, options);
 		}
 
 		#endregion

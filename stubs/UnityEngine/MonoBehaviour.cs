@@ -101,32 +101,12 @@ namespace UnityEngine
 
 		public void Invoke(string methodName, float time)
 		{
-			World.invokes.Add(new Invocation { owner = this, methodName = methodName, time = Time.time + time, repeatRate = -1f });
-		}
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			World.invokes.Add(new Invocation { owner = this, methodName = methodName, time = Time.time + time, repeatRate = repeatRate });
-		}
-
-		public void CancelInvoke()
-		{
-			World.invokes.RemoveAll(i => i.owner == this);
+			World.invokes.Add(new Invocation { owner = this, methodName = methodName, time = Time.time + time });
 		}
 
 		public void CancelInvoke(string methodName)
 		{
 			World.invokes.RemoveAll(i => i.owner == this && i.methodName == methodName);
-		}
-
-		public bool IsInvoking()
-		{
-			return World.invokes.Exists(i => i.owner == this);
-		}
-
-		public bool IsInvoking(string methodName)
-		{
-			return World.invokes.Exists(i => i.owner == this && i.methodName == methodName);
 		}
 
 		#endregion
@@ -137,7 +117,6 @@ namespace UnityEngine
 		internal MonoBehaviour owner;
 		internal string methodName;
 		internal float time;
-		internal float repeatRate;
 	}
 
 	public class YieldInstruction

@@ -392,11 +392,7 @@ namespace UnityEngine
 				if (!invokes.Contains(invocation) || Time.time < invocation.time) {
 					continue;
 				}
-				if (invocation.repeatRate > 0f) {
-					invocation.time += invocation.repeatRate;
-				} else {
-					invokes.Remove(invocation);
-				}
+				invokes.Remove(invocation);
 				if (!invocation.owner._destroyed) {
 					Messages.Send(invocation.owner, invocation.methodName, null, false, true);
 				}

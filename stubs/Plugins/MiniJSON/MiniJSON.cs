@@ -1,6 +1,5 @@
 // Stand-in of MiniJSON (JSON plug-in, single-class form): MiniJSON, reading and writing JSON
-// through System.Text.Json. Objects are Hashtables, arrays ArrayLists, numbers doubles.
-using System;
+// through System.Text.Json. Objects are Hashtables; the game stores objects of strings.
 using System.Collections;
 using System.IO;
 using System.Text;
@@ -10,8 +9,7 @@ using System.Text.Json;
 public class MiniJSON
 {
 	/// <summary>
-	/// Parses JSON text into Hashtable, ArrayList, double, string, bool or null; null when the
-	/// text is not valid JSON.
+	/// Parses JSON text into Hashtable, string or null; null for empty text.
 	/// </summary>
 	public static object JsonDecode(string json)
 	{
@@ -19,22 +17,14 @@ public class MiniJSON
 		{
 			return null;
 		}
-		try
+		using (JsonDocument doc = JsonDocument.Parse(json))
 		{
-			using (JsonDocument doc = JsonDocument.Parse(json))
-			{
-				return _Read(doc.RootElement);
-			}
-		}
-		catch (JsonException)
-		{
-			return null;
+			return _Read(doc.RootElement);
 		}
 	}
 
 	/// <summary>
-	/// Writes dictionaries as objects, lists as arrays, numbers, strings, booleans and null;
-	/// any other value is written as its string.
+	/// Writes dictionaries as objects (their keys as strings), strings and null.
 	/// </summary>
 	public static string JsonEncode(object json)
 	{
@@ -59,21 +49,8 @@ public class MiniJSON
 					table[p.Name] = _Read(p.Value);
 				}
 				return table;
-			case JsonValueKind.Array:
-				ArrayList list = new ArrayList();
-				foreach (JsonElement item in e.EnumerateArray())
-				{
-					list.Add(_Read(item));
-				}
-				return list;
 			case JsonValueKind.String:
 				return e.GetString();
-			case JsonValueKind.Number:
-				return e.GetDouble();
-			case JsonValueKind.True:
-				return true;
-			case JsonValueKind.False:
-				return false;
 			default:
 				return null;
 		}
@@ -85,15 +62,11 @@ public class MiniJSON
 		{
 			writer.WriteNullValue();
 		}
-		else if (value is string || value is char)
+		else if (value is string)
 		{
-			writer.WriteStringValue(value.ToString());
+			writer.WriteStringValue((string)value);
 		}
-		else if (value is bool)
-		{
-			writer.WriteBooleanValue((bool)value);
-		}
-		else if (value is IDictionary)
+		else
 		{
 			writer.WriteStartObject();
 			foreach (DictionaryEntry entry in (IDictionary)value)
@@ -102,31 +75,6 @@ public class MiniJSON
 				_Write(writer, entry.Value);
 			}
 			writer.WriteEndObject();
-		}
-		else if (value is IEnumerable)
-		{
-			writer.WriteStartArray();
-			foreach (object item in (IEnumerable)value)
-			{
-				_Write(writer, item);
-			}
-			writer.WriteEndArray();
-		}
-		else if (value is double || value is float || value is decimal)
-		{
-			writer.WriteNumberValue(Convert.ToDouble(value));
-		}
-		else if (value is sbyte || value is byte || value is short || value is ushort || value is int || value is uint || value is long)
-		{
-			writer.WriteNumberValue(Convert.ToInt64(value));
-		}
-		else if (value is ulong)
-		{
-			writer.WriteNumberValue((ulong)value);
-		}
-		else
-		{
-			writer.WriteStringValue(value.ToString());
 		}
 	}
 }

@@ -7,34 +7,14 @@ public class TweenScale : UITweener
 	public Vector3 to = Vector3.one;
 
 	/// <summary>
-	/// Lays the parent table out again on every step.
+	/// Whether the parent table (mTable) follows this tween; the game's TweenScaleExt reads it.
 	/// </summary>
 	public bool updateTable = false;
 
 	protected UITable mTable;
 
-	public Vector3 scale
+	protected override void OnUpdate(float factor)
 	{
-		get { return transform.localScale; }
-		set { transform.localScale = value; }
-	}
-
-	protected override void OnUpdate(float factor, bool isFinished)
-	{
-		scale = from * (1f - factor) + to * factor;
-
-		if (updateTable)
-		{
-			if (mTable == null)
-			{
-				mTable = NGUITools.FindInParents<UITable>(gameObject);
-				if (mTable == null)
-				{
-					updateTable = false;
-					return;
-				}
-			}
-			mTable.repositionNow = true;
-		}
+		transform.localScale = Vector3.Lerp(from, to, factor);
 	}
 }

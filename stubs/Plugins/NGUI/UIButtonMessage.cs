@@ -1,64 +1,29 @@
-// Stand-in of NGUI (UI plug-in): UIButtonMessage, forwarding a pointer event to target.functionName.
+// Stand-in of NGUI (UI plug-in): UIButtonMessage, forwarding a click on its object to target.functionName.
 using UnityEngine;
 
 public class UIButtonMessage : MonoBehaviour
 {
+	/// <summary>
+	/// The pointer events a button can answer; the game's ColliderSound picks one of them.
+	/// </summary>
 	public enum Trigger
 	{
 		OnClick,
 		OnMouseOver,
 		OnMouseOut,
-		OnPress,
-		OnRelease,
-		OnDoubleClick,
 	}
 
 	public GameObject target;
 	public string functionName;
-	public Trigger trigger = Trigger.OnClick;
-
-	void OnHover(bool isOver)
-	{
-		if (enabled && ((isOver && trigger == Trigger.OnMouseOver) || (!isOver && trigger == Trigger.OnMouseOut)))
-		{
-			_Send();
-		}
-	}
-
-	void OnPress(bool isPressed)
-	{
-		if (enabled && ((isPressed && trigger == Trigger.OnPress) || (!isPressed && trigger == Trigger.OnRelease)))
-		{
-			_Send();
-		}
-	}
-
-	void OnClick()
-	{
-		if (enabled && trigger == Trigger.OnClick)
-		{
-			_Send();
-		}
-	}
-
-	void OnDoubleClick()
-	{
-		if (enabled && trigger == Trigger.OnDoubleClick)
-		{
-			_Send();
-		}
-	}
 
 	/// <summary>
-	/// Calls functionName on the target (this object when none is set), passing this object.
+	/// Calls functionName on the target, passing this object.
 	/// </summary>
-	void _Send()
+	void OnClick()
 	{
-		if (string.IsNullOrEmpty(functionName))
+		if (enabled && !string.IsNullOrEmpty(functionName))
 		{
-			return;
+			target.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
 		}
-		GameObject receiver = (target != null) ? target : gameObject;
-		receiver.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
 	}
 }

@@ -3,13 +3,8 @@ using UnityEngine;
 
 public class UICheckbox : MonoBehaviour
 {
-	public delegate void OnStateChange(bool state);
-
-	public UISprite checkSprite;
-	public bool startsChecked = true;
 	public GameObject eventReceiver;
 	public string functionName = "OnActivate";
-	public OnStateChange onStateChange;
 
 	bool _checked = true;
 
@@ -17,15 +12,6 @@ public class UICheckbox : MonoBehaviour
 	{
 		get { return _checked; }
 		set { _Set(value); }
-	}
-
-	void Awake()
-	{
-		_checked = startsChecked;
-		if (checkSprite != null)
-		{
-			checkSprite.alpha = _checked ? 1f : 0f;
-		}
 	}
 
 	void OnClick()
@@ -37,7 +23,7 @@ public class UICheckbox : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Shows or hides the check mark and tells the receivers when the state changed.
+	/// Tells the receiver when the state changed.
 	/// </summary>
 	void _Set(bool state)
 	{
@@ -46,18 +32,10 @@ public class UICheckbox : MonoBehaviour
 			return;
 		}
 		_checked = state;
-		if (checkSprite != null)
-		{
-			checkSprite.alpha = state ? 1f : 0f;
-		}
 
 		if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
 		{
 			eventReceiver.SendMessage(functionName, state, SendMessageOptions.DontRequireReceiver);
-		}
-		if (onStateChange != null)
-		{
-			onStateChange(state);
 		}
 	}
 }

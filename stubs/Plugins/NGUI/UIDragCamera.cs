@@ -20,12 +20,4 @@ public class UIDragCamera : MonoBehaviour
 			draggableCamera.Drag(delta);
 		}
 	}
-
-	void OnScroll(float delta)
-	{
-		if (enabled && gameObject.activeInHierarchy && draggableCamera != null)
-		{
-			draggableCamera.Scroll(delta);
-		}
-	}
 }

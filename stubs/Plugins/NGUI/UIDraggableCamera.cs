@@ -4,12 +4,6 @@ using UnityEngine;
 public class UIDraggableCamera : MonoBehaviour
 {
 	/// <summary>
-	/// Axes the camera may move along (1 free, 0 locked).
-	/// </summary>
-	public Vector2 scale = Vector2.one;
-	public float scrollWheelFactor = 1f;
-
-	/// <summary>
 	/// Moves the camera against the drag, so the content follows the pointer.
 	/// </summary>
 	public void Drag(Vector2 delta)
@@ -18,12 +12,11 @@ public class UIDraggableCamera : MonoBehaviour
 		{
 			return;
 		}
-		Vector3 offset = new Vector3(delta.x * scale.x, delta.y * scale.y, 0f);
-		transform.localPosition -= offset;
+		transform.localPosition -= new Vector3(delta.x, delta.y, 0f);
 	}
 
 	/// <summary>
-	/// Scrolls as a drag of delta times scrollWheelFactor along the free axes.
+	/// Scrolls as a drag of delta along both axes.
 	/// </summary>
 	public void Scroll(float delta)
 	{
@@ -31,6 +24,6 @@ public class UIDraggableCamera : MonoBehaviour
 		{
 			return;
 		}
-		Drag(Vector2.one * (delta * scrollWheelFactor));
+		Drag(Vector2.one * delta);
 	}
 }

@@ -131,16 +131,6 @@ public class UILabel : UIWidget
 		get { return cachedTransform.localScale.y; }
 	}
 
-	public override void MakePixelPerfect()
-	{
-		if (_font != null && _font.size > 0)
-		{
-			Vector3 scale = cachedTransform.localScale;
-			cachedTransform.localScale = new Vector3(_font.size, _font.size, scale.z);
-		}
-		base.MakePixelPerfect();
-	}
-
 	void _Process()
 	{
 		if (!_shouldBeProcessed)

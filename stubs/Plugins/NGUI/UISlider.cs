@@ -3,19 +3,9 @@ using UnityEngine;
 
 public class UISlider : MonoBehaviour
 {
-	public enum Direction
-	{
-		Horizontal,
-		Vertical,
-	}
-
-	public delegate void OnValueChange(float val);
-
 	public Transform foreground;
-	public Direction direction = Direction.Horizontal;
 	public GameObject eventReceiver;
 	public string functionName = "OnSliderChange";
-	public OnValueChange onValueChange;
 
 	/// <summary>
 	/// Number of distinct values; 0 or 1 means the value is continuous.
@@ -62,7 +52,7 @@ public class UISlider : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Stores the value, resizes the foreground (always when forced) and tells the receivers when
+	/// Stores the value, resizes the foreground along x (always when forced) and tells the receiver when
 	/// the value changed.
 	/// </summary>
 	void _Set(float input, bool force)
@@ -78,15 +68,7 @@ public class UISlider : MonoBehaviour
 
 		if (foreground != null)
 		{
-			Vector3 scale = foreground.localScale;
-			if (direction == Direction.Horizontal)
-			{
-				foreground.localScale = new Vector3(mSize.x * after, mSize.y, scale.z);
-			}
-			else
-			{
-				foreground.localScale = new Vector3(mSize.x, mSize.y * after, scale.z);
-			}
+			foreground.localScale = new Vector3(mSize.x * after, mSize.y, foreground.localScale.z);
 		}
 
 		if (before == after)
@@ -96,10 +78,6 @@ public class UISlider : MonoBehaviour
 		if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
 		{
 			eventReceiver.SendMessage(functionName, after, SendMessageOptions.DontRequireReceiver);
-		}
-		if (onValueChange != null)
-		{
-			onValueChange(after);
 		}
 	}
 }

@@ -36,18 +36,4 @@ public class UISprite : UIWidget
 	{
 		get { return (_atlas != null) ? _atlas.spriteMaterial : null; }
 	}
-
-	/// <summary>
-	/// Scales the sprite to its pixel size in the atlas, when the atlas knows the sprite.
-	/// </summary>
-	public override void MakePixelPerfect()
-	{
-		UIAtlas.Sprite sprite = (_atlas != null) ? _atlas.GetSprite(_spriteName) : null;
-		if (sprite != null)
-		{
-			Vector3 scale = cachedTransform.localScale;
-			cachedTransform.localScale = new Vector3(Mathf.Round(sprite.outer.width), Mathf.Round(sprite.outer.height), scale.z);
-		}
-		base.MakePixelPerfect();
-	}
 }

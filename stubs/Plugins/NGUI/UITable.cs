@@ -4,18 +4,10 @@ using UnityEngine;
 
 public class UITable : MonoBehaviour
 {
-	public enum Direction
-	{
-		Down,
-		Up,
-	}
-
 	/// <summary>
 	/// Children per row; 0 puts them all in one row.
 	/// </summary>
 	public int columns = 0;
-	public Direction direction = Direction.Down;
-	public Vector2 padding = Vector2.zero;
 	public bool sorted = false;
 	public bool hideInactive = true;
 
@@ -27,7 +19,7 @@ public class UITable : MonoBehaviour
 	protected List<Transform> mChildren = new List<Transform>();
 
 	/// <summary>
-	/// The children to lay out, built while the list is empty (sorted by name when sorted is set).
+	/// The active children to lay out, built while the list is empty.
 	/// </summary>
 	public virtual List<Transform> children
 	{
@@ -39,14 +31,10 @@ public class UITable : MonoBehaviour
 				for (int i = 0; i < myTrans.childCount; ++i)
 				{
 					Transform child = myTrans.GetChild(i);
-					if (child != null && child.gameObject != null && (!hideInactive || NGUITools.GetActive(child.gameObject)))
+					if (child != null && child.gameObject != null && NGUITools.GetActive(child.gameObject))
 					{
 						mChildren.Add(child);
 					}
-				}
-				if (sorted)
-				{
-					mChildren.Sort(SortByName);
 				}
 			}
 			return mChildren;
@@ -97,17 +85,17 @@ public class UITable : MonoBehaviour
 				xOffset = 0f;
 				if (y > 0)
 				{
-					yOffset += heights[y - 1] + padding.y * 2f;
+					yOffset += heights[y - 1];
 				}
 			}
 
 			Transform t = list[i];
 			Vector3 pos = t.localPosition;
-			pos.x = xOffset + padding.x - mins[i].x;
-			pos.y = (direction == Direction.Down) ? -(yOffset + padding.y) - maxs[i].y : yOffset + padding.y - mins[i].y;
+			pos.x = xOffset - mins[i].x;
+			pos.y = -yOffset - maxs[i].y;
 			t.localPosition = pos;
 
-			xOffset += widths[x] + padding.x * 2f;
+			xOffset += widths[x];
 		}
 	}
 

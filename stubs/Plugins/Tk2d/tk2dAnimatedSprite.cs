@@ -17,7 +17,7 @@ public class tk2dAnimatedSprite : tk2dSprite
 	public AnimationCompleteDelegate animationCompleteDelegate;
 
 	/// <summary>
-	/// Called for each frame marked triggerEvent that the clip passes.
+	/// Set by the game for frame events; the stand-in's frames carry none, so it is never called.
 	/// </summary>
 	public AnimationEventDelegate animationEventDelegate;
 
@@ -69,8 +69,8 @@ public class tk2dAnimatedSprite : tk2dSprite
 			return;
 		}
 		// A single frame clip shows its frame and is done.
-		_currentClip = (clip.wrapMode == tk2dSpriteAnimationClip.WrapMode.Single || clip.frames.Length == 1) ? null : clip;
-		_ShowFrame(clip, 0);
+		_currentClip = (clip.frames.Length == 1) ? null : clip;
+		_ShowFrame(clip.frames[0]);
 	}
 
 	public void Stop()
@@ -126,36 +126,18 @@ public class tk2dAnimatedSprite : tk2dSprite
 				}
 				return;
 			}
-			_ShowFrame(clip, _FrameAt(clip, _lastStep));
+			_ShowFrame(clip.frames[_FrameAt(clip, _lastStep)]);
 		}
 	}
 
 	int _FrameAt(tk2dSpriteAnimationClip clip, int step)
 	{
 		int count = clip.frames.Length;
-		switch (clip.wrapMode)
-		{
-			case tk2dSpriteAnimationClip.WrapMode.LoopSection:
-				int start = Mathf.Clamp(clip.loopStart, 0, count - 1);
-				return (step < start) ? step : start + (step - start) % (count - start);
-			case tk2dSpriteAnimationClip.WrapMode.PingPong:
-				int period = count * 2 - 2;
-				int f = step % period;
-				return (f < count) ? f : period - f;
-			case tk2dSpriteAnimationClip.WrapMode.Once:
-				return Mathf.Min(step, count - 1);
-			default:
-				return step % count;
-		}
+		return (clip.wrapMode == tk2dSpriteAnimationClip.WrapMode.Once) ? Mathf.Min(step, count - 1) : step % count;
 	}
 
-	void _ShowFrame(tk2dSpriteAnimationClip clip, int index)
+	void _ShowFrame(tk2dSpriteAnimationFrame frame)
 	{
-		tk2dSpriteAnimationFrame frame = clip.frames[index];
 		SwitchCollectionAndSprite((frame.spriteCollection != null) ? frame.spriteCollection : collection, frame.spriteId);
-		if (frame.triggerEvent && animationEventDelegate != null)
-		{
-			animationEventDelegate(this, clip, frame, index);
-		}
 	}
 }

@@ -8,7 +8,6 @@ public class tk2dSpriteAnimationFrame
 {
 	public tk2dSpriteCollectionData spriteCollection;
 	public int spriteId;
-	public bool triggerEvent = false;
 	public string eventInfo = "";
 	public int eventInt = 0;
 }
@@ -19,16 +18,12 @@ public class tk2dSpriteAnimationClip
 	public enum WrapMode
 	{
 		Loop,
-		LoopSection,
 		Once,
-		PingPong,
-		Single,
 	}
 
 	public string name = "Default";
 	public tk2dSpriteAnimationFrame[] frames = new tk2dSpriteAnimationFrame[0];
 	public float fps = 30f;
-	public int loopStart = 0;
 	public WrapMode wrapMode = WrapMode.Loop;
 }
 
