@@ -35,12 +35,6 @@ namespace UnityEngine
 			get { return _isPlaying; }
 		}
 
-		public float time
-		{
-			get { return _time; }
-			set { _time = value; }
-		}
-
 		public void Play()
 		{
 			_isPlaying = clip != null;

@@ -18,17 +18,7 @@ namespace UnityEngine
 			_Write(LogType.Log, message);
 		}
 
-		public static void Log(object message, Object context)
-		{
-			_Write(LogType.Log, message);
-		}
-
 		public static void LogWarning(object message)
-		{
-			_Write(LogType.Warning, message);
-		}
-
-		public static void LogWarning(object message, Object context)
 		{
 			_Write(LogType.Warning, message);
 		}
@@ -38,20 +28,10 @@ namespace UnityEngine
 			_Write(LogType.Error, message);
 		}
 
-		public static void LogError(object message, Object context)
-		{
-			_Write(LogType.Error, message);
-		}
-
 		public static void LogException(Exception exception)
 		{
 			Host.exceptions.Add(exception);
 			_Write(LogType.Exception, exception);
-		}
-
-		public static void LogException(Exception exception, Object context)
-		{
-			LogException(exception);
 		}
 
 		private static void _Write(LogType type, object message)

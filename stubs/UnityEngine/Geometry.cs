@@ -52,21 +52,6 @@ namespace UnityEngine
 		{
 			return !(a == b);
 		}
-
-		public override bool Equals(object other)
-		{
-			return other is Rect && this == (Rect)other;
-		}
-
-		public override int GetHashCode()
-		{
-			return _x.GetHashCode() ^ (_width.GetHashCode() << 2) ^ (_y.GetHashCode() >> 2) ^ (_height.GetHashCode() >> 1);
-		}
-
-		public override string ToString()
-		{
-			return string.Format(System.Globalization.CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", _x, _y, _width, _height);
-		}
 	}
 
 	[Serializable]
@@ -103,31 +88,6 @@ namespace UnityEngine
 		{
 			Vector3 lo = min, hi = max, olo = bounds.min, ohi = bounds.max;
 			return lo.x <= ohi.x && hi.x >= olo.x && lo.y <= ohi.y && hi.y >= olo.y && lo.z <= ohi.z && hi.z >= olo.z;
-		}
-
-		public static bool operator ==(Bounds a, Bounds b)
-		{
-			return a._center == b._center && a._extents == b._extents;
-		}
-
-		public static bool operator !=(Bounds a, Bounds b)
-		{
-			return !(a == b);
-		}
-
-		public override bool Equals(object other)
-		{
-			return other is Bounds && _center.Equals(((Bounds)other)._center) && _extents.Equals(((Bounds)other)._extents);
-		}
-
-		public override int GetHashCode()
-		{
-			return _center.GetHashCode() ^ (_extents.GetHashCode() << 2);
-		}
-
-		public override string ToString()
-		{
-			return "Center: " + _center + ", Extents: " + _extents;
 		}
 	}
 }

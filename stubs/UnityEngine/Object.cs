@@ -165,14 +165,6 @@ namespace UnityEngine
 			return World.FindObjects(type, false);
 		}
 
-		public static T[] FindObjectsOfType<T>() where T : Object
-		{
-			Object[] found = FindObjectsOfType(typeof(T));
-			T[] result = new T[found.Length];
-			Array.Copy(found, result, found.Length);
-			return result;
-		}
-
 		public static Object[] FindSceneObjectsOfType(Type type)
 		{
 			return FindObjectsOfType(type);

@@ -214,26 +214,6 @@ namespace UnityEngine
 			Translate(new Vector3(x, y, z), Space.Self);
 		}
 
-		public void Rotate(Vector3 eulerAngles)
-		{
-			Rotate(eulerAngles, Space.Self);
-		}
-
-		public void Rotate(Vector3 eulerAngles, Space relativeTo)
-		{
-			Quaternion delta = Quaternion.Euler(eulerAngles);
-			if (relativeTo == Space.Self) {
-				_localRotation = _localRotation * delta;
-			} else {
-				rotation = delta * rotation;
-			}
-		}
-
-		public void Rotate(float xAngle, float yAngle, float zAngle)
-		{
-			Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);
-		}
-
 		public void LookAt(Transform target)
 		{
 			_LookAt(target.position, Vector3.up);

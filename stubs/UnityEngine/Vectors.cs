@@ -55,11 +55,6 @@ namespace UnityEngine
 			return other is Vector2 && x.Equals(((Vector2)other).x) && y.Equals(((Vector2)other).y);
 		}
 
-		public override int GetHashCode()
-		{
-			return x.GetHashCode() ^ (y.GetHashCode() << 2);
-		}
-
 		public override string ToString()
 		{
 			return string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:F1}, {1:F1})", x, y);
@@ -158,11 +153,6 @@ namespace UnityEngine
 			return x.Equals(v.x) && y.Equals(v.y) && z.Equals(v.z);
 		}
 
-		public override int GetHashCode()
-		{
-			return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2);
-		}
-
 		public override string ToString()
 		{
 			return string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z);
@@ -196,25 +186,6 @@ namespace UnityEngine
 		public static bool operator !=(Vector4 a, Vector4 b)
 		{
 			return !(a == b);
-		}
-
-		public override bool Equals(object other)
-		{
-			if (!(other is Vector4)) {
-				return false;
-			}
-			Vector4 v = (Vector4)other;
-			return x.Equals(v.x) && y.Equals(v.y) && z.Equals(v.z) && w.Equals(v.w);
-		}
-
-		public override int GetHashCode()
-		{
-			return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1);
-		}
-
-		public override string ToString()
-		{
-			return string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
 		}
 	}
 }
