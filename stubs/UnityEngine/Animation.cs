@@ -34,7 +34,6 @@ namespace UnityEngine
 		public bool enabled;
 		public float speed = 1f;
 		public float time;
-		public float weight;
 		public int layer;
 		public WrapMode wrapMode;
 
@@ -66,7 +65,6 @@ namespace UnityEngine
 		internal void _Stop()
 		{
 			enabled = false;
-			weight = 0f;
 			time = 0f;
 		}
 	}
@@ -173,7 +171,6 @@ namespace UnityEngine
 				}
 			}
 			state.enabled = true;
-			state.weight = 1f;
 			return true;
 		}
 

@@ -1,5 +1,4 @@
-// Stand-in of the Unity engine (UnityEngine): immediate-mode GUI, GUIText, GL and Gizmos; they keep their state and draw nothing.
-using System.Collections.Generic;
+// Stand-in of the Unity engine (UnityEngine): immediate-mode GUI, GUIText, GL and Gizmos; they draw nothing.
 
 namespace UnityEngine
 {
@@ -38,53 +37,39 @@ namespace UnityEngine
 	}
 
 	/// <summary>
-	/// Keeps the matrix stack, the mode and the vertices of the shape being drawn; draws nothing.
+	/// Draws nothing: its calls are taken and dropped.
 	/// </summary>
 	public static class GL
 	{
 		public const int LINES = 1;
 		public const int QUADS = 7;
 
-		private static readonly Stack<bool> _stack = new Stack<bool>();
-		private static readonly List<Vector3> _vertices = new List<Vector3>();
-		private static UnityEngine.Color _color = UnityEngine.Color.white;
-		private static bool _ortho;
-		private static int _mode = -1;
-
 		public static void PushMatrix()
 		{
-			_stack.Push(_ortho);
 		}
 
 		public static void PopMatrix()
 		{
-			_ortho = _stack.Count > 0 && _stack.Pop();
 		}
 
 		public static void LoadOrtho()
 		{
-			_ortho = true;
 		}
 
 		public static void Begin(int mode)
 		{
-			_mode = mode;
-			_vertices.Clear();
 		}
 
 		public static void End()
 		{
-			_mode = -1;
 		}
 
 		public static void Vertex(Vector3 v)
 		{
-			_vertices.Add(v);
 		}
 
 		public static void Color(UnityEngine.Color c)
 		{
-			_color = c;
 		}
 	}
 

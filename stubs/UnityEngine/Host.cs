@@ -100,7 +100,7 @@ namespace UnityEngine
 		/// coroutines (null, 0, WaitForSeconds, nested), LateUpdate, WaitForEndOfFrame coroutines, due
 		/// Destroys, then a level requested by Application.LoadLevel.
 		/// </summary>
-		public static void Step(int frames = 1, float deltaTime = 1f / 60f)
+		public static void Step(int frames, float deltaTime)
 		{
 			for (int i = 0; i < frames; i++) {
 				World.Frame(deltaTime);

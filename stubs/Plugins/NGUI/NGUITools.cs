@@ -39,30 +39,34 @@ public static class NGUITools
 	}
 
 	/// <summary>
-	/// Instantiates the prefab under the parent, at the parent's origin and layer.
+	/// A copy of the prefab hung under the parent (when there is one) with no offset, turn or scale of its
+	/// own, on the parent's layer.
 	/// </summary>
 	public static GameObject AddChild(GameObject parent, GameObject prefab)
 	{
-		GameObject go = Object.Instantiate(prefab) as GameObject;
-		if (go != null && parent != null)
+		GameObject copy = (GameObject)Object.Instantiate(prefab);
+		if (parent == null)
 		{
-			Transform t = go.transform;
-			t.parent = parent.transform;
-			t.localPosition = Vector3.zero;
-			t.localRotation = Quaternion.identity;
-			t.localScale = Vector3.one;
-			go.layer = parent.layer;
+			return copy;
 		}
-		return go;
+		copy.layer = parent.layer;
+		Transform place = copy.transform;
+		place.parent = parent.transform;
+		place.localScale = Vector3.one;
+		place.localRotation = Quaternion.identity;
+		place.localPosition = Vector3.zero;
+		return copy;
 	}
 
+	/// <summary>
+	/// Puts the object and everything under it on the layer.
+	/// </summary>
 	public static void SetLayer(GameObject go, int layer)
 	{
 		go.layer = layer;
-		Transform t = go.transform;
-		for (int i = 0; i < t.childCount; i++)
+		foreach (Transform child in go.transform)
 		{
-			SetLayer(t.GetChild(i).gameObject, layer);
+			SetLayer(child.gameObject, layer);
 		}
 	}
 }

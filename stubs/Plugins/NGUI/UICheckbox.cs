@@ -14,26 +14,25 @@ public class UICheckbox : MonoBehaviour
 		set { _Set(value); }
 	}
 
+	/// <summary>
+	/// A click on a checkbox that is on flips it.
+	/// </summary>
 	void OnClick()
 	{
 		if (enabled)
 		{
-			isChecked = !isChecked;
+			_Set(!_checked);
 		}
 	}
 
 	/// <summary>
-	/// Tells the receiver when the state changed.
+	/// Stores the state; a change is sent to the receiver's functionName with the new state.
 	/// </summary>
 	void _Set(bool state)
 	{
-		if (_checked == state)
-		{
-			return;
-		}
+		bool changed = _checked != state;
 		_checked = state;
-
-		if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
+		if (changed && eventReceiver != null && !string.IsNullOrEmpty(functionName))
 		{
 			eventReceiver.SendMessage(functionName, state, SendMessageOptions.DontRequireReceiver);
 		}

@@ -3,6 +3,9 @@ using UnityEngine;
 
 public class UIDragCamera : MonoBehaviour
 {
+	/// <summary>
+	/// The camera dragged; without one set, the nearest one up the hierarchy is taken on Awake.
+	/// </summary>
 	public UIDraggableCamera draggableCamera;
 
 	void Awake()
@@ -15,7 +18,8 @@ public class UIDragCamera : MonoBehaviour
 
 	void OnDrag(Vector2 delta)
 	{
-		if (enabled && gameObject.activeInHierarchy && draggableCamera != null)
+		bool live = enabled && gameObject.activeInHierarchy;
+		if (live && draggableCamera != null)
 		{
 			draggableCamera.Drag(delta);
 		}

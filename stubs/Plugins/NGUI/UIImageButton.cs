@@ -16,6 +16,9 @@ public class UIImageButton : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// Without a target set, the first sprite found under the button is taken.
+	/// </summary>
 	void Awake()
 	{
 		if (target == null)
@@ -26,19 +29,24 @@ public class UIImageButton : MonoBehaviour
 
 	void OnHover(bool isOver)
 	{
-		if (enabled && target != null)
-		{
-			target.spriteName = isOver ? hoverSprite : normalSprite;
-			target.MakePixelPerfect();
-		}
+		_Show(isOver ? hoverSprite : normalSprite);
 	}
 
 	void OnPress(bool pressed)
 	{
-		if (enabled && target != null)
+		_Show(pressed ? pressedSprite : normalSprite);
+	}
+
+	/// <summary>
+	/// While the button is on, the target shows the named sprite, put on whole pixels.
+	/// </summary>
+	void _Show(string sprite)
+	{
+		if (!enabled || target == null)
 		{
-			target.spriteName = pressed ? pressedSprite : normalSprite;
-			target.MakePixelPerfect();
+			return;
 		}
+		target.spriteName = sprite;
+		target.MakePixelPerfect();
 	}
 }

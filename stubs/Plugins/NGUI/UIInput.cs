@@ -1,4 +1,5 @@
 // Stand-in of NGUI (UI plug-in): UIInput, an editable text field shown through its label.
+using System.Text;
 using UnityEngine;
 
 public class UIInput : MonoBehaviour
@@ -66,7 +67,7 @@ public class UIInput : MonoBehaviour
 	public void InitName()
 	{
 		string shown = (label != null) ? label.text : "";
-		if (selected && !string.IsNullOrEmpty(caratChar) && shown.EndsWith(caratChar))
+		if (selected && shown.EndsWith(caratChar))
 		{
 			shown = shown.Substring(0, shown.Length - caratChar.Length);
 		}
@@ -91,8 +92,9 @@ public class UIInput : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Typed characters: '\b' erases the last one, Return and Enter are passed on without being
-	/// added, the rest are appended.
+	/// Typed characters while selected: a backspace takes the last character off, control characters
+	/// (Return and Enter among them) are left out, printable ones are appended; the receiver then gets
+	/// what was typed.
 	/// </summary>
 	void OnInput(string input)
 	{
@@ -100,22 +102,19 @@ public class UIInput : MonoBehaviour
 		{
 			return;
 		}
-		string t = _text;
+		StringBuilder typed = new StringBuilder(_text);
 		foreach (char c in input)
 		{
-			if (c == '\b')
+			if (c >= ' ')
 			{
-				if (t.Length > 0)
-				{
-					t = t.Substring(0, t.Length - 1);
-				}
+				typed.Append(c);
 			}
-			else if (c != '\r' && c != '\n' && c >= ' ')
+			else if (c == '\b' && typed.Length > 0)
 			{
-				t += c;
+				typed.Length--;
 			}
 		}
-		text = t;
+		text = typed.ToString();
 
 		if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
 		{

@@ -15,7 +15,7 @@ public class UILabel : UIWidget
 	[SerializeField] float _effectWidth = 1f;
 	[SerializeField] int _lineWidth = 0;
 
-	bool _shouldBeProcessed = true;
+	bool _stale = true;
 	string _processedText = "";
 	Vector2 _size = Vector2.zero;
 
@@ -79,22 +79,15 @@ public class UILabel : UIWidget
 	}
 
 	/// <summary>
-	/// Set when something that changes the printed text has changed.
+	/// True while the printed text must be worked out again; setting it true also marks the widget changed.
 	/// </summary>
 	protected bool hasChanged
 	{
-		get { return _shouldBeProcessed; }
+		get { return _stale; }
 		set
 		{
-			if (value)
-			{
-				mChanged = true;
-				_shouldBeProcessed = true;
-			}
-			else
-			{
-				_shouldBeProcessed = false;
-			}
+			_stale = value;
+			mChanged = mChanged || value;
 		}
 	}
 
@@ -133,11 +126,11 @@ public class UILabel : UIWidget
 
 	void _Process()
 	{
-		if (!_shouldBeProcessed)
+		if (!_stale)
 		{
 			return;
 		}
-		_shouldBeProcessed = false;
+		_stale = false;
 		_processedText = _text.Replace("\\n", "\n");
 		float charPixels = cachedTransform.localScale.x * CHAR_WIDTH;
 		if (_lineWidth > 0 && charPixels > 0f)

@@ -19,16 +19,15 @@ public class UISlider : MonoBehaviour
 
 	[SerializeField] float _rawValue = 1f;
 
+	/// <summary>
+	/// The stored value, snapped to the nearest of the steps when there are steps.
+	/// </summary>
 	public float sliderValue
 	{
 		get
 		{
-			float val = _rawValue;
-			if (numberOfSteps > 1)
-			{
-				val = Mathf.Round(val * (numberOfSteps - 1)) / (numberOfSteps - 1);
-			}
-			return val;
+			int gaps = numberOfSteps - 1;
+			return (gaps > 0) ? Mathf.Round(_rawValue * gaps) / gaps : _rawValue;
 		}
 		set { _Set(value, false); }
 	}
@@ -57,27 +56,16 @@ public class UISlider : MonoBehaviour
 	/// </summary>
 	void _Set(float input, bool force)
 	{
-		float before = sliderValue;
+		float old = sliderValue;
 		_rawValue = Mathf.Clamp01(input);
-		float after = sliderValue;
-
-		if (!force && before == after)
+		bool changed = sliderValue != old;
+		if ((force || changed) && foreground != null)
 		{
-			return;
+			foreground.localScale = new Vector3(mSize.x * sliderValue, mSize.y, foreground.localScale.z);
 		}
-
-		if (foreground != null)
+		if (changed && eventReceiver != null && !string.IsNullOrEmpty(functionName))
 		{
-			foreground.localScale = new Vector3(mSize.x * after, mSize.y, foreground.localScale.z);
-		}
-
-		if (before == after)
-		{
-			return;
-		}
-		if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
-		{
-			eventReceiver.SendMessage(functionName, after, SendMessageOptions.DontRequireReceiver);
+			eventReceiver.SendMessage(functionName, sliderValue, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 }

@@ -27,11 +27,9 @@ public class UITable : MonoBehaviour
 		{
 			if (mChildren.Count == 0)
 			{
-				Transform myTrans = transform;
-				for (int i = 0; i < myTrans.childCount; ++i)
+				foreach (Transform child in transform)
 				{
-					Transform child = myTrans.GetChild(i);
-					if (child != null && child.gameObject != null && NGUITools.GetActive(child.gameObject))
+					if (child.gameObject.activeInHierarchy)
 					{
 						mChildren.Add(child);
 					}

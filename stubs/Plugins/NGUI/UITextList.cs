@@ -22,21 +22,16 @@ public class UITextList : MonoBehaviour
 		UpdateVisibleText();
 	}
 
+	/// <summary>
+	/// Appends a paragraph (escaped "\n" sequences break its lines); past maxEntries the oldest one goes.
+	/// </summary>
 	public void Add(string text)
 	{
-		Paragraph ce = null;
-		if (mParagraphs.Count < maxEntries)
+		if (mParagraphs.Count >= maxEntries)
 		{
-			ce = new Paragraph();
-		}
-		else
-		{
-			ce = mParagraphs[0];
 			mParagraphs.RemoveAt(0);
 		}
-		ce.text = text;
-		ce.lines = text.Replace("\\n", "\n").Split('\n');
-		mParagraphs.Add(ce);
+		mParagraphs.Add(new Paragraph { text = text, lines = text.Replace("\\n", "\n").Split('\n') });
 		UpdateVisibleText();
 	}
 

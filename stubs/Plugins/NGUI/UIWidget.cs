@@ -3,24 +3,19 @@ using UnityEngine;
 
 public abstract class UIWidget : MonoBehaviour
 {
+	/// <summary>
+	/// The point of the widget its transform stands on: the middle of its top edge, or its centre.
+	/// </summary>
 	public enum Pivot
 	{
-		TopLeft,
 		Top,
-		TopRight,
-		Left,
 		Center,
-		Right,
-		BottomLeft,
-		Bottom,
-		BottomRight,
 	}
 
 	[SerializeField] Color _color = Color.white;
 	[SerializeField] Pivot _pivot = Pivot.Center;
 	[SerializeField] Material _material;
 
-	Transform _trans;
 	protected bool mChanged = true;
 
 	public Color color
@@ -39,12 +34,7 @@ public abstract class UIWidget : MonoBehaviour
 	public float alpha
 	{
 		get { return _color.a; }
-		set
-		{
-			Color c = _color;
-			c.a = value;
-			color = c;
-		}
+		set { color = new Color(_color.r, _color.g, _color.b, value); }
 	}
 
 	public Pivot pivot
@@ -67,14 +57,7 @@ public abstract class UIWidget : MonoBehaviour
 
 	public Transform cachedTransform
 	{
-		get
-		{
-			if (_trans == null)
-			{
-				_trans = transform;
-			}
-			return _trans;
-		}
+		get { return transform; }
 	}
 
 	/// <summary>
@@ -86,19 +69,12 @@ public abstract class UIWidget : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Offset of the widget's local rectangle from its transform, as a fraction of relativeSize:
-	/// x in [-1, 0] from the left edge, y in [0, 1] from the top edge.
+	/// Where the widget's local rectangle starts from its transform, as a fraction of relativeSize: half
+	/// its width to the left, and half its height up for the centre pivot.
 	/// </summary>
 	public Vector2 pivotOffset
 	{
-		get
-		{
-			float x = (_pivot == Pivot.TopLeft || _pivot == Pivot.Left || _pivot == Pivot.BottomLeft) ? 0f
-				: (_pivot == Pivot.TopRight || _pivot == Pivot.Right || _pivot == Pivot.BottomRight) ? -1f : -0.5f;
-			float y = (_pivot == Pivot.TopLeft || _pivot == Pivot.Top || _pivot == Pivot.TopRight) ? 0f
-				: (_pivot == Pivot.BottomLeft || _pivot == Pivot.Bottom || _pivot == Pivot.BottomRight) ? 1f : 0.5f;
-			return new Vector2(x, y);
-		}
+		get { return new Vector2(-0.5f, (_pivot == Pivot.Top) ? 0f : 0.5f); }
 	}
 
 	public virtual void MarkAsChanged()
