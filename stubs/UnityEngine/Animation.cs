@@ -8,7 +8,6 @@ namespace UnityEngine
 		Default = 0,
 		Once = 1,
 		Loop = 2,
-		PingPong = 4,
 		ClampForever = 8
 	}
 
@@ -22,7 +21,6 @@ namespace UnityEngine
 	{
 		public float length;
 		public float frameRate = 60f;
-		public WrapMode wrapMode;
 	}
 
 	public sealed class AnimationState
@@ -48,10 +46,10 @@ namespace UnityEngine
 		internal void _Tick(float deltaTime)
 		{
 			time += deltaTime * speed;
-			WrapMode wrap = wrapMode != WrapMode.Default ? wrapMode : _animation.wrapMode != WrapMode.Default ? _animation.wrapMode : clip != null ? clip.wrapMode : WrapMode.Default;
-			if (wrap == WrapMode.Loop || wrap == WrapMode.PingPong) {
+			WrapMode wrap = wrapMode != WrapMode.Default ? wrapMode : _animation.wrapMode;
+			if (wrap == WrapMode.Loop) {
 				if (length > 0f) {
-					time = Mathf.Repeat(time, wrap == WrapMode.PingPong ? length * 2f : length);
+					time = Mathf.Repeat(time, length);
 				}
 			} else if (time >= length || time < 0f) {
 				if (wrap == WrapMode.ClampForever) {

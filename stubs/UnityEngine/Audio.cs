@@ -4,12 +4,10 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
 	/// <summary>
-	/// Sounds are not written: a clip is blank, of length 0 unless set.
+	/// Sounds are not written: a clip is blank, of length 0.
 	/// </summary>
 	public sealed class AudioClip : Object
 	{
-		public float length;
-
 		public bool isReadyToPlay
 		{
 			get { return true; }
@@ -19,7 +17,6 @@ namespace UnityEngine
 	public sealed class AudioSource : Behaviour
 	{
 		private bool _isPlaying;
-		private float _time;
 
 		public AudioClip clip;
 		public float volume = 1f;
@@ -38,7 +35,6 @@ namespace UnityEngine
 		public void Play()
 		{
 			_isPlaying = clip != null;
-			_time = 0f;
 		}
 
 		public void PlayOneShot(AudioClip clip)
@@ -51,7 +47,6 @@ namespace UnityEngine
 		public void Stop()
 		{
 			_isPlaying = false;
-			_time = 0f;
 		}
 
 		public void Pause()
@@ -60,20 +55,12 @@ namespace UnityEngine
 		}
 
 		/// <summary>
-		/// A clip that is not looped stops at its end.
+		/// The clips are of length 0, so one that is not looped ends on the first frame.
 		/// </summary>
 		internal override void _Tick(float deltaTime)
 		{
-			if (!_isPlaying) {
-				return;
-			}
-			_time += deltaTime;
-			if (_time >= clip.length) {
-				if (!loop) {
-					Stop();
-				} else if (clip.length > 0f) {
-					_time = Mathf.Repeat(_time, clip.length);
-				}
+			if (_isPlaying && !loop) {
+				Stop();
 			}
 		}
 	}
@@ -87,7 +74,6 @@ namespace UnityEngine
 		public float duration = 5f;
 		public bool loop = true;
 		public float playbackSpeed = 1f;
-		public bool playOnAwake = true;
 
 		public bool isPlaying
 		{
@@ -184,11 +170,12 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>
+		/// A system plays from its Awake.
+		/// </summary>
 		internal override void _Awake()
 		{
-			if (playOnAwake) {
-				Play(false);
-			}
+			Play(false);
 		}
 
 		internal override void _Tick(float deltaTime)

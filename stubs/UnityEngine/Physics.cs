@@ -37,12 +37,11 @@ namespace UnityEngine
 
 	public class BoxCollider : Collider
 	{
-		public Vector3 center = Vector3.zero;
 		public Vector3 size = Vector3.one;
 
 		internal override Bounds _LocalBounds()
 		{
-			return new Bounds(center, size);
+			return new Bounds(Vector3.zero, size);
 		}
 	}
 
