@@ -1,5 +1,4 @@
 // Stand-in of the Unity engine (UnityEngine): Component and Behaviour, parts of a GameObject.
-using System;
 
 namespace UnityEngine
 {

@@ -24,7 +24,6 @@ public class tk2dAnimatedSprite : tk2dSprite
 	tk2dSpriteAnimationClip _currentClip;
 	float _clipTime = 0f;
 	int _lastStep = 0;
-	int _plays = 0;
 	bool _paused = false;
 
 	public bool paused
@@ -52,7 +51,6 @@ public class tk2dAnimatedSprite : tk2dSprite
 	/// </summary>
 	public void Play(int id)
 	{
-		_plays++;
 		_paused = false;
 		if (anim == null || id < 0 || id >= anim.clips.Length || anim.clips[id] == null)
 		{
@@ -75,7 +73,6 @@ public class tk2dAnimatedSprite : tk2dSprite
 
 	public void Stop()
 	{
-		_plays++;
 		_currentClip = null;
 	}
 
@@ -110,10 +107,8 @@ public class tk2dAnimatedSprite : tk2dSprite
 		_clipTime += Time.deltaTime * clip.fps;
 		int step = (int)_clipTime;
 		int count = clip.frames.Length;
-		int plays = _plays;
 
-		// A Play or Stop from an event delegate ends this pass.
-		while (_lastStep < step && plays == _plays)
+		while (_lastStep < step)
 		{
 			_lastStep++;
 			if (clip.wrapMode == tk2dSpriteAnimationClip.WrapMode.Once && _lastStep >= count)
@@ -126,14 +121,8 @@ public class tk2dAnimatedSprite : tk2dSprite
 				}
 				return;
 			}
-			_ShowFrame(clip.frames[_FrameAt(clip, _lastStep)]);
+			_ShowFrame(clip.frames[_lastStep % count]);
 		}
-	}
-
-	int _FrameAt(tk2dSpriteAnimationClip clip, int step)
-	{
-		int count = clip.frames.Length;
-		return (clip.wrapMode == tk2dSpriteAnimationClip.WrapMode.Once) ? Mathf.Min(step, count - 1) : step % count;
 	}
 
 	void _ShowFrame(tk2dSpriteAnimationFrame frame)
