@@ -33,12 +33,12 @@ public class iTween : MonoBehaviour
 	/// </summary>
 	public static Hashtable Hash(params object[] args)
 	{
-		Hashtable hashTable = new Hashtable();
+		Hashtable table = new Hashtable();
 		for (int i = 0; i < args.Length; i += 2)
 		{
-			hashTable.Add(args[i], args[i + 1]);
+			table[args[i]] = args[i + 1];
 		}
-		return hashTable;
+		return table;
 	}
 
 	/// <summary>
