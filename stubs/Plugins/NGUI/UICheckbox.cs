@@ -3,13 +3,8 @@ using UnityEngine;
 
 public class UICheckbox : MonoBehaviour
 {
-	public delegate void OnStateChange(bool state);
-
-	public UISprite checkSprite;
-	public bool startsChecked = true;
 	public GameObject eventReceiver;
 	public string functionName = "OnActivate";
-	public OnStateChange onStateChange;
 
 	bool _checked = true;
 
@@ -19,45 +14,27 @@ public class UICheckbox : MonoBehaviour
 		set { _Set(value); }
 	}
 
-	void Awake()
-	{
-		_checked = startsChecked;
-		if (checkSprite != null)
-		{
-			checkSprite.alpha = _checked ? 1f : 0f;
-		}
-	}
-
+	/// <summary>
+	/// A click on a checkbox that is on flips it.
+	/// </summary>
 	void OnClick()
 	{
 		if (enabled)
 		{
-			isChecked = !isChecked;
+			_Set(!_checked);
 		}
 	}
 
 	/// <summary>
-	/// Shows or hides the check mark and tells the receivers when the state changed.
+	/// Stores the state; a change is sent to the receiver's functionName with the new state.
 	/// </summary>
 	void _Set(bool state)
 	{
-		if (_checked == state)
-		{
-			return;
-		}
+		bool changed = _checked != state;
 		_checked = state;
-		if (checkSprite != null)
-		{
-			checkSprite.alpha = state ? 1f : 0f;
-		}
-
-		if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
+		if (changed && eventReceiver != null && !string.IsNullOrEmpty(functionName))
 		{
 			eventReceiver.SendMessage(functionName, state, SendMessageOptions.DontRequireReceiver);
-		}
-		if (onStateChange != null)
-		{
-			onStateChange(state);
 		}
 	}
 }

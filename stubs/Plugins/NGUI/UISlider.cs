@@ -3,19 +3,9 @@ using UnityEngine;
 
 public class UISlider : MonoBehaviour
 {
-	public enum Direction
-	{
-		Horizontal,
-		Vertical,
-	}
-
-	public delegate void OnValueChange(float val);
-
 	public Transform foreground;
-	public Direction direction = Direction.Horizontal;
 	public GameObject eventReceiver;
 	public string functionName = "OnSliderChange";
-	public OnValueChange onValueChange;
 
 	/// <summary>
 	/// Number of distinct values; 0 or 1 means the value is continuous.
@@ -29,16 +19,15 @@ public class UISlider : MonoBehaviour
 
 	[SerializeField] float _rawValue = 1f;
 
+	/// <summary>
+	/// The stored value, snapped to the nearest of the steps when there are steps.
+	/// </summary>
 	public float sliderValue
 	{
 		get
 		{
-			float val = _rawValue;
-			if (numberOfSteps > 1)
-			{
-				val = Mathf.Round(val * (numberOfSteps - 1)) / (numberOfSteps - 1);
-			}
-			return val;
+			int gaps = numberOfSteps - 1;
+			return (gaps > 0) ? Mathf.Round(_rawValue * gaps) / gaps : _rawValue;
 		}
 		set { _Set(value, false); }
 	}
@@ -62,44 +51,21 @@ public class UISlider : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Stores the value, resizes the foreground (always when forced) and tells the receivers when
+	/// Stores the value, resizes the foreground along x (always when forced) and tells the receiver when
 	/// the value changed.
 	/// </summary>
 	void _Set(float input, bool force)
 	{
-		float before = sliderValue;
+		float old = sliderValue;
 		_rawValue = Mathf.Clamp01(input);
-		float after = sliderValue;
-
-		if (!force && before == after)
+		bool changed = sliderValue != old;
+		if ((force || changed) && foreground != null)
 		{
-			return;
+			foreground.localScale = new Vector3(mSize.x * sliderValue, mSize.y, foreground.localScale.z);
 		}
-
-		if (foreground != null)
+		if (changed && eventReceiver != null && !string.IsNullOrEmpty(functionName))
 		{
-			Vector3 scale = foreground.localScale;
-			if (direction == Direction.Horizontal)
-			{
-				foreground.localScale = new Vector3(mSize.x * after, mSize.y, scale.z);
-			}
-			else
-			{
-				foreground.localScale = new Vector3(mSize.x, mSize.y * after, scale.z);
-			}
-		}
-
-		if (before == after)
-		{
-			return;
-		}
-		if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
-		{
-			eventReceiver.SendMessage(functionName, after, SendMessageOptions.DontRequireReceiver);
-		}
-		if (onValueChange != null)
-		{
-			onValueChange(after);
+			eventReceiver.SendMessage(functionName, sliderValue, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 }

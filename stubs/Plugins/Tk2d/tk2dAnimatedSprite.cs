@@ -17,14 +17,13 @@ public class tk2dAnimatedSprite : tk2dSprite
 	public AnimationCompleteDelegate animationCompleteDelegate;
 
 	/// <summary>
-	/// Called for each frame marked triggerEvent that the clip passes.
+	/// Set by the game for frame events; the stand-in's frames carry none, so it is never called.
 	/// </summary>
 	public AnimationEventDelegate animationEventDelegate;
 
 	tk2dSpriteAnimationClip _currentClip;
 	float _clipTime = 0f;
 	int _lastStep = 0;
-	int _plays = 0;
 	bool _paused = false;
 
 	public bool paused
@@ -52,7 +51,6 @@ public class tk2dAnimatedSprite : tk2dSprite
 	/// </summary>
 	public void Play(int id)
 	{
-		_plays++;
 		_paused = false;
 		if (anim == null || id < 0 || id >= anim.clips.Length || anim.clips[id] == null)
 		{
@@ -69,13 +67,12 @@ public class tk2dAnimatedSprite : tk2dSprite
 			return;
 		}
 		// A single frame clip shows its frame and is done.
-		_currentClip = (clip.wrapMode == tk2dSpriteAnimationClip.WrapMode.Single || clip.frames.Length == 1) ? null : clip;
-		_ShowFrame(clip, 0);
+		_currentClip = (clip.frames.Length == 1) ? null : clip;
+		_ShowFrame(clip.frames[0]);
 	}
 
 	public void Stop()
 	{
-		_plays++;
 		_currentClip = null;
 	}
 
@@ -110,10 +107,8 @@ public class tk2dAnimatedSprite : tk2dSprite
 		_clipTime += Time.deltaTime * clip.fps;
 		int step = (int)_clipTime;
 		int count = clip.frames.Length;
-		int plays = _plays;
 
-		// A Play or Stop from an event delegate ends this pass.
-		while (_lastStep < step && plays == _plays)
+		while (_lastStep < step)
 		{
 			_lastStep++;
 			if (clip.wrapMode == tk2dSpriteAnimationClip.WrapMode.Once && _lastStep >= count)
@@ -126,36 +121,12 @@ public class tk2dAnimatedSprite : tk2dSprite
 				}
 				return;
 			}
-			_ShowFrame(clip, _FrameAt(clip, _lastStep));
+			_ShowFrame(clip.frames[_lastStep % count]);
 		}
 	}
 
-	int _FrameAt(tk2dSpriteAnimationClip clip, int step)
+	void _ShowFrame(tk2dSpriteAnimationFrame frame)
 	{
-		int count = clip.frames.Length;
-		switch (clip.wrapMode)
-		{
-			case tk2dSpriteAnimationClip.WrapMode.LoopSection:
-				int start = Mathf.Clamp(clip.loopStart, 0, count - 1);
-				return (step < start) ? step : start + (step - start) % (count - start);
-			case tk2dSpriteAnimationClip.WrapMode.PingPong:
-				int period = count * 2 - 2;
-				int f = step % period;
-				return (f < count) ? f : period - f;
-			case tk2dSpriteAnimationClip.WrapMode.Once:
-				return Mathf.Min(step, count - 1);
-			default:
-				return step % count;
-		}
-	}
-
-	void _ShowFrame(tk2dSpriteAnimationClip clip, int index)
-	{
-		tk2dSpriteAnimationFrame frame = clip.frames[index];
 		SwitchCollectionAndSprite((frame.spriteCollection != null) ? frame.spriteCollection : collection, frame.spriteId);
-		if (frame.triggerEvent && animationEventDelegate != null)
-		{
-			animationEventDelegate(this, clip, frame, index);
-		}
 	}
 }
