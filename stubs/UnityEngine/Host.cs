@@ -20,11 +20,13 @@ namespace UnityEngine
 		public static readonly List<Exception> exceptions = new List<Exception>();
 
 		/// <summary>
-		/// An empty world: no objects, assets, scenes; time 0; input cleared; PlayerPrefs emptied in memory.
+		/// An empty world: no objects, assets, scenes; time 0; input cleared; PlayerPrefs emptied in memory;
+		/// Random seeded with 0.
 		/// </summary>
 		public static void Reset()
 		{
 			World.Reset();
+			Random.seed = 0;
 			Time.Reset();
 			Input.Reset();
 			Screen.Reset();

@@ -354,8 +354,8 @@ namespace Game.Tests
 		private FactoryUpgradeController _upgrades;
 
 		/// <summary>
-		/// A fish farm with two boxes of two, its upgrade controller (one upgrade for 30), the box
-		/// state and a growing state of 1 s, and the fish basket it makes.
+		/// The shop's prices (none to sell) and a fish farm with two boxes of two, its upgrade controller
+		/// (one upgrade for 30), the box state and a growing state of 1 s, and the fish basket it makes.
 		/// </summary>
 		private void BuildFishFarm()
 		{
@@ -379,6 +379,9 @@ namespace Game.Tests
 				basket.inhandsState = State<AbstractState>(go, "inhands");
 			});
 			Host.LoadScene("Roof", () => {
+				GameObject shop = new GameObject("shop");
+				shop.AddComponent<PriceManager>().productsToSell = new ProductSellDescriptor[0];
+				shop.AddComponent<ShopManager>().shelfs = new ShelfTypes[0];
 				_basket = MakeBasket();
 				GameObject go = new GameObject("fishfarm");
 				_actions = go.AddComponent<ActionController>();

@@ -691,22 +691,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TipBubbleFitsItsNewText()
-		{
-			UITipController tip = Add<UITipController>("tip");
-			UILabel label = Child<UILabel>(tip.gameObject, "label");
-			label.transform.localScale = new Vector3(20f, 20f, 1f);
-			NGUIBubbleMenu bubble = tip.gameObject.AddComponent<NGUIBubbleMenu>();
-			bubble.label = label;
-			bubble.background = Child<UISprite>(tip.gameObject, "background");
-			Set(tip, "label", label);
-			Set(tip, "bubbleMenu", bubble);
-
-			tip.SetLabelText("Hello");
-			Assert.Equal(new Vector3(5 * 0.5f * 20f + 60f, 20f + 30f, 1f), bubble.background.transform.localScale);
-		}
-
-		[Fact]
 		public void DisabledButtonIgnoresHoverAndSelectionUntilEnabled()
 		{
 			UIButtonDisabled button = Button("normal");

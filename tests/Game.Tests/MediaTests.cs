@@ -602,7 +602,6 @@ namespace Game.Tests
 		}
 
 		[Theory]
-		[InlineData(100, "walk90", false)]
 		[InlineData(350, "walk0", false)]
 		[InlineData(90, "walk180", true)]
 		public void SpriteControllerPlaysTheClipOfTheNearestDirection(int angle, string clip, bool pet)

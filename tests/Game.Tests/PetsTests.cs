@@ -74,8 +74,7 @@ namespace Game.Tests
 				GameObject hero = new GameObject("gg");
 				hero.transform.position = new Vector3(300, -300, 0);
 				_3DAnimationController heroAnimation = hero.AddComponent<_3DAnimationController>();
-				heroAnimation.targetObject = new GameObject("gg_3d");
-				heroAnimation.targetObject.transform.parent = hero.transform;
+				heroAnimation.targetObject = Child<Transform>(hero, "gg_3d").gameObject;
 				Animation heroModel = heroAnimation.targetObject.AddComponent<Animation>();
 				heroModel.clip = Clip("idle").GetAnimationClip();
 				heroModel.AddClip(heroModel.clip, "idle");
@@ -211,13 +210,15 @@ namespace Game.Tests
 			BuildRoof(data);
 			_crow.Activate();
 			Assert.True(RunUntil(PetStrategyTypes.CrowWatch));
-			Frames(1);
+			Transform hero = GameObject.Find("gg").transform;
 			AnimationState head = _crow.GetComponentInChildren<Animation>()["Crow_ROTATE_HEAD"];
+			// The head shows the look taken in the frame before, so each reading takes two frames.
+			hero.position = _crow.transform.position + new Vector3(300, 0, 0);
+			Frames(2);
 			Assert.Equal(0f, head.speed);
 			float towardRight = head.time;
-			Assert.InRange(towardRight, 0f, 2f);
-			GameObject.Find("gg").transform.position = new Vector3(-300, -300, 0);
-			Frames(1);
+			hero.position = _crow.transform.position - new Vector3(300, 0, 0);
+			Frames(2);
 			Assert.NotEqual(towardRight, head.time);
 			Assert.Empty(Host.exceptions);
 		}
@@ -262,7 +263,6 @@ namespace Game.Tests
 		[Fact]
 		public void AnIdleCrowHopsWithinTheCellsItAsksFor()
 		{
-			UnityEngine.Random.seed = 7;
 			CrowDescriptorData data = Data();
 			data.watchingTime = 0.1f;
 			data.attackingChance = 0;

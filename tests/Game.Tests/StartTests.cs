@@ -9,7 +9,7 @@ namespace Game.Tests
 	/// <summary>
 	/// The start as a user runs it: the player opens the first scene and GameWorkflow runs its start-up.
 	/// </summary>
-	public class StartTests
+	public class StartTests : GameTest
 	{
 		public static string RunPlayer(string workingDirectory, string seconds = "2")
 		{
@@ -39,7 +39,6 @@ namespace Game.Tests
 		public void SavedProfileIsLoadedAndTheMainMenuShown()
 		{
 			string dir = AppContext.BaseDirectory;
-			Directory.CreateDirectory(Path.Combine(dir, "Data", "persistent", "profiles"));
 			PercistanceService.instance.CreateProfile("Tester");
 			Assert.True(File.Exists(Path.Combine(dir, "Data", "persistent", "profiles", "Tester.profile")));
 
