@@ -58,11 +58,14 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// Opens the first scene and plays a level of the first roof to its end of loading.
+		/// Opens the first scene and plays a level of the first roof to its end of loading; build, when given,
+		/// makes the level's scene.
 		/// </summary>
-		internal static GameWorkflow Level(LevelTypes level)
+		internal static GameWorkflow Level(LevelTypes level, Action build = null)
 		{
 			GameWorkflow workflow = Open();
+			if (build != null)
+				Host.RegisterScene(Program.LevelScene(level), build);
 			workflow.Play(RoofTypes.American_1, level);
 			Frames(5);
 			return workflow;

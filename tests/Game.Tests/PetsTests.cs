@@ -55,9 +55,9 @@ namespace Game.Tests
 		/// <summary>
 		/// The roof: a 40 x 40 field of 20-unit cells around the origin, the ticket manager, the hero
 		/// and a crow with the given tuning; plants adds the ripe plants. Started and run one frame, or,
-		/// given a level, only registered as its scene.
+		/// as a level, loaded by the workflow's Play.
 		/// </summary>
-		private void BuildRoof(CrowDescriptorData data, System.Action plants = null, string level = null)
+		private void BuildRoof(CrowDescriptorData data, System.Action plants = null, bool level = false)
 		{
 			GameService.instance.Reset();
 			GameService.pauseCounter = 0;
@@ -102,8 +102,8 @@ namespace Game.Tests
 					plants();
 				}
 			};
-			if (level != null) {
-				Host.RegisterScene(level, build);
+			if (level) {
+				FlowTests.Level(LevelTypes.Level_1, build);
 				return;
 			}
 			Host.LoadScene("Roof", build);
@@ -224,7 +224,6 @@ namespace Game.Tests
 		[Fact]
 		public void ALevelSendsItsCrowInAtEachEntrysTimeTheSecondAfterTheFirstIsScaredOff()
 		{
-			GameWorkflow workflow = FlowTests.Open();
 			CrowSettings first = new CrowSettings { descriptor = Data(), appearTimeInSeconds = 5f };
 			CrowSettings second = new CrowSettings { descriptor = Data(), appearTimeInSeconds = 3f, isRelativeTime = true, relativeSettingsIndex = 0 };
 			first.descriptor.watchingTime = 30f;
@@ -232,9 +231,7 @@ namespace Game.Tests
 				new GameObject("roof").AddComponent<RoofManager>();
 				_pets.crowSettings.Add(first);
 				_pets.crowSettings.Add(second);
-			}, Program.LevelScene(LevelTypes.Level_1));
-			workflow.Play(RoofTypes.American_1, LevelTypes.Level_1);
-			Frames(5);
+			}, true);
 
 			Assert.InRange(RunWhile(false), 5f, 5.1f);
 			Assert.Same(first.descriptor, _crow.data);

@@ -95,7 +95,7 @@ namespace Game.Tests
 		private Basket _basket;
 
 		/// <summary>Three sell lifts and a basket of three tomatoes in the hand.</summary>
-		private void Lifts(GameWorkflow workflow = null)
+		private void Lifts(bool level = false)
 		{
 			Roof(() =>
 			{
@@ -105,7 +105,7 @@ namespace Game.Tests
 				{
 					_lifts[i] = Target<ActionController>("lift." + i, new Vector3(100f * i, 200f), Sell, ToolTypes.Basket, ActionControllerTypes.Sell);
 				}
-			}, false, workflow);
+			}, false, level);
 			_basket.basketCapacity = 9;
 			Take(_basket);
 			_basket.AddProduct(FruitTypes.Tomato, 3);
@@ -139,7 +139,7 @@ namespace Game.Tests
 		[Fact]
 		public void OnceTheFirstQuestsDiaryIsClosedARightClickAbortsTheWholeQueue()
 		{
-			Lifts(FlowTests.Open());
+			Lifts(true);
 			var diary = Add<GuiDiaryManager>("diary");
 			diary.targetWindow = new GameObject("diary window").transform;
 			var ok = diary.targetWindow.gameObject.AddComponent<NGUIDiaryController>();

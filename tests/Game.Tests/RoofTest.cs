@@ -88,8 +88,8 @@ namespace Game.Tests
 		}
 
 		/// <summary>The level's managers and the character; build adds the test's objects (Awake runs after all).
-		/// A next level keeps the saved places. With a workflow the scene is the first level, loaded by its Play.</summary>
-		protected void Roof(Action build = null, bool nextLevel = false, GameWorkflow workflow = null)
+		/// A next level keeps the saved places. A level is the first one, loaded by the workflow's Play.</summary>
+		protected void Roof(Action build = null, bool nextLevel = false, bool level = false)
 		{
 			GameService.instance.Reset();
 			GameService.instance.mode = GameModes.Play;
@@ -162,14 +162,13 @@ namespace Game.Tests
 				_character.playerTipsTimeController = Child<TimeController>(player, "tips.timer");
 				if (build != null) build();
 			};
-			if (workflow == null)
-				Host.LoadScene("level.roof", scene);
+			if (level)
+				FlowTests.Level(LevelTypes.Level_1, scene);
 			else
 			{
-				Host.RegisterScene(Program.LevelScene(LevelTypes.Level_1), scene);
-				workflow.Play(RoofTypes.American_1, LevelTypes.Level_1);
+				Host.LoadScene("level.roof", scene);
+				Frames(2);
 			}
-			Frames(workflow == null ? 2 : 5);
 		}
 
 		protected static RoofProgressData RoofData { get { return GameService.instance.gameProgress.profile.profileProgress.roofProgress.progressData; } }
