@@ -58,7 +58,7 @@ namespace Game.Tests
 		/// A box prefab as the neighbour and lift boxes are: the quest item, its put-fruit and
 		/// put-container states on the box's own action controller, its slider and star.
 		/// </summary>
-		private static void BoxPrefab(string name)
+		internal static void BoxPrefab(string name)
 		{
 			Host.CreatePrefab(name, p =>
 			{

@@ -885,18 +885,7 @@ namespace Game.Tests
 				Set(tips, "_cachedTransform", null);
 				tips.swPrize = Filled<UIMoneyCrystalsSwitcher>(p);
 			});
-			Host.CreatePrefab("neighbor.quests.box.prefab", p =>
-			{
-				NeighborQuestItem item = Filled<NeighborQuestItem>(p);
-				item.timeRemind = new RemindDescriptor();
-				item.putFruitState = p.AddComponent<ConditionState>();
-				item.putCantainerState = p.AddComponent<ConditionState>();
-				item.putFruitState.actionController = p.AddComponent<NeighborBoxActionController>();
-				item.putFruitState.actionController.workingPlaces = new Vector3[0];
-				item.sliderCapacityController = p.AddComponent<SliderCapacityController>();
-				item.starMovementController = new GameObject("star").AddComponent<MovementController>();
-				item.starMovementController.transform.parent = p.transform;
-			});
+			QuestPrizesTests.BoxPrefab("neighbor.quests.box.prefab");
 			QuestDescriptorData order = Order(FruitTypes.Apple, 2);
 			order.prizes.Add(new Prize { prizeType = PrizeTypes.Currency, prizeCurrencyType = CurrencyTypes.Money, amount = 22 });
 			NeighborQuestRenderer renderer = null;
