@@ -24,7 +24,7 @@ public class HotkeysManager : MonoBehaviour
         {
             Service.GameService.instance.gameWorkflow.Exit();
         }
-        if(Input.GetKeyDown(KeyCode.Return) && UIFirstStartController.Instance != null)
+        if(Input.GetKeyDown(KeyCode.Return) && UIFirstStartController.Instance != null && UIFirstStartController.Instance.gameObject.activeInHierarchy)
             UIFirstStartController.Instance.OnCreate();
     }
     public void ExitDialogClosed()

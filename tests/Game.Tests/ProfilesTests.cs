@@ -361,11 +361,12 @@ namespace Game.Tests
 		{
 			Profiles();
 			GameWorkflow workflow = FlowTests.Open();
-			UIMainMenuController initScreen = FlowTests.MainMenu();
-			Set(workflow, "_goInitProfile", initScreen.gameObject);
-			FlowTests.Field<GameObject>(initScreen, "uiFirstStart").SetActiveRecursively(true);
-			Add<HotkeysManager>("hotkeys");
-			FlowTests.Field<UILabel>(initScreen, "uiLabelFirstStartName").text = "Mira";
+			UIMainMenuController menu = FlowTests.MainMenu();
+			GameObject initScreen = new GameObject("ui.init.profile.prefab(Clone)");
+			Set(workflow, "_goInitProfile", initScreen);
+			FlowTests.Field<GameObject>(menu, "uiFirstStart").SetActiveRecursively(true);
+			menu.gameObject.AddComponent<HotkeysManager>();
+			FlowTests.Field<UILabel>(menu, "uiLabelFirstStartName").text = "Mira";
 			FlowTests.Press(KeyCode.Return);
 			Assert.True(initScreen == null);
 			Current.profileProgress.progressData.moneyBox = 66;
