@@ -33,12 +33,14 @@ namespace UnityEngine
 		}
 
 		/// <summary>
-		/// The camera rendering now; nothing renders here, so null.
+		/// The camera rendering now, or else the last one that rendered (null before any has).
 		/// </summary>
 		public static Camera current
 		{
-			get { return null; }
+			get { return _current; }
 		}
+
+		internal static Camera _current;
 
 		#region Projection
 

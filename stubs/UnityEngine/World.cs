@@ -41,6 +41,7 @@ namespace UnityEngine
 			pendingLevel = null;
 			_pendingOperations.Clear();
 			_fixedAccumulator = 0f;
+			Camera._current = null;
 		}
 
 		#region Activation
@@ -335,7 +336,7 @@ namespace UnityEngine
 		#region Frame loop
 
 		/// <summary>
-		/// One frame: Input's Down/Up, FixedUpdate steps, Start, Update, due Invokes, coroutines, LateUpdate,
+		/// One frame: Input's Down/Up, FixedUpdate steps, Start, Update, due Invokes, coroutines, LateUpdate, OnPostRender on each camera,
 		/// end-of-frame coroutines, due Destroys, then a requested level load.
 		/// </summary>
 		internal static void Frame(float deltaTime)
@@ -358,6 +359,7 @@ namespace UnityEngine
 			_RunCoroutines(false);
 			_TickEngine(Time._deltaTime);
 			_CallStarted("LateUpdate");
+			_Render();
 			inEndOfFrame = true;
 			try {
 				_RunCoroutines(true);
@@ -369,6 +371,26 @@ namespace UnityEngine
 				string level = pendingLevel;
 				pendingLevel = null;
 				LoadNow(level, true);
+			}
+		}
+
+		/// <summary>
+		/// Each enabled camera renders (nothing is drawn here), then its object's scripts get OnPostRender,
+		/// Camera.current being that camera.
+		/// </summary>
+		private static void _Render()
+		{
+			foreach (Camera camera in FindObjects(typeof(Camera), false)) {
+				if (!camera._enabled || camera._destroyed) {
+					continue;
+				}
+				Camera._current = camera;
+				foreach (Component c in camera._gameObject._components.ToArray()) {
+					MonoBehaviour mb = c as MonoBehaviour;
+					if ((object)mb != null && mb._started && mb._enabled && !mb._destroyed) {
+						Messages.Send(mb, "OnPostRender", null, false, true);
+					}
+				}
 			}
 		}
 

@@ -64,6 +64,27 @@ namespace Game.Tests
 			return item;
 		}
 
+		/// <summary>A bench at (20, 20) that the pointer can drag over the grid.</summary>
+		private static GameObject Bench()
+		{
+			var bench = new GameObject("bench");
+			bench.transform.position = new Vector3(20f, 20f);
+			bench.AddComponent<MouseDispatcher>();
+			bench.AddComponent<SharedData>().lot = new Lot();
+			bench.AddComponent<DraggingController>();
+			bench.AddComponent<Dragable>();
+			Item(bench, RawGField.GameCellType.Decoration);
+			return bench;
+		}
+
+		/// <summary>Presses on go and drags it with the pointer over the world point to.</summary>
+		private static void Drag(GameObject go, Vector3 to)
+		{
+			UICamera.Deliver(go, "OnPress", true);
+			UICamera.Deliver(go, "OnDrag", Vector2.one);
+			Input.mousePosition = Camera.main.WorldToScreenPoint(to);
+		}
+
 		#endregion
 
 		#region Tips
@@ -627,18 +648,11 @@ namespace Game.Tests
 			Roof(() =>
 			{
 				grid = Grid();
-				(bench = new GameObject("bench")).transform.position = new Vector3(20f, 20f);
-				bench.AddComponent<MouseDispatcher>();
-				bench.AddComponent<SharedData>().lot = new Lot();
-				bench.AddComponent<DraggingController>();
-				bench.AddComponent<Dragable>();
-				Item(bench, RawGField.GameCellType.Decoration);
+				bench = Bench();
 			});
 			var cells = grid.gField.rawGFieldController.rawGField;
 			Assert.Equal(RawGField.GameCellType.Decoration, cells[1, 1]);
-			UICamera.Deliver(bench, "OnPress", true);
-			UICamera.Deliver(bench, "OnDrag", Vector2.one);
-			Input.mousePosition = Camera.main.WorldToScreenPoint(new Vector3(125f, 65f));
+			Drag(bench, new Vector3(125f, 65f));
 			Frames(2);
 			Assert.True(bench.GetComponent<SharedData>().dragging);
 			Assert.Equal(RawGField.GameCellType.Roof, cells[1, 1]);
@@ -647,6 +661,39 @@ namespace Game.Tests
 			UICamera.Deliver(bench, "OnPress", false);
 			Frames(1);
 			Assert.False(bench.GetComponent<SharedData>().dragging);
+		}
+
+		[Fact]
+		public void AfterEachFrameTheCameraDrawsTheGridAndTheTintsOfADraggedObject()
+		{
+			GFieldController grid = null;
+			GFieldRenderer overlay = null;
+			GameObject bench = null;
+			Roof(() =>
+			{
+				grid = Grid();
+				Set(grid, "_drawGrid", true);
+				Set(grid, "_drawArea", true);
+				overlay = GameObject.Find("camera").AddComponent<GFieldRenderer>();
+				overlay.gridMaterial = new Material((Shader)null);
+				bench = Bench();
+			});
+			Assert.Same(grid.gField, FlowTests.Field<GField>(overlay, "_cachedField"));
+			// The border's four lines, then 9 inner column lines and 4 inner row lines, in screen points.
+			var lines = FlowTests.Field<List<Vector3>>(overlay, "_gridVertex");
+			Assert.Equal(2 * (4 + 9 + 4), lines.Count);
+			Vector3 leftTop = Camera.main.WorldToScreenPoint(new Vector3(0f, 100f)), rightBottom = Camera.main.WorldToScreenPoint(new Vector3(200f, 0f));
+			Assert.Equal(new[] { leftTop, new Vector3(rightBottom.x, leftTop.y), new Vector3(rightBottom.x, leftTop.y), rightBottom }, lines.Take(4));
+			Assert.Equal(new[] { leftTop + new Vector3((rightBottom.x - leftTop.x) / 10f, 0f), new Vector3(leftTop.x, rightBottom.y) + new Vector3((rightBottom.x - leftTop.x) / 10f, 0f) }, lines.Skip(8).Take(2));
+
+			Drag(bench, new Vector3(125f, 65f));
+			overlay.enabled = false;
+			Frames(1);
+			var tints = FlowTests.Field<Dictionary<Color, List<Vector3>>>(overlay, "_quads");
+			Assert.Equal(4 * bench.GetComponent<GFieldItem>().allowedCells.Count, tints[new Color(0, 255, 0, 0.6f)].Count);
+			overlay.enabled = true;
+			Frames(1);
+			Assert.Empty(tints);
 		}
 
 		[Fact]
