@@ -295,11 +295,16 @@ namespace UnityEngine
 				if (go._destroyed || !go.activeInHierarchy) {
 					continue;
 				}
-				foreach (Component c in go._components.ToArray()) {
-					MonoBehaviour mb = c as MonoBehaviour;
-					if ((object)mb != null && mb._started && mb._enabled && !mb._destroyed && go.activeInHierarchy) {
-						Messages.Send(mb, message, null, false, true);
-					}
+				_SendStarted(go, message);
+			}
+		}
+
+		private static void _SendStarted(GameObject go, string message)
+		{
+			foreach (Component c in go._components.ToArray()) {
+				MonoBehaviour mb = c as MonoBehaviour;
+				if ((object)mb != null && mb._started && mb._enabled && !mb._destroyed && go.activeInHierarchy) {
+					Messages.Send(mb, message, null, false, true);
 				}
 			}
 		}
@@ -385,12 +390,7 @@ namespace UnityEngine
 					continue;
 				}
 				Camera._current = camera;
-				foreach (Component c in camera._gameObject._components.ToArray()) {
-					MonoBehaviour mb = c as MonoBehaviour;
-					if ((object)mb != null && mb._started && mb._enabled && !mb._destroyed) {
-						Messages.Send(mb, "OnPostRender", null, false, true);
-					}
-				}
+				_SendStarted(camera._gameObject, "OnPostRender");
 			}
 		}
 
