@@ -321,20 +321,25 @@ public class AbstractState : StateDispatcher, IStateManager, IState {
         if (effectType == EffectTypes.Watering) {
             repeatedLoop = true;
         }
-        if (GameService.instance.effectManager.GetEffect(effectType, parent, repeatedLoop, out _effect)) {
+        Effect effect;
+        if (GameService.instance.effectManager.GetEffect(effectType, parent, repeatedLoop, out effect)) {
             if (effectType == EffectTypes.Watering) {
                 // Cancels the parent's scale so watering keeps its authored size, e.g. under a 2x
                 // parent local scale becomes 0.5.
-                _effect.go.transform.localScale = new Vector3(1f / _effect.go.transform.lossyScale.x, 1f / _effect.go.transform.lossyScale.y, 1f / _effect.go.transform.lossyScale.z);
+                effect.go.transform.localScale = new Vector3(1f / effect.go.transform.lossyScale.x, 1f / effect.go.transform.lossyScale.y, 1f / effect.go.transform.lossyScale.z);
             }
-            if (_effect.effectDescriptor.loop) {
+            if (effect.effectDescriptor.loop) {
+                if (_effect != null) {
+                    _effect.Stop();
+                    GameService.instance.effectManager.ReleaseEffect(_effect);
+                }
+                _effect = effect;
                 _effect.Start();
             } else {
                 if (duration != -1f) {
-                    _effect.duration = duration;
+                    effect.duration = duration;
                 }
-                GameService.instance.effectManager.PlayControlledEffect(_effect);
-                _effect = null;
+                GameService.instance.effectManager.PlayControlledEffect(effect);
             }
         }
     }
