@@ -217,9 +217,9 @@ public class ActionController : EventDispatcher
 			
 			// Release counts as a tap only for the left button, with no drag and a move under
 			// _delta world units (10 by default, measured in 2D). Only then does the multiaction
-			// run. It is reset on every release either way. sharedData is read here without a null
-			// check.
-			if (!sharedData.dragging && (mBtnIndex == 0) && (Vector3.Distance(_startPosition.ToVector2(), position.ToVector2()) < _delta))
+			// run. It is reset on every release either way. Without sharedData, no drag is
+			// assumed.
+			if ((sharedData == null || !sharedData.dragging) && (mBtnIndex == 0) && (Vector3.Distance(_startPosition.ToVector2(), position.ToVector2()) < _delta))
 			{
 				_multiactionController.EndMultiaction();
 			}
