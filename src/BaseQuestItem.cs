@@ -122,6 +122,7 @@ public class BaseQuestItem : QuestItem
 		}
 		else
 		{
+			diaryController = NGUIDiaryController.Instance;
 			_AddTask(tableTasks.gameObject.transform, quest, 1);
 		}
 	}
