@@ -78,7 +78,7 @@ public class BriefController : MonoBehaviour
 	{
 		// A click skips to the first stop after the current time; past the last one, the whole
 		// brief step is skipped.
-		for (int i = 0; i < steps.Length; ++i)
+		for (int i = 0; steps != null && i < steps.Length; ++i)
 		{
 			if (this.animation[this.animation.clip.name].time < steps[i])
 			{
