@@ -67,6 +67,8 @@ public class ChainDescriptor : ISerializable {
     private const string BOOL_COMPLETED      = "_completed";
     private const string INT32_COMPLETED_INDEX   = "_completedIndex";
     private const string INT32_COMPLETED_COUNTER        = "_completedCounter";
+    private const string ARRAY_CHAIN_ELEMENTS    = "_chainElements";
+    private const string ENUM_CHAIN_TYPE         = "_chainType";
 
 	public ElementDescriptor[] chainElements;
 	public ChainType chainType;
@@ -83,11 +85,29 @@ public class ChainDescriptor : ISerializable {
     public int completedCounter { get { return _completedCounter; } set { _completedCounter = value; } }
 	private int _completedCounter = 0;
 
+	public ChainDescriptor() {
+	}
+
 	/// <summary>
-	/// Only the completed flag is written; the index and the counter are not saved.
+	/// Deserialization constructor.
+	/// </summary>
+	protected ChainDescriptor(SerializationInfo info, StreamingContext context) {
+		chainElements = (ElementDescriptor[])info.GetValue(ARRAY_CHAIN_ELEMENTS, typeof(ElementDescriptor[]));
+		chainType = (ChainType)info.GetValue(ENUM_CHAIN_TYPE, typeof(ChainType));
+		_completed = info.GetBoolean(BOOL_COMPLETED);
+		_completedIndex = info.GetInt32(INT32_COMPLETED_INDEX);
+		_completedCounter = info.GetInt32(INT32_COMPLETED_COUNTER);
+	}
+
+	/// <summary>
+	/// Writes the elements, the chain type, the completed flag, the index and the counter.
 	/// </summary>
 	public void GetObjectData(SerializationInfo info, StreamingContext context)	{
+		info.AddValue(ARRAY_CHAIN_ELEMENTS, chainElements, typeof(ElementDescriptor[]));
+		info.AddValue(ENUM_CHAIN_TYPE, chainType, typeof(ChainType));
 		info.AddValue(BOOL_COMPLETED, _completed);
+		info.AddValue(INT32_COMPLETED_INDEX, _completedIndex);
+		info.AddValue(INT32_COMPLETED_COUNTER, _completedCounter);
 	}
 
 	public void Reset(){
