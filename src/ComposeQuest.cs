@@ -58,6 +58,7 @@ public class ComposeQuest : BaseQuest
     {
         base.Start();
         _childCompletedCounter = 0;
+        _childTimeoutCounter = 0;
         _childStartedCounter = 0;
         foreach (var cq in _cachedChildQuests)
         {
