@@ -254,7 +254,7 @@ public class ComposeState : AbstractState {
 
     /// <summary>
     /// Takes its next state from the child that finished last. Conjunction compares against
-    /// _states.Length - 1 because of the self entry.
+    /// the number of turned-on children.
     /// </summary>
     private void ComposeStateflowFinishedHandler(AbstractState lastState){
         _completedStates += 1;
@@ -270,7 +270,7 @@ public class ComposeState : AbstractState {
                 // switched off.
                 state.Resume();
             }
-        } else if (composeType == ComposeType.Conjunction && _completedStates == _states.Length - 1){
+        } else if (composeType == ComposeType.Conjunction && _completedStates >= _TurnedOnSubStateCount()){
             _done = true;
 
             foreach (AbstractState state in _states){
@@ -279,6 +279,17 @@ public class ComposeState : AbstractState {
         }
     }
     
+    private int _TurnedOnSubStateCount(){
+        int count = 0;
+        foreach (AbstractState state in _states){
+            if (state != this && state.turnedOn){
+                count++;
+            }
+        }
+
+        return count;
+    }
+
     protected override void _Start() {
         base._Start();
         if (_states == null){
