@@ -51,7 +51,7 @@ public class CrowSkinController : MonoBehaviour {
 		defaultWatchRotation = animationController.transform.rotation.eulerAngles;
 		// Yaw of the target relative to the body, shifted by 180 and wrapped into 0..360. Example:
 		// target yaw 90, body yaw 0 gives 90 - 0 - 180 = -90, which wraps to 270.
-		float angle = ClampAngle(targetedWatchRotation.y - defaultWatchRotation.y - 180f);
+		float angle = ClampAngle(Mathf.Repeat(targetedWatchRotation.y - defaultWatchRotation.y - 180f, 360f));
 		float frame = GetAnimationFrame(angle);
 		animationController.Play(rotateAnimationName);
 		// The clip is restarted every frame and then pinned to the computed time. Speed 0 keeps it
