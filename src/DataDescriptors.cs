@@ -26,8 +26,8 @@ public class ProductSellDescriptor
 
         hasComponents = descriptor.hasComponents;
         // The components array is duplicated so the copy can be changed independently; a null
-        // source array throws here.
-        components = new List<Service.FruitTypes>(descriptor.components).ToArray();
+        // source array stays null.
+        components = descriptor.components != null ? new List<Service.FruitTypes>(descriptor.components).ToArray() : null;
 
         price = descriptor.price;
 
