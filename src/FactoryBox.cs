@@ -90,7 +90,7 @@ public class FactoryBox
 			count = totalFruitCount;	
 			return 0;
 		} else {
-			_count = capacity;
+			count = capacity;
 			return overload;
 		}
 	}
