@@ -27,5 +27,5 @@ public class FactoryModel
     /// Copies requiredFruits into the runtime list; edits via required leave the serialized list
     /// untouched.
     /// </summary>
-    public void ResetRequired() { _requiredFruits.AddRange(requiredFruits); }
+    public void ResetRequired() { _requiredFruits.Clear(); _requiredFruits.AddRange(requiredFruits); }
 }
