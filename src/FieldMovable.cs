@@ -180,7 +180,7 @@ public class FieldMovable : Movable
                 debugVec = realPos;
                 srcPaddingIndex = i;
             }
-            else if (dst < dstDist)
+            if (dst < dstDist)
             {
                 dstDist = dst;
                 dstPaddingIndex = i;
