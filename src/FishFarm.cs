@@ -28,7 +28,7 @@ public class FishFarm : Factory
         foreach (FactoryBox box in model.factoryBoxes)
         {
             ge.components[0].count += box.capacity;
-            basket.AddProduct(FruitTypes.Fish, basket.capacity);
+            basket.AddProduct(FruitTypes.Fish, box.capacity);
             box.Reset();
         }
 
