@@ -7,7 +7,8 @@ class FromToCounterEffectForBalanse : FromToCounterEffect
   {
     // The goal suffix is added after the base text, both on each step and on the final value.
     bool ret = base.Stop();
-    labelTarget.text += goal;
+    if (!labelTarget.text.EndsWith(goal))
+      labelTarget.text += goal;
     return ret;
   }
 
