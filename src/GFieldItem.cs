@@ -285,6 +285,9 @@ public class GFieldItem : BaseBehaviour
 		_previousPosition = pos;
 
 		_UpdateTemplates(templateHeight, templateWidth, true);
+		if (GFieldService.instance.gFieldController == null) {
+			return;
+		}
 		outOfGField = !(GFieldService.instance.gFieldController.SetGFieldItem(this));
 		if (sharedData != null) {
 			sharedData.gFieldItem = this;
@@ -477,9 +480,10 @@ public class GFieldItem : BaseBehaviour
 		}
 
 		set {
-			// The mask is rebuilt with the new width before _templateWidth is assigned. That
+			// The mask is rebuilt with the new width after _templateWidth is assigned. That
 			// rebuild resets every mask cell to true.
 			if (_templateMask == null || _templateWidth != value) {
+				_templateWidth = value;
 				_UpdateTemplates(_templateHeight, value, false);
 			}
 			_templateWidth = value;
@@ -496,6 +500,7 @@ public class GFieldItem : BaseBehaviour
 
 		set {
 			if (_templateMask == null || _templateHeight != value) {
+				_templateHeight = value;
 				_UpdateTemplates(value, _templateWidth, false);
 			}
 			_templateHeight = value;
