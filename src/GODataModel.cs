@@ -44,7 +44,12 @@ public class GODataModel : MonoBehaviour
     public float timeScale
     {
         get { return _timeScale; }
-        set { _timeScale = value; }
+        set
+        {
+            float oldValue = _timeScale;
+            _timeScale = value;
+            this._DispatchEvent(this._onTimeScaleChanged, new object[] { this, oldValue, value }, "GODataModel.TimeScaleChangedHandler");
+        }
     }
 
     public void SetValue(int key, object value)
