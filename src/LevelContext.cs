@@ -187,7 +187,9 @@ public class LevelContext : MonoBehaviour
                 if ( item == toCheckItem ) { continue; }
                 if ( item.gameObject.transform.parent == toCheckItem.gameObject.transform ) {
                     item.model.parentUid = toCheckItem.model.uid;
-                    toCheckItem.model.AddChild( item.model.uid );
+                    if ( toCheckItem.model.childrenUid == null || !toCheckItem.model.childrenUid.Contains( item.model.uid ) ) {
+                        toCheckItem.model.AddChild( item.model.uid );
+                    }
                     break;
                 }
             }
