@@ -68,7 +68,8 @@ public class MeshController : MonoBehaviour
       _vertices.Add(vertex.position - transform.position);
       // Each mirror vertex move only sets a flag, so the mesh is rebuilt at most once per frame in
       // LateUpdate.
-      mv.mirrorVertex.onUpdatePosition += OnUpdateVertexPosition;
+      if (mv.mirrorVertex != null)
+        mv.mirrorVertex.onUpdatePosition += OnUpdateVertexPosition;
     }
   }
 
