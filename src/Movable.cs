@@ -101,7 +101,7 @@ public class Movable : BaseBehaviour
 
     protected virtual void _TargetChangedHandler(Vector3 target)
     {
-        target.z = target.y;
+        target.z = target.y + depth;
         _target.z = _target.y + depth;
         // Updates resume on every call. The path is recomputed only in an allowed game mode and
         // for a different target.
