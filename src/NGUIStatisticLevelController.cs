@@ -73,12 +73,12 @@ public class NGUIStatisticLevelController : MonoBehaviour
 		title.text = reaction[starsCount].phrase;
 		girl.spriteName = reaction[starsCount].girlSprite;
 		dad.spriteName = reaction[starsCount].dadSprite;
-		// Hides star sprites from the last down to index starsCount; with 2 stars out of 3 only
-		// the third is hidden.
-		for(int i = starsSprite.Length-1; i >= starsCount; --i)
+		// Hides star sprites from the last down to index starsCount and shows the rest; with 2
+		// stars out of 3 only the third is hidden.
+		for(int i = starsSprite.Length-1; i >= 0; --i)
 		{
-			starsSprite[i].enabled = false;
-			starsSprite[i].gameObject.SetActiveRecursively(false);
+			starsSprite[i].enabled = i < starsCount;
+			starsSprite[i].gameObject.SetActiveRecursively(i < starsCount);
 		}
 		
 		// Continuing to the next level needs at least one star.
