@@ -36,13 +36,13 @@ public class NeighborBoxActionController : ActionController
 		atlas = null;
 		spriteName = null;
 
-		if(Service.GameService.instance.fruitSettingsManager != null)
+		if(quest != null && Service.GameService.instance.fruitSettingsManager != null)
 		{
-			// This path assumes quest is set and has at least one component.
+			// This path requires a quest; the first component is used only when one exists.
 			if(quest.data.productType == Service.ProductTypes.SimpleFruit)
 			{
 				var comps = (quest.data.randomQuest) ? quest.data.randomQuestProductComponents : quest.data.productComponents;
-				var settings = Service.GameService.instance.fruitSettingsManager.GetSettings(comps[0].componentType);
+				var settings = (comps != null && comps.Length > 0) ? Service.GameService.instance.fruitSettingsManager.GetSettings(comps[0].componentType) : null;
 				if(settings != null)
 				{
 					atlas = settings.recipeSettings.atlas;
