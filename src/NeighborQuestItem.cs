@@ -77,10 +77,6 @@ public partial class NeighborQuestItem : QuestItem
                 
                 checkboxStar.isChecked = true;
             }
-            else
-            {
-                checkboxStar.isChecked = false;
-            }
         }
         else
         {
