@@ -63,8 +63,8 @@ public class NeighborQuestRenderer : QuestRenderer
     private string _currentAnimationName;
     private bool _renderProduct = false;
     /// <summary>
-    /// Built lazily from _startedQuests on first read and then kept; later starts are not added to
-    /// it, only closes remove from it.
+    /// Built lazily from _startedQuests on first read and then kept; later starts add to it and
+    /// closes remove from it.
     /// </summary>
     private List<BaseQuest> _cachedActionQuests = null;
 
@@ -202,6 +202,11 @@ public class NeighborQuestRenderer : QuestRenderer
 		++_questCounter;
 		
 		_startedQuests.Add(quest.uid, quest);
+
+        if (_cachedActionQuests != null && quest.data.questType == QuestTypes.Action)
+        {
+            _cachedActionQuests.Add(quest);
+        }
 
         NextStart();
 
@@ -475,9 +480,9 @@ public class NeighborQuestRenderer : QuestRenderer
             if (spriteProduct != null)
             {
                 AnimationState productAnimationState = spriteProduct.animation[spriteProduct.animation.clip.name];
-                // Scales the product animation speed by clip fps over product frame rate; e.g. a
-                // 24 fps clip over a 12 fps product doubles the speed.
-                productAnimationState.speed *= clip.fps / productAnimationState.clip.frameRate;
+                // Sets the product animation speed to clip fps over product frame rate; e.g. a
+                // 24 fps clip over a 12 fps product plays at double speed.
+                productAnimationState.speed = clip.fps / productAnimationState.clip.frameRate;
                 spriteProduct.animation.Play();
             }
         }
