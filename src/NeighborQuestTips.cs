@@ -25,6 +25,10 @@ public class NeighborQuestTips : GOTips
 		{
 			// Any model that is not a NeighborQuestDataModel becomes null here, and Init then
 			// fails when it reads _model.questItem.
+			if (_model != null)
+			{
+				_model.questItem.quest.onDataUpdated -= DataUpdateHandler;
+			}
 			_model = value as NeighborQuestDataModel;
 			Init();
 		}
@@ -91,6 +95,7 @@ public class NeighborQuestTips : GOTips
 		}
 		
 		// ----------------------------------
+		quest.onDataUpdated -= DataUpdateHandler;
 		quest.onDataUpdated += DataUpdateHandler;
 	}
 	// ------------------------------------------------------------------------------------ //
