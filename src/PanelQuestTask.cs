@@ -96,6 +96,7 @@ public class PanelQuestTask : QuestTask {
     }
 
 	public override void Init(BaseQuest quest, int taskIndex){
+		_Handlers(false);
 		this._quest = quest;
         _quest.view = cachedTransform;
 		
@@ -129,10 +130,6 @@ public class PanelQuestTask : QuestTask {
 				glintTimeController.StartTimer(0, glintIntervalInSeconds);
 				
 				checkboxStar.isChecked = true;
-			}
-			else
-            {
-				checkboxStar.isChecked = false;
 			}
 		}
 		else
