@@ -46,6 +46,8 @@ public static class ProfileManager
 		var hashSerialize = PlayerPrefs.GetString( NICKNAMES_PROFILE );
 		var list = (Hashtable)MiniJSON.JsonDecode(PlayerPrefs.GetString( NICKNAMES_PROFILE ));
 		var back = new List<string>();
+		if( list == null )
+			return back;
 		// Order follows the decoded Hashtable enumeration, which need not match the saved
 		// positions.
 		foreach(DictionaryEntry entry in list)
