@@ -790,6 +790,10 @@ public class QuestCustomer : EventDispatcher
 	private void OnTimeoutQuest(BaseQuest quest)
 	{
 		this._timeoutQuestsCounter++;
+		if (_completedQuestsCounter + _timeoutQuestsCounter + _inboxTimeoutQuestsCounter == questSettings.Length)
+		{
+		    this._DispatchEvent(this._onQuestsFailed, null, "QuestCustomer.OnQuestsFailed");
+		}
 	}
 
 	private void OnTimeoutInboxQuest(BaseQuest quest)
