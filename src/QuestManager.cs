@@ -252,6 +252,7 @@ public class QuestManager : EventDispatcher, IServiceStageInit {
 			return false;
 		
 		// Handlers are attached before Start so callbacks raised during Start are caught.
+		_Handlers(quest,false);
 		_Handlers(quest,true);
 		quest.Start();		
 		eventDispatcher.FireEvent(QuestEventTypes.StartQuest, quest);	
