@@ -79,12 +79,13 @@ public class QuestTask : MonoBehaviour
 
 	public virtual void Init(BaseQuest quest, int taskIndex)
 	{
+		// Detaches from the previous quest first, so the add below always runs, even if Init is
+		// called again.
+		_Handlers(false);
 		_quest = quest;
 		// Registers this row as the quest's view.
 		_quest.view = base.transform;
 		_index = taskIndex;
-		// Clears the flag first so the add below always runs, even if Init is called again.
-		_Handlers(false);
 		_Handlers(true);
 		if (labelDescription != null)
 		{
@@ -110,12 +111,18 @@ public class QuestTask : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Unlike Init, the statistic and description labels are used here without null checks.
+	/// Like Init, the statistic and description labels are used here only when present.
 	/// </summary>
 	public void Show(bool isShow)
 	{
-		labelStatistic.enabled = isShow;
-		labelDescription.enabled = isShow;
+		if (labelStatistic != null)
+		{
+			labelStatistic.enabled = isShow;
+		}
+		if (labelDescription != null)
+		{
+			labelDescription.enabled = isShow;
+		}
 		if (checkboxComplete != null)
 		{
 			checkboxComplete.enabled = isShow;
