@@ -8,7 +8,8 @@ public class FactoryProductSlotViewSettings {
 	public UISprite spriteIcon;
 }
 /// <summary>
-/// Shows one product from a recipe. With no recipe it is free and hidden. When held it is not free.
+/// Shows one product from a recipe. With no recipe it is free and hidden, even while held for a
+/// running recipe. With a recipe it is free only when not held.
 /// </summary>
 public class FactoryProductSlot : ActionController {
     //~public variables
@@ -104,6 +105,11 @@ public class FactoryProductSlot : ActionController {
         }
     }
     private void _UpdateView() {
+        if (_effect != null) {
+            _effect.Stop();
+            GameService.instance.effectManager.ReleaseEffect(_effect);
+            _effect = null;
+        }
         if (_recipe == null) {
             viewSettings.spriteIcon.enabled = false;
             mouseDispatcher.enabled = false;
@@ -115,7 +121,7 @@ public class FactoryProductSlot : ActionController {
 
             //~ start pulse effect
             EffectManager effectManager = GameService.instance.effectManager;
-            // The glow starts on every refresh with a recipe. AfterApply stops it.
+            // The glow starts on every refresh with a recipe. AfterApply or the next refresh stops it.
             if (effectManager.GetEffect(EffectTypes.SelectionGlow, cachedTransform.position, out _effect))
                 effectManager.PlayEffect(_effect);
         }
@@ -182,8 +188,9 @@ public class FactoryProductsRenderer : MonoBehaviour {
 		outSlot	= null;
 		if (_freeSlots <= 0)
 			return false;
+		// A held slot waits for its running recipe's product, so it is not handed out again.
 		foreach (FactoryProductSlot fps in slots) {
-			if (fps.free) {
+			if (!fps.hold) {
 				outSlot				= fps;
 				fps.hold			= true;
 				_freeSlots--;
@@ -333,9 +340,9 @@ public class RecipeFactorySlot {
 			count				= tmp;
 			return 0;
 		}
-		// On overflow the backing field is set directly, so no Count event fires. Only the Fruit
-		// event does.
-		_count					= capacity;
+		// On overflow the count is set to capacity, which fires the Count event after the Fruit
+		// event.
+		count					= capacity;
 		return remainingFruitCount;
 	}
 
