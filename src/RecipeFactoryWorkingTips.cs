@@ -73,7 +73,7 @@ public class RecipeFactoryWorkingTips : GOTips
 		Transform labelWork = transform.FindChild("label.title").transform;
 		// Places the title 25 units below the background's top edge, then the recipe label 15
 		// below the title.
-		labelWork.Translate(0, spriteBackground.transform.localScale.y / 2 - 25 - labelWork.localPosition.y, 0);
-		labelRecipeTitle.transform.Translate(0, labelWork.localPosition.y - 15 - labelRecipeTitle.transform.localPosition.y, 0);
+		labelWork.localPosition += new Vector3(0, spriteBackground.transform.localScale.y / 2 - 25 - labelWork.localPosition.y, 0);
+		labelRecipeTitle.transform.localPosition += new Vector3(0, labelWork.localPosition.y - 15 - labelRecipeTitle.transform.localPosition.y, 0);
 	}
 }
