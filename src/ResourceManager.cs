@@ -81,6 +81,7 @@ public class ResourceDescriptor
 			try
 			{
 			_prefabLink = Resources.Load(_prefabName);
+			_error = _prefabLink == null;
 			}
 			catch (Exception) 
 			{
