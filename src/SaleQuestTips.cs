@@ -25,6 +25,7 @@ public class SaleQuestTips : GOTips
 		}
 		set
 		{
+			_RemoveHandlers();
 			_model = value as SaleQuestDataModel;
 			Init();
 		}
