@@ -155,6 +155,12 @@ namespace Service
                         descriptor.isSeed = true;
                         break;
                     }
+
+                case ToolTypes.Soil:
+                    {
+                        descriptor.isSoil = true;
+                        break;
+                    }
             }
 
             return descriptor;
