@@ -127,8 +127,8 @@ namespace Service
 		private void _UpdateSavableParent() {
 			GameObject tmpGo;
 			foreach (Savable tmpSavable in _savablesRepo.Values) {
-				tmpGo = (tmpSavable.gameObject.transform.parent as Component).gameObject;
-				if (_goSavablesRepo.ContainsKey(tmpGo)) {
+				tmpGo = tmpSavable.gameObject.transform.parent != null ? tmpSavable.gameObject.transform.parent.gameObject : null;
+				if (tmpGo != null && _goSavablesRepo.ContainsKey(tmpGo)) {
 					tmpSavable.parent = _goSavablesRepo[tmpGo].uid;
 				}
 				else {
