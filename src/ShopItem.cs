@@ -50,21 +50,23 @@ public class ShopItem : BaseBehaviour
 
 	private Color _baseColorTitle = Color.white;
 
+	private bool _baseColorTitleCaptured;
+
 	private string _baseIconSpriteName;
 
 	private string _baseBackgroundSpriteName;
 
 	/// <summary>
-	/// Lazily captures the title's colour on first read; a title whose own colour is white is
-	/// re-read on every access, since white doubles as the "not yet captured" marker.
+	/// Lazily captures the title's colour on first read.
 	/// </summary>
 	public Color baseColorTitle
 	{
 		get
 		{
-			if (this._baseColorTitle == Color.white)
+			if (!this._baseColorTitleCaptured)
 			{
 				this._baseColorTitle = this.title.color;
+				this._baseColorTitleCaptured = true;
 			}
 			return this._baseColorTitle;
 		}
@@ -372,8 +374,8 @@ public class ShopItem : BaseBehaviour
 	}
 
 	/// <summary>
-	/// Skipped when the unlock currency equals the buy currency, because _AddHandlers already
-	/// listens to that currency and a second listener would be added.
+	/// Skipped when the unlock currency equals the buy currency while _AddHandlers already
+	/// listens to that currency, because a second listener would be added.
 	/// </summary>
 	private void _AddLockedHandlers()
 	{
@@ -381,7 +383,7 @@ public class ShopItem : BaseBehaviour
 		{
 			return;
 		}
-		if (this.model.currency == this.model.productBuyDescriptor.unlockCurrency)
+		if (this.model.currency == this.model.productBuyDescriptor.unlockCurrency && this._handlersWereAdded)
 		{
 			return;
 		}
@@ -395,7 +397,7 @@ public class ShopItem : BaseBehaviour
 		{
 			return;
 		}
-		if (this.model.currency == this.model.productBuyDescriptor.unlockCurrency)
+		if (this.model.currency == this.model.productBuyDescriptor.unlockCurrency && this._handlersWereAdded)
 		{
 			return;
 		}
@@ -612,13 +614,15 @@ public class ShopItem : BaseBehaviour
 	}
 
 	/// <summary>
-	/// Unsubscribes from the lot and the click dispatcher so a destroyed item is not called back.
+	/// Unsubscribes from the lot, the currency listeners and the click dispatcher so a destroyed item is not called back.
 	/// </summary>
 	protected override void _OnDestroy()
 	{
 		if (this._shopLot != null)
 		{
 			this._shopLot.onDataUpdate -= this.OnDataUpdate;
+			this._RemoveHandlers();
+			this._RemoveLockedHandlers();
 		}
 		if (this._mouseDispatcher != null)
 		{
