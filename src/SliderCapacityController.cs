@@ -106,7 +106,7 @@ public class SliderCapacityController : MonoBehaviour
 		int index1 = v/maxCapacityPerSlider;
 		int index2 = v%maxCapacityPerSlider;
 
-		for(int i = 0; i < index1; i++)
+		for(int i = 0; i < index1 && i < sliders.Length; i++)
 		{
 			_SetValue(i, maxCapacityPerSlider);	
 		}
@@ -156,6 +156,7 @@ public class SliderCapacityController : MonoBehaviour
 	{
 		SliderData sliderData = sliders[index];
 		// Converts units to the 0..1 slider range: 3 units on a 6-step slider gives 3/5 = 0.6.
-		sliders[index].slider.sliderValue = System.Convert.ToSingle(indexValue)/(sliderData.slider.numberOfSteps - 1);
+		int steps = sliderData.slider.numberOfSteps - 1;
+		sliders[index].slider.sliderValue = steps > 0 ? System.Convert.ToSingle(indexValue)/steps : 0f;
 	}
 }
