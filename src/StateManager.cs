@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Service;
 
 /// <summary>
@@ -270,9 +271,15 @@ public class StateManager : StateDispatcher
         }
         var ripeTime = _cachedRipeTimeState.durationTime;
         var nextState = _cachedRipeTimeState.nextState;
+        var visitedStates = new HashSet<AbstractState> { currentState, _cachedRipeTimeState };
 
         while (nextState != null && nextState.extraStateType != ExtraStateTypes.RipeFruitReadyState)
         {
+            if (!visitedStates.Add(nextState))
+            {
+                return -1f;
+            }
+
             if (nextState.stateType == StateTypes.TimeState)
             {
                 ripeTime += (nextState as TimeState).durationTime;
