@@ -70,8 +70,6 @@ public class TK2DAnimationController : AnimationController
         if (segment > 7)
             segment -= 8;
 
-        // Saved with the scene and replayed by index when a paused scene is loaded.
-        _lastAnimationIndex = segment;
         PlayAnimation((segment * 45).ToString(), loop, speed);
     }
 
@@ -99,6 +97,9 @@ public class TK2DAnimationController : AnimationController
 
         if(_animation == null)
             return -1;
+
+        // Saved with the scene and replayed by index when a paused scene is loaded.
+        _lastAnimationIndex = index;
 
         // Asking for the clip that is already running does not restart it.
         if (_lastAnimationName.Equals(name) && _sprite.isPlaying())
@@ -154,6 +155,11 @@ public class TK2DAnimationController : AnimationController
 
 		if (animation.played == true)
 			return;
+
+		if (_currentComposeAnimation != null && _currentComposeAnimation != animation)
+		{
+			StopComposeAnimation();
+		}
 
 		_currentComposeAnimation = animation;
 
@@ -244,7 +250,7 @@ public class TK2DAnimationController : AnimationController
         if (_currentComposeAnimation == null)
             return;
 
-		if (_currentComposeAnimation.isPlaying == false)
+		if (_currentComposeAnimation.isPlaying == false && _currentComposeAnimation.isPaused == false)
             return;
 
 		foreach(ParticleSystem system in _currentComposeAnimation.particleSystems)
@@ -338,6 +344,7 @@ public class TK2DAnimationController : AnimationController
 		{
 			// Re-simulates each paused system at its current time before it continues.
 			system.Simulate(system.time);
+			system.Play();
 		}
 		foreach(Animation anims in _currentComposeAnimation.animations)
 		{
