@@ -513,7 +513,7 @@ public class TaskController: MovementController, IServiceStageInit {
 			t.Resolve();
 		}
 		_currentTask = mementoComponent.GetFieldValue<ActionTask>(CURRENT_TASK);
-		_currentTask.Resolve();
+		if (_currentTask != null) _currentTask.Resolve();
 		_countWorking = mementoComponent.GetFieldValue<int>(INT32_COUNT_WORKING);
 		
 		Vector3[] iconChecksPosition = _MementoComponentToVectors3(mementoComponent, ARRAY_ICON_CHECK_POSITION);
