@@ -214,9 +214,8 @@ public class TicketManager : EventDispatcher {
     {
         if(ticket.type == TicketTypes.RepinFruitReady)
         {
-            // Uses the field, not the property. The cache must already exist, which OpenTicket and
-            // GetTicketByPriority ensure.
-            this._unholdedTickets.Remove(ticket.uid);
+            // Uses the property, so the cache is built first if it does not exist yet.
+            this.unholdedTickets.Remove(ticket.uid);
         }
 
         this._DispatchEvent(this._onHoldTicket, new object[] { ticket }, "EnemyManager.HoldTicket");
@@ -239,8 +238,9 @@ public class TicketManager : EventDispatcher {
         base._OnLoadScene(mementoComponent);
 
         this._lastUid = mementoComponent.GetFieldValue<int>(INT32_LAST_UID);
-        // The cache is not rebuilt here, so the unheld pool must not be read before load.
+        // The cache is cleared here and rebuilt from the loaded repository on next access.
         this._ticketRepository = mementoComponent.GetFieldValue<Dictionary<int, Ticket>>(TICKET_REPOSITORY);
+        this._unholdedTickets = null;
 
         foreach(Ticket ticket in this._ticketRepository.Values)
         {
