@@ -203,7 +203,10 @@ public class TipsLayoutController : MonoBehaviour
 
         TipsPosition result = this._TipsPosition(cachedTransform.position, tipsBackPos, tipsWidth, tipsHeight, widthViewport, heightViewport, 0, 0);
 
-        tips.tipsSector = result.tipsSector;
+        if (result != null)
+        {
+            tips.tipsSector = result.tipsSector;
+        }
 
         return result;
     }
