@@ -18,7 +18,7 @@ public class TipsManager : EventDispatcher
         _tipsDefinition = tipsDefinition;
 
         // If no tooltip object exists yet, the new definition is simply used when one is next
-        // created.
+        // created, and a null one stops the pending show.
         if( _tips != null )
         {
             if( _tipsDefinition != null )
@@ -30,9 +30,9 @@ public class TipsManager : EventDispatcher
                 _ReleaseTips();
             }
         }
-        else
+        else if( _tipsDefinition == null )
         {
-            // nop
+            StopAllCoroutines();
         }
     }
 
