@@ -201,6 +201,7 @@ public class TutorialQuestRenderer : QuestRenderer
 		_currentTutorialType = quest.data.tutorialType;
 		
 		_currentQuest = quest;
+		notAgain = false;
 		
 
 
@@ -539,11 +540,11 @@ public class TutorialQuestRenderer : QuestRenderer
 				if (_isNeedMultiarrow && _cachedTCList.Count > 1)
 				{
 					_PrepareMultiarrow(_cachedTCList);
-					StartCoroutine(_ShowTutorialMultiArrow());
+					StartCoroutine("_ShowTutorialMultiArrow");
 				}
 				else
 				{
-					StartCoroutine(_CShowArrow());
+					StartCoroutine("_CShowArrow");
 				}
 			}
 		}
@@ -677,6 +678,10 @@ public class TutorialQuestRenderer : QuestRenderer
 		{
 			if (quest.data.checkTutorialAction)
 			{
+				if (ac == null)
+				{
+					return false;
+				}
 				foreach (AbstractAction abst in ac.availableActionsListWithoutExt)
 				{
 					if (abst.availableAction.SoftEquals(quest.data.action))
