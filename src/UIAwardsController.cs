@@ -134,6 +134,7 @@ public class UIAwardsController : MonoBehaviour
 
     private void OnBack()
     {
+        CancelInvoke("ActivateNavigation");
         isAwardMenuNavigationActive = false;
         // In HUD mode the camera snaps straight back, with no tween.
         if(isHUD)
@@ -224,7 +225,8 @@ public class UIAwardsController : MonoBehaviour
         var currUiCameraPosition = uiCamera.transform.position.y;
         // Clamped at the end marker, so near the bottom the move is shorter than one step.
         var targetPosition = Mathf.Max(currUiCameraPosition - step, endCameraPosition.transform.position.y);
-        iTween.MoveAdd(uiCamera, Vector3.down * (currUiCameraPosition - targetPosition), time);
+        iTween.MoveAdd(uiCamera, iTween.Hash("amount", Vector3.down * (currUiCameraPosition - targetPosition), "time", time,
+            "onupdate", "CheckEndPos", "onupdatetarget", gameObject));
         foreach (var shiftButton in shiftButtons)
         {
             iTween.MoveAdd(shiftButton, Vector3.down * (currUiCameraPosition - targetPosition), time);    
@@ -244,6 +246,24 @@ public class UIAwardsController : MonoBehaviour
             for (int i = 0; i < shiftButtons.Count; i++)
             {
                 shiftButtons[i].transform.Translate(0, shiftButtonsStartPositions[i].y - shiftButtons[i].transform.position.y, 0);    
+            }
+        }
+    }
+
+    private void CheckEndPos()
+    {
+        var currUiCameraPosition = uiCamera.transform.position.y;
+        if (currUiCameraPosition < endCameraPosition.transform.position.y)
+        {
+            // Snaps the camera to the end marker and places the buttons at their start positions
+            // shifted by the distance between the markers.
+            var endY = endCameraPosition.transform.position.y;
+            var startY = startCameraPosition.transform.position.y;
+            uiCamera.transform.Translate(0, endY - currUiCameraPosition, 0);
+            OnChangePosition(endY);
+            for (int i = 0; i < shiftButtons.Count; i++)
+            {
+                shiftButtons[i].transform.Translate(0, shiftButtonsStartPositions[i].y + endY - startY - shiftButtons[i].transform.position.y, 0);
             }
         }
     }
