@@ -24,6 +24,7 @@ class UIMainMenuPanelHider : MonoBehaviour
     {
         hideShowTimer = hideShowTime;
         handler = _handler;
+        StopCoroutine("HideCoroutine");
         StartCoroutine("HideCoroutine");
     }
     IEnumerator HideCoroutine()
