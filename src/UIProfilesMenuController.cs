@@ -154,6 +154,7 @@ public class UIProfilesMenuController : MonoBehaviour
         }
         else if(currentNickName.Length == 0)
         {
+            leftBtnAction = null;
             EnableCustomBtn(uiBtnLeft, false);
             EnableCustomBtn(uiBtnRight, true);
             rightBtnAction = Cancel;
@@ -186,7 +187,10 @@ public class UIProfilesMenuController : MonoBehaviour
         {
             // Leaving the field drops the caret from the label the actions read, as a click does.
             uiInputName.selected = false;
-            leftBtnAction();
+            if (leftBtnAction != null)
+            {
+                leftBtnAction();
+            }
         }
         else
         {
@@ -363,7 +367,7 @@ public class UIProfilesMenuController : MonoBehaviour
         ProfileService.instance.DeleteProfile(uiLabelNickname.text);
         // The name is removed locally using the label's text, which must still hold the deleted
         // name at this point.
-        nicknames.Remove(GetPlayerName());
+        nicknames.Remove(GetPlayerName(uiLabelNickname.text));
         UpdateNickNameList();
         // The first visible name becomes the active profile. When no names remain, the profile is
         // cleared.
