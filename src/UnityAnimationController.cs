@@ -132,7 +132,7 @@ public class UnityAnimationController : AnimationController
         AnimationState next = targetObject.animation[name];
 
         // Replaying the current clip returns at once unless forcePlay is set.
-        if (this.currentState == next && forcePlay == false)
+        if (next != null && this.currentState == next && forcePlay == false)
         {
             return currentState.length;
         }
