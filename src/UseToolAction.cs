@@ -265,6 +265,8 @@ public class UseToolAction : ToolAction {
 
 			PlantActionController plantController = null;
 
+			_plantActionController = null;
+
 
 
 			if (targetActionController.actionControllerType == ActionControllerTypes.Pot) {
