@@ -29,8 +29,8 @@ public class WaypointsController : PathFindingController
 		targets = ScanWide(checkArea, fromArea, toArea);
 		targets.Reverse();
 		targets.Add(toPos);
-		// Exact Vector3 equality; positions in one area with fromPos != toPos report false.
-		if(targets.Count > 1 || fromPos == toPos)
+		// Exact Vector3 equality, or both positions in one area, report success.
+		if(targets.Count > 1 || fromPos == toPos || (fromArea != null && fromArea == toArea))
 		{
             result = true;
 		}
