@@ -155,11 +155,11 @@ public class XMLContextBuilder : BaseContextBuilder
         doc.XmlResolver = null;
         doc.LoadXml( xmlDescriptor.xml );
 
-        // Only the document's first child is built, so an XML declaration before the root element
-        // leaves nothing built.
-        _BuildRecursive( doc.FirstChild, parent );
+        // Only the document's root element is built, so an XML declaration or comment before it
+        // is skipped.
+        _BuildRecursive( doc.DocumentElement, parent );
 
-        return false;
+        return true;
     }
 
     /// <summary>
