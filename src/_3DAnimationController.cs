@@ -138,7 +138,7 @@ public class _3DAnimationController : AnimationController
 		AnimationState state = targetObject.animation[name];
 		// Asking for the clip already current returns its length without restarting it unless
 		// forcePlay is set.
-		if (currentState == state && !forcePlay)
+		if (state != null && currentState == state && !forcePlay)
 		{
 			return currentState.length;
 		}
