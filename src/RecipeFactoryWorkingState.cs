@@ -12,12 +12,19 @@ public class RecipeFactoryWorkingState : TimeState
 
 	protected override void _PlayEffect(EffectTypes effectType, Transform parent, float duration)
 	{
-		if (GameService.instance.effectManager.GetEffect(effectType, parent, true, out this._effect))
+		Effect effect;
+		if (GameService.instance.effectManager.GetEffect(effectType, parent, true, out effect))
 		{
 			// Looping effects stay held in _effect; one-shot effects are handed to the manager and
 			// released at once.
-			if (this._effect.effectDescriptor.loop)
+			if (effect.effectDescriptor.loop)
 			{
+				if (this._effect != null)
+				{
+					this._effect.Stop();
+					GameService.instance.effectManager.ReleaseEffect(this._effect);
+				}
+				this._effect = effect;
 				this._effect.Start();
 			}
 			else
@@ -25,12 +32,10 @@ public class RecipeFactoryWorkingState : TimeState
 				// A duration of -1 keeps the effect's own duration.
 				if (duration != -1)
 				{
-					this._effect.duration = duration;
+					effect.duration = duration;
 				}
 
-				GameService.instance.effectManager.PlayControlledEffect(this._effect, 0f);
-
-				this._effect = null;
+				GameService.instance.effectManager.PlayControlledEffect(effect, 0f);
 			}
 		}
 	}
