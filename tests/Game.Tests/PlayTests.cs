@@ -660,6 +660,37 @@ namespace Game.Tests
 			Assert.Equal(0, _basket.filled);
 		}
 
+		[Fact]
+		public void AGroupOfStatesAllToFinishIgnoresAStateSwitchedOff()
+		{
+			var group = State<ComposeState>(new GameObject("pen"), "fed");
+			group.composeType = ComposeType.Conjunction;
+			var eaten = State<AbstractState>(group.gameObject, "eaten");
+			var drunk = State<AbstractState>(group.gameObject, "drunk");
+			Frames(1);
+			drunk.turnedOn = false;
+			group.Activate();
+			eaten.ForceComplete();
+			Assert.True(group.done);
+		}
+
+		[Fact]
+		public void AChainOfFoodsComesBackFromTheSavedScene()
+		{
+			var chain = new ChainDescriptor { chainType = ChainType.Tuple, chainElements = new[] { Element(FruitTypes.Carrot, 2, 2) }, completedIndex = 0, completedCounter = 1 };
+			ChainDescriptor loaded;
+			using (var file = new System.IO.MemoryStream())
+			{
+				new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(file, chain);
+				file.Position = 0;
+				loaded = (ChainDescriptor)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(file);
+			}
+			Assert.Equal(ChainType.Tuple, loaded.chainType);
+			Assert.Single(loaded.chainElements);
+			Assert.Equal(0, loaded.completedIndex);
+			Assert.Equal(1, loaded.completedCounter);
+		}
+
 		#endregion
 
 		#region Selling and lift

@@ -318,6 +318,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ATaskRowGivenAnotherQuestNoLongerFollowsTheFirst()
+		{
+			QuestTask row = Filled<QuestTask>(new GameObject("diary task"));
+			BaseQuest first = new TriggerQuest(0, Trigger(GameEventTypes.FullCan), QuestCustomerTypes.Base);
+			BaseQuest second = new TriggerQuest(1, Trigger(GameEventTypes.Weed), QuestCustomerTypes.Base);
+			row.Init(first, 0);
+			row.Init(second, 0);
+			Assert.Null(first.onCompleteQuest);
+			Assert.NotNull(second.onCompleteQuest);
+		}
+
+		[Fact]
 		public void ProduceGatherAndFactoryQuestsCountTheirMatchingEvents()
 		{
 			QuestDescriptorData produce = Data(QuestTypes.Produce, 5);
