@@ -277,6 +277,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TipWithNoLayoutPositionsShowsWhereItIs()
+		{
+			TipsController controller = _TipScene();
+			controller.GetComponent<TipsLayoutController>().baseTipsPositions = new TipsPosition[0];
+			UICamera.Deliver(controller.gameObject, "OnHover", true);
+			Frames(20);
+			Assert.True(controller.cachedTips.isShown);
+			Assert.Equal(Vector3.zero, controller.cachedTips.transform.position);
+			Assert.Empty(Host.exceptions);
+		}
+
+		[Fact]
 		public void PressHidesAShownTipAndDropsOneStillWaiting()
 		{
 			TipsController controller = _TipScene();

@@ -938,5 +938,27 @@ namespace Game.Tests
 			Assert.False(box.gameObject.activeSelf);
 			Assert.True(renderer.CanRender());
 		}
+
+		[Fact]
+		public void NeighbourOrderStartedAfterTheActionListWasReadIsInIt()
+		{
+			QuestPrizesTests.BoxPrefab("neighbor.quests.box.prefab");
+			NeighborQuestRenderer renderer = null;
+			QuestManager manager = Scene(go =>
+			{
+				LevelGui();
+				renderer = Filled<NeighborQuestRenderer>(go);
+				renderer.neighbors = new[] { Neighbour(go) };
+				renderer.boxes = new[] { new BoxDescriptor { side = Sides.DOWN } };
+				renderer.allowedIndexes = new List<int> { 0 };
+				renderer.allowedNeighborIndexes = new List<int> { 0 };
+				NeighborQuestCustomer customer = go.AddComponent<NeighborQuestCustomer>();
+				customer._uid = 2;
+				customer.questSettings = new[] { Settings(Descriptor(go, Order(FruitTypes.Apple, 2))) };
+			});
+			Assert.Empty(renderer.actionQuests);
+			Frames(5);
+			Assert.Same(manager.GetQuest(0), Assert.Single(renderer.actionQuests));
+		}
 	}
 }

@@ -295,6 +295,26 @@ namespace Game.Tests
 			Assert.False(_can.isArrowShown);
 		}
 
+		[Fact]
+		public void ActionStepMarkedByIDPassesOverATargetWithNoActions()
+		{
+			QuestDescriptorData water = Step(TutorialTypes.UseCan, GameEventTypes.FullCan);
+			water.questType = QuestTypes.Action;
+			water.action = new AvailableAction(ActionTypes.UseTool, ToolTypes.Can, ToolTypes.None);
+			water.checkTutorialAction = true;
+			water.targetType = TutorialArrowTargetTypes.ID;
+			water.targetID = 40;
+			QuestManager manager = Level(water);
+			TutorialController sign = Target("sign", TutorialTypes.UseCan);
+			sign.targetType = TutorialArrowTargetTypes.ID;
+			sign.targetID = 40;
+			Frames(8);
+
+			Assert.Equal(QuestStates.Started, manager.GetQuest(0).state);
+			Assert.False(sign.isArrowShown);
+			Assert.Empty(Host.exceptions);
+		}
+
 		[Theory]
 		[InlineData(PlantStateTypes.NeedWater, 31)]
 		[InlineData(PlantStateTypes.GatherFruit, 32)]
