@@ -329,6 +329,30 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TwoRecipesStartingTogetherEachTakeTheirOwnProductSlot()
+		{
+			Recipe appleJuice = MakeRecipe("Apple juice", 0, 1, 1f);
+			Recipe orangeJuice = MakeRecipe("Orange juice", 1, 1, 1f);
+			BuildFactory(new List<RecipeFactorySlot> { MakeSlot(FruitTypes.Apple, 3), MakeSlot(FruitTypes.Orange, 3) }, new List<Recipe> { appleJuice, orangeJuice }, 3);
+			_basket.basketCapacity = 5;
+			for (int i = 0; i < 4; i++) {
+				_basket.AddProduct(FruitTypes.Apple, 1);
+				Assert.True(PutFromBasket());
+				Frames(40, 1f / 30f);
+			}
+			_basket.AddProduct(FruitTypes.Orange, 1);
+			Assert.True(PutFromBasket());
+
+			// Both recipes wait for a product slot, and two slots free before the next frame.
+			Assert.True(Gather(_renderer.slots[0]));
+			Assert.True(Gather(_renderer.slots[1]));
+			Frames(40, 1f / 30f);
+			Assert.Same(appleJuice, _renderer.slots[0].recipe);
+			Assert.Same(orangeJuice, _renderer.slots[1].recipe);
+			Assert.Empty(Host.exceptions);
+		}
+	
+		[Fact]
 		public void AnInternalRecipeFillsItsOwnSlotAndReportsTheProduct()
 		{
 			RecipeFactorySlot apples = MakeSlot(FruitTypes.Apple, 3);
@@ -354,10 +378,11 @@ namespace Game.Tests
 		private FactoryUpgradeController _upgrades;
 
 		/// <summary>
-		/// The shop's prices (none to sell) and a fish farm with two boxes of two, its upgrade controller
-		/// (one upgrade for 30), the box state and a growing state of 1 s, and the fish basket it makes.
+		/// The shop's prices (none to sell) and a fish farm with two boxes of boxCapacity, its upgrade
+		/// controller (one upgrade for 30), the box state and a growing state of 1 s, and the fish basket
+		/// (of three) it makes.
 		/// </summary>
-		private void BuildFishFarm()
+		private void BuildFishFarm(int boxCapacity = 2)
 		{
 			_Prepare();
 			Host.CreatePrefab("slider.fill.prefab", go => {
@@ -406,7 +431,7 @@ namespace Game.Tests
 				_farm.model.requiredFruits = new List<FruitTypes>();
 				_farm.model.allowedFruits = new List<FruitTypes> { FruitTypes.Rise };
 				_farm.model.disallowedFruits = new List<FruitTypes>();
-				_farm.model.factoryBoxes = new List<FactoryBox> { new FactoryBox { capacity = 2 }, new FactoryBox { capacity = 2 } };
+				_farm.model.factoryBoxes = new List<FactoryBox> { new FactoryBox { capacity = boxCapacity }, new FactoryBox { capacity = boxCapacity } };
 				_farm.model.product = ProductTypes.FishBasket;
 				_farm.model.productPrefabName = "fish.basket.prefab";
 				_farm.tbSliders = Child<UITable>(go, "sliders");
@@ -456,6 +481,21 @@ namespace Game.Tests
 			Assert.Equal(4, produced.components[0].count);
 			Assert.All(_farm.model.factoryBoxes, box => Assert.Equal(0, box.count));
 			Assert.Same(_boxesState, _states.currentState);
+			Assert.Empty(Host.exceptions);
+		}
+	
+		[Fact]
+		public void TheFishBasketHoldsTheFishOfEveryBox()
+		{
+			BuildFishFarm(1);
+			_basket.AddProduct(FruitTypes.Rise, 2);
+			Assert.True(PutIntoFarm());
+			Frames(40, 1f / 30f);
+
+			Basket fish = _farm.outputProductsBox.GetComponentInChildren<Basket>();
+			GameEvent produced = Assert.Single(_events, e => e.gameEventCategory == GameEventCategories.Produce);
+			Assert.Equal(2, produced.components[0].count);
+			Assert.Equal(2, fish.filled);
 			Assert.Empty(Host.exceptions);
 		}
 	
