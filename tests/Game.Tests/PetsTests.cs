@@ -265,6 +265,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AWatchingCrowTurnedAwayStillTurnsItsHeadTowardTheHero()
+		{
+			CrowDescriptorData data = Data();
+			data.watchingTime = 30f;
+			BuildRoof(data);
+			_crow.Activate();
+			Assert.True(RunUntil(PetStrategyTypes.CrowWatch));
+			Animation model = _crow.GetComponentInChildren<Animation>();
+			model.transform.rotation = Quaternion.Euler(0f, 330f, 0f);
+			GameObject.Find("gg").transform.position = _crow.transform.position + new Vector3(300, 0, 0);
+			Frames(2);
+			Assert.Equal(1.8f, model["Crow_ROTATE_HEAD"].time, 3);
+		}
+
+		[Fact]
 		public void ACrowScaredOnItsWayInLandsAndIdles()
 		{
 			CrowDescriptorData data = Data();

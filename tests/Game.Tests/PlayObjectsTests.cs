@@ -519,6 +519,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AFieldItemCopiedOntoAnotherGivesItThePaddingRingOfItsSize()
+		{
+			var tool = Item(new GameObject("tool"), RawGField.GameCellType.Basket);
+			tool.hasPadding = true;
+			tool.templateWidth = 2;
+			tool.templateHeight = 2;
+			var area = Item(new GameObject("area"), RawGField.GameCellType.ToolArea);
+			Frames(1);
+			tool.DublicateTo(area);
+			Assert.Equal(12, area.paddingCell.Length);
+		}
+
+		[Fact]
 		public void ABrokenStandIsRepairedUnderItsSliderAndIsThenNoLongerWorkedOn()
 		{
 			PotStand stand = null;
