@@ -280,5 +280,19 @@ namespace Game.Tests
 			Frames(75);
 			Assert.Equal("140", box.text);
 		}
+
+		[Fact]
+		public void StatisticsShowAllStarsEarnedAfterALevelWithFewer()
+		{
+			NGUIStatisticLevelController statistic = StatisticsWindow();
+			Frames(1);
+			LevelData.stars = 1;
+			statistic.Init();
+
+			LevelData.stars = 3;
+			statistic.Init();
+
+			Assert.Equal(new[] { true, true, true }, Field<UISprite[]>(statistic, "starsSprite").Select(s => s.enabled && s.gameObject.activeSelf));
+		}
 	}
 }

@@ -500,6 +500,30 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void FastScrollingDownStopsAtTheEndMarker()
+		{
+			UIAwardsController awards = Add<UIAwardsController>("awards");
+			GameObject camera = new GameObject("ui camera");
+			camera.AddComponent<Camera>();
+			GameObject end = new GameObject("end");
+			end.transform.position = new Vector3(0f, -500f, 0f);
+			object[] fields = { "time", 0.2f, "step", 400f, "uiCamera", camera, "uiBtnDUp", Button("up"), "uiBtnDDown", Button("down"),
+				"shiftButtons", new List<GameObject>(), "panelAwardsTransform", new GameObject("panel").transform,
+				"startCameraPosition", new GameObject("start"), "endCameraPosition", end };
+			for (int i = 0; i < fields.Length; i += 2)
+				Set(awards, (string)fields[i], fields[i + 1]);
+			awards.achievements = new List<AchievementItem>();
+			Frames(1);
+
+			UICamera.Deliver(awards.gameObject, "OnDown");
+			Frames(3);
+			UICamera.Deliver(awards.gameObject, "OnDown");
+			Frames(20);
+
+			Assert.Equal(-500f, camera.transform.position.y, 3);
+		}
+
+		[Fact]
 		public void HeroMoodStepsFromItsLastingMoodAndFallsBackToIt()
 		{
 			EmotionController emotion = Add<EmotionController>("hero");

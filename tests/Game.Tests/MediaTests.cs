@@ -174,6 +174,20 @@ namespace Game.Tests
 			Assert.False(workflow.isBriefPlaying);
 		}
 
+		[Fact]
+		public void ClickingABriefWithoutStopsSkipsIt()
+		{
+			GameWorkflow workflow = Workflow();
+			BriefPrefab("brief.soil.prefab", "tutorialSoil", 10f);
+			workflow.PlayBrief(new BriefDescriptor { type = BriefTypes.Soil }.brief);
+			Frames(30);
+
+			UICamera.Click(GameObject.Find("brief.soil.prefab(Clone)"));
+			Frames(2);
+
+			Assert.False(workflow.isBriefPlaying);
+		}
+
 		[Theory]
 		[InlineData(false)]
 		[InlineData(true)]
