@@ -175,6 +175,33 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TappingAnObjectWithoutSharedDataQueuesItsWork()
+		{
+			ActionController bench = null;
+			Roof(() =>
+			{
+				bench = Target<ActionController>("bench", new Vector3(100f, 200f), Sell, ToolTypes.Basket, ActionControllerTypes.Sell);
+				Object.DestroyImmediate(bench.GetComponent<SharedData>());
+			});
+			UICamera.Deliver(bench.gameObject, "OnPress", true);
+			UICamera.Deliver(bench.gameObject, "OnPress", false);
+			Assert.Equal(new[] { bench }, _character.workingTasks.ConvertAll(t => t.targetActionController));
+		}
+
+		[Fact]
+		public void AnIdleCharacterIsSavedAndLoadedWithoutATask()
+		{
+			Roof();
+			Set(_character, "_isSavable", true);
+			Memento memento = new Memento("player", 1);
+			_character.OnSaveScene(memento);
+
+			_character.OnLoadScene(memento);
+			Frames(1);
+			Assert.Empty(_character.workingTasks);
+		}
+
+		[Fact]
 		public void ClickingTheGroundWalksThereWithoutWork()
 		{
 			GameObject ground = null;

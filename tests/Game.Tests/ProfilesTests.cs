@@ -680,6 +680,18 @@ namespace Game.Tests
 			Assert.Equal(new[] { 5 }, ((Dictionary<int, BaseQuest>)typeof(QuestExecutor).GetField("_executingQuests", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(restored.GetComponent<QuestExecutor>())).Keys);
 		}
 
+		[Fact]
+		public void SavingASceneWithATopLevelObjectGivesItNoParent()
+		{
+			SceneService.instance.onSaveScene = null;
+			SceneService.instance.onLoadScene = null;
+			Savable crate = Add<Savable>("crate");
+			crate.parent = 3;
+
+			Assert.Single(SceneService.instance.scene.mementos);
+			Assert.Equal(Savable.ROOT_UID, crate.parent);
+		}
+
 		#endregion
 
 		#region Options
