@@ -175,6 +175,33 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TappingAnObjectWithoutSharedDataQueuesItsWork()
+		{
+			ActionController bench = null;
+			Roof(() =>
+			{
+				bench = Target<ActionController>("bench", new Vector3(100f, 200f), Sell, ToolTypes.Basket, ActionControllerTypes.Sell);
+				Object.DestroyImmediate(bench.GetComponent<SharedData>());
+			});
+			UICamera.Deliver(bench.gameObject, "OnPress", true);
+			UICamera.Deliver(bench.gameObject, "OnPress", false);
+			Assert.Equal(new[] { bench }, _character.workingTasks.ConvertAll(t => t.targetActionController));
+		}
+
+		[Fact]
+		public void AnIdleCharacterIsSavedAndLoadedWithoutATask()
+		{
+			Roof();
+			Set(_character, "_isSavable", true);
+			Memento memento = new Memento("player", 1);
+			_character.OnSaveScene(memento);
+
+			_character.OnLoadScene(memento);
+			Frames(1);
+			Assert.Empty(_character.workingTasks);
+		}
+
+		[Fact]
 		public void ClickingTheGroundWalksThereWithoutWork()
 		{
 			GameObject ground = null;
@@ -658,6 +685,37 @@ namespace Game.Tests
 
 			Assert.Same(fed, pen.stateManager.currentState);
 			Assert.Equal(0, _basket.filled);
+		}
+
+		[Fact]
+		public void AGroupOfStatesAllToFinishIgnoresAStateSwitchedOff()
+		{
+			var group = State<ComposeState>(new GameObject("pen"), "fed");
+			group.composeType = ComposeType.Conjunction;
+			var eaten = State<AbstractState>(group.gameObject, "eaten");
+			var drunk = State<AbstractState>(group.gameObject, "drunk");
+			Frames(1);
+			drunk.turnedOn = false;
+			group.Activate();
+			eaten.ForceComplete();
+			Assert.True(group.done);
+		}
+
+		[Fact]
+		public void AChainOfFoodsComesBackFromTheSavedScene()
+		{
+			var chain = new ChainDescriptor { chainType = ChainType.Tuple, chainElements = new[] { Element(FruitTypes.Carrot, 2, 2) }, completedIndex = 0, completedCounter = 1 };
+			ChainDescriptor loaded;
+			using (var file = new System.IO.MemoryStream())
+			{
+				new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(file, chain);
+				file.Position = 0;
+				loaded = (ChainDescriptor)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(file);
+			}
+			Assert.Equal(ChainType.Tuple, loaded.chainType);
+			Assert.Single(loaded.chainElements);
+			Assert.Equal(0, loaded.completedIndex);
+			Assert.Equal(1, loaded.completedCounter);
 		}
 
 		#endregion

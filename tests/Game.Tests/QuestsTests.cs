@@ -318,6 +318,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ATaskRowGivenAnotherQuestNoLongerFollowsTheFirst()
+		{
+			QuestTask row = Filled<QuestTask>(new GameObject("diary task"));
+			BaseQuest first = new TriggerQuest(0, Trigger(GameEventTypes.FullCan), QuestCustomerTypes.Base);
+			BaseQuest second = new TriggerQuest(1, Trigger(GameEventTypes.Weed), QuestCustomerTypes.Base);
+			row.Init(first, 0);
+			row.Init(second, 0);
+			Assert.Null(first.onCompleteQuest);
+			Assert.NotNull(second.onCompleteQuest);
+		}
+
+		[Fact]
 		public void ProduceGatherAndFactoryQuestsCountTheirMatchingEvents()
 		{
 			QuestDescriptorData produce = Data(QuestTypes.Produce, 5);
@@ -925,6 +937,28 @@ namespace Game.Tests
 			Assert.True(Level.statistic.breakNeighborQuest);
 			Assert.False(box.gameObject.activeSelf);
 			Assert.True(renderer.CanRender());
+		}
+
+		[Fact]
+		public void NeighbourOrderStartedAfterTheActionListWasReadIsInIt()
+		{
+			QuestPrizesTests.BoxPrefab("neighbor.quests.box.prefab");
+			NeighborQuestRenderer renderer = null;
+			QuestManager manager = Scene(go =>
+			{
+				LevelGui();
+				renderer = Filled<NeighborQuestRenderer>(go);
+				renderer.neighbors = new[] { Neighbour(go) };
+				renderer.boxes = new[] { new BoxDescriptor { side = Sides.DOWN } };
+				renderer.allowedIndexes = new List<int> { 0 };
+				renderer.allowedNeighborIndexes = new List<int> { 0 };
+				NeighborQuestCustomer customer = go.AddComponent<NeighborQuestCustomer>();
+				customer._uid = 2;
+				customer.questSettings = new[] { Settings(Descriptor(go, Order(FruitTypes.Apple, 2))) };
+			});
+			Assert.Empty(renderer.actionQuests);
+			Frames(5);
+			Assert.Same(manager.GetQuest(0), Assert.Single(renderer.actionQuests));
 		}
 	}
 }
