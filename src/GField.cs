@@ -118,10 +118,10 @@ public class GField : BaseBehaviour
 
     public void DrawGrid()
     {
-        Vector3 vector = new Vector3((float)(-pixelsWidth / 2), (float)(pixelsHeight / 2), 0) + center;
-        Vector3 vector2 = new Vector3((float)(pixelsWidth / 2), (float)(pixelsHeight / 2), 0) + center;
-        Vector3 vector3 = new Vector3((float)(pixelsWidth / 2), (float)(-pixelsHeight / 2), 0) + center;
-        Vector3 vector4 = new Vector3((float)(-pixelsWidth / 2), (float)(-pixelsHeight / 2), 0) + center;
+        Vector3 topLeft = new Vector3((float)(-pixelsWidth / 2), (float)(pixelsHeight / 2), 0) + center;
+        Vector3 topRight = new Vector3((float)(pixelsWidth / 2), (float)(pixelsHeight / 2), 0) + center;
+        Vector3 bottomRight = new Vector3((float)(pixelsWidth / 2), (float)(-pixelsHeight / 2), 0) + center;
+        Vector3 bottomLeft = new Vector3((float)(-pixelsWidth / 2), (float)(-pixelsHeight / 2), 0) + center;
 
         // Called from OnDrawGizmos, so it runs in the editor and makes sure the services exist
         // before they are used.
@@ -134,10 +134,10 @@ public class GField : BaseBehaviour
             return;
 
         Gizmos.color = Service.GFieldService.instance.gFieldRenderer.gridColor;
-        Gizmos.DrawLine(vector, vector2);
-        Gizmos.DrawLine(vector2, vector3);
-        Gizmos.DrawLine(vector3, vector4);
-        Gizmos.DrawLine(vector4, vector);
+        Gizmos.DrawLine(topLeft, topRight);
+        Gizmos.DrawLine(topRight, bottomRight);
+        Gizmos.DrawLine(bottomRight, bottomLeft);
+        Gizmos.DrawLine(bottomLeft, topLeft);
 
         // Forcing at least one cell here goes through the setters, so drawing gizmos can change
         // the field size.
@@ -149,23 +149,23 @@ public class GField : BaseBehaviour
         {
             rows = 1;
         }
-        float num = cellWidth;
-        float num2 = cellHeight;
+        float stepX = cellWidth;
+        float stepY = cellHeight;
         int i = 0;
         int j = 0;
         // A single loop draws both the vertical and horizontal lines; each index stops at its own
         // count.
         while (i < columns || j < rows)
         {
-            Vector3 vector5 = new Vector3(i * num, 0, 0);
-            Vector3 vector6 = new Vector3(0, j * num2, 0);
+            Vector3 columnShift = new Vector3(i * stepX, 0, 0);
+            Vector3 rowShift = new Vector3(0, j * stepY, 0);
             if (i < columns)
             {
-                Gizmos.DrawLine(vector4 + vector5, vector + vector5);
+                Gizmos.DrawLine(bottomLeft + columnShift, topLeft + columnShift);
             }
             if (j < rows)
             {
-                Gizmos.DrawLine(vector4 + vector6, vector3 + vector6);
+                Gizmos.DrawLine(bottomLeft + rowShift, bottomRight + rowShift);
             }
             i++;
             j++;

@@ -158,9 +158,9 @@ public class GFieldController: EventDispatcher, IServiceStageInit {
     }
 
     public Vector3 GetWorldPosition(Pair pair) {
-        Vector3 vector = Vector3.one;
-        FieldPositionToWorldPosition(pair.Y, pair.X, out vector);
-        return vector;
+        Vector3 position = Vector3.one;
+        FieldPositionToWorldPosition(pair.Y, pair.X, out position);
+        return position;
     }
 
     //finder
@@ -386,12 +386,12 @@ public class GFieldController: EventDispatcher, IServiceStageInit {
 
         foreach (int i in indexes) {
             if (SIndexToCoordinates(i, rawGFieldController.rawGField.rows, rawGFieldController.rawGField.columns, out hi, out wi)) {
-                Vector3 vector = Vector3.zero;
-                if (FieldPositionToWorldPosition(hi, wi, out vector)) {
+                Vector3 position = Vector3.zero;
+                if (FieldPositionToWorldPosition(hi, wi, out position)) {
                     // Shifts from the cell's corner to its center.
-                    vector.x += gField.cellWidth / 2;
-                    vector.y += gField.cellHeight / 2;
-                    ret.Add(vector);
+                    position.x += gField.cellWidth / 2;
+                    position.y += gField.cellHeight / 2;
+                    ret.Add(position);
                 }
             }
         }
