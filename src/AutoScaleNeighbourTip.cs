@@ -10,37 +10,37 @@ internal class AutoScaleNeighbourTip : AutoScaleTip
 	{
 		if (this.label.processedText != this.labelText)
 		{
-			int num = 1;
+			int lineCount = 1;
 			this.labelText = this.label.processedText;
 			for (int i = 0; i < this.label.processedText.Length; i++)
 			{
 				if (this.label.processedText[i] == '\n')
 				{
-					num++;
+					lineCount++;
 				}
 			}
 			Vector3 localScale = this.field.transform.localScale;
 			// Grows by the line difference only, so a two-line to four-line change adds two line
 			// heights.
-			localScale.y += (float)(num - this.lastLineCount) * this.label.lineHeight;
+			localScale.y += (float)(lineCount - this.lastLineCount) * this.label.lineHeight;
 			this.field.transform.localScale = localScale;
 			if (this.tips.tipsSector == TipsSector.None || this.tips.tipsSector == TipsSector.TopLeft)
 			{
 				Vector3 localPosition = this.field.transform.localPosition;
 				// Moving the centre by half the growth keeps the opposite edge fixed, so the field
 				// grows upward.
-				localPosition.y += (float)(num - this.lastLineCount) * this.label.lineHeight / 2f;
+				localPosition.y += (float)(lineCount - this.lastLineCount) * this.label.lineHeight / 2f;
 				this.field.transform.localPosition = localPosition;
 				using (List<Transform>.Enumerator enumerator = this.topElements.GetEnumerator())
 				{
 					while (enumerator.MoveNext())
 					{
-						Transform transform = enumerator.Current;
-						Vector3 localPosition2 = transform.localPosition;
+						Transform element = enumerator.Current;
+						Vector3 localPosition2 = element.localPosition;
 						// Top elements move a full line height each so they stay above the field's
 						// new top edge.
-						localPosition2.y += (float)(num - this.lastLineCount) * this.label.lineHeight;
-						transform.localPosition = localPosition2;
+						localPosition2.y += (float)(lineCount - this.lastLineCount) * this.label.lineHeight;
+						element.localPosition = localPosition2;
 					}
 				}
 			}
@@ -49,20 +49,20 @@ internal class AutoScaleNeighbourTip : AutoScaleTip
 				Vector3 localPosition3 = this.field.transform.localPosition;
 				// Bottom-sector tips grow downward, so the field and bottom elements move down
 				// instead.
-				localPosition3.y -= (float)(num - this.lastLineCount) * this.label.lineHeight / 2f;
+				localPosition3.y -= (float)(lineCount - this.lastLineCount) * this.label.lineHeight / 2f;
 				this.field.transform.localPosition = localPosition3;
 				using (List<Transform>.Enumerator enumerator2 = this.bottomElements.GetEnumerator())
 				{
 					while (enumerator2.MoveNext())
 					{
-						Transform transform2 = enumerator2.Current;
-						Vector3 localPosition4 = transform2.localPosition;
-						localPosition4.y -= (float)(num - this.lastLineCount) * this.label.lineHeight;
-						transform2.localPosition = localPosition4;
+						Transform element = enumerator2.Current;
+						Vector3 localPosition4 = element.localPosition;
+						localPosition4.y -= (float)(lineCount - this.lastLineCount) * this.label.lineHeight;
+						element.localPosition = localPosition4;
 					}
 				}
 			}
-			this.lastLineCount = num;
+			this.lastLineCount = lineCount;
 		}
 	}
 

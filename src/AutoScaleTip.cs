@@ -14,29 +14,29 @@ internal class AutoScaleTip : MonoBehaviour
 	{
 		if (this.label.processedText != this.labelText)
 		{
-			int num = 1;
+			int lineCount = 1;
 			this.labelText = this.label.processedText;
 			for (int i = 0; i < this.label.processedText.Length; i++)
 			{
 				if (this.label.processedText[i] == '\n')
 				{
-					num++;
+					lineCount++;
 				}
 			}
 			Vector3 localScale = this.field.transform.localScale;
 			// Only the difference from lastLineCount is applied, so the field scale must match the
 			// label when first shown.
-			localScale.y += (float)(num - this.lastLineCount) * this.label.lineHeight;
+			localScale.y += (float)(lineCount - this.lastLineCount) * this.label.lineHeight;
 			this.field.transform.localScale = localScale;
 			if (this.tips.tipsSector == TipsSector.BottomLeft || this.tips.tipsSector == TipsSector.BottomRight)
 			{
 				Vector3 localPosition = this.field.transform.localPosition;
 				// Bottom-sector tips are moved down by half the growth so their top edge stays
 				// put.
-				localPosition.y -= (float)(num - this.lastLineCount) * this.label.lineHeight / 2f;
+				localPosition.y -= (float)(lineCount - this.lastLineCount) * this.label.lineHeight / 2f;
 				this.field.transform.localPosition = localPosition;
 			}
-			this.lastLineCount = num;
+			this.lastLineCount = lineCount;
 		}
 	}
 
