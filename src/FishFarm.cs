@@ -10,10 +10,10 @@ public class FishFarm : Factory
     /// </summary>
     protected override void StateflowFinishedHandler(AbstractState state)
     {
-        GameObject gameObject = Service.ResourcesService.instance.resourceManager.LoadFromResources(model.productPrefabName) as GameObject;
-        gameObject.transform.parent = outputProductsBox.cachedTransform;
-        gameObject.transform.localScale = Vector3.one;
-        gameObject.transform.localPosition = Vector3.zero;
+        GameObject productObject = Service.ResourcesService.instance.resourceManager.LoadFromResources(model.productPrefabName) as GameObject;
+        productObject.transform.parent = outputProductsBox.cachedTransform;
+        productObject.transform.localScale = Vector3.one;
+        productObject.transform.localPosition = Vector3.zero;
 
         GameEvent ge = new GameEvent(GameEventTypes.ProduceProduct, GameEventCategories.Produce);
         ge.productType = model.product;
@@ -22,7 +22,7 @@ public class FishFarm : Factory
         ge.components[0] = new ProductComponent();
         ge.components[0].componentType = FruitTypes.Fish;
 
-        Basket basket = gameObject.GetComponent<Basket>();
+        Basket basket = productObject.GetComponent<Basket>();
         basket.boxObject = outputProductsBox.gameObject;
 
         foreach (FactoryBox box in model.factoryBoxes)

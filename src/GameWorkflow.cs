@@ -873,7 +873,7 @@ public class GameWorkflow : MonoBehaviour
 				
 				foreach (UITweener c in anim.animation.GetComponents<UITweener>())
 				{
-					bool flag = false;
+					bool markPassed = false;
 
 					while (janim < times.Length)
 					{
@@ -883,13 +883,13 @@ public class GameWorkflow : MonoBehaviour
 						if (c.delay >= times[janim])
 						{
 							++janim;
-							flag = true;
+							markPassed = true;
 						}
 						else
 							break;
 					}
 					
-					if (flag)
+					if (markPassed)
 					{
 						yield return StartCoroutine(_BreakableWait(postWait));
 						postWait = 0.0f;

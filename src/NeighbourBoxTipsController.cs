@@ -73,11 +73,11 @@ public class NeighbourBoxTipsController : TipsController
 	/// </summary>
 	private GOTips _InitTips(string tipsPrefabName)
 	{
-		GameObject gameObject = Service.ResourcesService.instance.resourceManager.LoadFromResources(tipsPrefabName) as GameObject;
-		gameObject.transform.parent = this.parentObject;
-		gameObject.transform.localPosition = Vector3.zero;
-		gameObject.transform.localScale = Vector3.one;
-		this._cachedTips = gameObject.GetComponent<GOTips>();
+		GameObject tipsObject = Service.ResourcesService.instance.resourceManager.LoadFromResources(tipsPrefabName) as GameObject;
+		tipsObject.transform.parent = this.parentObject;
+		tipsObject.transform.localPosition = Vector3.zero;
+		tipsObject.transform.localScale = Vector3.one;
+		this._cachedTips = tipsObject.GetComponent<GOTips>();
 		this._cachedTips.model = this._model;
 		this._cachedTips.HideTips();
 		this._cachedTips.baseArrowScale = this._cachedTips.spriteArrow.transform.localScale;

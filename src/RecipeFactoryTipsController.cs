@@ -97,11 +97,11 @@ public class RecipeFactoryTipsController : TipsController
 
 	private GOTips _InitTips(string tipsPrefabName)
 	{
-		GameObject gameObject = Service.ResourcesService.instance.resourceManager.LoadFromResources(tipsPrefabName) as GameObject;
-		gameObject.transform.parent = this.parentObject;
-		gameObject.transform.localPosition = Vector3.zero;
-		gameObject.transform.localScale = Vector3.one;
-		this._cachedTips = gameObject.GetComponent<GOTips>();
+		GameObject tipsObject = Service.ResourcesService.instance.resourceManager.LoadFromResources(tipsPrefabName) as GameObject;
+		tipsObject.transform.parent = this.parentObject;
+		tipsObject.transform.localPosition = Vector3.zero;
+		tipsObject.transform.localScale = Vector3.one;
+		this._cachedTips = tipsObject.GetComponent<GOTips>();
 		this._cachedTips.model = this._model;
 		this._cachedTips.HideTips();
 		this._cachedTips.baseArrowScale = this._cachedTips.spriteArrow.transform.localScale;
@@ -126,11 +126,11 @@ public class RecipeFactoryTipsController : TipsController
 				position.x = tipsPosition.arrowPosition.x;
 				position.y = tipsPosition.arrowPosition.y;
 				this.cachedTips.spriteArrow.transform.localPosition = position;
-				Vector3 vector = TipsLayoutController.ArrowScale(tipsPosition.tipsSector);
-				vector.x *= this.cachedTips.baseArrowScale.x;
-				vector.y *= this.cachedTips.baseArrowScale.y;
-				vector.z *= this.cachedTips.baseArrowScale.z;
-				this.cachedTips.spriteArrow.transform.localScale = vector;
+				Vector3 arrowScale = TipsLayoutController.ArrowScale(tipsPosition.tipsSector);
+				arrowScale.x *= this.cachedTips.baseArrowScale.x;
+				arrowScale.y *= this.cachedTips.baseArrowScale.y;
+				arrowScale.z *= this.cachedTips.baseArrowScale.z;
+				this.cachedTips.spriteArrow.transform.localScale = arrowScale;
 			}
 		}
 		this._cachedTips.ShowTips();

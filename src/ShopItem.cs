@@ -186,13 +186,13 @@ public class ShopItem : BaseBehaviour
 		}
 		set
 		{
-			bool flag = false;
+			bool changed = false;
 			if (this._lockedItem != value)
 			{
-				flag = true;
+				changed = true;
 			}
 			this._lockedItem = value;
-			if (flag)
+			if (changed)
 			{
 				this._SwitchItemState(this._lockedItem);
 			}
