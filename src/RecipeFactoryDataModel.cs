@@ -139,8 +139,7 @@ public class RecipeFactoryDataModel : GODataModel
 	/// </summary>
 	public override object GetValue(int key)
 	{
-		int num = key;
-		if (num == 1)
+		if (key == 1)
 		{
 			return this.productBuyDescriptor;
 		}

@@ -58,7 +58,7 @@ public class SliderFillViewController : MonoBehaviour
 	public void OnUpdateData(FactoryBox box)
 	{
 		// Reference comparison ignores updates from boxes other than the one shown.
-		if ((object)this._factoryBox != (object)box)
+		if (this._factoryBox != box)
 		{
 			return;
 		}
