@@ -915,8 +915,11 @@ namespace Game.Tests
 			});
 			// The automatic prize pays the sell price of the two apples: 2 x 7.5.
 			ShopService.instance.priceManager.productsToSell = new[] { new ProductSellDescriptor { toolType = ToolTypes.Basket, fruitType = FruitTypes.Apple, price = 7.5f } };
+			// The order list read before the order starts takes it in when it starts.
+			Assert.Empty(renderer.actionQuests);
 			Frames(5);
 			ActionQuest quest = (ActionQuest)manager.GetQuest(0);
+			Assert.Same(quest, Assert.Single(renderer.actionQuests));
 			Assert.False(renderer.CanRender());
 			Frames(10, 0.1f);
 			NeighborQuestItem box = renderer.GetComponentInChildren<NeighborQuestItem>();
@@ -937,28 +940,6 @@ namespace Game.Tests
 			Assert.True(Level.statistic.breakNeighborQuest);
 			Assert.False(box.gameObject.activeSelf);
 			Assert.True(renderer.CanRender());
-		}
-
-		[Fact]
-		public void NeighbourOrderStartedAfterTheActionListWasReadIsInIt()
-		{
-			QuestPrizesTests.BoxPrefab("neighbor.quests.box.prefab");
-			NeighborQuestRenderer renderer = null;
-			QuestManager manager = Scene(go =>
-			{
-				LevelGui();
-				renderer = Filled<NeighborQuestRenderer>(go);
-				renderer.neighbors = new[] { Neighbour(go) };
-				renderer.boxes = new[] { new BoxDescriptor { side = Sides.DOWN } };
-				renderer.allowedIndexes = new List<int> { 0 };
-				renderer.allowedNeighborIndexes = new List<int> { 0 };
-				NeighborQuestCustomer customer = go.AddComponent<NeighborQuestCustomer>();
-				customer._uid = 2;
-				customer.questSettings = new[] { Settings(Descriptor(go, Order(FruitTypes.Apple, 2))) };
-			});
-			Assert.Empty(renderer.actionQuests);
-			Frames(5);
-			Assert.Same(manager.GetQuest(0), Assert.Single(renderer.actionQuests));
 		}
 	}
 }
