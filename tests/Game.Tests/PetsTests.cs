@@ -261,22 +261,12 @@ namespace Game.Tests
 			hero.position = _crow.transform.position - new Vector3(300, 0, 0);
 			Frames(2);
 			Assert.NotEqual(towardRight, head.time);
-			Assert.Empty(Host.exceptions);
-		}
-
-		[Fact]
-		public void AWatchingCrowTurnedAwayStillTurnsItsHeadTowardTheHero()
-		{
-			CrowDescriptorData data = Data();
-			data.watchingTime = 30f;
-			BuildRoof(data);
-			_crow.Activate();
-			Assert.True(RunUntil(PetStrategyTypes.CrowWatch));
-			Animation model = _crow.GetComponentInChildren<Animation>();
-			model.transform.rotation = Quaternion.Euler(0f, 330f, 0f);
-			GameObject.Find("gg").transform.position = _crow.transform.position + new Vector3(300, 0, 0);
+			// A crow turned away still turns its head the short way round to the hero.
+			_crow.GetComponentInChildren<Animation>().transform.rotation = Quaternion.Euler(0f, 330f, 0f);
+			hero.position = _crow.transform.position + new Vector3(300, 0, 0);
 			Frames(2);
-			Assert.Equal(1.8f, model["Crow_ROTATE_HEAD"].time, 3);
+			Assert.Equal(1.8f, head.time, 3);
+			Assert.Empty(Host.exceptions);
 		}
 
 		[Fact]
