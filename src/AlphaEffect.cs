@@ -36,7 +36,7 @@ public class AlphaEffect: MonoBehaviour
         int i;
         // The shader is found once per run. If it is missing, the renderers keep their current
         // shader and only the colour changes.
-        Shader un = Shader.Find("Custom/Unlit - AlphaFade");
+        Shader fadeShader = Shader.Find("Custom/Unlit - AlphaFade");
         if (checkSprites)
         {
             sz = this.sprites.Length;
@@ -60,9 +60,9 @@ public class AlphaEffect: MonoBehaviour
                 {
                     // The shader is set only on the first frame, while timeCounter is still
                     // exactly 0.
-                    if (un != null && timeCounter == 0f)
+                    if (fadeShader != null && timeCounter == 0f)
                     {
-                        this.sprites[i].renderer.material.shader = un;
+                        this.sprites[i].renderer.material.shader = fadeShader;
                     }
                     Color c = this.sprites[i].color;
                     c.a = alpha;
@@ -74,9 +74,9 @@ public class AlphaEffect: MonoBehaviour
                 }
                 if (checkRenderers && i < renderers.Length)
                 {
-                    if (un != null && timeCounter == 0)
+                    if (fadeShader != null && timeCounter == 0)
                     {
-                        renderers[i].material.shader = un;
+                        renderers[i].material.shader = fadeShader;
                     }
                     Color c = renderers[i].material.color;
                     c.a = alpha;

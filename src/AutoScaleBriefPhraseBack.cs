@@ -10,10 +10,10 @@ internal class AutoScaleBriefPhraseBack : MonoBehaviour
 		// lastSize is never updated here, so once the size differs Resize runs every frame.
 		if (this.lastSize != this.label.relativeSize)
 		{
-			NGUIBubbleMenu component = this.transform.parent.GetComponent<NGUIBubbleMenu>();
-			if (component != null)
+			NGUIBubbleMenu bubbleMenu = this.transform.parent.GetComponent<NGUIBubbleMenu>();
+			if (bubbleMenu != null)
 			{
-				component.Resize();
+				bubbleMenu.Resize();
 			}
 		}
 	}
