@@ -36,20 +36,20 @@ public class ComposeQuest : BaseQuest
             if (child == null) continue;
             // Children are registered with the quest manager and collected here; a null child
             // descriptor is skipped, so childQuestUids may be shorter than the descriptor array.
-            int uid2 = questManager.AddQuest(child, null, false, questCustomerType);
-            BaseQuest quest2 = questManager.GetQuest(uid2);
-            quest2.parentQuest = this;
-            childQuestUids.Add(uid2);
-            _cachedChildQuests.Add(quest2);
+            int childUid = questManager.AddQuest(child, null, false, questCustomerType);
+            BaseQuest childQuest = questManager.GetQuest(childUid);
+            childQuest.parentQuest = this;
+            childQuestUids.Add(childUid);
+            _cachedChildQuests.Add(childQuest);
 
-            if (quest2.data.keyChildQuest)
+            if (childQuest.data.keyChildQuest)
             {
                 if (_keyChildQuests == null) _keyChildQuests = new List<BaseQuest>();
-                _keyChildQuests.Add(quest2);
+                _keyChildQuests.Add(childQuest);
             }
 
             //начинем прослушавать дочерний квест
-            AddHandlers(quest2);
+            AddHandlers(childQuest);
         }
         _data.childQuestUids = childQuestUids.ToArray();
     }
