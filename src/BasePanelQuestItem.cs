@@ -97,19 +97,19 @@ public class BasePanelQuestItem : QuestItem
 		{
 			t_star_Bronze = 0;
 			t_star_Silver = 0;
-			t_star_Gold = (float)quest.data.starRelativeTimes[0];
+			t_star_Gold = quest.data.starRelativeTimes[0];
 		}
 		else if (quest.data.starRelativeTimes.Length == 2)
 		{
 			t_star_Bronze = 0;
-			t_star_Silver = (float)quest.data.starRelativeTimes[0];
-			t_star_Gold = (float)quest.data.starRelativeTimes[1];
+			t_star_Silver = quest.data.starRelativeTimes[0];
+			t_star_Gold = quest.data.starRelativeTimes[1];
 		}
 		else
 		{ 
-			t_star_Bronze = (float)quest.data.starRelativeTimes[j];
-			t_star_Silver = (float)quest.data.starRelativeTimes[j + 1];
-			t_star_Gold =  (float)quest.data.starRelativeTimes[j + 2];
+			t_star_Bronze = quest.data.starRelativeTimes[j];
+			t_star_Silver = quest.data.starRelativeTimes[j + 1];
+			t_star_Gold =  quest.data.starRelativeTimes[j + 2];
 		}
 		
 		starsController.Init (t_star_Bronze,t_star_Silver,t_star_Gold, quest.questSettings.startedTime);

@@ -14,7 +14,7 @@ public class BasketRemoveFruitConditionState : ConditionState {
     /// </summary>
     protected override void _Awake() {
         base._Awake();
-        basket = GetComponent<Basket>() as Basket;
+        basket = GetComponent<Basket>();
     }
 
     /// <summary>
@@ -22,6 +22,6 @@ public class BasketRemoveFruitConditionState : ConditionState {
     /// </summary>
     public override void LinkStageInit() {
         base.LinkStageInit();
-        basket = GetComponent<Basket>() as Basket;
+        basket = GetComponent<Basket>();
     }
 }
