@@ -120,7 +120,7 @@ public class MapLevelCardsController : MonoBehaviour
         {
             MapLevelCard card = levelCards[i];
             // Card index follows list order.
-            card.index = (int)i;
+            card.index = i;
         }
     }
 }

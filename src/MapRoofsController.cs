@@ -47,7 +47,7 @@ public class MapRoofsController : MonoBehaviour
 		{
 			MapRoof mapRoof = roofs[i];
 			// Index follows list order and is assigned in Awake, before Start sets models.
-			mapRoof.index = (int)i;
+			mapRoof.index = i;
 		}
 	}
 

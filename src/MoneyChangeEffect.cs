@@ -23,7 +23,7 @@ public class MoneyChangeEffect : MonoBehaviour
     /// for the clip and shows as "+0".
     /// </summary>
     public bool SetValue(int v, Service.CurrencyTypes currency) {
-        _v = (float)v;
+        _v = v;
         // && binds tighter than ||, so this reads (negative value and negatives hidden) or
         // (positive value and positives hidden).
         if (v < 0 && !negative || v > 0 && !positive) {
