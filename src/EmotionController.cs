@@ -73,7 +73,7 @@ public class EmotionController : MonoBehaviour {
 	public void OnCompleteTask(){
 		// Jumps two steps up, capped at VERY_HAPPY (3): NORMAL (1) becomes VERY_HAPPY, HAPPY (2)
 		// also becomes VERY_HAPPY.
-		var newEmotion = (EmotionType)Mathf.Min(3,(int)currentEmotion + 2);
+		var newEmotion = (EmotionType)Mathf.Min((int)EmotionType.VERY_HAPPY,(int)currentEmotion + 2);
 		SetEmotionForTime(newEmotion,emotionSwitchTime);
 	}
 	
