@@ -142,8 +142,7 @@ public class FactoryDataModel : GODataModel
         // the stored data.
         switch (key)
         {
-            //    PDB
-			case 1:
+			case PDB:
                 return this.productBuyDescriptor;
         }
 
