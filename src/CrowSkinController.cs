@@ -78,7 +78,6 @@ public class CrowSkinController : MonoBehaviour {
 		const float animationAngle = maxAnimationAngle - minAnimationAngle;
 
 		float angleInsideDiapasone = Mathf.Clamp(angle, minAnimationAngle, maxAnimationAngle);
-		var ret =  (angleInsideDiapasone - minAnimationAngle) / animationAngle * animationLength;
-		return ret;
+		return (angleInsideDiapasone - minAnimationAngle) / animationAngle * animationLength;
 	}
 }

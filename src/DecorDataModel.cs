@@ -19,13 +19,11 @@ public class DecorDataModel : GODataModel
     {
         get
         {
-            List<string> temp = new List<string>(new string[]
+            return new List<string>(new string[]
             {
                 this.titleDecor,
                 this.titleLikes
             });
-
-            return temp;
         }
     }
 
