@@ -187,11 +187,11 @@ public class BuyQuest : BaseQuest
         {
             TutorialController ctrl = _cachedPlaces[i];
             if(ctrl.isArrowVisible == false) continue;
-            Vector3 pos = ctrl.cachedTransform.position;
-            Vector3 pos2 = mfc.cachedTransform.position;
-            pos.z = 0.0f;
-            pos2.z = 0.0f;
-            if (new Bounds(pos2, data.targetPlaceSize).Contains(pos) == true)
+            Vector3 placePos = ctrl.cachedTransform.position;
+            Vector3 draggedPos = mfc.cachedTransform.position;
+            placePos.z = 0.0f;
+            draggedPos.z = 0.0f;
+            if (new Bounds(draggedPos, data.targetPlaceSize).Contains(placePos) == true)
             {
                 if(data.needArrow == true)
                 {
