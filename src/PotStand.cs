@@ -124,7 +124,7 @@ public class PotStand : StateController
         {
             if (potPos != foundPotPos)
             {
-                float newDistance = (float)Vector2.Distance(potPos.cachedTransform.position, pot.gFieldPositionController.gFieldItem.cachedTransform.position);
+                float newDistance = Vector2.Distance(potPos.cachedTransform.position, pot.gFieldPositionController.gFieldItem.cachedTransform.position);
 
                 // Only free slots count, so the nearest free slot wins even when an occupied slot
                 // is closer.

@@ -187,7 +187,7 @@ public class TK2DAnimationController : AnimationController
                     duration = _currentComposeAnimation.animationByNameDuration;
                     if (duration != 0)
                     {
-                        speed = (float)clip.length / duration;
+                        speed = clip.length / duration;
                     }
                     _currentComposeAnimation.animationByName[name].speed = speed;
                 }
@@ -212,7 +212,7 @@ public class TK2DAnimationController : AnimationController
                         duration = timeState.durationTime;
                         if (duration != 0)
                         {
-                            speed = (float)clip.length / duration;
+                            speed = clip.length / duration;
                         }
                         _currentComposeAnimation.animationByName[name].speed = speed;
                     }

@@ -80,7 +80,7 @@ namespace Service
 		
 		public int crystalsRoundInt {
 			// Mathf.RoundToInt sends halves to the even number: 2.5 gives 2 and 3.5 gives 4.
-			get {return (int)Mathf.RoundToInt(crystals);}
+			get {return Mathf.RoundToInt(crystals);}
 		}
 		
 		public float allCrystals {
@@ -99,7 +99,7 @@ namespace Service
 		}
 		
 		public int allCrystalsRoundInt {
-			get {return (int)Mathf.RoundToInt(allCrystals);}
+			get {return Mathf.RoundToInt(allCrystals);}
 		}
 		
 		public float moneyBox {
@@ -118,7 +118,7 @@ namespace Service
 		}
 		
 		public int moneyBoxRoundInt {
-			get {return (int)Mathf.RoundToInt(moneyBox);}
+			get {return Mathf.RoundToInt(moneyBox);}
 		}
 		
 		public float stars {
@@ -139,7 +139,7 @@ namespace Service
 		}
 		
 		public int starsRoundInt {
-			get {return (int)Mathf.RoundToInt(stars);}
+			get {return Mathf.RoundToInt(stars);}
 		}
 		
 		public UpgradeDescriptor_ basketUpgradeDescriptor {
