@@ -119,24 +119,22 @@ public class PlantModel
     /// </summary>
     private int _InitMaxRipe()
     {
-        List<BaseState> ls = stateManager.cachedPlantStates;
-        int c = 0;
+        List<BaseState> states = stateManager.cachedPlantStates;
+        int harvestsLeft = 0;
         {
-            BaseState st = null;
-            for (int i = stateManager.currentStateIndex, iLen = ls.Count; i < iLen; ++i)
+            for (int i = stateManager.currentStateIndex, iLen = states.Count; i < iLen; ++i)
             {
-                BaseState st2 = stateManager[i];
-                st = st2;
+                BaseState state = stateManager[i];
                 // Null states in the cached list are skipped rather than ending the count.
-                if (st2 != null)
+                if (state != null)
                 {
-                    if (st.stateDescriptor.stateType == PlantStateTypes.GatherFruit)
+                    if (state.stateDescriptor.stateType == PlantStateTypes.GatherFruit)
                     {
-                        c += (st.stateDescriptor.stateSettings.timesToComplete - st.runtimeData.timesCounter);
+                        harvestsLeft += (state.stateDescriptor.stateSettings.timesToComplete - state.runtimeData.timesCounter);
                     }
                 }
             }
         }
-        return c;
+        return harvestsLeft;
     }
 }
