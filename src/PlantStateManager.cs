@@ -37,19 +37,19 @@ public class PlantStateManager : IStateManager
 			if(_cachedRipeTime == -2f)
 			{
 				bool done = true;
-				BaseState jt = null;
+				BaseState state = null;
 				_cachedRipeTime = 0f;
 				for(int i = currentStateIndex; i < cachedPlantStates.Count; ++i)
 				{
-					jt = this[i];
-					if(jt != null)
+					state = this[i];
+					if(state != null)
 					{
 						done = false;
-						if(jt.stateDescriptor.stateType != PlantStateTypes.GatherFruit)
+						if(state.stateDescriptor.stateType != PlantStateTypes.GatherFruit)
 						{
 							// Untimed states add nothing to the estimate.
-							if(jt.stateDescriptor.stateSettings.duration == -1) continue;
-							else _cachedRipeTime += jt.stateDescriptor.stateSettings.duration;
+							if(state.stateDescriptor.stateSettings.duration == -1) continue;
+							else _cachedRipeTime += state.stateDescriptor.stateSettings.duration;
 						}
 						else break;
 					}
