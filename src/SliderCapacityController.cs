@@ -63,8 +63,8 @@ public class SliderCapacityController : MonoBehaviour
 			maxCapacityPerSlider = 5;	
 		}
 		
-		int index1 = count/maxCapacityPerSlider;
-		int index2 = count%maxCapacityPerSlider;
+		int fullSliders = count/maxCapacityPerSlider;
+		int remainder = count%maxCapacityPerSlider;
 		
 		_inited = true;
 		
@@ -77,13 +77,13 @@ public class SliderCapacityController : MonoBehaviour
 				continue;
 			}
 			
-			if(i < index1)
+			if(i < fullSliders)
 			{
 				_InitSlider(i, maxCapacityPerSlider, true);
 			}
-			else if(i == index1)
+			else if(i == fullSliders)
 			{
-				_InitSlider(i, index2, true);
+				_InitSlider(i, remainder, true);
 			}
 			else
 			{
@@ -94,26 +94,26 @@ public class SliderCapacityController : MonoBehaviour
 		return _inited;
 	}
 	
-	public void SetValue(int v)
+	public void SetValue(int count)
 	{
 		if(!inited)
 		{
 			return;
 		}
 		
-		// Fills the sliders before index1 and sets slider index1 partly. With 5 per slider and v
-		// 7, slider 0 is full and slider 1 is at 2 units.
-		int index1 = v/maxCapacityPerSlider;
-		int index2 = v%maxCapacityPerSlider;
+		// Fills the first fullSliders sliders and sets the next one partly. With 5 per slider and
+		// count 7, slider 0 is full and slider 1 is at 2 units.
+		int fullSliders = count/maxCapacityPerSlider;
+		int remainder = count%maxCapacityPerSlider;
 
-		for(int i = 0; i < index1 && i < sliders.Length; i++)
+		for(int i = 0; i < fullSliders && i < sliders.Length; i++)
 		{
 			_SetValue(i, maxCapacityPerSlider);	
 		}
 		
-		if(index1 < sliders.Length)
+		if(fullSliders < sliders.Length)
 		{
-			_SetValue(index1, index2);
+			_SetValue(fullSliders, remainder);
 		}
 	}
 	
