@@ -26,12 +26,12 @@ public class QuestsStatisticController : MonoBehaviour, ILinkStageInit, IHandler
 
 	private void CompleteQuestHandler(BaseQuest quest)
 	{
-		int bcq = QuestsService.instance.executedBaseQuest;
-		int bqc = QuestsService.instance.baseQuestCount;
+		int executed = QuestsService.instance.executedBaseQuest;
+		int total = QuestsService.instance.baseQuestCount;
 
-		this.labelStatistic.text = bcq + "/" + bqc;
+		this.labelStatistic.text = executed + "/" + total;
 		// The float conversion avoids integer division; a total of zero gives NaN or infinity.
-		this.slider.sliderValue = System.Convert.ToSingle(bcq) / bqc;
+		this.slider.sliderValue = System.Convert.ToSingle(executed) / total;
 	}
 
 	void Start ()
