@@ -129,9 +129,9 @@ public class QuestManager : EventDispatcher, IServiceStageInit {
 	/// </summary>
 	public bool RegisterQuestCustomer(QuestCustomer qc, bool register) {
 		if(register) {
-			QuestCustomer tmp=null;			
-			if( cachedQuestCustomers.TryGetValue(qc.uid,out tmp) ) {
-				Debug.LogError(string.Format("[QuestManager] dublicate questCustomers uid({0}): qc_1({1}) <-> qc_2({2})",qc.uid,tmp.gameObject.name,qc.gameObject.name));
+			QuestCustomer registered=null;			
+			if( cachedQuestCustomers.TryGetValue(qc.uid,out registered) ) {
+				Debug.LogError(string.Format("[QuestManager] dublicate questCustomers uid({0}): qc_1({1}) <-> qc_2({2})",qc.uid,registered.gameObject.name,qc.gameObject.name));
 				return false;
 			}
 				
@@ -155,9 +155,9 @@ public class QuestManager : EventDispatcher, IServiceStageInit {
 	/// </summary>
 	public bool RegisterQuestRenderer(QuestRenderer qr, bool register) {
 		if(register) {
-			QuestRenderer tmp=null;			
-			if( cachedQuestRenderers.TryGetValue(qr.uid,out tmp) ) {
-				Debug.LogError(string.Format("[QuestManager] dublicate questRenderers uid({0}): qr_1({1}) <-> qr_2({2})",qr.uid.ToString(),tmp.gameObject.name,qr.gameObject.name));
+			QuestRenderer registered=null;			
+			if( cachedQuestRenderers.TryGetValue(qr.uid,out registered) ) {
+				Debug.LogError(string.Format("[QuestManager] dublicate questRenderers uid({0}): qr_1({1}) <-> qr_2({2})",qr.uid.ToString(),registered.gameObject.name,qr.gameObject.name));
 				return false;
 			}				
 			cachedQuestRenderers.Add(qr.uid,qr);
