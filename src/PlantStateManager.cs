@@ -184,8 +184,7 @@ public class PlantStateManager : IStateManager
 		if (currentState.isActive == false)
 			return false;
 		
-		bool result = currentState.ApplyAction(action);
-		return result;
+		return currentState.ApplyAction(action);
 	}
 	
 	public void	AfterApply(AvailableAction action, float duration)
