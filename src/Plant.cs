@@ -138,7 +138,7 @@ public class Plant : BaseBehaviour
 		// Must be set before any state is reached, since states find the plant through the
 		// manager.
 		model.stateManager.plant	= this;
-		_actionController			= GetComponent<ActionController>() as ActionController;
+		_actionController			= GetComponent<ActionController>();
 
 		GameService.instance.gameProgress.profile.profileProgress.roofProgress.levelProgress.statistic.AddPlant(this, 1);
 	}
