@@ -615,13 +615,13 @@ public class Shelf
 		{
 		case ShelfTypes.Factories:
 		{
-			foreach (ShopLot val in _lots.Values)
+			foreach (ShopLot shopLot in _lots.Values)
 			{
-				if (val.lot.upgradeLevel == lot.upgradeLevel
-					&& val.lot.groupCount == lot.groupCount
-					&& val.lot.factoryType == lot.factoryType)
+				if (shopLot.lot.upgradeLevel == lot.upgradeLevel
+					&& shopLot.lot.groupCount == lot.groupCount
+					&& shopLot.lot.factoryType == lot.factoryType)
 					{
-						result = val;
+						result = shopLot;
 						return true;
 					}
 			}
@@ -629,14 +629,14 @@ public class Shelf
 		}
 		case ShelfTypes.Seeds:
 		{
-			foreach (ShopLot val in _lots.Values)
+			foreach (ShopLot shopLot in _lots.Values)
 			{
-				if (val.lot.upgradeLevel == lot.upgradeLevel
-					&& val.lot.groupCount == lot.groupCount
-					&& val.lot.fruitType == lot.fruitType
-					&& val.lot.packType == lot.packType)
+				if (shopLot.lot.upgradeLevel == lot.upgradeLevel
+					&& shopLot.lot.groupCount == lot.groupCount
+					&& shopLot.lot.fruitType == lot.fruitType
+					&& shopLot.lot.packType == lot.packType)
 				{
-					result = val;
+					result = shopLot;
 					return true;
 				}
 			}
@@ -644,14 +644,14 @@ public class Shelf
 		}
 		case ShelfTypes.Tools:
 		{
-			foreach (ShopLot val in _lots.Values)
+			foreach (ShopLot shopLot in _lots.Values)
 			{
-				if (val.lot.upgradeLevel == lot.upgradeLevel
-					&& val.lot.groupCount == lot.groupCount
-					&& (val.lot.toolType == lot.toolType || lot.toolType == ToolTypes.Any || val.lot.toolType == ToolTypes.Any)
-					&& (val.lot.soilType == lot.soilType || lot.soilType == FruitFamilyTypes.Any || val.lot.soilType == FruitFamilyTypes.Any))
+				if (shopLot.lot.upgradeLevel == lot.upgradeLevel
+					&& shopLot.lot.groupCount == lot.groupCount
+					&& (shopLot.lot.toolType == lot.toolType || lot.toolType == ToolTypes.Any || shopLot.lot.toolType == ToolTypes.Any)
+					&& (shopLot.lot.soilType == lot.soilType || lot.soilType == FruitFamilyTypes.Any || shopLot.lot.soilType == FruitFamilyTypes.Any))
 				{
-					result = val;
+					result = shopLot;
 					return true;
 				}
 			}
@@ -659,12 +659,12 @@ public class Shelf
 		}
 		case ShelfTypes.Decorations:
 		{
-			foreach (ShopLot val in _lots.Values)
+			foreach (ShopLot shopLot in _lots.Values)
 			{
-				if (val.lot.groupCount == lot.groupCount
-					&& val.lot.decorType == lot.decorType)
+				if (shopLot.lot.groupCount == lot.groupCount
+					&& shopLot.lot.decorType == lot.decorType)
 				{
-					result = val;
+					result = shopLot;
 					return true;
 				}
 			}
@@ -672,13 +672,13 @@ public class Shelf
 		}
 		case ShelfTypes.Stock:
 		{
-			foreach (ShopLot val in _lots.Values)
+			foreach (ShopLot shopLot in _lots.Values)
 			{
-				if (val.lot.upgradeLevel == lot.upgradeLevel
-					 && val.lot.groupCount == lot.groupCount
-					 && val.lot.SoftEquals(lot))
+				if (shopLot.lot.upgradeLevel == lot.upgradeLevel
+					 && shopLot.lot.groupCount == lot.groupCount
+					 && shopLot.lot.SoftEquals(lot))
 					{
-						result = val;
+						result = shopLot;
 						return true;
 					}
 			}
