@@ -257,11 +257,7 @@ public class AbstractState : StateDispatcher, IStateManager, IState {
         if (loop && !done) {
             _loopCounter++;
         }
-        if (_effect != null) {
-            _effect.Stop();
-            GameService.instance.effectManager.ReleaseEffect(_effect);
-            _effect = null;
-        }
+        _ReleaseEffect();
         enabled = false;
         _FireGameEvent(GameEventThrow.OnDeactivate);
         FireStateDeactivate(this);
@@ -313,8 +309,8 @@ public class AbstractState : StateDispatcher, IStateManager, IState {
     protected Effect _effect;
 
     /// <summary>
-    /// Pass -1 for duration to keep the effect's own length. Only looping effects stay in _effect;
-    /// one-shot effects go to the manager and the reference is dropped.
+    /// Pass -1 for duration to keep the effect's own length. Only looping effects stay in _effect,
+    /// in place of the loop held before; one-shot effects go to the manager and leave _effect alone.
     /// </summary>
     protected virtual void _PlayEffect(EffectTypes effectType, Transform parent, float duration) {
         var repeatedLoop = false;
@@ -329,10 +325,7 @@ public class AbstractState : StateDispatcher, IStateManager, IState {
                 effect.go.transform.localScale = new Vector3(1f / effect.go.transform.lossyScale.x, 1f / effect.go.transform.lossyScale.y, 1f / effect.go.transform.lossyScale.z);
             }
             if (effect.effectDescriptor.loop) {
-                if (_effect != null) {
-                    _effect.Stop();
-                    GameService.instance.effectManager.ReleaseEffect(_effect);
-                }
+                _ReleaseEffect();
                 _effect = effect;
                 _effect.Start();
             } else {
@@ -341,6 +334,17 @@ public class AbstractState : StateDispatcher, IStateManager, IState {
                 }
                 GameService.instance.effectManager.PlayControlledEffect(effect);
             }
+        }
+    }
+
+    /// <summary>
+    /// Stops the held looping effect, if any, and returns it to the manager.
+    /// </summary>
+    protected void _ReleaseEffect() {
+        if (_effect != null) {
+            _effect.Stop();
+            GameService.instance.effectManager.ReleaseEffect(_effect);
+            _effect = null;
         }
     }
 

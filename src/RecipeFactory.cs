@@ -98,6 +98,9 @@ public class FactoryProductSlot : ActionController {
     public override void AfterApply(global::AvailableAction action, float duration) {
         base.AfterApply(action, duration);
         //~ stop effect
+        _ReleaseEffect();
+    }
+    private void _ReleaseEffect() {
         if (_effect != null) {
             _effect.Stop();
             GameService.instance.effectManager.ReleaseEffect(_effect);
@@ -105,11 +108,7 @@ public class FactoryProductSlot : ActionController {
         }
     }
     private void _UpdateView() {
-        if (_effect != null) {
-            _effect.Stop();
-            GameService.instance.effectManager.ReleaseEffect(_effect);
-            _effect = null;
-        }
+        _ReleaseEffect();
         if (_recipe == null) {
             viewSettings.spriteIcon.enabled = false;
             mouseDispatcher.enabled = false;

@@ -19,11 +19,7 @@ public class RecipeFactoryWorkingState : TimeState
 			// released at once.
 			if (effect.effectDescriptor.loop)
 			{
-				if (this._effect != null)
-				{
-					this._effect.Stop();
-					GameService.instance.effectManager.ReleaseEffect(this._effect);
-				}
+				this._ReleaseEffect();
 				this._effect = effect;
 				this._effect.Start();
 			}
