@@ -241,12 +241,7 @@ public class UIAwardsController : MonoBehaviour
         {
             // Snaps the camera back to the start marker and resets the buttons, in case tweens
             // stacked by fast scrolling carried the camera past the top.
-            uiCamera.transform.Translate(0, startCameraPosition.transform.position.y - currUiCameraPosition, 0);
-            OnChangePosition(startCameraPosition.transform.position.y);
-            for (int i = 0; i < shiftButtons.Count; i++)
-            {
-                shiftButtons[i].transform.Translate(0, shiftButtonsStartPositions[i].y - shiftButtons[i].transform.position.y, 0);    
-            }
+            SnapToMarker(startCameraPosition.transform.position.y, currUiCameraPosition);
         }
     }
 
@@ -255,16 +250,22 @@ public class UIAwardsController : MonoBehaviour
         var currUiCameraPosition = uiCamera.transform.position.y;
         if (currUiCameraPosition < endCameraPosition.transform.position.y)
         {
-            // Snaps the camera to the end marker and places the buttons at their start positions
-            // shifted by the distance between the markers.
-            var endY = endCameraPosition.transform.position.y;
-            var startY = startCameraPosition.transform.position.y;
-            uiCamera.transform.Translate(0, endY - currUiCameraPosition, 0);
-            OnChangePosition(endY);
-            for (int i = 0; i < shiftButtons.Count; i++)
-            {
-                shiftButtons[i].transform.Translate(0, shiftButtonsStartPositions[i].y + endY - startY - shiftButtons[i].transform.position.y, 0);
-            }
+            SnapToMarker(endCameraPosition.transform.position.y, currUiCameraPosition);
+        }
+    }
+
+    /// <summary>
+    /// Moves the camera to the marker at markerY and places the buttons at their start positions
+    /// shifted by the distance between that marker and the start marker.
+    /// </summary>
+    private void SnapToMarker(float markerY, float currUiCameraPosition)
+    {
+        var shift = markerY - startCameraPosition.transform.position.y;
+        uiCamera.transform.Translate(0, markerY - currUiCameraPosition, 0);
+        OnChangePosition(markerY);
+        for (int i = 0; i < shiftButtons.Count; i++)
+        {
+            shiftButtons[i].transform.Translate(0, shiftButtonsStartPositions[i].y + shift - shiftButtons[i].transform.position.y, 0);    
         }
     }
 
