@@ -779,21 +779,29 @@ public class QuestCustomer : EventDispatcher
 				Service.GameService.instance.gameWorkflow.LevelCompleted(true);
 			}
 		}
-		else if (_timeoutQuestsCounter != 0 && _completedQuestsCounter + _timeoutQuestsCounter + _inboxTimeoutQuestsCounter == questSettings.Length)
+		else
 		{
-		    this._DispatchEvent(this._onQuestsFailed, null, "QuestCustomer.OnQuestsFailed");
+			this._CheckQuestsFailed();
 		}
 		
 		this.Statistic();
 	}
 	
-	private void OnTimeoutQuest(BaseQuest quest)
+	/// <summary>
+	/// Once every quest has ended and at least one timed out, the quests have failed.
+	/// </summary>
+	private void _CheckQuestsFailed()
 	{
-		this._timeoutQuestsCounter++;
-		if (_completedQuestsCounter + _timeoutQuestsCounter + _inboxTimeoutQuestsCounter == questSettings.Length)
+		if (_timeoutQuestsCounter != 0 && _completedQuestsCounter + _timeoutQuestsCounter + _inboxTimeoutQuestsCounter == questSettings.Length)
 		{
 		    this._DispatchEvent(this._onQuestsFailed, null, "QuestCustomer.OnQuestsFailed");
 		}
+	}
+	
+	private void OnTimeoutQuest(BaseQuest quest)
+	{
+		this._timeoutQuestsCounter++;
+		this._CheckQuestsFailed();
 	}
 
 	private void OnTimeoutInboxQuest(BaseQuest quest)
