@@ -44,7 +44,7 @@ public class Recipe
 	{
 		productCount = recipe.productCount;
 		produceTime = recipe.produceTime;
-		produced = recipe.produced;
+		_produced = recipe.produced;
 		product = recipe.product;
 		priceScale = recipe.priceScale;
 		isInternal = recipe.isInternal;
