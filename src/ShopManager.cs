@@ -296,11 +296,9 @@ public class ShopManager : BaseBehaviour, IServiceStageInit
 				tmpShelf.AddLot(tmpLot);
 				shopRenderer.AddLot(tmpLot);
 				_lots.Add(tmpLot.uid, tmpLot);
+				_AddGroupUpgradeLot(lot);
 			}
 		}
-		// Runs on every successful path, including a top-up of an existing lot, so the same group
-		// lot can be counted more than once.
-		_AddGroupUpgradeLot(lot);
 		return tmpLot;
 	}
 	

@@ -436,6 +436,30 @@ namespace Game.Tests
 			NoExceptions();
 		}
 
+		[Fact]
+		public void AGroupUpgradeLotIsCountedOnceAndOnlyWhileOnSale()
+		{
+			Lot upgrade = Lot(ShelfTypes.Tools, 1, ToolTypes.None);
+			upgrade.groupUpgrade = true;
+			upgrade.upgradeLevel = UpgradeLevel.L2;
+			upgrade.count = 2;
+			Lot unpriced = new Lot(upgrade);
+			unpriced.upgradeLevel = UpgradeLevel.L1;
+			World(100, 0, Pbd("Upgrade", new Lot(upgrade), 30));
+			Launch(Shelf(ShelfTypes.Tools, upgrade));
+
+			// A quest prize tops the lot up and offers a level that has no price.
+			_manager.AddLots(new[] { new Lot(upgrade), unpriced });
+			Assert.Equal(4, Find(ShelfTypes.Tools, upgrade).count);
+			Assert.Null(Find(ShelfTypes.Tools, unpriced));
+			Assert.Equal(new[] { UpgradeLevel.L2 }, _manager.groupUpgrades.Select(l => l.upgradeLevel));
+			Assert.Equal(1, _manager.minGroupLevelCounter);
+
+			_manager.RemoveLots(new[] { upgrade });
+			Assert.Empty(_manager.groupUpgrades);
+			Assert.Equal(UpgradeLevel.None, _manager.minGroupUpgradeLevel);
+		}
+
 		[Theory]
 		[InlineData(ShelfTypes.Tools, 80f)]
 		[InlineData(ShelfTypes.Stock, 100f)]
