@@ -64,6 +64,7 @@ public class CrowMovingToTargetPlantStrategy : CrowMovingStrategy
 		{
 			return;
 		}
+		_Stop();
 		if(Init(crow)) //Try to get next target plant
 		{
 			_NextTarget();

@@ -184,6 +184,35 @@ namespace Game.Tests
 			Assert.True(_crow.busy);
 			Assert.Empty(Host.exceptions);
 		}
+
+		[Fact]
+		public void ACrowWhosePlantIsEatenOnItsWayFliesOnToTheNextRipePlant()
+		{
+			CrowDescriptorData data = Data();
+			data.flyingSpeed = 300f;
+			data.fruitAttackingPriority.Add(FruitTypes.Tomato);
+			BuildRoof(data, () => {
+				Plant(FruitTypes.Tomato, new Vector3(100, 100, 0));
+				Plant(FruitTypes.Apple, new Vector3(-100, 100, 0));
+			});
+			_crow.Activate();
+			Assert.True(RunUntil(PetStrategyTypes.CrowMovingToTargetPlant));
+			Frames(3, 1f / 30f);
+			Assert.Same(_ripe[0], _crow.runtimeData.ticket.ownerState);
+
+			// Another pest finishes the plant while the crow flies to it.
+			_ripe[0].ForceComplete();
+			Frames(1, 1f / 30f);
+			Assert.False(_ripe[0].isActive);
+			Assert.Equal(PetStrategyTypes.CrowMovingToTargetPlant, Doing);
+			Assert.Same(_ripe[1], _crow.runtimeData.ticket.ownerState);
+			Assert.True(_crow.runtimeData.ticket.hold);
+			Assert.True(RunUntil(PetStrategyTypes.CrowAttackPeck, 2f));
+			Assert.True(Vector2.Distance(new Vector2(-100, 100), _crow.transform.position) < 5f);
+			Frames(40, 1f / 30f);
+			Assert.True(_ripe[1].stateAfterAte.isActive);
+			Assert.Empty(Host.exceptions);
+		}
 	
 		private void Click()
 		{
