@@ -344,7 +344,7 @@ public class GFieldController: EventDispatcher, IServiceStageInit {
             }
 
             //then place it
-            if (updatePosition)
+            if (updatePosition && _gField.rawGFieldController != null)
                 item.prevItem = gField.rawGFieldController.UpdateRawGField(hi, wi, item);
             Vector3 point = new Vector3(wi * _gField.cellWidth, hi * _gField.cellHeight, 0.0f); //global position by field
             // Converting from the snapped cell corner back to world space and removing the

@@ -44,11 +44,11 @@ namespace Game.Tests
 			return tool;
 		}
 
-		/// <summary>A grid of 10 × 5 cells of 20 × 20 over (0, 0)-(200, 100).</summary>
-		private static GFieldController Grid()
+		/// <summary>A grid of 10 × 5 cells of 20 × 20 over (0, 0)-(200, 100), with or without its raw cells.</summary>
+		private static GFieldController Grid(bool raw = true)
 		{
 			var go = new GameObject("grid");
-			go.AddComponent<RawGFieldController>();
+			if (raw) go.AddComponent<RawGFieldController>();
 			var field = go.AddComponent<GField>();
 			field.pixelsWidth = 200; field.pixelsHeight = 100; field.columns = 10; field.rows = 5;
 			field.center = new Vector3(100f, 50f);
@@ -674,6 +674,22 @@ namespace Game.Tests
 			UICamera.Deliver(bench, "OnPress", false);
 			Frames(1);
 			Assert.False(bench.GetComponent<SharedData>().dragging);
+		}
+
+		[Fact]
+		public void OnAGridWithoutRawCellsAnObjectIsStillSnappedToItsCellAndDragged()
+		{
+			GameObject bench = null;
+			Roof(() =>
+			{
+				Grid(false);
+				bench = Bench();
+				bench.transform.position = new Vector3(27f, 35f);
+			});
+			Assert.Equal(new Vector2(20f, 20f), (Vector2)bench.transform.position);
+			Drag(bench, new Vector3(125f, 65f));
+			Frames(2);
+			Assert.Equal(new Vector2(120f, 60f), (Vector2)bench.transform.position);
 		}
 
 		[Fact]
