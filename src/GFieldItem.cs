@@ -650,8 +650,8 @@ public class GFieldItem : BaseBehaviour
 	}
 
 	/// <summary>
-	/// _template holds the flat indexes of the filled mask cells, and _templateCell runs parallel
-	/// to it with one _itemType per filled cell. Both therefore shrink when mask cells are cleared.
+	/// _template holds the flat indexes of the filled mask cells, so it shrinks when mask cells are
+	/// cleared. _templateCell holds one _itemType per mask cell, the full h * w grid, whatever the mask.
 	/// </summary>
 	void _UpdateTemplate() {
 		List<int> _newTemplate = new List<int>(_templateMask.Length);
@@ -659,8 +659,8 @@ public class GFieldItem : BaseBehaviour
 		for (int i = 0; i < _templateMask.Length; ++i) {
 			if (_templateMask[i]) {
 				_newTemplate.Add(i);
-				_newTempCell.Add(_itemType);
 			}
+			_newTempCell.Add(_itemType);
 		}
 		_template = _newTemplate.ToArray();
 		_templateCell = _newTempCell.ToArray();

@@ -758,6 +758,26 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AShapedObjectLeavesItsClearedCellFreeAndGivesEachOtherCellItsOwnType()
+		{
+			GFieldController grid = null;
+			Roof(() =>
+			{
+				grid = Grid();
+				var item = Item(new GameObject("lamp.post"), RawGField.GameCellType.Decoration);
+				item.transform.position = new Vector3(20f, 20f);
+				item.templateWidth = item.templateHeight = 2;
+				item[0, 0] = false;
+				item[1, 0, true] = RawGField.GameCellType.Lamp;
+			});
+			var cells = grid.gField.rawGFieldController.rawGField;
+			Assert.Equal(RawGField.GameCellType.Roof, cells[1, 1]);
+			Assert.Equal(RawGField.GameCellType.Decoration, cells[1, 2]);
+			Assert.Equal(RawGField.GameCellType.Lamp, cells[2, 1]);
+			Assert.Equal(RawGField.GameCellType.Decoration, cells[2, 2]);
+		}
+
+		[Fact]
 		public void AnObjectPlacedOnATakenCellFindsTheNearestFreeOneAtFirst()
 		{
 			GFieldController grid = null;
