@@ -56,6 +56,7 @@ public class ComposeState : AbstractState {
     protected AbstractState[] _states;
     protected int _completedStates;
     protected TimeState _cachedTimeState;
+    protected bool _finishReported;
 
     public override string ToString(){
         // _states holds this state as well, so this needs one slot fewer. It throws if the
@@ -152,6 +153,7 @@ public class ComposeState : AbstractState {
 
         _completedStates = 0;
         _cachedTimeState = null;
+        _finishReported = false;
     }
     
     /// <summary>
@@ -174,8 +176,10 @@ public class ComposeState : AbstractState {
             FireApplyActionSuccessful(this, action);
         }
 
-        // Fires on every call once the state is done, not only on the call that finished it.
-        if (_done){
+        // Reports a finish once, on the first call that finds the state done, also when a child
+        // finished it outside ApplyAction (a timed child in Update).
+        if (_done && !_finishReported){
+            _finishReported = true;
             _SendOnCompleteMessage();
             FireStateflowFinished(this);
         }

@@ -702,6 +702,25 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AGroupFinishedByItsTimeCountsOnceInTheGroupAboveItWhateverActionsFollow()
+		{
+			var day = State<ComposeState>(new GameObject("pen"), "day");
+			day.composeType = ComposeType.Conjunction;
+			var fed = State<ComposeState>(day.gameObject, "fed");
+			State<TimeState>(fed.gameObject, "eating").durationTime = 0.1f;
+			var watered = Condition<ConditionState>(day.gameObject, UseTool, ToolTypes.Can, null, 3);
+			Frames(1);
+			day.Activate();
+			Frames(10);
+			Assert.True(fed.done);
+			day.ApplyAction(watered.availableAction, null);
+			day.ApplyAction(watered.availableAction, null);
+			Assert.False(day.done);
+			day.ApplyAction(watered.availableAction, null);
+			Assert.True(day.done);
+		}
+
+		[Fact]
 		public void AChainOfFoodsComesBackFromTheSavedScene()
 		{
 			var chain = new ChainDescriptor { chainType = ChainType.Tuple, chainElements = new[] { Element(FruitTypes.Carrot, 2, 2) }, completedIndex = 0, completedCounter = 1 };
