@@ -10,10 +10,10 @@ public	abstract class ActionState : BaseState
 	#region System properties
 
 	/// <summary>
-	/// Hides BaseState.availableAction, so events fired from action states carry the required
+	/// Overrides BaseState.availableAction, so events fired from action states carry the required
 	/// action.
 	/// </summary>
-	public AvailableAction availableAction
+	public override AvailableAction availableAction
 	{
 		get { return runtimeData.availableAction; }
 	}

@@ -35,10 +35,10 @@ public class BaseState : IStateManager, IState
 	}
 	
 
-	public AvailableAction	availableAction
+	public virtual AvailableAction	availableAction
 	{
 		// Returns null here, so game events fired from non-action states carry no action;
-		// ActionState hides this with its own.
+		// ActionState overrides this with its own.
 		get{ return null; }
 	}
 

@@ -449,7 +449,7 @@ namespace Game.Tests
 			Assert.Equal(3, basket.filled);
 			Assert.Equal(FruitTypes.Tomato, basket.gatheredProducts[0].fruitComponents[0].componentType);
 			Assert.Equal(3, events.FindAll(e => e.gameEventType == GameEventTypes.Action && e.action.actionType == GatherFruit && e.components[0].componentType == FruitTypes.Tomato).Count);
-			Assert.Equal(3, events.FindAll(e => e.gameEventType == GameEventTypes.RepinFruitReady).Count);
+			Assert.Equal(3, events.FindAll(e => e.gameEventType == GameEventTypes.RepinFruitReady && e.action.actionType == GatherFruit).Count);
 			Assert.Equal(PlantStateTypes.Weed, PlantStage);
 		}
 
