@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using Object = UnityEngine.Object;
 using UnityEngine;
@@ -38,7 +39,33 @@ namespace Service
 
 		#endregion
 
-		private BinaryFormatter _formatter = new BinaryFormatter();
+		private sealed class ProfileBinder : SerializationBinder
+		{
+			public override Type BindToType(string assemblyName, string typeName)
+			{
+				Type type = Type.GetType(typeName + ", " + assemblyName, false);
+				if (type == null || !_IsAllowed(type))
+				{
+					throw new SerializationException("[PercistanceService] type not allowed: " + typeName);
+				}
+				return type;
+			}
+
+			private static bool _IsAllowed(Type type)
+			{
+				if (type.IsArray)
+				{
+					return _IsAllowed(type.GetElementType());
+				}
+				if (typeof(Delegate).IsAssignableFrom(type) || type.IsGenericType && !Array.TrueForAll(type.GetGenericArguments(), _IsAllowed))
+				{
+					return false;
+				}
+				return type.Assembly == typeof(Profile_).Assembly || type.Assembly == typeof(object).Assembly;
+			}
+		}
+
+		private BinaryFormatter _formatter = new BinaryFormatter { Binder = new ProfileBinder() };
 		private string _lastProfileName;
 		private bool _firstLaunch = false;
 		private PercistanceService()

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using Service;
 using UnityEngine;
@@ -293,6 +294,37 @@ namespace Game.Tests
 			GameService.instance.gameProgress.profile = DummyProfile.instance;
 			Assert.False(ProfileService.instance.SaveProfile());
 			Assert.False(File.Exists(ProfileFile("dummy")));
+		}
+
+		/// <summary>
+		/// A serializable type from outside the game; loading it marks built.
+		/// </summary>
+		[Serializable]
+		private sealed class Outsider
+		{
+			public static bool built;
+
+			[OnDeserialized]
+			private void Built(StreamingContext context)
+			{
+				built = true;
+			}
+		}
+
+		[Fact]
+		public void AProfileFileHoldingATypeFromOutsideTheGameIsTreatedAsBrokenAndNotBuilt()
+		{
+			Profiles("Ann");
+			Profile_ ann = Current;
+			using (FileStream file = File.Create(ProfileFile("Ann")))
+				new BinaryFormatter().Serialize(file, new Outsider());
+			Outsider.built = false;
+
+			PercistanceService.instance.LoadConfig(false);
+			Assert.True(ProfileService.instance.LoadProfile(false));
+
+			Assert.False(Outsider.built);
+			Assert.Same(ann, Current);
 		}
 
 		#endregion
