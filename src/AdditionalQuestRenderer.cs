@@ -134,8 +134,16 @@ public class AdditionalQuestRenderer : QuestRenderer
 		neighborQuestItem.Init( quest );
 		neighborQuestItem.index = index;
 
-		// The quest is recorded as started only at the middle of the lift animation, so closing it
-		// before then finds nothing to close.
+		if (quest.data.questType == QuestTypes.Action)
+		{
+			actionQuests.Add(quest);
+		}
+
+		// The quest is recorded as started at once, so closing it before the middle of the lift
+		// animation still finds it to close.
+		_startedQuests.Add( quest.uid, quest );
+		_startedItems.Add( quest.uid, goQuest );
+
 		lift.liftAnimationController.onMiddleAnimation = ( GameObject goLift ) =>
 		{
 			goQuest.transform.parent = goLift.transform;
@@ -148,14 +156,6 @@ public class AdditionalQuestRenderer : QuestRenderer
 			{
 				GameObject.Destroy( uiPanel );
 			}
-
-			if (quest.data.questType == QuestTypes.Action)
-			{
-				actionQuests.Add(quest);
-			}
-
-			_startedQuests.Add( quest.uid, quest );
-			_startedItems.Add( quest.uid, goQuest );
 
 			// The callback clears itself so a later lift animation does not repeat it.
 			lift.liftAnimationController.onMiddleAnimation = null;
@@ -184,7 +184,7 @@ public class AdditionalQuestRenderer : QuestRenderer
 
 	private void _CloseQuest( BaseQuest quest )
 	{
-		// Quests that never reached the middle of the start animation are ignored here.
+		// Quests not recorded as started here (never started, or already closed) are ignored.
 		if( !_startedQuests.ContainsKey( quest.uid ) ) return;
 
 		GameObject goQuest = _startedItems[quest.uid];

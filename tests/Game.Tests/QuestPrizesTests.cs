@@ -389,7 +389,7 @@ namespace Game.Tests
 				NeighborQuestCustomer customer = go.AddComponent<NeighborQuestCustomer>();
 				customer._uid = 2;
 				customer.questRendererType = QuestRendererTypes.AdditionalQuestRenderer;
-				customer.questSettings = new[] { QuestsTests.Settings(QuestsTests.Descriptor(go, Order(2))) };
+				customer.questSettings = new[] { QuestsTests.Settings(QuestsTests.Descriptor(go, Order(2))), QuestsTests.Settings(QuestsTests.Descriptor(go, Order(2))) };
 			});
 			Frames(5);
 			Assert.Null(manager.GetQuest(0));
@@ -404,7 +404,6 @@ namespace Game.Tests
 			Transform box = quest.view;
 			Assert.Equal(Vector3.zero, box.localScale);
 			Assert.True(lift.liftAnimationController.animation.isPlaying);
-			Assert.Empty(renderer.actionQuests);
 
 			lift.liftAnimationController.SendMessage("OnMiddleAnimation");
 			Frames(1);
@@ -424,6 +423,22 @@ namespace Game.Tests
 			Assert.Null(box.parent);
 			Assert.False(renderer.CanRender());
 			lift.liftAnimationController.SendMessage("OnEndAnimation");
+			Assert.True(renderer.CanRender());
+			Assert.Equal(new List<int> { 0 }, renderer.allowedIndexes);
+
+			// The next order, done before the lift's middle frame brings its box in, still leaves
+			// in the lift and gives the lift back.
+			Frames(2, 1f);
+			ActionQuest next = (ActionQuest)manager.GetQuest(1);
+			Assert.Equal(QuestStates.Started, next.state);
+			PutApple(next.view.GetComponent<ActionController>());
+			PutApple(next.view.GetComponent<ActionController>());
+			Frames(3);
+			Assert.True(next.completed);
+			lift.liftAnimationController.SendMessage("OnMiddleAnimation");
+			lift.liftAnimationController.SendMessage("OnEndAnimation");
+			Assert.False(next.view.gameObject.activeSelf);
+			Assert.Null(next.view.parent);
 			Assert.True(renderer.CanRender());
 			Assert.Equal(new List<int> { 0 }, renderer.allowedIndexes);
 			Assert.Empty(Host.exceptions);
