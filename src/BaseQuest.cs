@@ -650,9 +650,14 @@ public class BaseQuest : ISerializable {
 
         // Event subscriptions do not survive serialization. If the quest was listening when saved,
         // it re-subscribes here. The flag is already true, so _Handlers(true) would return early,
-        // which is why the _Dirty variant is called directly.
+        // which is why the _Dirty variant is called directly. The scene item-count listener that
+        // _PrepareToStart added is restored too while the quest had not yet finished: a break
+        // removes that listener but leaves the flag set.
         if (_handlersWereAdded) {
             _Handlers_Dirty(true);
+            if (_data.useStatistic && _data.pbdIndex != -1 && (_state == QuestStates.Started || _state == QuestStates.PrepareToComplete || _state == QuestStates.Break)) {
+                GameService.instance.gameProgress.eventDispatcher.onItemCountOnSceneChanged += OnItemsCountChange;
+            }
         }
     }
     

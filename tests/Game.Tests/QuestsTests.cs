@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
+using System.Runtime.Serialization.Formatters.Binary;
 using Service;
 using UnityEngine;
 using Xunit;
@@ -414,6 +416,37 @@ namespace Game.Tests
 			int before = Level.statistic.plantsCount;
 			Level.statistic.AddPlant(plant, 2);
 			Assert.Equal(before + 2, manager.GetQuest(2).timesToCompleteCounter);
+		}
+
+		private static BaseQuest SavedAndLoaded(BaseQuest quest)
+		{
+			using (MemoryStream file = new MemoryStream())
+			{
+				new BinaryFormatter().Serialize(file, quest);
+				file.Position = 0;
+				return (BaseQuest)new BinaryFormatter().Deserialize(file);
+			}
+		}
+
+		[Fact]
+		public void ASavedStartedQuestCountingSceneItemsFollowsThemOnceLoadedAndABrokenOneDoesNot()
+		{
+			QuestDescriptorData data = Data(QuestTypes.Sell, 3);
+			data.useStatistic = true;
+			data.pbdIndex = 0;
+			BaseQuest quest = Offer(data).GetQuest(0);
+			Assert.Equal(QuestStates.Started, quest.state);
+
+			BaseQuest loaded = SavedAndLoaded(quest);
+			Level.statistic.AddItem(0, 2);
+			Assert.Equal(2, loaded.timesToCompleteCounter);
+
+			quest.Break();
+			Frames(1);
+			BaseQuest broken = SavedAndLoaded(quest);
+			Level.statistic.AddItem(0, 1);
+			Assert.Equal(2, quest.timesToCompleteCounter);
+			Assert.Equal(2, broken.timesToCompleteCounter);
 		}
 
 		[Fact]
