@@ -404,6 +404,7 @@ namespace Game.Tests
 			Transform box = quest.view;
 			Assert.Equal(Vector3.zero, box.localScale);
 			Assert.True(lift.liftAnimationController.animation.isPlaying);
+			Assert.Same(quest, renderer.actionQuests[0]);
 
 			lift.liftAnimationController.SendMessage("OnMiddleAnimation");
 			Frames(1);
