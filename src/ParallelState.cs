@@ -15,7 +15,8 @@ public class ParallelState : ComposeState {
             }
         }
 
-        if (_done){
+        if (_done && !_finishReported){
+            _finishReported = true;
             _SendOnCompleteMessage();
             FireStateflowFinished(this);
         }

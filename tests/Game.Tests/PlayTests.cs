@@ -701,18 +701,52 @@ namespace Game.Tests
 			Assert.True(group.done);
 		}
 
-		[Fact]
-		public void AGroupFinishedByItsTimeCountsOnceInTheGroupAboveItWhateverActionsFollow()
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)]
+		public void AGroupFinishedByItsTimeCountsOnceInTheGroupAboveItWhateverActionsFollow(bool parallel)
 		{
 			var day = State<ComposeState>(new GameObject("pen"), "day");
 			day.composeType = ComposeType.Conjunction;
-			var fed = State<ComposeState>(day.gameObject, "fed");
+			var fed = parallel ? State<ParallelState>(day.gameObject, "fed") : State<ComposeState>(day.gameObject, "fed");
 			State<TimeState>(fed.gameObject, "eating").durationTime = 0.1f;
 			var watered = Condition<ConditionState>(day.gameObject, UseTool, ToolTypes.Can, null, 3);
 			Frames(1);
 			day.Activate();
 			Frames(10);
 			Assert.True(fed.done);
+			day.ApplyAction(watered.availableAction, null);
+			day.ApplyAction(watered.availableAction, null);
+			Assert.False(day.done);
+			day.ApplyAction(watered.availableAction, null);
+			Assert.True(day.done);
+		}
+
+		[Fact]
+		public void ASubsequenceWhoseFlowFinishedCountsOnceInTheGroupAboveItWhateverActionsFollow()
+		{
+			ComposeState day = null;
+			SubsequenceState visit = null;
+			ConditionState watered = null, fed = null;
+			Roof(() =>
+			{
+				day = State<ComposeState>(new GameObject("pen"), "day");
+				day.composeType = ComposeType.Conjunction;
+				visit = State<SubsequenceState>(day.gameObject, "visit");
+				watered = Condition<ConditionState>(day.gameObject, UseTool, ToolTypes.Can, null, 3);
+				var coop = new GameObject("coop");
+				var hens = coop.AddComponent<ActionController>();
+				hens.workingPlaces = new Vector3[0];
+				fed = Condition<ConditionState>(coop, PutFruit, ToolTypes.Basket, null);
+				hens.stateManager = Flow(coop, fed);
+				visit.proxyActionController = Child<ProxyActionController>(coop, "proxy");
+				visit.proxyActionController.workingPlaces = new Vector3[0];
+				visit.proxyActionController.baseActionController = hens;
+				visit.proxyActionController.stateManager = hens.stateManager;
+			});
+			day.Activate();
+			day.ApplyAction(fed.availableAction, null);
+			Assert.True(visit.done);
 			day.ApplyAction(watered.availableAction, null);
 			day.ApplyAction(watered.availableAction, null);
 			Assert.False(day.done);
