@@ -52,6 +52,7 @@ public class AbstractState : StateDispatcher, IStateManager, IState {
     protected AbstractState _baseNextState;
 
     protected bool _done;
+    private bool _finishReported;
     protected bool _isPaused;
     protected bool _isActive;
 
@@ -244,6 +245,7 @@ public class AbstractState : StateDispatcher, IStateManager, IState {
     public virtual void Reset() {
         _isPaused = false;
         _done = false;
+        _finishReported = false;
     }
 
     /// <summary>
@@ -372,6 +374,17 @@ public class AbstractState : StateDispatcher, IStateManager, IState {
         }
     }
     #endregion
+
+    /// <summary>
+    /// Reports a finish once, on the first call that finds the state done; Reset allows the next.
+    /// </summary>
+    protected void _ReportFinishOnce() {
+        if (_done && !_finishReported){
+            _finishReported = true;
+            _SendOnCompleteMessage();
+            FireStateflowFinished(this);
+        }
+    }
 
     protected void _SendOnCompleteMessage() {
         // Sends nothing without a flag, a non-empty message and a receiver; DontRequireReceiver

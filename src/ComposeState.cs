@@ -56,7 +56,6 @@ public class ComposeState : AbstractState {
     protected AbstractState[] _states;
     protected int _completedStates;
     protected TimeState _cachedTimeState;
-    protected bool _finishReported;
 
     public override string ToString(){
         // _states holds this state as well, so this needs one slot fewer. It throws if the
@@ -153,7 +152,6 @@ public class ComposeState : AbstractState {
 
         _completedStates = 0;
         _cachedTimeState = null;
-        _finishReported = false;
     }
     
     /// <summary>
@@ -176,13 +174,8 @@ public class ComposeState : AbstractState {
             FireApplyActionSuccessful(this, action);
         }
 
-        // Reports a finish once, on the first call that finds the state done, also when a child
-        // finished it outside ApplyAction (a timed child in Update).
-        if (_done && !_finishReported){
-            _finishReported = true;
-            _SendOnCompleteMessage();
-            FireStateflowFinished(this);
-        }
+        // Also reports a finish a child made outside ApplyAction (a timed child in Update).
+        _ReportFinishOnce();
         
     	return isApplied;
     }

@@ -15,11 +15,7 @@ public class ParallelState : ComposeState {
             }
         }
 
-        if (_done && !_finishReported){
-            _finishReported = true;
-            _SendOnCompleteMessage();
-            FireStateflowFinished(this);
-        }
+        _ReportFinishOnce();
 
         return isApplied;
     }

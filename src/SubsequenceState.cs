@@ -3,7 +3,6 @@
 /// </summary>
 public class SubsequenceState : AbstractState {
     public ProxyActionController proxyActionController;
-    private bool _finishReported;
 
     public override void Activate(){
         proxyActionController.stateManager.Activate();
@@ -15,22 +14,13 @@ public class SubsequenceState : AbstractState {
         base.Deactivate(force);
     }
 
-    public override void Reset(){
-        base.Reset();
-        _finishReported = false;
-    }
-
     public override bool ApplyAction(AvailableAction action, object[] args){
         bool isApplied = false;
 
         // Completion is only reported once, on an apply after the nested flow has finished, not
         // when the finish event arrives.
         isApplied = proxyActionController.ApplyAction(action, args);
-        if (_done && !_finishReported){
-            _finishReported = true;
-            _SendOnCompleteMessage();
-            FireStateflowFinished(this);
-        }
+        _ReportFinishOnce();
 
         return isApplied;
     }
